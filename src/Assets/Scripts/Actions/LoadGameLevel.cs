@@ -1,0 +1,25 @@
+using UnityEngine;
+using System.Linq;
+using HutongGames.PlayMaker;
+
+namespace HutongGames.PlayMaker.Actions {
+	[ActionCategory("Game Logic - Level Selection")]
+	[Tooltip("Select level from UI")]
+	public class LoadGameLevel : FsmStateAction {
+		private UserProfileManager userProfile;
+
+		[RequiredField]
+		[CheckForComponent(typeof(global::UserProfileManager))]
+		[Tooltip("UserProfileManager")]
+		public FsmOwnerDefault userProfileMgrObject;
+		
+		public override void Reset() {
+
+		}
+
+		public override void OnEnter() {
+			GameObject go = Fsm.GetOwnerDefaultTarget(userProfileMgrObject);
+			userProfile = go.GetComponent<global::UserProfileManager>();
+		}
+	}
+}

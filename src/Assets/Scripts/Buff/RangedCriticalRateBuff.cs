@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RangedCriticalRateBuff : ActionCriticalRateBuff {
+	protected override void Awake ()
+	{
+		action = GetComponent<RangedAttack>();
+		base.Awake ();
+	}
+}

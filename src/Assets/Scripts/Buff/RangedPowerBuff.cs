@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RangedPowerBuff : ActionPowerBuff {
+	protected override void Awake ()
+	{
+		action = GetComponent<RangedAttack>();
+		base.Awake ();
+	}
+}

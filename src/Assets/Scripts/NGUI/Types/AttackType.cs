@@ -1,0 +1,8 @@
+public enum AttackType
+{
+    Mix,
+    Melee,
+    Range,
+    Heal,
+    Summoner
+}

@@ -1,0 +1,5 @@
+public enum BuyUnit
+{
+    Coins,
+    Gems
+}

@@ -1,0 +1,8 @@
+public enum GameEventType
+{
+    GameStart,
+    HeroSummon,
+    UnitSummon,
+    UnitDead,
+    PlayerPressItem
+}

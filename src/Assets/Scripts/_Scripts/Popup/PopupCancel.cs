@@ -1,0 +1,12 @@
+using UnityEngine;
+
+
+public class PopupCancel : MonoBehaviour
+{
+	public PopupController popController;
+	
+	public void OnClick()
+	{	
+		popController.ClosePressed();
+	}
+}

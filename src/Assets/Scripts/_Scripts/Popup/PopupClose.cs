@@ -1,0 +1,15 @@
+using UnityEngine;
+
+
+
+
+public class PopupClose : MonoBehaviour
+{
+	public PopupController popController;
+	
+	public void Onclick()
+	{
+		popController.ClosePressed();
+	}
+	
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class PopupRoot : MonoBehaviour {
+
+	public PopupController[] preloadPopupList;
+
+
+}

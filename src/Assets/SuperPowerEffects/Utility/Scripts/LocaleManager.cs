@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class LocaleManager {
+	
+	
+	public LocaleManager()	{}
+	
+	public static string DeviceLocale()
+	{
+		AndroidJavaClass jc = new AndroidJavaClass("java.util.Locale");
+		AndroidJavaObject jo = jc.CallStatic<AndroidJavaObject>("getDefault");
+		string locale = jo.Call<string>("getLanguage");
+		return locale;
+	}
+}

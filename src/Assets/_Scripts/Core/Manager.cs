@@ -1,0 +1,462 @@
+using UnityEngine;
+using System;
+using ExitGames.Client.Photon.LoadBalancing;
+
+public class Manager : MonoBehaviour
+{		
+    public const string PACKAGE_ID = "com.pelmevel.ellelin.thor";
+    public const string FB_APP_ID = "YOUR_FACEBOOK_APP_ID";
+
+    private static Manager 				instance;
+	private static AudioManager			audioManager;
+	private static SceneManager			sceneManager;
+	private static PanelManager			panelManager;
+    private static PopupManager			popupManager;
+    private static M2Wrapper			m2Wrapper;
+	private static UserProfileManager	userProfileMgr;
+	private static DailyRewardManager	dailyRewardManager;
+	private static AchievementManager	achManager;
+    private static AchievementConfiguration	achConfig;
+    private static VersionControl				versionControl;
+    private static GameConfiguration 	gameConfig;
+    private static LevelConfiguration	levelConfig;
+    private static EnvUnitConfiguration  envUnitConfig;
+    private static ArmyUnitConfiguration armyUnitConfig;
+    private static SpecialAttackConfiguration spConfig;
+    private static ItemConfiguration itemConfig;
+    private static DungeonConfiguration dungeonConfig;
+    private static PackageConfiguration packageConfig;
+    private static GiftConfiguration giftConfig;
+    private static TutorialConfiguration tutorialConfig;
+    private static UpgradeManager		upgradeManager;
+	private static PhotonNetworkManager photonNetworkManager;
+	private static NetworkEventManager networkEventManager;
+    private static RequestManager       requestManager;
+    private static ResponseManager      responseManager;
+    private static FacebookWrapper 		facebookWrapper;
+
+    private static string version_google  = "v1.0.0 (G)";
+    private static string version_amazon  = "v1.0.0 (A)";
+    private static string version_itunes  = "v1.0.0 (I)";
+
+    public enum Store { ITunes, Google, Amazon, Others };
+    public static string CurrentStore = Store.Others.ToString();
+
+    public static string Version 
+    {
+        get 
+        {
+            if (CurrentStore == Store.ITunes.ToString())
+            {
+                return version_itunes;
+            }
+            else if (CurrentStore == Store.Google.ToString())
+            {
+                return version_google;
+            }
+            else
+            {
+                return version_amazon;
+            }
+        }
+    }
+
+    public static AudioManager Audio
+    {
+        get
+        {
+            if(audioManager == null)
+            {
+                LoadManager();
+                audioManager = instance.gameObject.AddComponent<AudioManager>();
+            }
+			return audioManager;
+		}
+	}
+	
+	public static SceneManager SceneManager
+	{
+		get
+		{
+			if(sceneManager == null)
+			{
+				LoadManager();
+				sceneManager = instance.gameObject.AddComponent<SceneManager>();
+			}
+			return sceneManager;
+		}
+	}
+	
+	public static PanelManager PanelManager
+	{
+		get
+        {
+            if (panelManager == null)
+            {
+                LoadManager();
+                panelManager = (PanelManager)instance.gameObject.GetComponent<PanelManager>();
+            }
+            return panelManager;
+		}
+	}
+	
+	public static PopupManager PopupManager
+	{
+		get
+        {
+            if (popupManager == null)
+            {
+                LoadManager();
+                popupManager = (PopupManager)instance.gameObject.GetComponent<PopupManager>();
+            }
+            return popupManager;
+		}
+	}
+
+    public static M2Wrapper M2Wrapper
+    {
+        get
+        {
+            if (m2Wrapper == null)
+            {
+                LoadManager();
+                m2Wrapper = (M2Wrapper)instance.gameObject.GetComponent<M2Wrapper>();
+            }
+            return m2Wrapper;
+        }
+    }
+
+	public static UserProfileManager UserProfileManager
+	{
+		get
+        {
+            if (userProfileMgr == null)
+            {
+                LoadManager();
+                userProfileMgr = (UserProfileManager)instance.gameObject.GetComponentInChildren<UserProfileManager>();
+            }
+            return userProfileMgr;
+		}
+	}
+	
+	public static DailyRewardManager DailyRewardManager
+	{
+		get
+        {
+            if (dailyRewardManager == null)
+            {
+                LoadManager();
+                dailyRewardManager = (DailyRewardManager)instance.gameObject.GetComponentInChildren<DailyRewardManager>();
+            }
+			return dailyRewardManager;
+		}
+	}
+
+	public static AchievementManager AchManager
+	{
+		get
+        {
+            if (achManager == null)
+            {
+                LoadManager();
+                achManager = (AchievementManager)instance.gameObject.GetComponentInChildren<AchievementManager>();
+            }
+			return achManager;
+		}
+	}
+
+    public static AchievementConfiguration AchConfig
+    {
+        get
+        {
+            if (achConfig == null)
+            {
+                LoadManager();
+                achConfig = (AchievementConfiguration)instance.gameObject.GetComponentInChildren<AchievementConfiguration>();
+            }
+            return achConfig;
+        }
+    }
+
+    public static VersionControl VersionControl
+    {
+        get
+        {
+            if (versionControl == null)
+            {
+                LoadManager();
+                versionControl = (VersionControl)instance.gameObject.GetComponentInChildren<VersionControl>();
+            }
+            return versionControl;
+        }
+    }
+	
+	public static GameConfiguration GameConfig
+	{
+		get
+        {
+            if (gameConfig == null)
+            {
+                LoadManager();
+                gameConfig = (GameConfiguration)instance.gameObject.GetComponentInChildren<GameConfiguration>();
+            }
+            return gameConfig;
+		}
+	}
+
+	public static LevelConfiguration LevelConfig
+	{
+		get
+        {
+            if (levelConfig == null)
+            {
+                LoadManager();
+                levelConfig = (LevelConfiguration)instance.gameObject.GetComponentInChildren<LevelConfiguration>();
+            }
+            return levelConfig;
+		}
+	}
+
+    public static EnvUnitConfiguration EnvUnitConfig
+    {
+        get
+        {
+            if (envUnitConfig == null)
+            {
+                LoadManager();
+                envUnitConfig = (EnvUnitConfiguration)instance.gameObject.GetComponentInChildren<EnvUnitConfiguration>();
+            }
+            return envUnitConfig;
+        }
+    }
+
+    public static ArmyUnitConfiguration ArmyUnitConfig
+    {
+        get
+        {
+            if (armyUnitConfig == null)
+            {
+                LoadManager();
+                armyUnitConfig = (ArmyUnitConfiguration)instance.gameObject.GetComponentInChildren<ArmyUnitConfiguration>();
+            }
+            return armyUnitConfig;
+        }
+    }
+
+    public static SpecialAttackConfiguration SpConfig
+    {
+        get
+        {
+            if (spConfig == null)
+            {
+                LoadManager();
+                spConfig = (SpecialAttackConfiguration)instance.gameObject.GetComponentInChildren<SpecialAttackConfiguration>();
+            }
+            return spConfig;
+        }
+    }
+
+    public static ItemConfiguration ItemConfig
+    {
+        get
+        {
+            if (itemConfig == null)
+            {
+                LoadManager();
+                itemConfig = (ItemConfiguration)instance.gameObject.GetComponentInChildren<ItemConfiguration>();
+            }
+            return itemConfig;
+        }
+	}
+
+    public static DungeonConfiguration DungeonConfig
+    {
+        get
+        {
+            if (dungeonConfig == null)
+            {
+                LoadManager();
+                dungeonConfig = (DungeonConfiguration)instance.gameObject.GetComponentInChildren<DungeonConfiguration>();
+            }
+            return dungeonConfig;
+        }
+    }
+
+    public static PackageConfiguration PackageConfig
+    {
+        get
+        {
+            if (packageConfig == null)
+            {
+                LoadManager();
+                packageConfig = (PackageConfiguration)instance.gameObject.GetComponentInChildren<PackageConfiguration>();
+            }
+            return packageConfig;
+        }
+    }
+
+    public static GiftConfiguration GiftConfig
+    {
+        get
+        {
+            if (giftConfig == null)
+            {
+                LoadManager();
+                giftConfig = (GiftConfiguration)instance.gameObject.GetComponentInChildren<GiftConfiguration>();
+            }
+            return giftConfig;
+        }
+    }
+
+    public static TutorialConfiguration TutorialConfig
+    {
+        get
+        {
+            if (tutorialConfig == null)
+            {
+                LoadManager();
+                tutorialConfig = (TutorialConfiguration)instance.gameObject.GetComponentInChildren<TutorialConfiguration>();
+            }
+            return tutorialConfig;
+        }
+    }
+
+	public static UpgradeManager UpgradeManager
+	{
+		get
+        {
+            if (upgradeManager == null)
+            {
+                LoadManager();
+                upgradeManager = instance.gameObject.AddComponent<UpgradeManager>();
+            }
+			return upgradeManager;
+
+        }
+	}
+
+	public static PhotonNetworkManager PhotonNetworkManager
+	{
+		get
+        {
+			if ( photonNetworkManager == null )
+				photonNetworkManager = new PhotonNetworkManager();
+            return photonNetworkManager;
+		}
+    }
+
+    public static NetworkEventManager NetworkEventManager
+    {
+        get
+        {
+            if (networkEventManager == null)
+            {
+                LoadManager();
+                networkEventManager = (NetworkEventManager)instance.gameObject.GetComponentInChildren<NetworkEventManager>();
+            }
+            return networkEventManager;
+        }
+    }
+
+    public static RequestManager RequestManager
+    {
+        get
+        {
+            if (requestManager == null)
+            {
+                LoadManager();
+                requestManager = (RequestManager)instance.gameObject.GetComponentInChildren<RequestManager>();
+            }
+            return requestManager;
+        }
+    }
+
+    public static ResponseManager ResponseManager
+    {
+        get
+        {
+            if (responseManager == null)
+            {
+                LoadManager();
+                responseManager = (ResponseManager)instance.gameObject.GetComponentInChildren<ResponseManager>();
+            }
+            return responseManager;
+        }
+    }
+
+    public static FacebookWrapper FacebookWrapper
+    {
+        get
+        {
+            if (facebookWrapper == null)
+            {
+                LoadManager();
+            }
+            return facebookWrapper;
+        }
+    }
+
+
+    public static void LoadManager()
+    {	
+		if (instance == null)	
+		{
+			GameObject obj = GameObject.Find("Manager");
+			if(obj == null)
+			{
+                obj = (GameObject)Instantiate(Resources.Load("Prefabs/Core/Manager", typeof(GameObject)));
+                instance = (Manager)obj.GetComponent("Manager");
+            }
+            else
+			{
+                instance = (Manager)obj.GetComponent("Manager");
+            }
+		}    	
+    }
+
+    void Awake()
+    {
+        instance = this;
+        gameConfig = (GameConfiguration)instance.gameObject.GetComponentInChildren<GameConfiguration>();
+        levelConfig = (LevelConfiguration)instance.gameObject.GetComponentInChildren<LevelConfiguration>();
+        envUnitConfig = (EnvUnitConfiguration)instance.gameObject.GetComponentInChildren<EnvUnitConfiguration>();
+        armyUnitConfig = (ArmyUnitConfiguration)instance.gameObject.GetComponentInChildren<ArmyUnitConfiguration>();
+        spConfig = (SpecialAttackConfiguration)instance.gameObject.GetComponentInChildren<SpecialAttackConfiguration>();
+        itemConfig = (ItemConfiguration)instance.gameObject.GetComponentInChildren<ItemConfiguration>();
+        dungeonConfig = (DungeonConfiguration)instance.gameObject.GetComponentInChildren<DungeonConfiguration>();
+        FacebookWrapper fbWrapper = FacebookWrapper;
+
+        if (Application.loadedLevelName.Equals("InitScene"))
+        {
+            Application.runInBackground = true;
+
+			// for the first time running the game
+			if(!PlayerPrefs.HasKey("SelectedHero"))
+			{
+				UserProfileManager.RestoreDefaultProfile("Hero1");
+				UserProfileManager.RestoreDefaultProfile("Hero2");
+				UserProfileManager.RestoreDefaultProfile("Hero3");
+
+                UserProfileManager.RestoreGameConfig();
+			}
+
+			SceneManager.LoadScene(Scene.Title);
+		}
+		
+		MonoBehaviour.print(System.DateTime.Now.ToString("MM/dd/yyyy"));
+
+        DontDestroyOnLoad(this);
+    }
+
+    public void OnGUI2()
+    {
+		GUI.Label(new Rect(10, 10, 90, 20), Localization.instance.currentLanguage);
+		for(int i=0; i < Localization.instance.languages.Length; i++)
+		{
+			if ( GUI.Button(new Rect(10, 30 + i * 20, 90, 20), Localization.instance.languages[i].name) )
+			{
+				Localization.instance.currentLanguage = Localization.instance.languages[i].name;
+			}
+		}
+    }
+}

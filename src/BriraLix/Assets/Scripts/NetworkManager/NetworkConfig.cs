@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class NetworkConfig 
+{
+	public const string PROPS_PRIORITY = "Priority";
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class MeleeCriticalRateBuff : ActionCriticalRateBuff
+{
+  protected override void Awake ()
+  {
+    action = GetComponent<MeleeAttack>();
+    base.Awake ();
+  }
+}

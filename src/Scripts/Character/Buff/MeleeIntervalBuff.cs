@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class MeleeIntervalBuff : ActionIntervalBuff
+{
+	protected override void Awake ()
+	{
+		base.Awake ();
+		action = bk.GetComponent<MeleeAttack>();
+    originalInterval = action.interval;
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class MightyPowerBuff : ActionPowerBuff
+{
+  protected override void Awake ()
+  {
+    action = GetComponent<MightyAttack>();
+    base.Awake ();
+  }
+}

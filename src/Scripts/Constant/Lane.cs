@@ -1,0 +1,4 @@
+public enum Lanes
+{
+    FRONT, MID, BACK
+}

@@ -1,0 +1,21 @@
+public enum PopupType
+{
+	None,
+	Massage,
+	Upgrade,
+	Shop,
+	Tutorial,
+	Lobby,
+	Revive,
+	Result,
+	Option,
+	Dungeon,
+	Pause,
+	Transfer,
+	Unlock,
+	Loading,
+	Language,
+    Banner,
+    DailyReward,
+    Reward
+}

@@ -1,0 +1,8 @@
+using ExitGames.Client.Photon.LoadBalancing;
+using UnityEngine;
+
+public enum EventSender
+{
+	Host,
+	Client
+}

@@ -1,0 +1,6 @@
+public enum GamePlayMode
+{
+    PVE,
+    PVP,
+    FakePVP
+}

@@ -1,0 +1,5 @@
+public enum ItemArgsKey
+{
+    EventSender = 0,
+    Hero = 1
+}

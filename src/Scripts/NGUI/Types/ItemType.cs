@@ -1,0 +1,11 @@
+/// <summary>
+/// Define what item type it is.
+/// </summary>
+public enum ItemType
+{
+	Basic,
+	Currency,
+	InGame,
+	BeforeGame,
+	AllItemType
+}

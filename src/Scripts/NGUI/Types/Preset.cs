@@ -1,0 +1,6 @@
+public enum Preset
+{
+    UserProfile,
+    Config,
+    RandomSelect
+}

@@ -1,0 +1,10 @@
+public enum PurchaseType
+{
+    Hero, 
+    Base,
+    AutoHero,
+    Unit,
+    SpecialSkill,
+    Item,
+    Support
+}

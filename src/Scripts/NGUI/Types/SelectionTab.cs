@@ -1,0 +1,7 @@
+public enum SelectionTab
+{
+    Skill,
+    Ally,
+    Item,
+    PVPItem
+}

@@ -1,0 +1,9 @@
+namespace ExitGames.Client.Photon.LoadBalancing
+{
+    public enum ServerRegion
+    {
+        US,
+        EU,
+        ASIA
+    }
+}

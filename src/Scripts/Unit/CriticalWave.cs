@@ -1,0 +1,8 @@
+public enum CriticalWave
+{
+    None,
+    WithEffect,
+    NoEffect
+}
+
+public delegate void CriticalWaveEvent(int criticalWave);

@@ -1,0 +1,6 @@
+public enum UnitOwner
+{
+    Player,
+    Unit,
+    Enemy
+}
