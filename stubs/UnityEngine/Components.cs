@@ -1,0 +1,172 @@
+// Stand-in for Unity's built-in components and assets: audio (plays silently for the clip's length),
+// legacy Animation (named states that play for their length), colliders and rigidbodies (boxes that
+// Engine turns into trigger and collision messages), renderers, materials, textures and the camera.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+	// A blank clip: no samples, so its length is zero.
+	public class AudioClip : Object {
+		public float length { get { return 0f; } }
+	}
+
+	public static class AudioListener {
+		public static float volume = 1f;
+		public static bool pause;
+	}
+
+	public class AudioSource : Behaviour {
+		public AudioClip clip;
+		public float volume = 1f, pitch = 1f;
+		public bool loop, mute, playOnAwake = true;
+		float startedAt = -1f;
+		public bool isPlaying { get { return startedAt >= 0 && (loop || (clip != null && Time.time - startedAt < clip.length)); } }
+		public void Play() { startedAt = Time.time; }
+		public void Stop() { startedAt = -1f; }
+		public void Pause() { startedAt = -1f; }
+		public void PlayOneShot(AudioClip clip) { }
+		public void PlayOneShot(AudioClip clip, float volumeScale) { }
+	}
+
+	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
+	public class AnimationState {
+		internal Animation owner;
+		internal bool playing;
+		float baseTime, since, rate = 1f;
+		public string name;
+		public float length;
+		public WrapMode wrapMode;
+		public float time {
+			get { return playing ? baseTime + (Time.time - since) * rate : baseTime; }
+			set { baseTime = value; since = Time.time; }
+		}
+		public float speed { get { return rate; } set { baseTime = time; since = Time.time; rate = value; } }
+		public float normalizedTime { get { return length > 0 ? time / length : 1f; } set { time = value * length; } }
+		internal bool Running { get { return playing && (wrapMode == WrapMode.Loop || wrapMode == WrapMode.ClampForever || wrapMode == WrapMode.PingPong || time < length); } }
+	}
+
+	// The clips of the legacy Animation are named in a view as "name length" (seconds).
+	public class Animation : Behaviour, IEnumerable {
+		[SerializeField] string[] clips = new string[0];
+		public WrapMode wrapMode;
+		List<AnimationState> states;
+
+		List<AnimationState> States {
+			get {
+				if (states == null) {
+					states = new List<AnimationState>();
+					foreach (string clip in clips) {
+						string[] parts = clip.Split(' ');
+						states.Add(new AnimationState { owner = this, name = parts[0], length = parts.Length > 1 ? float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture) : 1f, wrapMode = wrapMode });
+					}
+				}
+				return states;
+			}
+		}
+		public AnimationState this[string name] { get { return States.Find(s => s.name == name); } }
+		public bool isPlaying { get { return States.Exists(s => s.Running); } }
+		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.Running; }
+		public bool Play() { return States.Count > 0 && Play(States[0].name); }
+		public bool Play(string name) { return Play(name, PlayMode.StopSameLayer); }
+		public bool Play(string name, PlayMode mode) {
+			AnimationState s = this[name];
+			if (s == null) return false;
+			Stop();
+			s.playing = true;
+			s.time = 0;
+			return true;
+		}
+		public void CrossFade(string name) { Play(name); }
+		public void Stop() { foreach (AnimationState s in States) { s.playing = false; s.time = 0; } }
+		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.playing = false; s.time = 0; } }
+		public IEnumerator GetEnumerator() { return States.GetEnumerator(); }
+	}
+
+	public class Collider : Component {
+		[SerializeField] bool enabledFlag = true;
+		public bool isTrigger;
+		public bool enabled { get { return enabledFlag; } set { enabledFlag = value; } }
+		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+		public Rigidbody attachedRigidbody {
+			get {
+				for (Transform t = transform; t != null; t = t.parent) {
+					Rigidbody r = t.GetComponent<Rigidbody>();
+					if (r != null) return r;
+				}
+				return null;
+			}
+		}
+	}
+
+	public class BoxCollider : Collider {
+		public Vector3 center, size = Vector3.one;
+		public override Bounds bounds {
+			get {
+				Vector3 s = Vector3.Scale(transform.lossyScale, size);
+				return new Bounds(transform.TransformPoint(center), new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)));
+			}
+		}
+	}
+
+	public class Rigidbody : Component {
+		public Vector3 velocity;
+		public bool isKinematic, useGravity = true;
+		public void Sleep() { velocity = Vector3.zero; }
+		public void WakeUp() { }
+	}
+
+	public class Collision {
+		public readonly Collider collider;
+		public Collision(Collider collider) { this.collider = collider; }
+		public GameObject gameObject { get { return collider.gameObject; } }
+		public Transform transform { get { return collider.transform; } }
+		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
+	}
+
+	public class Shader : Object {
+		public static Shader Find(string name) { return new Shader { name = name }; }
+	}
+
+	public class Texture : Object {
+		public int width, height;
+	}
+
+	public class Texture2D : Texture {
+		public Texture2D() { }
+		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+	}
+
+	public class Material : Object {
+		public Shader shader;
+		public Color color = Color.white;
+		public Texture mainTexture;
+		Material() { }
+		public Material(Shader shader) { this.shader = shader; }
+		public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; name = source.name; }
+	}
+
+	public class Renderer : Component {
+		[SerializeField] bool enabledFlag = true;
+		public Material sharedMaterial;
+		public bool enabled { get { return enabledFlag; } set { enabledFlag = value; } }
+		public Material material {
+			get { return sharedMaterial; }
+			set { sharedMaterial = value; }
+		}
+	}
+
+
+	public class Camera : Behaviour {
+		public float orthographicSize = 1f;
+		public static Camera main { get { return (Camera)Object.FindObjectOfType(typeof(Camera)); } }
+		public static Camera mainCamera { get { return main; } }
+		public Vector3 WorldToScreenPoint(Vector3 p) {
+			Vector3 d = p - transform.position;
+			float scale = Screen.height / (2f * orthographicSize);
+			return new Vector3(Screen.width / 2f + d.x * scale, Screen.height / 2f + d.y * scale, d.z);
+		}
+	}
+}
