@@ -1,0 +1,26 @@
+// Stand-in for Amazon's GameCircle plug-in (GameCircle, GameCircleManager): no Amazon service here, so it is
+// not ready and achievements are not recorded, unless a test's own call makes it ready (GameCircle.TestReady).
+using System;
+
+public static class GameCircleManager {
+	public static Action serviceReadyEvent;
+	public static Action<string> serviceNotReadyEvent;
+	public static Action updateAchievementSucceededEvent;
+	public static Action<string> updateAchievementFailedEvent;
+}
+
+public static class GameCircle {
+	public static bool TestReady;
+
+	public static void init(params bool[] options) {
+		if (TestReady) GameCircleManager.serviceReadyEvent?.Invoke();
+		else GameCircleManager.serviceNotReadyEvent?.Invoke("CANNOT_BIND");
+	}
+
+	public static void showAchievementsOverlay() { }
+
+	public static void updateAchievementProgress(string achievementId, float progress) {
+		if (TestReady) GameCircleManager.updateAchievementSucceededEvent?.Invoke();
+		else GameCircleManager.updateAchievementFailedEvent?.Invoke("service not ready");
+	}
+}
