@@ -4,7 +4,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public interface AlertListener { }
+public interface AlertListener { } // TitleEventListener implements it; nothing here raises an alert
 
 [StandIn]
 public class Muneris : MonoBehaviour {
@@ -17,11 +17,10 @@ public class Muneris : MonoBehaviour {
 	public interface AdListener { void OnBannerFailed(string error); }
 
 	public class Message {
-		readonly MessageType type;
+		internal readonly MessageType type;
 		readonly string text;
 		readonly long credits;
 		public Message(MessageType type, string text, long credits) { this.type = type; this.text = text; this.credits = credits; }
-		public MessageType Type { get { return type; } }
 		public string GetText() { return text; }
 		public long GetCredits() { return credits; }
 	}
@@ -48,7 +47,7 @@ public class Muneris : MonoBehaviour {
 	public static void ShowCustomerSupport() { }
 
 	public static void CheckMessages(MessageType[] types, MessageListener listener) {
-		Message[] found = Messages.FindAll(m => System.Array.IndexOf(types, m.Type) >= 0).ToArray();
+		Message[] found = Messages.FindAll(m => System.Array.IndexOf(types, m.type) >= 0).ToArray();
 		Messages.RemoveAll(m => System.Array.IndexOf(found, m) >= 0);
 		listener.OnMessagesReceived(found);
 	}
