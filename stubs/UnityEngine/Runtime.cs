@@ -137,14 +137,16 @@ namespace UnityEngine {
 		public void Dispose() { }
 	}
 
+	// Every call answers the default of its type; a Java object answer is another such object.
 	public class AndroidJavaObject : IDisposable {
 		public AndroidJavaObject(string className, params object[] args) { }
 		public void Call(string method, params object[] args) { }
-		public T Call<T>(string method, params object[] args) { return default(T); }
+		public T Call<T>(string method, params object[] args) { return Default<T>(); }
 		public void CallStatic(string method, params object[] args) { }
-		public T CallStatic<T>(string method, params object[] args) { return default(T); }
-		public T GetStatic<T>(string field) { return default(T); }
+		public T CallStatic<T>(string method, params object[] args) { return Default<T>(); }
+		public T GetStatic<T>(string field) { return Default<T>(); }
 		public void Dispose() { }
+		static T Default<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("java.lang.Object") : default(T); }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject {
