@@ -1,7 +1,6 @@
 using UnityEngine;
 using Definition = ixrinia.belrivik.Data.Definition;
 using Configuration = ixrinia.belrivik.Data.Configuration;
-using BInformation = ixrinia.belrivik.Data.BInformation;
 
 public class DailyRewardPopup : PopupController {
 	
