@@ -36,7 +36,7 @@ public class WaveResolver : MonoBehaviour {
 		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
 		currentLevel = Manager.DungeonConfig.GetStageLevel(profile.CurrentDungeon, profile.CurrentStage);
 
-		if (profile.GameMode == GameMode.StoryMode) {
+		if (profile.GameMode == GamePlayMode.PVE) {
 			SetupWaveResolver(profile.CurrentDungeon, profile.CurrentStage);
 		}
 	}

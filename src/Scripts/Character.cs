@@ -111,7 +111,7 @@ public class Character: Unit {
 
 	public override void SendDeathEvent()
 	{
-		if (!donotRevive && isMainUnit && Manager.UserProfileManager.GetSelectedProfile ().GameMode == GameMode.Campain && beforeDeadEvent != null) {
+		if (!donotRevive && isMainUnit && Manager.UserProfileManager.GetSelectedProfile ().GameMode == GamePlayMode.PVE && beforeDeadEvent != null) {
 			// main unit and campain mode
 			beforeDeadEvent (this);
 		} else if (fsm != null && fsm.ActiveStateName != "Death"){

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ProphetSkyWar;
 
 public class Hero : Character {
 	#region delegate
@@ -127,7 +126,7 @@ public class Hero : Character {
 		}
 		
 		if (!evData.Contains((int)ParamKeyBasic.Sender) ||
-			!evData.Contains((int)ParamKeySPAttack.ButtonIndex) ||
+			!evData.Contains((int)ParamKeySPAttack.SPIndex) ||
 			!evData.Contains((int)ParamKeySPAttack.Position))
 		{
 			Debug.Log("Require ParamKeySPAttack not found");
@@ -141,7 +140,7 @@ public class Hero : Character {
 		
 		EventSender sender = (EventSender)(int)evData[(int)ParamKeyBasic.Sender];
 
-		int index = (int)evData[(int)ParamKeySPAttack.ButtonIndex];
+		int index = (int)evData[(int)ParamKeySPAttack.SPIndex];
 		if (spDef == null || index < 0 || index >= spDef.Count)
 		{
 			Debug.Log("ParamKeySPAttack.ButtonIndex out of range");

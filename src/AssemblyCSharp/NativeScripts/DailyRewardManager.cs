@@ -126,7 +126,7 @@ public class DailyRewardManager : MonoBehaviour {
 		paramList.Add ("CancelButtonVisible", "false");
 		paramList.Add ("RewardedItem", rewardItemString);
 		
-		string popName = ((int)PopupController.Name.PVPRewardPopup).ToString();
+		string popName = ((int)PopupType.Reward).ToString();
 		
 		Definition popDef = new Definition(popName);
 		popDef.AttributeMap = paramList;
@@ -141,7 +141,7 @@ public class DailyRewardManager : MonoBehaviour {
 		Hashtable paramList = new Hashtable();
 		
 		
-		string popupName = ((int)PopupController.Name.DailyRewardPopup).ToString();
+		string popupName = ((int)PopupType.DailyReward).ToString();
 		
 		Definition popDef = new Definition(popupName);
 		popDef.AttributeMap = paramList;

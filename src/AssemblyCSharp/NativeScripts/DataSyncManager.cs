@@ -159,15 +159,15 @@ public class DataSyncManager : MonoBehaviour {
 		
 		Hashtable backup = (Hashtable) evData;
 		
-		if(!(evData.Contains ((byte)ParamKeyHeroMove.MovePostion) && evData.Contains((byte)ParamKeyHeroMove.MoveDirection) )) {
+		if(!(evData.Contains ((byte)ParamKeyHeroMove.Position) && evData.Contains((byte)ParamKeyHeroMove.Direction) )) {
 			Debug.Log("Require ParamKeyHeroMove not found");
 			return;
 		}
 		
 		backup.Remove (ParamKeyBasic.EventCode);
 		
-		Character.Direction moveDir = (Character.Direction)(int)evData[(byte)ParamKeyHeroMove.MoveDirection];
-		Vector3 moveTo = (Vector3)evData[(byte)ParamKeyHeroMove.MovePostion];
+		Character.Direction moveDir = (Character.Direction)(int)evData[(byte)ParamKeyHeroMove.Direction];
+		Vector3 moveTo = (Vector3)evData[(byte)ParamKeyHeroMove.Position];
 		
 		enemyHeroPosition = envManager.ConvertPositionToOtherSide(UnitOwner.Player, moveTo);
 		if(unitManager.SummonedEnemyHero != null){

@@ -52,7 +52,7 @@ public class SpecialAttack : Action
 
                 if (BuffDataList != null)
                 {
-                    if (unit.UnitType != UnitType.crystal)
+                    if (unit.UnitType != UnitType.Base)
                     {
                         foreach (BuffData buff in BuffDataList)
                         {

@@ -48,7 +48,7 @@ public class StrongAttack : Action
 
             if (BuffDataList != null)
             {
-                if (unit.UnitType != UnitType.crystal)
+                if (unit.UnitType != UnitType.Base)
                 {
                     foreach (BuffData buff in BuffDataList)
                     {

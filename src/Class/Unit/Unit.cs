@@ -351,11 +351,11 @@ public class Unit : MonoBehaviour
 
         if (gameMode == GamePlayMode.PVP && Manager.PhotonNetworkManager.IsHost() == false)
         {
-            if (unitType == UnitType.crystal || knockbackDistance <= 0.0f)
+            if (unitType == UnitType.Base || knockbackDistance <= 0.0f)
             {
                 ShakeSprite();
 
-                if (unitType != UnitType.crystal)
+                if (unitType != UnitType.Base)
                     Bleed();
             }
             return;
@@ -381,7 +381,7 @@ public class Unit : MonoBehaviour
                 }
                 else if (fsm != null)
                 {
-                    if (unitType == UnitType.crystal)
+                    if (unitType == UnitType.Base)
                     {
                         // crystal can't be knocked down
                         ShakeSprite();
@@ -564,7 +564,7 @@ public class Unit : MonoBehaviour
             unitDestroyEvent(this);
         }
 
-        if (unitType != UnitType.crystal || unitOwner != UnitOwner.Enemy || gameMode != GamePlayMode.FLOW)
+        if (unitType != UnitType.Base || unitOwner != UnitOwner.Enemy || gameMode != GamePlayMode.PVE)
         {
             Destroy(base.transform.parent.gameObject);
         }

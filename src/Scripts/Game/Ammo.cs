@@ -93,7 +93,7 @@ public abstract class Ammo : MonoBehaviour {
 					Instantiate (hitEffect, position, Quaternion.identity);
 				}
 
-				if (BuffDataList != null && unit.UnitType != global::Unit.Type.Castle) {
+				if (BuffDataList != null && unit.UnitType != UnitType.Base) {
 					foreach (BuffData BuffData in BuffDataList) {
 						BuffManager.AddBuff (BuffData, unit);
 					}

@@ -146,12 +146,12 @@ public class UpgradeSupport : UITabController
 		// if gems not enough, show shop panel
 		if (uType == BuyUnit.Gems)
 		{
-			Manager.PopupManager.ShowPopup(PopupType.Shop, OnShopPopupClose);
+			Manager.PopupManager.ShowPopup(PopupType.Shop, OnShopPopupClose, null, null);
 		}
 		// if coins not enough, show transfer panel
 		else
 		{
-			Manager.PopupManager.ShowPopup(PopupType.Transfer, OnShopPopupClose);
+			Manager.PopupManager.ShowPopup(PopupType.Transfer, OnShopPopupClose, null, null);
 		}
 	}
 

@@ -128,7 +128,7 @@ public class Lobby : MonoBehaviour {
 
         loc = Localization.instance;
 		
-		if (Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.Invalid) Manager.UserProfileManager.GetSelectedProfile().GameMode = GamePlayMode.PVP;
+		if (Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVE) Manager.UserProfileManager.GetSelectedProfile().GameMode = GamePlayMode.PVP;
 
         friendList.Lobby = this;
 		
@@ -262,7 +262,7 @@ public class Lobby : MonoBehaviour {
 
         if (Manager.PhotonNetworkManager.CurrentRoom != null)
         {
-            if (Manager.NetworkEventManager.StartGameState == StartGameState.None)
+            if (Manager.NetworkEventManager.StartGameState == StartGameState.Normal)
             {
                 Manager.NetworkEventManager.StartGameState = StartGameState.WaitingSetup;
             }

@@ -3,8 +3,6 @@ using UnityEngine;
 using System.Collections;
 using ExitGames.Client.Photon.LoadBalancing;
 
-public delegate void GenMPRateChangeHandler(UnitOwner targetBar, float genRate);
-
 public class MPGenerator : MonoBehaviour
 {
     [SerializeField]

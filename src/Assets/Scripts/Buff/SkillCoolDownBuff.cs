@@ -39,7 +39,7 @@ public class SkillCoolDownBuff : Buff {
 			itemEffect = effect.GetComponent<ItemEffect>();
 			itemEffect.SetupEffect("CI_23");
 
-			if(hero.UnitOwner==UnitOwner.PLAYER)
+			if(hero.UnitOwner==UnitOwner.Player)
 			{
 				effect.transform.parent = inGamePanel.HeroLife.transform;
 			}

@@ -21,7 +21,7 @@ public class SpeedBuff : Buff {
 		unitManager = GameObject.Find("GameCore").GetComponent<UnitManager>();
 		inGamePanel = GameObject.Find("InGamePanel").GetComponent<InGamePanel>();
 		resetSpawnList = new Dictionary<string, float>();
-		if (character.UnitOwner == UnitOwner.PLAYER) {
+		if (character.UnitOwner == UnitOwner.Player) {
 			currentSpawnList = unitManager.UnitCounter.PlayerSpawnList;
 		}
 		else {
@@ -42,7 +42,7 @@ public class SpeedBuff : Buff {
 			itemEffect = effect.GetComponent<ItemEffect>();
 			itemEffect.SetupEffect("CI_25");
 
-			if(character.UnitOwner==UnitOwner.PLAYER)
+			if(character.UnitOwner==UnitOwner.Player)
 			{
 				effect.transform.parent = inGamePanel.HeroLife.transform;
 			}
@@ -63,7 +63,7 @@ public class SpeedBuff : Buff {
 
 	protected override void Reset () {
 		Dictionary<string, Character> currentlist;
-		if (character.UnitOwner == UnitOwner.PLAYER) {
+		if (character.UnitOwner == UnitOwner.Player) {
 			currentlist = unitManager.UnitCounter.PlayerSpawnList;
 		}
 		else {
@@ -87,7 +87,7 @@ public class SpeedBuff : Buff {
 
 	protected override void UpdateValue (float value) {
 		Dictionary<string, Character> currentlist;
-		if (character.UnitOwner == UnitOwner.PLAYER) {
+		if (character.UnitOwner == UnitOwner.Player) {
 			currentlist = unitManager.UnitCounter.PlayerSpawnList;
 		}
 		else {

@@ -31,7 +31,7 @@ public class SummonCoolDownBuff : Buff {
 		base.AddBuff (buff);
 
 		if (buff.value == -10f || buff.effectOnly) {
-			if (unit.UnitOwner == UnitOwner.PLAYER) {
+			if (unit.UnitOwner == UnitOwner.Player) {
 				for(int i=0; i<summonButtons.Count; i++)
 				{
 					summonButtons[i].PlayDebuffEffect(true);
@@ -44,7 +44,7 @@ public class SummonCoolDownBuff : Buff {
 	{
 		fsm.FsmVariables.GetFsmFloat("summonInterval").Value = (float)originalCoolDown;
 
-		if (unit.UnitOwner == UnitOwner.PLAYER) {
+		if (unit.UnitOwner == UnitOwner.Player) {
 			for(int i=0; i<summonButtons.Count; i++)
 			{
 				summonButtons[i].PlayDebuffEffect(false);

@@ -71,7 +71,7 @@ public class SlotGroupControl:MonoBehaviour{
 				selectAlly.LockAllButton(true);
 			}
 		}else if(tabHost.CurrentTab.Panel.name == "Item"){
-			if(profile.GameMode == GameMode.Classic){
+			if(profile.GameMode == GamePlayMode.PVE){
 				this.currentSlotLimit = 1;
 				activedItemKeyList = profile.ActivatedItem;
 			}else{
@@ -186,7 +186,7 @@ public class SlotGroupControl:MonoBehaviour{
 			profile.SaveSelectedArmy();
 		}else if(tabHost.CurrentTab.Panel.name == "Item"){
 
-			if(profile.GameMode == GameMode.Classic){
+			if(profile.GameMode == GamePlayMode.PVE){
 				profile.ActivatedItem = selectedKeyList;
 				profile.SaveUsedItem();
 			}else{

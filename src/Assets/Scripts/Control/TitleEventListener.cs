@@ -107,7 +107,7 @@ public class TitleEventListener : MonoBehaviour,AlertListener {
 			Localization lz = Localization.instance;
 			bannerAttr.Add("Title",lz.Get("txt_Loading"));
 			bannerAttr.Add("OKButtonVisible",true);
-			Definition bannerDef = new Definition(((int)PopupKeys.AdvBanner).ToString());
+			Definition bannerDef = new Definition(((int)PopupType.Banner).ToString());
 			bannerDef.AttributeMap = bannerAttr;
 			Manager.PopupManager.ShowPopup(OnClickBannerPopup, bannerDef);
 		}else{
@@ -119,7 +119,7 @@ public class TitleEventListener : MonoBehaviour,AlertListener {
 			bannerAttr.Add("OKButtonLabel",lz.Get(" "));
 			bannerAttr.Add("CloseButtonVisible","False");
 			bannerAttr.Add("CancelButtonVisible","False");
-			Definition bannerDef = new Definition(((int)PopupKeys.Alert).ToString());
+			Definition bannerDef = new Definition(((int)PopupType.Massage).ToString());
 			bannerDef.AttributeMap = bannerAttr;
 			Manager.PopupManager.ShowPopup(null, bannerDef);
 		}
@@ -157,7 +157,7 @@ public class TitleEventListener : MonoBehaviour,AlertListener {
 					attr.Add("OKButtonLabel"," ");
 					attr.Add("CancelButtonLabel"," ");
 					attr.Add("CloseButtonVisible","false");
-					Definition def = new Definition(((int)PopupKeys.Alert).ToString());
+					Definition def = new Definition(((int)PopupType.Massage).ToString());
 					def.AttributeMap = attr;
 					Manager.PopupManager.ShowPopup(PressExitPopup, def);
 				}else{

@@ -26,7 +26,7 @@ public class MeleeAttack : Action {
                         hitEffect = finalPosition;
                     }
                 }
-                if (BuffDataList != null && target.UnitType != UnitType.Player) {
+                if (BuffDataList != null && target.UnitType != UnitType.Base) {
                     foreach(BuffData data in BuffDataList)
                         BuffManager.AddBuff(data, target);
                 }

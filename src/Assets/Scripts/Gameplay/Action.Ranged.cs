@@ -47,7 +47,7 @@ public class RangedAttack : Action
                 Vector3 hitEffect2 = new Vector3 (position2D.x + position.x, position2D.y + position.y, - 8);
                 Instantiate (hitEffect, hitEffect2, Quaternion.identity);
             }
-            if (BuffDataList != null && target.UnitType != UnitType.Player)
+            if (BuffDataList != null && target.UnitType != UnitType.Base)
             {
                 foreach(BuffData data in BuffDataList)
                     BuffManager.AddBuff(data, target);

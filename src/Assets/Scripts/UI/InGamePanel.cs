@@ -110,7 +110,7 @@ public class InGamePanel : MonoBehaviour
 					enemyLife.SetActiveRecursively(false);
 				}
 				
-				if( timeLeftLabel != null && this.levelManager.PlayerWinLose == PlayerWinLose.Unknow ) {
+				if( timeLeftLabel != null && this.levelManager.PlayerWinLose == PlayerWinLose.Normal ) {
 					if( gameTimer.TimeLimit > 0 ) {
 						timeLeftLabel.text = FormatTime(this.gameTimer.TimeLimit - this.gameTimer.GetTimeBaseOnSecond());
 					}
@@ -184,7 +184,7 @@ public class InGamePanel : MonoBehaviour
 	{
 		switch( userProfile.GameMode ) {
 		case GamePlayMode.PVE:
-			if( this.levelManager.PlayerWinLose == PlayerWinLose.Unknow ) {
+			if( this.levelManager.PlayerWinLose == PlayerWinLose.Normal ) {
 				timeLeftLabel.text = FormatTime( Math.Max(0, this.gameTimer.TimeLimit - this.gameTimer.GetTimeBaseOnSecond()) );
 			}
 			break;

@@ -391,6 +391,7 @@ public class Manager : MonoBehaviour
             if (facebookWrapper == null)
             {
                 LoadManager();
+                facebookWrapper = (FacebookWrapper)instance.gameObject.GetComponentInChildren<FacebookWrapper>();
             }
             return facebookWrapper;
         }

@@ -35,7 +35,7 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			if (character != null)
 			{
-				if (character.UnitOwner == Unit.Owner.User)
+				if (character.UnitOwner == UnitOwner.Player)
 				{
 					envManager.BoundInMap(character.UnitTransform.parent.gameObject, -1, 0);
 				}

@@ -48,7 +48,7 @@ namespace HutongGames.PlayMaker.Actions
 				if (transform.localScale.x > 0) {
 					transform.localScale = new Vector3 (-transform.localScale.x, transform.localScale.y, transform.localScale.z);					
 				}
-				if (character.UnitOwner != Character.Owner.Player) {
+				if (character.UnitOwner != UnitOwner.Player) {
 					colliderTransform.localScale = new Vector3 (transform.localScale.x < 0 ? 1 : -1, 1, 1);
 				}
 				break;
@@ -56,12 +56,12 @@ namespace HutongGames.PlayMaker.Actions
 				if (transform.localScale.x < 0) {
 					transform.localScale = new Vector3 (-transform.localScale.x, transform.localScale.y, transform.localScale.z);				
 				}
-				if (character.UnitOwner != Character.Owner.Player) {
+				if (character.UnitOwner != UnitOwner.Player) {
 					colliderTransform.localScale = new Vector3 (transform.localScale.x < 0 ? 1 : -1, 1, 1);
 				}
 				break;
 			case Character.Direction.None:
-				if (character.UnitOwner == Character.Owner.Player) {
+				if (character.UnitOwner == UnitOwner.Player) {
 					if (transform.localScale.x < 0) {
 						transform.localScale = new Vector3 (-transform.localScale.x, transform.localScale.y, transform.localScale.z);
 					}
@@ -81,7 +81,7 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnExit ()
 		{
 			if (resetOnExit && transform != null) {
-				if (character.UnitOwner == Character.Owner.Player) {
+				if (character.UnitOwner == UnitOwner.Player) {
 					if (transform.localScale.x < 0) {
 						transform.localScale = new Vector3(-transform.localScale.x, transform.localScale.y, transform.localScale.z);
 					}

@@ -126,7 +126,7 @@ public class UnitCounter
 	
 	public bool AddSummonCounter(Character character)
 	{
-		if(character.UnitOwner == UnitOwner.PC)
+		if(character.UnitOwner == UnitOwner.Player)
 		{
 			playerSpawnList.Add(character.SummonName,character);
 			if(playerSummonDict.ContainsKey(character.SummonKey))
@@ -149,7 +149,7 @@ public class UnitCounter
 	
 	public bool ReduceSummonCounter(Character character)
 	{
-		if(character.UnitOwner == UnitOwner.PC)
+		if(character.UnitOwner == UnitOwner.Player)
 		{
 			enemyKillList.Add(character.SummonName,character);
 			if(playerSpawnList.ContainsKey(character.SummonName))
@@ -199,7 +199,7 @@ public class UnitCounter
 		}
 		list.Add (enemyCount);
 		
-		if(unitOwner == UnitOwner.PC)
+		if(unitOwner == UnitOwner.Player)
 			return Mathf.Max(0, (list[0] - list[1]));
 		else
 			return Mathf.Max(0, (list[1] - list[0]));

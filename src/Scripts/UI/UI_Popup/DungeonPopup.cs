@@ -52,7 +52,7 @@ public class DungeonPopup : PopupController {
 		}
 		
 		buyUnit = (BuyUnit)(int)System.Enum.Parse(typeof(BuyUnit), def.GetAttributeValue(KEY_BUY_UNIT));
-		unitIcon.spriteName = (buyUnit == BuyUnit.Gold) ? "icon_gold" : "icon_gem";
+		unitIcon.spriteName = (buyUnit == BuyUnit.Coins) ? "icon_gold" : "icon_gem";
 		
 		nameLabel.text = Localization.instance.Get(def.GetAttributeValue("DisplayName"));
 		
@@ -60,7 +60,7 @@ public class DungeonPopup : PopupController {
 		{
 			unlockPrice = int.Parse(def.GetAttributeValue(KEY_UPGRADE_PRICE));
 			{
-			if (buyUnit == BuyUnit.Gold) {
+			if (buyUnit == BuyUnit.Coins) {
 				isLocked = unlockPrice > Manager.UserProfileManager.GetSelectedProfile().Coins;
 			}
 			else if (buyUnit == BuyUnit.Gems) {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using ixrinia.belrivik.constant;
-using ixrinia.belrivik.unity;
 
 public class LanguageButtonControl : UnityEngine.MonoBehaviour {
 	

@@ -115,7 +115,7 @@ public class TutorialManager : MonoBehaviour
 		hashtable.Add("Title", " ");
 		hashtable.Add("Message", localize.Get("txt_skipPopup"));
 		hashtable.Add("CloseButtonVisible","False");
-		string key = ((int)PopupType.Information).ToString();
+		string key = ((int)PopupType.Massage).ToString();
 		Definition tutorialDef = new Definition(key);
 		tutorialDef.AttributeMap = hashtable;
 		popupController = Manager.PopupManager.ShowPopup(PauseResponse, tutorialDef);

@@ -2,7 +2,6 @@ using System;
 
 using UnityEngine;
 using System.Collections;
-using ChatScene;
 
 public class NetworkManager : MonoBehaviour
 {

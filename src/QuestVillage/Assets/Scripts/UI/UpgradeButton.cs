@@ -138,7 +138,7 @@ public class UpgradeButton : MonoBehaviour
 		
 		buyUnit = (BuyUnit) Enum.Parse(typeof(BuyUnit), unit);
 		buyUnitSprite.enabled = true;
-		buyUnitSprite.spriteName = buyUnit == BuyUnit.Gold ? "icon_gold" : "icon_gem";
+		buyUnitSprite.spriteName = buyUnit == BuyUnit.Coins ? "icon_gold" : "icon_gem";
 		buyUnitSprite.MakePixelPerfect();
 		buyAmountLabel.text = amount.ToString();
 	
@@ -192,7 +192,7 @@ public class UpgradeButton : MonoBehaviour
 		upgradeIcon.spriteName = (string)def.AttributeMap["icon"];
 		upgradeTitle.text = loc.Get(def.GetAttributeValue("name"));
 		
-		int cashAmount = buyUnit == BuyUnit.Gold ? profile.Coins : profile.Gems;
+		int cashAmount = buyUnit == BuyUnit.Coins ? profile.Coins : profile.Gems;
 								
 		if(cashAmount < amount)
 		{
@@ -251,7 +251,7 @@ public class UpgradeButton : MonoBehaviour
 		attMap.Add("OKButtonVisible", "False");
 		attMap.Add("CancelButtonVisible", "False");		
 		
-		string typeKey = ((int)PopupType.OneButton).ToString();
+		string typeKey = ((int)PopupType.Massage).ToString();
 		Definition msgDef = new Definition(typeKey);
 		msgDef.AttributeMap = attMap;
 						
@@ -314,7 +314,7 @@ public class UpgradeButton : MonoBehaviour
 				attMap.Add("CancelButtonVisible", "False");
 				attMap.Add("PopupIcon", "icon_caution");	
 				
-				string typeKey = ((int)PopupType.OneButton).ToString();
+				string typeKey = ((int)PopupType.Massage).ToString();
 				Definition msgDef = new Definition(typeKey);
 				msgDef.AttributeMap = attMap;
 				
@@ -389,7 +389,7 @@ public class UpgradeButton : MonoBehaviour
 		attMap.Add("OKButtonLabel", " ");
 		attMap.Add("CancelButtonVisible", "False");
 		
-		string typeKey = ((int)PopupType.OneButton).ToString();
+		string typeKey = ((int)PopupType.Massage).ToString();
 		Definition msgDef = new Definition(typeKey);
 		msgDef.AttributeMap = attMap;
 						

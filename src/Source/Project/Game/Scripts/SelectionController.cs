@@ -61,7 +61,7 @@ public class SelectionController : MonoBehaviour
 		int stageIndex = Manager.DungeonConfig.GetStageLevel(currentProfile.CurrentDungeon, currentProfile.CurrentStage);
 		stageDef = Manager.LevelConfig.GetLevel(currentProfile.CurrentDungeon, currentProfile.CurrentStage);
 
-        if (Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.Adventure)
+        if (Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVE)
         {
             if (currentProfile.CurrentDungeon == -10)
             {
@@ -405,7 +405,7 @@ public class SelectionController : MonoBehaviour
         Dictionary<string, int> selectableItem = new Dictionary<string, int>();
         
 
-        if (currentProfile.GameMode == GamePlayMode.Adventure)
+        if (currentProfile.GameMode == GamePlayMode.PVE)
         {
             AddBeforeGameToSelectableList(selectableItem, currentProfile.GameMode);
 
@@ -445,7 +445,7 @@ public class SelectionController : MonoBehaviour
 
     private void AddBeforeGameToSelectableList(Dictionary<string, int> selectableItem, GamePlayMode gameMode)
     {
-        string gamePlayMode = gameMode == GamePlayMode.Adventure ? "PVE" : "PVP";
+        string gamePlayMode = gameMode == GamePlayMode.PVE ? "PVE" : "PVP";
         List<Definition> beforeItemDef = Manager.ItemConfig.BeforeItemList.ArrayToList();
         for (int i = 0; i < beforeItemDef.Count; i++)
         {
@@ -571,7 +571,7 @@ public class SelectionController : MonoBehaviour
 				LockAllSelectedCell();
 				break;
 			case SelectionTab.Skill:
-                if (currentProfile.GameMode == GamePlayMode.Adventure)
+                if (currentProfile.GameMode == GamePlayMode.PVE)
                 {
                     currentTab = SelectionTab.Item;
                 }

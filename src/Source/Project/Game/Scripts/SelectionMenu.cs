@@ -43,7 +43,7 @@ public class SelectionMenu : MonoBehaviour
 		Preset type;
 		if (levelDef.PresetType.TryGetValue("hero", out type))
 		{
-			if (type == Preset.None ||
+			if (type == Preset.UserProfile ||
 				type == Preset.Config)
 			{
 				ShowHeroModel(currentProfile.IngameHeroKey);

@@ -87,7 +87,7 @@ namespace HutongGames.PlayMaker.Actions
 
 			idleAction = go.GetComponent<IdleAction>();
 
-			if (Manager.UserProfileManager == null ||  Manager.UserProfileManager.GetSelectedProfile().GameMode ==  GamePlayMode.SinglePlayer || Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.FakePVP) // for fake pvp
+			if (Manager.UserProfileManager == null ||  Manager.UserProfileManager.GetSelectedProfile().GameMode ==  GamePlayMode.PVE || Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.FakePVP) // for fake pvp
 			{
 				DoCheckTarget();
 			}

@@ -41,7 +41,7 @@ namespace HutongGames.PlayMaker.Actions
 
 			if (character.UnitType != UnitType.Hero)
 			{
-				if (character.UnitOwner == Unit.Owner.User)
+				if (character.UnitOwner == UnitOwner.Player)
 				{
 					character.MoveDirection = Character.Direction.Right;
 				}
@@ -84,13 +84,13 @@ namespace HutongGames.PlayMaker.Actions
 			
 			if (envManager != null)
 			{
-				if (character.UnitOwner == Unit.Owner.User)
+				if (character.UnitOwner == UnitOwner.Player)
 				{
 					envManager.BoundInMap(transform.gameObject, -1, 0);
 				}
                 else
                 {
-					if ( Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.SinglePlayer )
+					if ( Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVE )
 					{
 						envManager.BoundInMap(transform.gameObject, 0, -1);
 					}

@@ -38,7 +38,7 @@ namespace HutongGames.PlayMaker.Actions
 				if(Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVE) {
                     if(tutorialMode) {
                         Muneris.LogEvent("[PVE] End Tutorial");
-                        if(Manager.SceneManager.LastScene == Scene.Mission) {
+                        if(Manager.SceneManager.LastScene == Scene.Option) {
                             Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.Title);
                         }
                         else {

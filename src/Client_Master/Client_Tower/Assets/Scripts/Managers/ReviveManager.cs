@@ -79,7 +79,7 @@ public class ReviveManager : MonoBehaviour
 		if(pickedGemNum >= 0)
 			map.Add("PickedGemNum", pickedGemNum.ToString());
 		
-		string flowKey = ((int)PopupType.WindowPopup).ToString();
+		string flowKey = ((int)PopupType.Revive).ToString();
 		Definition newDef = new Definition(flowKey);
 		newDef.AttributeMap = map;
 		if(reviveCount > 0)
@@ -212,7 +212,7 @@ public class ReviveManager : MonoBehaviour
 		}
 		foreach(Character unit in unitManager.UnitCounter.EnemySpawnList.Values)
 		{
-			if(!unit.IsDead && unit.UnitType != UnitType.BOSS)
+			if(!unit.IsDead && unit.UnitType != UnitType.Boss)
 				unit.DoRepulse(0,2.2f);
 		}
 		if(targetUnit != null)

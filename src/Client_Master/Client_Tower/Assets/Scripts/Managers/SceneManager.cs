@@ -266,7 +266,7 @@ public class SceneManager : MonoBehaviour {
 					LoadSceneWithLoadingScreen(Scene.MapSelection);
 				}
 			}
-			else if(Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVP && Manager.NetworkEventManager.StartGameState == NetworkEventManager.CountDownState.wait)
+			else if(Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVP && Manager.NetworkEventManager.StartGameState == StartGameState.WaitingStartGame)
 			{
 				LoadSceneWithLoadingScreen(Scene.UpgradeMenu);
 			}

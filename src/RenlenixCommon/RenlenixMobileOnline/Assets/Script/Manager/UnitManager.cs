@@ -359,7 +359,7 @@ public class UnitManager : MonoBehaviour {
 
 						character.transform.localScale = flipScale;
 
-						if(character.UnitType == UnitType.Portal) {
+						if(character.UnitType == UnitType.Base) {
 
 							Collider[] cols = character.GetComponentsInChildren<Collider>();
 							foreach(Collider col in cols) {
@@ -519,7 +519,7 @@ public class UnitManager : MonoBehaviour {
 		{
 			resourcePath = RESOURCE_ARMY_DIR + style + "/"+ internalKey;
 		}
-		else if(unitType == UnitType.Portal)
+		else if(unitType == UnitType.Base)
 		{
 			level = Manager.LevelConfig.GetLevelSetting(userProfile.CurrentDungeon, userProfile.CurrentStage);
 			resourcePath = RESOURCE_ARMY_DIR + level.GetAttributeValue("portalResourceName");
@@ -617,7 +617,7 @@ public class UnitManager : MonoBehaviour {
 			dataSyncManager.SyncSingleUnit(character.UnitOwner, character);
 		}
 
-		if(playerWinLose == PlayerWinLose.Undefine)
+		if(playerWinLose == PlayerWinLose.Normal)
 		{
 			if(character.UnitOwner == UnitOwner.Player)
 			{
@@ -698,7 +698,7 @@ public class UnitManager : MonoBehaviour {
 
 		foreach(string key in dictKey)
 		{
-			if(unitCounter.EnemySpawnList[key].UnitType != UnitType.Portal)
+			if(unitCounter.EnemySpawnList[key].UnitType != UnitType.Base)
 			{
 				unitCounter.EnemySpawnList[key].unitDeadEvent -= dropItemManager.DropItem;
 				unitCounter.EnemySpawnList[key].DealDamage(10000);
@@ -719,7 +719,7 @@ public class UnitManager : MonoBehaviour {
 			//fallback for hero cannot control unti die (Pvp animation bug)
 			foreach(KeyValuePair<string, Character> pair in spawnList)
 			{
-				if(pair.Value != summonedHero && pair.Value.UnitType != UnitType.Portal){
+				if(pair.Value != summonedHero && pair.Value.UnitType != UnitType.Base){
 					if(playerWinLose == PlayerWinLose.Win || playerWinLose == PlayerWinLose.Draw){
 						pair.Value.Fsm.SendEvent("VICTORY");
 					}
@@ -738,7 +738,7 @@ public class UnitManager : MonoBehaviour {
 			//fallback for hero cannot control unti die (Pvp animation bug)
 			foreach(KeyValuePair<string, Character> pair in spawnList)
 			{
-				if(pair.Value.UnitType != UnitType.Portal){
+				if(pair.Value.UnitType != UnitType.Base){
 					if(winLose == PlayerWinLose.Win || winLose == PlayerWinLose.Draw){
 						pair.Value.Fsm.SendEvent("VICTORY");
 					}

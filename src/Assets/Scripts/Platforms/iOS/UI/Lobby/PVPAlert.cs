@@ -108,7 +108,7 @@ public class PVPAlert : MonoBehaviour
 	
 	private void FlashSprite()
 	{
-		if(Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.Cpu)    
+		if(Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.FakePVP)    
 			arrow.enabled = true;
 
 		gameObject.collider.enabled = true;

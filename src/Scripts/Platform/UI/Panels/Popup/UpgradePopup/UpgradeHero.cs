@@ -118,11 +118,11 @@ public class UpgradeHero : UITabController
 	{
 		if (uType == BuyUnit.Gems)
 		{
-			Manager.PopupManager.ShowPopup(PopupType.Shop, new PopupController.PopupHandler(OnShopPopupClose));
+			Manager.PopupManager.ShowPopup(PopupType.Shop, new PopupController.PopupHandler(OnShopPopupClose), null, null);
 		}
 		else
 		{
-			Manager.PopupManager.ShowPopup(PopupType.Transfer, new PopupController.PopupHandler(OnShopPopupClose));
+			Manager.PopupManager.ShowPopup(PopupType.Transfer, new PopupController.PopupHandler(OnShopPopupClose), null, null);
 		}
 	}
 	

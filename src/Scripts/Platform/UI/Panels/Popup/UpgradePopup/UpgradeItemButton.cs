@@ -33,7 +33,7 @@ public class UpgradeItemButton : UpgradeButton
 		BuyUnit buyUnit = (BuyUnit)Enum.Parse(typeof(BuyUnit), buyUnitName);
 
 		buyUnitSprite.enabled = true;
-		buyUnitSprite.spriteName = buyUnit==BuyUnit.Gold ? "icon_gold" : "icon_gem";
+		buyUnitSprite.spriteName = buyUnit==BuyUnit.Coins ? "icon_gold" : "icon_gem";
 		buyAmountLabel.text = buyPrice.ToString();
 		
 		if (Manager.UserProfileManager.GetSelectedProfile().InGameItemQty.ContainsKey(def.Key))
@@ -48,7 +48,7 @@ public class UpgradeItemButton : UpgradeButton
 		qtyText.text = "x " + qty;
 		
 		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
-		int currentCash = buyUnit==BuyUnit.Gold ? profile.Coins : profile.Gems;
+		int currentCash = buyUnit==BuyUnit.Coins ? profile.Coins : profile.Gems;
 		if (currentCash < buyPrice)
 		{
 			notEnoughCash = true;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Manager;
-using Manager.Audio;
 
 public class ShopPopup : PopupController {
 
@@ -141,7 +139,7 @@ public class ShopPopup : PopupController {
         //Switch bgm for shopPanel
         if (audioClip)
         {
-            AudioClip tempClip = SoundControl.BgmSound;
+            AudioClip tempClip = Manager.Audio.SoundControl.BgmSound;
             Manager.Audio.PlayBackgroundMusic(audioClip);
             audioClip = tempClip;
         }

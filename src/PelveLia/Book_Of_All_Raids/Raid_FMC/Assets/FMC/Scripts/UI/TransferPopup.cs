@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Manager;
-using Manager.Audio;
 
 public class TransferPopup : PopupController
 {
@@ -188,7 +186,7 @@ public class TransferPopup : PopupController
 
         if (Manager.UserProfileManager.GetSelectedProfile().Gems >= transferGemNum && transferGemNum != 0)
         {
-            M2Wrapper.TransferGemToCoin(transferGemNum, transferCoinsNum);
+            Manager.M2Wrapper.TransferGemToCoin(transferGemNum, transferCoinsNum);
             coinInfo.SetupCoinAnimation(Manager.UserProfileManager.GetSelectedProfile().Gems, Manager.UserProfileManager.GetSelectedProfile().Coins);
 
             transferGemEffect.text = "- " + transferGemNum;
@@ -202,7 +200,7 @@ public class TransferPopup : PopupController
             tweenTransferGemColor.Reset();
             tweenTransferGemColor.enabled = false;
 
-            SoundControl.PlayCommonSFX(SoundControl.CommonSFX.Button02);
+            Manager.Audio.SoundControl.PlayCommonSFX(SoundControl.CommonSFX.Button02);
         }
         else
         {

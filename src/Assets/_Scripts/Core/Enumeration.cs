@@ -1,0 +1,8 @@
+public static class Enumeration
+{
+	// indexes of HandleEndingButtons' buttons
+	public enum EndingButtons
+	{
+		ContinueButton
+	}
+}
