@@ -30,6 +30,8 @@ namespace HutongGames.PlayMaker {
 
 		public FsmFloat GetFsmFloat(string name) { return Variables.GetFsmFloat(name); }
 
+		public void Event(string eventName) { Event(new FsmEvent(eventName)); }
+
 		public void Event(FsmEvent fsmEvent) {
 			if (fsmEvent == null || ActiveState == null) return;
 			string to;

@@ -11,7 +11,7 @@ public class PlayMakerFSM : MonoBehaviour {
 	public FsmVariables FsmVariables { get { return Fsm.Variables; } }
 	public string ActiveStateName { get { return Fsm.ActiveStateName; } }
 
-	public void SendEvent(string eventName) { Fsm.Event(new FsmEvent(eventName)); }
+	public void SendEvent(string eventName) { Fsm.Event(eventName); }
 
 	public static void BroadcastEvent(string eventName) {
 		foreach (PlayMakerFSM fsm in FindObjectsOfType(typeof(PlayMakerFSM))) fsm.SendEvent(eventName);

@@ -1,6 +1,9 @@
 // Stand-in for 2D Toolkit (tk2d): sprites keep their collection, sprite id, color and size; an animated
-// sprite plays its clips over frames, calling its event delegate on frames that carry eventInfo and its
-// completion delegate when a clip that does not loop ends.
+// sprite plays its clips (each a line "name fps wrapMode frame...", a frame being its eventInfo or "-")
+// over frames, calling its event delegate on frames that carry eventInfo and its completion delegate
+// when a clip that does not loop ends.
+using System;
+using System.Globalization;
 using tk2dRuntime;
 using UnityEngine;
 
@@ -39,15 +42,14 @@ public class tk2dSlicedSprite : tk2dBaseSprite {
 }
 
 public class tk2dSpriteAnimationFrame {
-	public int spriteId;
 	public string eventInfo = "";
 }
 
 public class tk2dSpriteAnimationClip {
 	public string name;
-	public float fps = 30f;
-	public WrapMode wrapMode = WrapMode.Once;
-	public tk2dSpriteAnimationFrame[] frames = new tk2dSpriteAnimationFrame[0];
+	public float fps;
+	public WrapMode wrapMode;
+	public tk2dSpriteAnimationFrame[] frames;
 }
 
 [StandIn]
@@ -55,19 +57,21 @@ public class tk2dAnimatedSprite : tk2dSprite {
 	public delegate void AnimationCompleteDelegate(tk2dAnimatedSprite sprite, int clipId);
 	public delegate void AnimationEventDelegate(tk2dAnimatedSprite sprite, tk2dSpriteAnimationClip clip, tk2dSpriteAnimationFrame frame, int frameNum);
 
-	public tk2dSpriteAnimationClip[] clips = new tk2dSpriteAnimationClip[0];
+	public string[] clips = new string[0];
 	public int clipId;
 	public bool playAutomatically;
 	public AnimationCompleteDelegate animationCompleteDelegate;
 	public AnimationEventDelegate animationEventDelegate;
+	tk2dSpriteAnimationClip clip;
 	float clipTime;
-	int frame = -1;
+	int frame;
 
 	public bool Playing { get; private set; }
 
 	void Start() { if (playAutomatically) Play(); }
 
 	public void Play() {
+		clip = clipId >= 0 && clipId < clips.Length ? Clip(clips[clipId]) : null;
 		clipTime = 0f;
 		frame = -1;
 		Playing = true;
@@ -75,7 +79,6 @@ public class tk2dAnimatedSprite : tk2dSprite {
 
 	void Update() {
 		if (!Playing) return;
-		tk2dSpriteAnimationClip clip = clipId >= 0 && clipId < clips.Length ? clips[clipId] : null;
 		int count = clip == null ? 0 : clip.frames.Length;
 		bool loop = clip != null && clip.wrapMode == WrapMode.Loop;
 		clipTime += Time.deltaTime;
@@ -85,11 +88,18 @@ public class tk2dAnimatedSprite : tk2dSprite {
 			frame++;
 			if (count == 0) break;
 			tk2dSpriteAnimationFrame f = clip.frames[frame % count];
-			spriteId = f.spriteId;
 			if (!string.IsNullOrEmpty(f.eventInfo) && animationEventDelegate != null) animationEventDelegate(this, clip, f, frame % count);
 		}
 		if (loop || (count > 0 && clipTime < count / clip.fps)) return;
 		Playing = false;
 		if (animationCompleteDelegate != null) animationCompleteDelegate(this, clipId);
+	}
+
+	static tk2dSpriteAnimationClip Clip(string line) {
+		string[] parts = line.Split(' ');
+		tk2dSpriteAnimationClip clip = new tk2dSpriteAnimationClip { name = parts[0], fps = float.Parse(parts[1], CultureInfo.InvariantCulture), wrapMode = (WrapMode)Enum.Parse(typeof(WrapMode), parts[2]) };
+		clip.frames = new tk2dSpriteAnimationFrame[parts.Length - 3];
+		for (int i = 0; i < clip.frames.Length; i++) clip.frames[i] = new tk2dSpriteAnimationFrame { eventInfo = parts[i + 3] == "-" ? "" : parts[i + 3] };
+		return clip;
 	}
 }
