@@ -28,7 +28,7 @@ public class DropItemsManager : MonoBehaviour
 		get{return pickedList;}
 	}
 
-	public void Start ()
+	public void Awake ()
 	{
 		dropList = new List<Definition>();
 		foreach(Definition itemDef in Manager.ItemConfig.GetItemList()){

@@ -3,8 +3,8 @@ using UnityEngine;
 
 public abstract class Item : MonoBehaviour
 {
-	public const string KEY_AFFECTED_VALUE = "affectedValue";
-	public const string KEY_AFFECTED_DURATION = "affectedDuration";
+	private const string KEY_AFFECTED_VALUE = "affectedValue";
+	private const string KEY_AFFECTED_DURATION = "affectedDuration";
 	private const string DISAPPEAR = "Disappear";
 
 	public event ItemPickHandler itemPickEvent;
