@@ -4,6 +4,7 @@
 using AnimationOrTween;
 using UnityEngine;
 
+[StandIn]
 public abstract class UITweener : MonoBehaviour {
 	public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
 	public enum Style { Once, Loop, PingPong }

@@ -10,6 +10,7 @@ namespace HutongGames.PlayMaker {
 		readonly List<FsmState> states = new List<FsmState>();
 		readonly Dictionary<string, string> globalTransitions = new Dictionary<string, string>();
 		public readonly FsmVariables Variables = new FsmVariables();
+		int entries;
 		public GameObject Owner { get; private set; }
 		public FsmState ActiveState { get; private set; }
 		public string ActiveStateName { get { return ActiveState == null ? null : ActiveState.Name; } }
@@ -48,16 +49,18 @@ namespace HutongGames.PlayMaker {
 
 		void Enter(FsmState state) {
 			ActiveState = state;
+			entries++;
 			foreach (FsmStateAction a in state.actions) a.Finished = false;
 			Run(a => a.OnEnter());
 		}
 
 		void Run(Action<FsmStateAction> step) {
 			FsmState state = ActiveState;
+			int entry = entries;
 			if (state == null) return;
 			foreach (FsmStateAction a in state.actions.ToArray()) {
 				if (!a.Finished) step(a);
-				if (ActiveState != state) return;
+				if (entries != entry) return;
 			}
 			if (state.actions.TrueForAll(a => a.Finished)) Event(FsmEvent.Finished);
 		}
@@ -117,7 +120,6 @@ namespace HutongGames.PlayMaker {
 
 	public class FsmInt {
 		public int Value;
-		public static implicit operator FsmInt(int value) { return new FsmInt { Value = value }; }
 	}
 
 	public class FsmBool {

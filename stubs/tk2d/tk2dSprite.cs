@@ -1,7 +1,7 @@
-// Stand-in for 2D Toolkit (tk2d): sprites keep their collection, sprite id, color and size; an animated
-// sprite plays its clips (each a line "name fps wrapMode frame...", a frame being its eventInfo or "-")
-// over frames, calling its event delegate on frames that carry eventInfo and its completion delegate
-// when a clip that does not loop ends.
+// Stand-in for 2D Toolkit (tk2d): sprites draw through a Renderer and keep their collection, sprite id,
+// color and size; an animated sprite plays its clips (each a line "name fps wrapMode frame...", a frame
+// being its eventInfo or "-") over frames, calling its event delegate on frames that carry eventInfo
+// and its completion delegate when a clip that does not loop ends.
 using System;
 using System.Globalization;
 using tk2dRuntime;
@@ -17,6 +17,8 @@ public class tk2dBaseSprite : MonoBehaviour, ISpriteCollectionForceBuild {
 	public tk2dSpriteCollectionData Collection;
 	public int spriteId;
 	public Color color = Color.white;
+
+	void Awake() { if (renderer == null) gameObject.AddComponent<Renderer>(); }
 
 	public void SwitchCollectionAndSprite(tk2dSpriteCollectionData newCollection, int newSpriteId) {
 		Collection = newCollection;
