@@ -3,9 +3,9 @@
 using System;
 
 public static class GameCircleManager {
-	public static Action serviceReadyEvent;
+	public static System.Action serviceReadyEvent;
 	public static Action<string> serviceNotReadyEvent;
-	public static Action updateAchievementSucceededEvent;
+	public static System.Action updateAchievementSucceededEvent;
 	public static Action<string> updateAchievementFailedEvent;
 }
 

@@ -76,7 +76,7 @@ namespace ExitGames.Client.Photon.LoadBalancing {
 	public abstract class LoadBalancingClient {
 		static readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
 		static readonly List<LoadBalancingClient> lobby = new List<LoadBalancingClient>();
-		readonly Queue<Action> incoming = new Queue<Action>();
+		readonly Queue<System.Action> incoming = new Queue<System.Action>();
 		Room joined;
 		Player me;
 
@@ -194,7 +194,7 @@ namespace ExitGames.Client.Photon.LoadBalancing {
 		}
 
 		// The answer to an operation waits for Service(); the time it waited is the round trip.
-		bool Reply(OperationCode operation, ErrorCode error, Action apply) {
+		bool Reply(OperationCode operation, ErrorCode error, System.Action apply) {
 			long sent = Environment.TickCount64;
 			incoming.Enqueue(() => {
 				loadBalancingPeer.RoundTripTime = (int)(Environment.TickCount64 - sent);

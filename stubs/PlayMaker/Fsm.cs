@@ -13,7 +13,7 @@ namespace HutongGames.PlayMaker {
 		int entries;
 		public GameObject Owner { get; private set; }
 		public FsmState ActiveState { get; private set; }
-		public string ActiveStateName { get { return ActiveState == null ? null : ActiveState.Name; } }
+		public string ActiveStateName { get { return ActiveState == null ? "" : ActiveState.Name; } }
 
 		public Fsm(GameObject owner) { Owner = owner; }
 

@@ -11,7 +11,7 @@ namespace Prime31 {
 }
 
 public static class FacebookManager {
-	public static Action loginSucceededEvent;
+	public static System.Action loginSucceededEvent;
 	public static Action<string> loginFailedEvent;
 	public static Action<object> customRequestReceivedEvent;
 	public static Action<string> customRequestFailedEvent;

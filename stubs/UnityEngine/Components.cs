@@ -11,7 +11,7 @@ namespace UnityEngine {
 		public float length { get { return 0f; } }
 	}
 
-	public static class AudioListener {
+	public class AudioListener : Behaviour {
 		public static float volume = 1f;
 		public static bool pause;
 	}
