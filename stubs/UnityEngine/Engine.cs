@@ -31,7 +31,10 @@ namespace UnityEngine {
 		class Pending { public MonoBehaviour owner; public string method; public float at, rate; }
 
 		// ---- host side ----
-		public static void Reset() {
+		public static void Reset() { Reset(false); }
+
+		// Clears the world; a restart of the game on the same device keeps the saved PlayerPrefs.
+		public static void Reset(bool keepPlayerPrefs) {
 			foreach (GameObject go in scene) foreach (Transform t in go.transform.Tree()) {
 				t.owner.destroyed = true;
 				foreach (Component c in t.owner.components) c.destroyed = true;
@@ -44,7 +47,7 @@ namespace UnityEngine {
 			pendingLoad = null;
 			frame = 0;
 			Time.Reset();
-			PlayerPrefs.DeleteAll();
+			if (!keepPlayerPrefs) PlayerPrefs.DeleteAll();
 			Resources.Clear();
 			Application.loadedLevelName = "";
 			Application.loadedLevel = 0;
