@@ -16,4 +16,18 @@ static class Game
 		Object.Instantiate(Resources.Load("Prefabs/Core/Manager", typeof(GameObject)));
 		Engine.Frame();
 	}
+
+	// Loads a level as the game does (at the end of the frame); the scene holds a PopupRoot with these popup views.
+	public static void Load(string level, params string[] popups)
+	{
+		Engine.LevelLoaded += Build;
+		void Build(string loaded)
+		{
+			Engine.LevelLoaded -= Build;
+			PopupRoot root = new GameObject(PopupManager.POPUP_ROOT_NAME).AddComponent<PopupRoot>();
+			root.preloadPopupList = System.Array.ConvertAll(popups, p => ((GameObject)Resources.Load(PopupManager.POPUP_RESOURCE_PATH + p, typeof(GameObject))).GetComponent<PopupController>());
+		}
+		Application.LoadLevel(level);
+		Engine.Frame();
+	}
 }
