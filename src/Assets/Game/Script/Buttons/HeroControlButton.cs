@@ -25,8 +25,8 @@ public class HeroControlButton : MonoBehaviour
 		{
 			// the host sees this hero from the other side
 			Hashtable evData = new Hashtable();
-			evData.Add(ParamKeyHeroMove.Direction, hero.FlipDirection(hero.MoveDirection));
-			evData.Add(ParamKeyHeroMove.Position, hero.transform.parent.position);
+			evData.Add((byte)ParamKeyHeroMove.Direction, hero.FlipDirection(hero.MoveDirection));
+			evData.Add((byte)ParamKeyHeroMove.Position, hero.transform.parent.position);
 			Manager.RequestManager.SendRequestHeroMove(evData);
 		}
 	}

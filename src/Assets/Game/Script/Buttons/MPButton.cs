@@ -41,14 +41,14 @@ public class MPButton : MonoBehaviour
 				{
 					return;
 				}
-				evData.Add(ParamKeyUpgradeMP.IsHostUpgrade, true);
+				evData.Add((int)ParamKeyUpgradeMP.IsHostUpgrade, true);
 				Manager.RequestManager.SendRequestUpgradeMP(evData);
 				LevelUp();
 			}
 			else
 			{
 				// the host upgrades and answers
-				evData.Add(ParamKeyUpgradeMP.IsHostUpgrade, false);
+				evData.Add((int)ParamKeyUpgradeMP.IsHostUpgrade, false);
 				Manager.RequestManager.SendRequestUpgradeMP(evData);
 				waitingResponse = true;
 			}

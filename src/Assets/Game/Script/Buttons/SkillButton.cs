@@ -111,17 +111,17 @@ public class SkillButton : MonoBehaviour, IComparable
 		if(Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVP)
 		{
 			Hashtable evData = new Hashtable();
-			evData.Add(ParamKeySPAttack.SPIndex, spIndex);
-			evData.Add(ParamKeySPAttack.Position, hero.transform.position);
+			evData.Add((int)ParamKeySPAttack.SPIndex, spIndex);
+			evData.Add((int)ParamKeySPAttack.Position, hero.transform.position);
 			if(Manager.PhotonNetworkManager.IsHost())
 			{
-				evData.Add(ParamKeyBasic.Sender, EventSender.Host);
+				evData.Add((int)ParamKeyBasic.Sender, EventSender.Host);
 				UseSkill(hero);
 			}
 			else
 			{
 				// the host answers before the skill goes off
-				evData.Add(ParamKeyBasic.Sender, EventSender.Client);
+				evData.Add((int)ParamKeyBasic.Sender, EventSender.Client);
 			}
 			Manager.RequestManager.SendRequestSpecialAttack(evData);
 		}
