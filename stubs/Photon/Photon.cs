@@ -167,8 +167,21 @@ namespace ExitGames.Client.Photon.LoadBalancing {
 		public bool OpRaiseEvent(byte eventCode, Hashtable customEventContent) {
 			if (State != ClientState.Joined) return false;
 			foreach (Player p in joined.Players.Values)
-				if (p != me) Tell(p.client, eventCode, me.ID, new Hashtable(customEventContent), null);
+				if (p != me) Tell(p.client, eventCode, me.ID, Wire(customEventContent), null);
 			return true;
+		}
+
+		// The wire keeps no enum types: an enum key or value arrives as its underlying number (byte, int...).
+		// A table that holds a key both as a number (as it came in) and as an enum (set since) sends the enum's entry.
+		static Hashtable Wire(Hashtable content) {
+			Hashtable copy = new Hashtable();
+			foreach (bool enums in new[] { false, true })
+				foreach (DictionaryEntry e in content) if (e.Key is Enum == enums) copy[Number(e.Key)] = Number(e.Value);
+			return copy;
+		}
+
+		static object Number(object value) {
+			return value is Enum ? Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType())) : value;
 		}
 
 		bool Enter(Room room, OperationCode operation) {

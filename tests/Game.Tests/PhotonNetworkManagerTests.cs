@@ -68,7 +68,7 @@ public class PhotonNetworkManagerTests
         guest.Net.RaiseEvent(100, new Hashtable { { ParamKeyBasic.EventCode, CustomRequest.SendReady } });
         Assert.Empty(host.Received);
         host.Net.Service();
-        Assert.Equal(CustomRequest.SendReady, host.Received[0][ParamKeyBasic.EventCode]);
+        Assert.Equal((int)CustomRequest.SendReady, host.Received[0][(int)ParamKeyBasic.EventCode]);
         Assert.Empty(guest.Received);
 
         guest.Net.LeaveRoom();

@@ -53,7 +53,7 @@ public enum ParamKeyUpgradeMP
     MPData = 2
 }
 
-public enum ParamKeyGameEnd {
+public enum ParamKeyGameEnd : byte {
     PlayerWinLose = 0,
     PVPAwardPoint = 1
 }

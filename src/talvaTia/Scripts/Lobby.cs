@@ -430,7 +430,7 @@ public class Lobby : MonoBehaviour {
 		
 		Hashtable response = evData;
 		
-		if (!evData.Contains(ParamKeyLobby.ReturnBool) && evData.Contains(ParamKeyLobby.PVPProfile))
+		if (!evData.Contains((int)ParamKeyLobby.ReturnBool) && evData.Contains((int)ParamKeyLobby.PVPProfile))
 		{
 			Debug.Log("Require ParamKeyLobby not found");
             response.Add(ParamKeyLobby.ReturnBool, false);
@@ -438,7 +438,7 @@ public class Lobby : MonoBehaviour {
 		}
 		else
 		{
-            Manager.UserProfileManager.EnemyProfile = (PVPProfile)evData[ParamKeyLobby.PVPProfile];
+            Manager.UserProfileManager.EnemyProfile = (PVPProfile)evData[(int)ParamKeyLobby.PVPProfile];
 			
 			readyPage.EnemyInfo.RefreshInfo();
 			
@@ -476,13 +476,13 @@ public class Lobby : MonoBehaviour {
 	{
 		if (!Manager.ResponseManager.CheckCustomResponseCode(CustomResponse.PVPProfile, evData)) return;
 		
-		if (!evData.Contains(ParamKeyLobby.ReturnBool) && evData.Contains(ParamKeyLobby.PVPProfile))
+		if (!evData.Contains((int)ParamKeyLobby.ReturnBool) && evData.Contains((int)ParamKeyLobby.PVPProfile))
 		{
 			Debug.Log("Require ParamKeyLobby not found");
 			return;
 		}
 		
-		if ((bool)evData[ParamKeyLobby.ReturnBool] == true)
+		if ((bool)evData[(int)ParamKeyLobby.ReturnBool] == true)
 		{
             if (Manager.PhotonNetworkManager.IsHost())
             {
@@ -494,7 +494,7 @@ public class Lobby : MonoBehaviour {
                 startButton.Visible = false;
             }
 
-            Manager.UserProfileManager.EnemyProfile = (PVPProfile)evData[ParamKeyLobby.PVPProfile];
+            Manager.UserProfileManager.EnemyProfile = (PVPProfile)evData[(int)ParamKeyLobby.PVPProfile];
 
 			Manager.Audio.SoundControl.PlaySFX(0);
 			
@@ -516,7 +516,7 @@ public class Lobby : MonoBehaviour {
 
 		if (!Manager.RequestManager.CheckCustomRequestCode(CustomRequest.SendStartGame, evData)) return;
 		
-		if (!evData.ContainsKey(ParamKeyLobby.ReturnBool))
+		if (!evData.ContainsKey((int)ParamKeyLobby.ReturnBool))
 		{
 			Debug.Log("ParamKeyLobby.ReturnBool not found");
             response.Add(ParamKeyLobby.ReturnBool, false);
@@ -539,12 +539,12 @@ public class Lobby : MonoBehaviour {
 	{
 		if (!Manager.ResponseManager.CheckCustomResponseCode(CustomResponse.StartGame, evData)) return;
 		
-		if (!evData.ContainsKey(ParamKeyLobby.ReturnBool)) {
+		if (!evData.ContainsKey((int)ParamKeyLobby.ReturnBool)) {
 			Debug.Log("ParamKeyLobby.ReturnBool not found");
 			return;
 		}
 		
-		if ((bool)evData[ParamKeyLobby.ReturnBool]) {
+		if ((bool)evData[(int)ParamKeyLobby.ReturnBool]) {
             Debug.Log("tagtag");
 			Manager.NetworkEventManager.StartGameState = StartGameState.Normal;
             Manager.NetworkEventManager.ClientStartState = StartGameState.Normal;

@@ -349,36 +349,36 @@ namespace HutongGames.PlayMaker.Actions
 				return;
 			}
 			
-			if (!evData.Contains(ParamKeySummonEvent.AllowSummon) ||
-				!evData.Contains(ParamKeySummonEvent.SummonPosition) ||
-				!evData.Contains(ParamKeySummonEvent.SummonIndex) ||
-				!evData.Contains(ParamKeySummonEvent.CoolDownTimerIndex) ||
-				!evData.Contains(ParamKeySummonEvent.UnitOwner))
+			if (!evData.Contains((int)ParamKeySummonEvent.AllowSummon) ||
+				!evData.Contains((int)ParamKeySummonEvent.SummonPosition) ||
+				!evData.Contains((int)ParamKeySummonEvent.SummonIndex) ||
+				!evData.Contains((int)ParamKeySummonEvent.CoolDownTimerIndex) ||
+				!evData.Contains((int)ParamKeySummonEvent.UnitOwner))
 			{
 				Debug.Log("request missing parameter");
-				Debug.Log(!evData.Contains(ParamKeySummonEvent.AllowSummon));
-				Debug.Log(!evData.Contains(ParamKeySummonEvent.SummonPosition));
-				Debug.Log(!evData.Contains(ParamKeySummonEvent.SummonIndex));
-				Debug.Log(!evData.Contains(ParamKeySummonEvent.CoolDownTimerIndex));
+				Debug.Log(!evData.Contains((int)ParamKeySummonEvent.AllowSummon));
+				Debug.Log(!evData.Contains((int)ParamKeySummonEvent.SummonPosition));
+				Debug.Log(!evData.Contains((int)ParamKeySummonEvent.SummonIndex));
+				Debug.Log(!evData.Contains((int)ParamKeySummonEvent.CoolDownTimerIndex));
 				return;
 			}
 			
-			if (!(evData[ParamKeySummonEvent.AllowSummon] is bool) ||
-				!(evData[ParamKeySummonEvent.SummonIndex] is int) ||
-				!(evData[ParamKeySummonEvent.CoolDownTimerIndex] is int) ||
-				!(evData[ParamKeySummonEvent.UnitOwner] is int))
+			if (!(evData[(int)ParamKeySummonEvent.AllowSummon] is bool) ||
+				!(evData[(int)ParamKeySummonEvent.SummonIndex] is int) ||
+				!(evData[(int)ParamKeySummonEvent.CoolDownTimerIndex] is int) ||
+				!(evData[(int)ParamKeySummonEvent.UnitOwner] is int))
 			{
 				Debug.Log("request invalid parameter");
 				return;
 			}
 			
-			bool allowSummon = (bool)evData[ParamKeySummonEvent.AllowSummon];
+			bool allowSummon = (bool)evData[(int)ParamKeySummonEvent.AllowSummon];
 			if (allowSummon)
 			{
-				int summonIndex = (int)evData[ParamKeySummonEvent.SummonIndex];
-				int coolDownTimerIndex = (int)evData[ParamKeySummonEvent.CoolDownTimerIndex];
+				int summonIndex = (int)evData[(int)ParamKeySummonEvent.SummonIndex];
+				int coolDownTimerIndex = (int)evData[(int)ParamKeySummonEvent.CoolDownTimerIndex];
 				
-				UnitOwner unitOwner = (UnitOwner)(int)evData[ParamKeySummonEvent.UnitOwner];
+				UnitOwner unitOwner = (UnitOwner)(int)evData[(int)ParamKeySummonEvent.UnitOwner];
 				
 				if (summonList == null || coolDownTimer == null ||
 					summonIndex < 0 || summonIndex >= summonList.Count ||

@@ -223,6 +223,7 @@ public class NetworkEventManager : MonoBehaviour
         {
             if (Manager.SceneManager != null && Manager.SceneManager.CurrentScene == Scene.PlayGame)
             {
+                Manager.PhotonNetworkManager.Service();
                 UpdatePvpPoint();
                 return;
             }
@@ -535,7 +536,7 @@ public class NetworkEventManager : MonoBehaviour
 
         Hashtable sendData = evData;
 
-        if (!evData.Contains(ParamKeyLobby.RejectPVPAlert))
+        if (!evData.Contains((int)ParamKeyLobby.RejectPVPAlert))
         {
             Debug.Log("Require RejectPVPAlert not found");
             sendData.Add(ParamKeyLobby.ReturnBool, false);
@@ -566,7 +567,7 @@ public class NetworkEventManager : MonoBehaviour
 
         Hashtable sendData = evData;
 
-        if (!evData.Contains(ParamKeyLobby.ReturnBool) || !evData.Contains(ParamKeyLobby.PVPProfile))
+        if (!evData.Contains((int)ParamKeyLobby.ReturnBool) || !evData.Contains((int)ParamKeyLobby.PVPProfile))
         {
             Debug.Log("Require ParamKeyLobby not found");
             sendData.Add(ParamKeyLobby.ReturnBool, false);
@@ -576,7 +577,7 @@ public class NetworkEventManager : MonoBehaviour
 
         clientReady = true;
 
-        Manager.UserProfileManager.EnemyProfile = (PVPProfile)evData[ParamKeyLobby.PVPProfile];
+        Manager.UserProfileManager.EnemyProfile = (PVPProfile)evData[(int)ParamKeyLobby.PVPProfile];
 
         sendData[ParamKeyLobby.ReturnBool] = true;
 
@@ -598,19 +599,19 @@ public class NetworkEventManager : MonoBehaviour
             return;
         }
 
-        if (!evData.Contains(ParamKeyLobby.ReturnBool) || !evData.Contains(ParamKeyLobby.InLobby) || !evData.Contains(ParamKeyLobby.PVPProfile))
+        if (!evData.Contains((int)ParamKeyLobby.ReturnBool) || !evData.Contains((int)ParamKeyLobby.InLobby) || !evData.Contains((int)ParamKeyLobby.PVPProfile))
         {
             Debug.Log("Require ParamKeyLobby not found");
             return;
         }
-        bool result = (bool)evData[ParamKeyLobby.ReturnBool];
+        bool result = (bool)evData[(int)ParamKeyLobby.ReturnBool];
 
         if (result)
         {
             clientReady = true;
-            hostInLobby = (bool)evData[ParamKeyLobby.InLobby];
+            hostInLobby = (bool)evData[(int)ParamKeyLobby.InLobby];
 
-            Manager.UserProfileManager.EnemyProfile = (PVPProfile)evData[ParamKeyLobby.PVPProfile];
+            Manager.UserProfileManager.EnemyProfile = (PVPProfile)evData[(int)ParamKeyLobby.PVPProfile];
 
             if (lobby != null && Manager.SceneManager.CurrentScene.ToString() == Scene.Lobby.ToString())
             {
@@ -627,7 +628,7 @@ public class NetworkEventManager : MonoBehaviour
             return;
         }
 
-        if (!evData.ContainsKey(ParamKeyLobby.ReturnBool))
+        if (!evData.ContainsKey((int)ParamKeyLobby.ReturnBool))
         {
             Debug.Log("ParamKeyLobby.ReturnBool not found");
             sendData.Add(ParamKeyLobby.ReturnBool, false);
@@ -647,12 +648,12 @@ public class NetworkEventManager : MonoBehaviour
             return;
         }
 
-        if (!evData.ContainsKey(ParamKeyLobby.ReturnBool))
+        if (!evData.ContainsKey((int)ParamKeyLobby.ReturnBool))
         {
             Debug.Log("ParamKeyLobby.ReturnBool not found");
             return;
         }
-        bool result = (bool)evData[ParamKeyLobby.ReturnBool];
+        bool result = (bool)evData[(int)ParamKeyLobby.ReturnBool];
 
 
         if (result)
