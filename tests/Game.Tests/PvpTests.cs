@@ -34,7 +34,7 @@ public class PvpTests
 		}
 	}
 
-	// The game as it starts, with a client of its own (Manager keeps one for the process), on the Title scene.
+	// The game as it starts, with a fresh client (Manager keeps one for the process), then on the Title scene.
 	static PhotonNetworkManager StartGame()
 	{
 		typeof(Manager).GetField("photonNetworkManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
@@ -43,6 +43,27 @@ public class PvpTests
 		Engine.Frames(3);
 		return Manager.PhotonNetworkManager;
 	}
+
+	// The scenes the game loads itself, holding what these jobs need (Loading moves on; Lobby as the scene holds it).
+	static void BuildScenes()
+	{
+		Engine.LevelLoaded += level => {
+			if (level == "Loading") new GameObject("Loading").AddComponent<LoadingScene>();
+			if (level != "Lobby") return;
+			Object.Instantiate(Resources.Load("../Scenes/Lobby", typeof(GameObject)));
+			PopupRoot root = new GameObject(PopupManager.POPUP_ROOT_NAME).AddComponent<PopupRoot>();
+			root.preloadPopupList = new[] { "LobbyPopup", "MessagePopup" }.Select(p => ((GameObject)Resources.Load(PopupManager.POPUP_RESOURCE_PATH + p, typeof(GameObject))).GetComponent<PopupController>()).ToArray();
+		};
+	}
+
+	// The game goes to a scene as it does, through the Loading scene.
+	static void GoTo(Scene scene)
+	{
+		Manager.SceneManager.LoadSceneWithLoadingScreen(scene);
+		Engine.RunFor(2f);
+	}
+
+	static T Find<T>() where T : Component { return Object.FindObjectOfType(typeof(T)) as T; }
 
 	static string Shown(PopupType type)
 	{
@@ -80,5 +101,124 @@ public class PvpTests
 		guest.Service();
 		Hashtable told = guest.Last(CustomRequest.SendRejectPVP);
 		Assert.Equal(true, told[(int)ParamKeyLobby.RejectPVPAlert]);
+	}
+
+	[Fact]
+	public void ASlowLinkLeavesTheRoomAndHostingAgainTakesTheNextName()
+	{
+		PhotonNetworkManager host = StartGame();
+		string first = host.CurrentRoom.Name;
+		Peer guest = new Peer();
+		guest.Net.JoinRoom(first);
+		guest.Service();
+
+		Manager.NetworkEventManager.MAX_DEPLY = -1;
+		Engine.Frames(3);
+		Assert.Null(host.CurrentRoom);
+		Assert.Equal(ClientState.JoinedLobby, host.State);
+
+		Manager.NetworkEventManager.MAX_DEPLY = 600;
+		Manager.NetworkEventManager.CreateRoom();
+		Engine.Frames(2);
+		Assert.Equal(SystemInfo.deviceUniqueIdentifier + "001", host.CurrentRoom.Name);
+		Assert.True(guest.Net.IsHost());
+	}
+
+	[Fact]
+	public void AutoLoginOffDisconnectsAndOnHostsAgain()
+	{
+		PhotonNetworkManager host = StartGame();
+		Manager.UserProfileManager.PVPAutoLogin = false;
+		Manager.NetworkEventManager.AutoLoginChange();
+		Engine.Frames(3);
+		Assert.Equal(ClientState.Disconnected, host.State);
+
+		Manager.UserProfileManager.PVPAutoLogin = true;
+		Manager.NetworkEventManager.AutoLoginChange();
+		Engine.Frames(3);
+		Assert.True(host.IsHost());
+	}
+
+	[Fact]
+	public void PvpEnergyGrowsOneAPieceOfTimeUpToNinetyAndRoomsAreClosedBelowThirty()
+	{
+		PhotonNetworkManager host = StartGame();
+		EnergyBar bar = new GameObject("EnergyBar").AddComponent<EnergyBar>();
+		Manager.UserProfileManager.PvpPoint = 10;
+		PlayerPrefs.SetString(UserProfileManager.KEY_LASTPVPTIME, System.DateTime.Now.AddSeconds(-65).ToString());
+		Engine.Frame();
+		Assert.Equal(12f, Manager.UserProfileManager.PvpPoint);
+		Assert.Equal(false, host.CurrentRoom.CustomProperties["AllowJoin"]);
+		Assert.Equal(12f / 90f, bar.GetComponentInChildren<UIFilledSprite>().fillAmount);
+		Assert.NotEqual(" ", bar.GetComponentInChildren<UILabel>().text);
+
+		Peer guest = new Peer();
+		guest.Net.JoinRandomRoom(new Hashtable { { "AllowJoin", true } }, 2);
+		guest.Service();
+		Assert.Null(guest.Net.CurrentRoom);
+
+		Manager.UserProfileManager.PvpPoint = 88;
+		PlayerPrefs.SetString(UserProfileManager.KEY_LASTPVPTIME, System.DateTime.Now.AddSeconds(-600).ToString());
+		Engine.Frames(2);
+		Assert.Equal(90f, Manager.UserProfileManager.PvpPoint);
+		Assert.Equal(true, host.CurrentRoom.CustomProperties["AllowJoin"]);
+		Assert.Equal(" ", bar.GetComponentInChildren<UILabel>().text);
+	}
+
+	[Fact]
+	public void TwoPlayersMeetByRandomMatchExchangeProfilesAndTheHostStartsThem()
+	{
+		PhotonNetworkManager host = StartGame();
+		BuildScenes();
+		GoTo(Scene.Lobby);
+		Assert.Equal("Lobby", Application.loadedLevelName);
+		Assert.Null(host.CurrentRoom);
+
+		// No room to join: after the retries with lower priority the game hosts one with priority 1
+		Find<RandomMatchButton>().OnClick();
+		Engine.Frames(3);
+		Assert.Equal(1, host.CurrentRoom.CustomProperties["Priority"]);
+		Assert.Equal("txt_JoinGame", Shown(PopupType.Lobby));
+
+		Peer guest = new Peer();
+		guest.Net.JoinRandomRoom(new Hashtable { { "AllowJoin", true }, { "Priority", 1 } }, 2);
+		guest.Service();
+		PVPProfile guestProfile = new PVPProfile(true, true) { HeroKey = "Hero2", PlayerName = "Guest" };
+		guest.Send(CustomRequest.SendReady, ParamKeyLobby.ReturnBool, false, ParamKeyLobby.StartGameState, false, ParamKeyLobby.PVPProfile, guestProfile);
+		Engine.Frames(2);
+		Assert.Null(Manager.PopupManager.GetPopupByType(PopupType.Lobby));
+		Assert.Same(guestProfile, Manager.UserProfileManager.EnemyProfile);
+		guest.Service();
+		Hashtable ready = guest.Last(CustomResponse.ClientReady);
+		Assert.Equal(true, ready[(int)ParamKeyLobby.ReturnBool]);
+		Assert.Equal("Hero1", ((PVPProfile)ready[(int)ParamKeyLobby.PVPProfile]).HeroKey);
+		Assert.Contains(Object.FindObjectsOfType(typeof(UILabel)), l => ((UILabel)l).text == "Guest");
+
+		// Start: both go to set up their armies
+		Find<StartButton>().OnPress(true);
+		GoTo(Scene.SelectionMenu);
+		Assert.Equal("SelectMenu", Application.loadedLevelName);
+		guest.Service();
+		Assert.NotNull(guest.Last(CustomRequest.SendStartSetup));
+
+		// The host's army is set (as SelectionController finishes) and the guest's follows
+		Manager.SceneManager.OnClickContinue();
+		Manager.NetworkEventManager.StartGameState = StartGameState.WaitingStartGame;
+		Engine.RunFor(2f);
+		guest.Service();
+		Assert.NotNull(guest.Last(CustomRequest.PVPProfile));
+		guest.Send(CustomResponse.StartSetup, ParamKeyLobby.ReturnBool, true);
+		Engine.Frames(2);
+		Assert.Equal(StartGameState.WaitingStartGame, Manager.NetworkEventManager.ClientStartState);
+
+		// Start again: the guest agrees and the match begins, 30 energy each
+		Find<StartButton>().OnPress(true);
+		guest.Service();
+		Assert.NotNull(guest.Last(CustomRequest.SendStartGame));
+		guest.Send(CustomResponse.StartGame, ParamKeyLobby.ReturnBool, true);
+		Engine.Frame();
+		Engine.RunFor(2f);
+		Assert.Equal("InGame", Application.loadedLevelName);
+		Assert.Equal(60f, Manager.UserProfileManager.PvpPoint);
 	}
 }
