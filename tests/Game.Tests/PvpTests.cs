@@ -50,7 +50,7 @@ public class PvpTests
 		Engine.LevelLoaded += level => {
 			if (level == "Loading") new GameObject("Loading").AddComponent<LoadingScene>();
 			if (level != "Lobby") return;
-			Object.Instantiate(Resources.Load("../Scenes/Lobby", typeof(GameObject)));
+			Object.Instantiate(Resources.Load("Scenes/Lobby", typeof(GameObject)));
 			PopupRoot root = new GameObject(PopupManager.POPUP_ROOT_NAME).AddComponent<PopupRoot>();
 			root.preloadPopupList = new[] { "LobbyPopup", "MessagePopup" }.Select(p => ((GameObject)Resources.Load(PopupManager.POPUP_RESOURCE_PATH + p, typeof(GameObject))).GetComponent<PopupController>()).ToArray();
 		};
