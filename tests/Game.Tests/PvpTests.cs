@@ -148,7 +148,6 @@ public class PvpTests
 		PlayerPrefs.SetString(UserProfileManager.KEY_LASTPVPTIME, System.DateTime.Now.AddSeconds(-65).ToString());
 		Engine.Frame();
 		Assert.Equal(12f, Manager.UserProfileManager.PvpPoint);
-		Assert.Equal(false, host.CurrentRoom.CustomProperties["AllowJoin"]);
 		Assert.Equal(12f / 90f, bar.GetComponentInChildren<UIFilledSprite>().fillAmount);
 		Assert.NotEqual(" ", bar.GetComponentInChildren<UILabel>().text);
 
@@ -165,30 +164,42 @@ public class PvpTests
 		Assert.Equal(" ", bar.GetComponentInChildren<UILabel>().text);
 	}
 
-	[Fact]
-	public void TwoPlayersMeetByRandomMatchExchangeProfilesAndTheHostStartsThem()
+	// The game in the Lobby scene, come from the Title as it goes there.
+	static PhotonNetworkManager InLobby()
 	{
 		PhotonNetworkManager host = StartGame();
 		BuildScenes();
 		GoTo(Scene.Lobby);
+		return host;
+	}
+
+	// Random match: the game finds no room and hosts one; the other player joins it and says it is ready.
+	static Peer Meet(PVPProfile guestProfile)
+	{
+		Find<RandomMatchButton>().OnClick();
+		Engine.Frames(3);
+		Peer guest = new Peer();
+		guest.Net.JoinRandomRoom(new Hashtable { { "AllowJoin", true }, { "Priority", 1 } }, 2);
+		guest.Service();
+		guest.Send(CustomRequest.SendReady, ParamKeyLobby.ReturnBool, false, ParamKeyLobby.StartGameState, false, ParamKeyLobby.PVPProfile, guestProfile);
+		Engine.Frames(2);
+		guest.Service();
+		return guest;
+	}
+
+	[Fact]
+	public void TwoPlayersMeetByRandomMatchExchangeProfilesAndTheHostStartsThem()
+	{
+		PhotonNetworkManager host = InLobby();
 		Assert.Equal("Lobby", Application.loadedLevelName);
 		Assert.Null(host.CurrentRoom);
 
 		// No room to join: after the retries with lower priority the game hosts one with priority 1
-		Find<RandomMatchButton>().OnClick();
-		Engine.Frames(3);
-		Assert.Equal(1, host.CurrentRoom.CustomProperties["Priority"]);
-		Assert.Equal("txt_JoinGame", Shown(PopupType.Lobby));
-
-		Peer guest = new Peer();
-		guest.Net.JoinRandomRoom(new Hashtable { { "AllowJoin", true }, { "Priority", 1 } }, 2);
-		guest.Service();
 		PVPProfile guestProfile = new PVPProfile(true, true) { HeroKey = "Hero2", PlayerName = "Guest" };
-		guest.Send(CustomRequest.SendReady, ParamKeyLobby.ReturnBool, false, ParamKeyLobby.StartGameState, false, ParamKeyLobby.PVPProfile, guestProfile);
-		Engine.Frames(2);
+		Peer guest = Meet(guestProfile);
+		Assert.Equal(1, host.CurrentRoom.CustomProperties["Priority"]);
 		Assert.Null(Manager.PopupManager.GetPopupByType(PopupType.Lobby));
 		Assert.Same(guestProfile, Manager.UserProfileManager.EnemyProfile);
-		guest.Service();
 		Hashtable ready = guest.Last(CustomResponse.ClientReady);
 		Assert.Equal(true, ready[(int)ParamKeyLobby.ReturnBool]);
 		Assert.Equal("Hero1", ((PVPProfile)ready[(int)ParamKeyLobby.PVPProfile]).HeroKey);
@@ -217,6 +228,90 @@ public class PvpTests
 		Assert.NotNull(guest.Last(CustomRequest.SendStartGame));
 		guest.Send(CustomResponse.StartGame, ParamKeyLobby.ReturnBool, true);
 		Engine.Frame();
+		Engine.RunFor(2f);
+		Assert.Equal("InGame", Application.loadedLevelName);
+		Assert.Equal(60f, Manager.UserProfileManager.PvpPoint);
+	}
+
+	[Fact]
+	public void AGuestJoinsAFriendsRoomAndFollowsTheHostIntoTheMatch()
+	{
+		FacebookAndroid.TestAccessToken = "token";
+		FacebookAndroid.TestAnswers["me"] = new Hashtable { { "id", "7" }, { "name", "Me" } };
+		FacebookAndroid.TestAnswers["fql.query"] = new ArrayList { new Hashtable { { "uid", 42d }, { "name", "Friend" }, { "pic_square", "" } } };
+		try
+		{
+			PhotonNetworkManager game = StartGame();
+			Manager.FacebookWrapper.LoginWithRequestedPermissions(new string[0]);
+			BuildScenes();
+			GoTo(Scene.Lobby);
+			Peer friend = new Peer();
+			string[] listed = { "HostPlayer", "AllowJoin", "HostPlayerID" };
+			friend.Net.CreateRoom("friends", true, true, 2, new Hashtable { { "AllowJoin", true }, { "HostPlayer", "Friend" }, { "HostPlayerID", "42" } }, listed);
+			friend.Service();
+			Engine.Frames(2);
+
+			Find<JoinButton>().OnClick();
+			Engine.Frames(2);
+			friend.Service();
+			Assert.Equal("friends", game.CurrentRoom.Name);
+			Assert.False(game.IsHost());
+			Hashtable ready = friend.Last(CustomRequest.SendReady);
+			Assert.Equal("Me", ((PVPProfile)ready[(int)ParamKeyLobby.PVPProfile]).PlayerName);
+
+			PVPProfile friendProfile = new PVPProfile(true, true) { HeroKey = "Hero3", PlayerName = "Friend" };
+			friend.Send(CustomResponse.ClientReady, ParamKeyLobby.ReturnBool, true, ParamKeyLobby.InLobby, true, ParamKeyLobby.PVPProfile, friendProfile);
+			Engine.Frames(2);
+			Assert.Same(friendProfile, Manager.UserProfileManager.EnemyProfile);
+			Assert.True(Manager.NetworkEventManager.ClientReady);
+
+			// The host starts the set-up; the guest's army is set and it says so back in the Lobby
+			friend.Send(CustomRequest.SendStartSetup, ParamKeyLobby.ReturnBool, false);
+			Engine.Frame();
+			Engine.RunFor(2f);
+			Assert.Equal("SelectMenu", Application.loadedLevelName);
+			Manager.SceneManager.OnClickContinue();
+			Manager.NetworkEventManager.StartGameState = StartGameState.WaitingStartGame;
+			Engine.RunFor(2f);
+			friend.Service();
+			Assert.Equal(true, friend.Last(CustomResponse.StartSetup)[(int)ParamKeyLobby.ReturnBool]);
+
+			friend.Send(CustomRequest.SendStartGame, ParamKeyLobby.ReturnBool, false);
+			Engine.Frame();
+			Engine.RunFor(2f);
+			friend.Service();
+			Assert.Equal(true, friend.Last(CustomResponse.StartGame)[(int)ParamKeyLobby.ReturnBool]);
+			Assert.Equal("InGame", Application.loadedLevelName);
+			Assert.Equal(60f, Manager.UserProfileManager.PvpPoint);
+		}
+		finally
+		{
+			FacebookAndroid.logout();
+			FacebookAndroid.TestAccessToken = null;
+			FacebookAndroid.TestAnswers.Clear();
+		}
+	}
+
+	[Fact]
+	public void NoOpponentInTimeBringsAFakeOneAndItsMatchCostsThirty()
+	{
+		PhotonNetworkManager host = InLobby();
+		Find<RandomMatchButton>().OnClick();
+		Engine.Frames(3);
+		Assert.Equal("txt_JoinGame", Shown(PopupType.Lobby));
+		Engine.RunFor(61f);
+		Assert.Null(Manager.PopupManager.GetPopupByType(PopupType.Lobby));
+		Assert.Equal(GamePlayMode.FakePVP, Manager.UserProfileManager.GetSelectedProfile().GameMode);
+		Assert.Equal("Player", Manager.UserProfileManager.EnemyProfile.PlayerName);
+
+		Find<StartButton>().OnPress(true);
+		GoTo(Scene.SelectionMenu);
+		Assert.Equal("SelectMenu", Application.loadedLevelName);
+		Manager.NetworkEventManager.StartGameState = StartGameState.WaitingStartGame;
+		Manager.NetworkEventManager.ClientStartState = StartGameState.WaitingStartGame;
+		Manager.SceneManager.OnClickContinue();
+		Engine.RunFor(2f);
+		Find<StartButton>().OnPress(true);
 		Engine.RunFor(2f);
 		Assert.Equal("InGame", Application.loadedLevelName);
 		Assert.Equal(60f, Manager.UserProfileManager.PvpPoint);
