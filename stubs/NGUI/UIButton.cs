@@ -1,5 +1,5 @@
 // Stand-in for NGUI's input pieces: UICamera (highlight and selection), UIEventListener, the button
-// components (UIButtonColor, UIButton, UIImageButton, UIButtonScale, UIButtonOffset) and UISlider.
+// components (UIButtonColor, UIButton, UIImageButton, UIButtonScale, UIButtonOffset, UIButtonMessage) and UISlider.
 using UnityEngine;
 
 [StandIn]
@@ -66,6 +66,14 @@ public class UIButton : UIButtonColor {
 public class UIImageButton : MonoBehaviour {
 	public UISprite target;
 	public string normalSprite, hoverSprite, pressedSprite;
+}
+
+// A click sends functionName to target.
+[StandIn]
+public class UIButtonMessage : MonoBehaviour {
+	public GameObject target;
+	public string functionName;
+	void OnClick() { target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver); }
 }
 
 [StandIn]

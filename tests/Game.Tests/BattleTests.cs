@@ -1,0 +1,215 @@
+using System.Collections.Generic;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using UnityEngine;
+using Xunit;
+
+// PlayMaker's built-in Send Message, as GameCore's graph starts the stage banner.
+public class SendMessageAction : FsmStateAction
+{
+	public string target, method;
+	public override void OnEnter() { GameObject.Find(target).SendMessage(method); Finish(); }
+}
+
+// PlayMaker's built-in Next Frame Event, as GameCore's graph leaves the states whose actions never finish.
+public class NextFrameEvent : FsmStateAction
+{
+	public string sendEvent;
+	public override void OnUpdate() { Fsm.Event(sendEvent); }
+}
+
+// The InGame scene as the scene would hold it (Scenes/InGame.prefab), and GameCore's FSM states as its graph runs them.
+static class InGame
+{
+	public static GameObject Core { get { return GameObject.Find("GameCore"); } }
+	public static UnitManager Units { get { return Core.GetComponent<UnitManager>(); } }
+	public static LevelManager Level { get { return Core.GetComponent<LevelManager>(); } }
+	public static PlayMakerFSM Fsm { get { return Core.GetComponent<PlayMakerFSM>(); } }
+
+	// A player who passed the tutorial plays the selected hero's current stage with these summons (auto heroes first).
+	public static UserProfile Play(int dungeon = 1, int stage = 1, params string[] popups)
+	{
+		Game.Start();
+		Manager.UserProfileManager.isPassedTutorial = true;
+		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
+		profile.CurrentDungeon = dungeon;
+		profile.CurrentStage = stage;
+		profile.SelectedArmy = new List<string> { "G01", "G02" };
+		profile.SelectedSummonArmy = new List<string> { "B02", "B03", "G01", "G02", "Lock", "Lock" };
+		Load(popups);
+		return profile;
+	}
+
+	public static void Load(params string[] popups)
+	{
+		Engine.LevelLoaded += Build;
+		void Build(string level)
+		{
+			Engine.LevelLoaded -= Build;
+			Object.Instantiate(Resources.Load("Scenes/InGame", typeof(GameObject)));
+			BuildGraph(Fsm.Fsm, GameObject.Find("Timer"));
+			Units.itemEventHandler += (type, sender, args) =>
+			{
+				if (type == GameEventType.UnitSummon || type == GameEventType.HeroSummon) Dies((Character)(args["Character"] ?? args["Hero"]));
+			};
+		}
+		Game.Load("InGame", popups);
+	}
+
+	// Each unit's graph: it idles until GO_TO_HELL takes it to Death, whose GoToHell action fades it out.
+	static void Dies(Character unit)
+	{
+		HutongGames.PlayMaker.Fsm fsm = unit.Fsm.Fsm;
+		fsm.AddState("Idle");
+		fsm.AddGlobalTransition(global::Unit.DEATH_EVENT_NAME, "Death");
+		Add<GoToHell>(fsm.AddState("Death")).gameObject = new FsmOwnerDefault { GameObject = unit.gameObject };
+	}
+
+	public static Character Unit(string path) { return GameObject.Find(path).GetComponentInChildren<Character>(); }
+
+	static T Add<T>(FsmState state) where T : FsmStateAction, new() { return state.AddAction<T>(); }
+
+	static void BuildGraph(HutongGames.PlayMaker.Fsm fsm, GameObject timer)
+	{
+		FsmOwnerDefault timerObject = new FsmOwnerDefault { GameObject = timer };
+		FsmState check = fsm.AddState("CheckTutorial").AddTransition("START_INGAME", "LoadStage");
+		CheckTutorial checkTutorial = Add<CheckTutorial>(check);
+		checkTutorial.startInGameEvent = new FsmEvent("START_INGAME");
+		checkTutorial.startTutorialEvent = new FsmEvent("START_TUTORIAL");
+		Add<LoadStage>(fsm.AddState("LoadStage").AddTransition("LOADED", "Setup")).sendEvent = new FsmEvent("LOADED");
+		FsmState setup = fsm.AddState("Setup").AddTransition("SETUP_DONE", "StartInGame");
+		Add<SummonSetup>(setup);
+		Add<SkillSetup>(setup);
+		Add<ItemSetup>(setup);
+		Add<NextFrameEvent>(setup).sendEvent = "SETUP_DONE";
+		FsmState start = fsm.AddState("StartInGame").AddTransition("STARTED", "InGame");
+		Add<StartInGame>(start).spawnTimerObject = timerObject;
+		SendMessageAction banner = Add<SendMessageAction>(start);
+		banner.target = "InGamePanel";
+		banner.method = "StartInGameEffect";
+		Add<NextFrameEvent>(start).sendEvent = "STARTED";
+		FsmState inGame = fsm.AddState("InGame").AddTransition("GameCore/GAME_END", "EndGameResult");
+		Add<SummonControl>(inGame);
+		Add<ItemControl>(inGame);
+		FsmState end = fsm.AddState("EndGameResult").AddTransition("RESULT_CONFIRMED", "GameEnd");
+		EndGameResult result = Add<EndGameResult>(end);
+		result.spawnTimerObject = timerObject;
+		result.sendEvent = new FsmEvent("RESULT_CONFIRMED");
+		Add<LoadStage>(fsm.AddState("GameEnd"));
+	}
+}
+
+public class BattleTests
+{
+	[Fact]
+	public void StartingAStageSpawnsThePortalsAndTheHeroAndShowsTheBanner()
+	{
+		UserProfile profile = InGame.Play();
+		Engine.Frames(3);
+		Assert.Equal("InGame", InGame.Fsm.ActiveStateName);
+		Hero hero = InGame.Units.SummonedHero;
+		Assert.Same(hero, InGame.Unit("Unit/Player/Hero_Hero1"));
+		Assert.Equal(500f, hero.MaxHp);
+		Assert.Equal("HEROSP01", hero.SpDef[0].Key);
+		Assert.Equal(1000f, InGame.Unit("Unit/Player/PortalA").Hp);
+		Assert.Equal(1000f, InGame.Unit("Unit/Enemy/U01").MaxHp);
+		Assert.InRange(MPGenerator.PlayerMP, 10f, 10.2f);
+		UILabel banner = GameObject.Find("InGamePanel/messageLabel").GetComponent<UILabel>();
+		Assert.Equal(Localization.instance.Get("txt_Stage") + " 1", banner.text);
+		Engine.RunFor(2.5f);
+		Assert.Equal(Localization.instance.Get("txt_Fight"), banner.text);
+	}
+
+	[Fact]
+	public void MPGrowsUpToCapacityAndTheMPButtonLevelsUpTheGenerator()
+	{
+		InGame.Play();
+		Engine.Frames(3);
+		MPGenerator generator = InGame.Core.GetComponent<MPGenerator>();
+		GameObject button = GameObject.Find("InGamePanel/MPButton");
+		Engine.RunFor(5f);
+		Assert.InRange(MPGenerator.PlayerMP, 19.5f, 20.5f);
+		button.SendMessage("OnClick");
+		Assert.Equal(0, generator.CurrentMPLevel);
+		Engine.RunFor(20f);
+		Assert.Equal(50f, MPGenerator.PlayerMP);
+		button.SendMessage("OnClick");
+		Assert.Equal(1, generator.CurrentMPLevel);
+		Assert.Equal(20f, MPGenerator.PlayerMP);
+		Assert.Equal(3.0, generator.GenMPRate);
+		Assert.Equal(100.0, generator.Capacity);
+		Assert.Equal(60.0, generator.RequireMP);
+	}
+
+	[Fact]
+	public void ASummonTakesMPStartsTheCooldownAndSpawnsInItsLane()
+	{
+		InGame.Play();
+		Engine.Frames(3);
+		SummonButton g01 = GameObject.Find("SummonControl/Summon0").GetComponent<SummonButton>();
+		MPGenerator.PlayerMP = 40f;
+		Engine.Frame();
+		float mp = MPGenerator.PlayerMP;
+		g01.SendMessage("OnClick");
+		Character unit = InGame.Unit("Unit/Player/Summon_02_G01");
+		Assert.Equal("G01", unit.SummonKey);
+		Assert.Equal(mp - 10f, MPGenerator.PlayerMP, 2);
+		Assert.InRange(unit.transform.parent.position.y, 0.31f, 0.41f);
+		Assert.True(g01.FilledButton.filling);
+		Engine.RunFor(3f);
+		g01.SendMessage("OnClick");
+		Assert.Null(GameObject.Find("Summon_03_G01"));
+		Engine.RunFor(2.5f);
+		g01.SendMessage("OnClick");
+		Assert.NotNull(GameObject.Find("Unit/Player/Summon_03_G01"));
+	}
+
+	[Fact]
+	public void SummonsAreRefusedWithoutMPAndARestrictedHeroComesOnce()
+	{
+		InGame.Play();
+		Engine.Frames(3);
+		SummonButton b02 = GameObject.Find("AutoHeroControl/Hero0").GetComponent<SummonButton>();
+		b02.SendMessage("OnClick");
+		Assert.Equal(2, InGame.Units.UnitCounter.PlayerSpawnList.Count);
+		MPGenerator.PlayerMP = 45f;
+		Engine.Frame();
+		b02.SendMessage("OnClick");
+		Hero b02Hero = (Hero)InGame.Unit("Unit/Player/Summon_02_B02");
+		Assert.Equal(0f, b02Hero.LifeRegenRate);
+		Engine.RunFor(1f);
+		b02.SendMessage("OnClick");
+		Assert.Equal(3, InGame.Units.UnitCounter.PlayerSpawnList.Count);
+		Assert.False(InGame.Units.AbleSummonUnit("B02"));
+		Assert.True(InGame.Units.AbleSummonUnit("B03"));
+	}
+
+	[Fact]
+	public void WavesSpawnOneASecondAndTheCriticalWaveWaitsForFewEnemies()
+	{
+		InGame.Play();
+		Engine.Frames(3);
+		WaveResolver waves = InGame.Core.GetComponent<WaveResolver>();
+		Engine.RunFor(2.8f);
+		Assert.Null(GameObject.Find("Wave01_01_E01"));
+		Engine.RunFor(0.4f);
+		Assert.NotNull(GameObject.Find("Unit/Enemy/Wave01_01_E01"));
+		Assert.Null(GameObject.Find("Wave01_02_E01"));
+		Engine.RunFor(1f);
+		Assert.NotNull(GameObject.Find("Unit/Enemy/Wave01_02_E01"));
+		Engine.RunFor(20f);
+		Assert.Null(GameObject.Find("Wave02_01_E01"));
+		InGame.Unit("Wave01_01_E01").DealDamage(1000f);
+		Engine.RunFor(3f);
+		Assert.Null(GameObject.Find("Wave02_01_E01"));
+		InGame.Unit("Wave01_02_E01").DealDamage(1000f);
+		Engine.RunFor(2.5f);
+		Assert.Null(GameObject.Find("Wave02_01_E01"));
+		Engine.RunFor(1f);
+		Assert.NotNull(GameObject.Find("Unit/Enemy/Wave02_01_E01"));
+		Assert.False(waves.IsFinishWave);
+		Engine.RunFor(3f);
+		Assert.NotNull(GameObject.Find("Wave02_03_E02"));
+		Assert.True(waves.IsFinishWave);
+	}
+}
