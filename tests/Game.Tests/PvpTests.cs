@@ -316,4 +316,71 @@ public class PvpTests
 		Assert.Equal("InGame", Application.loadedLevelName);
 		Assert.Equal(60f, Manager.UserProfileManager.PvpPoint);
 	}
+
+	// The two players' battle: the game in the room with the other player, its army set, GameCore holding DataSyncManager for the host.
+	static Peer Battle(bool gameHosts)
+	{
+		PhotonNetworkManager game = StartGame();
+		Peer other = new Peer();
+		if (gameHosts) other.Net.JoinRoom(game.CurrentRoom.Name);
+		else
+		{
+			game.LeaveRoom();
+			Engine.Frames(2);
+			other.Net.CreateRoom("other", true, true, 2, null, null);
+			other.Service();
+			game.JoinRoom("other");
+		}
+		other.Service();
+		Engine.Frames(2);
+		other.Service();
+		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
+		Manager.UserProfileManager.isPassedTutorial = true;
+		profile.SelectedArmy = new List<string> { "G01", "G02" };
+		profile.SelectedSummonArmy = new List<string> { "Lock", "Lock", "G01", "G02", "Lock", "Lock" };
+		profile.GameMode = GamePlayMode.PVP;
+		Manager.UserProfileManager.ReloadPVPProfile();
+		Manager.UserProfileManager.EnemyProfile = new PVPProfile(true, true);
+		InGame.Load("ResultPopup");
+		InGame.Core.AddComponent<DataSyncManager>().enabled = false;
+		return other;
+	}
+
+	[Fact]
+	public void TheHostDecidesTheClientsSummonsAndTheResultAndSyncsTheBattle()
+	{
+		Peer client = Battle(true);
+		Engine.RunFor(3.5f);
+		client.Service();
+		Assert.NotNull(client.Last(CustomRequest.StartGameReady));
+		client.Send(CustomResponse.StartGameReady);
+		Engine.Frames(5);
+		Assert.Equal("InGame", InGame.Fsm.ActiveStateName);
+
+		// The client asks for its third summon (G01): the host spawns it on its enemy side and says where
+		client.Send(CustomRequest.SummonUnit, ParamKeySummonEvent.AllowSummon, true, ParamKeySummonEvent.SummonIndex, 2, ParamKeySummonEvent.CoolDownTimerIndex, 2,
+			ParamKeySummonEvent.UnitOwner, UnitOwner.Player, ParamKeySummonEvent.SummonPosition, Vector3.zero);
+		Engine.Frames(2);
+		string summoned = InGame.Units.UnitCounter.EnemySpawnList.Keys.Single(k => k.EndsWith("_G01"));
+		client.Got.Clear();
+		Engine.RunFor(0.2f);
+		client.Service();
+		Hashtable answer = client.Last(CustomResponse.SummonUnit);
+		Assert.Equal(true, answer[(int)ParamKeySummonEvent.AllowSummon]);
+		Assert.Equal(GameObject.Find("Unit/Enemy/" + summoned).transform.position, answer[(int)ParamKeySummonEvent.SummonPosition]);
+		GameDataDTO snapshot = (GameDataDTO)client.Last(CustomRequest.DataSync)[(int)ParamKeyDataSync.GameData];
+		Assert.True(snapshot.EnemyUnitInfo.ContainsKey(summoned));
+		Assert.Equal(Manager.UserProfileManager.EnemyProfile.MpData.CurrentMP, snapshot.MPData.CurrentMP, 1);
+		Assert.InRange(snapshot.MPData.CurrentMP, 10f, 20f);
+
+		// The client's hero falls: the host wins and tells the client it lost
+		InGame.Units.SummonedEnemyHero.DealDamage(100000f);
+		Engine.RunFor(1.2f);
+		client.Service();
+		Assert.Equal(PlayerWinLose.Win, InGame.Level.PlayerWinLose);
+		Assert.Equal(1, Manager.UserProfileManager.PVPRecordWin);
+		Hashtable end = client.Last(CustomRequest.GameEnd);
+		Assert.Equal((int)PlayerWinLose.Lose, end[(byte)ParamKeyGameEnd.PlayerWinLose]);
+		Assert.Equal(InGame.Units.UnitCounter.CalculatePVPAward(UnitOwner.Enemy), end[(byte)ParamKeyGameEnd.PVPAwardPoint]);
+	}
 }
