@@ -320,16 +320,20 @@ public class PvpTests
 	// The two players' battle: the game in the room with the other player, its army set, GameCore holding DataSyncManager for the host.
 	static Peer Battle(bool gameHosts)
 	{
-		PhotonNetworkManager game = StartGame();
-		Peer other = new Peer();
-		if (gameHosts) other.Net.JoinRoom(game.CurrentRoom.Name);
+		Peer other;
+		if (gameHosts)
+		{
+			PhotonNetworkManager game = StartGame();
+			other = new Peer();
+			other.Net.JoinRoom(game.CurrentRoom.Name);
+		}
 		else
 		{
-			game.LeaveRoom();
-			Engine.Frames(2);
-			other.Net.CreateRoom("other", true, true, 2, null, null);
+			InLobby();
+			other = new Peer();
+			other.Net.CreateRoom("other", true, true, 2, new Hashtable { { "AllowJoin", true }, { "Priority", 1 } }, new[] { "AllowJoin", "Priority" });
 			other.Service();
-			game.JoinRoom("other");
+			Find<RandomMatchButton>().OnClick();
 		}
 		other.Service();
 		Engine.Frames(2);
@@ -382,5 +386,43 @@ public class PvpTests
 		Hashtable end = client.Last(CustomRequest.GameEnd);
 		Assert.Equal((int)PlayerWinLose.Lose, end[(byte)ParamKeyGameEnd.PlayerWinLose]);
 		Assert.Equal(InGame.Units.UnitCounter.CalculatePVPAward(UnitOwner.Enemy), end[(byte)ParamKeyGameEnd.PVPAwardPoint]);
+	}
+
+	[Fact]
+	public void TheClientSummonsThroughTheHostAndAppliesItsSnapshotsAndResult()
+	{
+		Peer host = Battle(false);
+		Engine.RunFor(3.5f);
+		host.Send(CustomRequest.StartGameReady);
+		Engine.Frames(5);
+		host.Service();
+		Assert.NotNull(host.Last(CustomResponse.StartGameReady));
+		Assert.Equal("InGame", InGame.Fsm.ActiveStateName);
+
+		// A summon button asks the host; the unit comes when the host allows it
+		GameObject.Find("SummonControl/Summon0").SendMessage("OnClick");
+		Engine.Frame();
+		host.Service();
+		Hashtable asked = host.Last(CustomRequest.SummonUnit);
+		Assert.Equal(2, asked[(int)ParamKeySummonEvent.SummonIndex]);
+		Assert.DoesNotContain(InGame.Units.UnitCounter.PlayerSpawnList.Keys, k => k.EndsWith("_G01"));
+		host.Send(CustomResponse.SummonUnit, ParamKeySummonEvent.AllowSummon, true, ParamKeySummonEvent.SummonIndex, 2, ParamKeySummonEvent.CoolDownTimerIndex, 2,
+			ParamKeySummonEvent.UnitOwner, UnitOwner.Player, ParamKeySummonEvent.SummonPosition, new Vector3(20, 0, 0));
+		Engine.Frame();
+		string summoned = InGame.Units.UnitCounter.PlayerSpawnList.Keys.Single(k => k.EndsWith("_G01"));
+
+		// The host's snapshot sets this side's units and MP
+		UnitInfo info = new UnitInfo { Life = 5, PositionX = 20 };
+		host.Send(CustomRequest.DataSync, ParamKeyDataSync.GameData, new GameDataDTO { EnemyUnitInfo = new Hashtable { { summoned, info } }, MPData = new MPData { CurrentMP = 33, Capacity = 50, GenMPRate = 1 } });
+		Engine.Frame();
+		Assert.Equal(5f, InGame.Units.UnitCounter.PlayerSpawnList[summoned].Hp);
+		Assert.InRange(MPGenerator.PlayerMP, 33f, 33.1f);
+
+		// The host says this side lost
+		host.Send(CustomRequest.GameEnd, ParamKeyGameEnd.PlayerWinLose, PlayerWinLose.Lose, ParamKeyGameEnd.PVPAwardPoint, 3);
+		Engine.Frame();
+		Assert.Equal(PlayerWinLose.Lose, InGame.Level.PlayerWinLose);
+		Assert.Equal(3, InGame.Level.PvpAwardPoint);
+		Assert.Equal(1, Manager.UserProfileManager.PVPRecordLose);
 	}
 }
