@@ -56,13 +56,15 @@ static class InGame
 		Game.Load("InGame", popups);
 	}
 
-	// Each unit's graph: it idles until GO_TO_HELL takes it to Death, whose GoToHell action fades it out.
+	// Each unit's graph: it idles until GO_TO_HELL takes it to Death (GoToHell fades it out) or START_KNOCKDOWN to Knockdown.
 	static void Dies(Character unit)
 	{
 		HutongGames.PlayMaker.Fsm fsm = unit.Fsm.Fsm;
 		fsm.AddState("Idle");
 		fsm.AddGlobalTransition(global::Unit.DEATH_EVENT_NAME, "Death");
 		Add<GoToHell>(fsm.AddState("Death")).gameObject = new FsmOwnerDefault { GameObject = unit.gameObject };
+		fsm.AddGlobalTransition(global::Unit.KNOCKDOWN_EVENT_NAME, "Knockdown");
+		Add<Knockback>(fsm.AddState("Knockdown")).gameObject = new FsmOwnerDefault { GameObject = unit.gameObject };
 	}
 
 	public static Character Unit(string path) { return GameObject.Find(path).GetComponentInChildren<Character>(); }
@@ -211,5 +213,100 @@ public class BattleTests
 		Engine.RunFor(3f);
 		Assert.NotNull(GameObject.Find("Wave02_03_E02"));
 		Assert.True(waves.IsFinishWave);
+	}
+
+	[Fact]
+	public void DestroyingU01WinsAndTheResultCreditsTheAwardAndAdvancesToTheMap()
+	{
+		UserProfile profile = InGame.Play(1, 1, "ResultPopup");
+		Engine.Frames(3);
+		int coins = profile.Coins;
+		InGame.Unit("Unit/Enemy/U01").DealDamage(100000f);
+		Engine.RunFor(1.2f);
+		Assert.Equal(PlayerWinLose.Win, InGame.Level.PlayerWinLose);
+		Engine.RunFor(4f);
+		Assert.Equal("EndGameResult", InGame.Fsm.ActiveStateName);
+		Engine.RunFor(2.5f);
+		Assert.Equal(coins + 100, profile.Coins);
+		Assert.Equal(2, profile.CurrentStage);
+		GameObject.Find("ResultPopup(Clone)/okButton").SendMessage("OnClick");
+		Assert.Equal("GameEnd", InGame.Fsm.ActiveStateName);
+		Engine.RunFor(2f);
+		Assert.Equal("Loading", Application.loadedLevelName);
+		Manager.SceneManager.LoadNextScene();
+		Engine.Frame();
+		Assert.Equal("Map", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void ARevivePotionBringsTheHeroBackInvincibleAndKnocksTheEnemiesBack()
+	{
+		UserProfile profile = InGame.Play(1, 1, "RevivePopup");
+		profile.Gems = 10;
+		profile.InGameItemQty["RI01"] = 1;
+		Engine.Frames(3);
+		Engine.RunFor(3.5f);
+		Character enemy = InGame.Unit("Unit/Enemy/Wave01_01_E01");
+		Hero hero = InGame.Units.SummonedHero;
+		hero.DealDamage(100000f);
+		Assert.Equal(0f, Time.timeScale);
+		Engine.RunFor(0.5f);
+		float x = enemy.transform.parent.position.x;
+		GameObject.Find("RevivePopup(Clone)/Window/okButton").SendMessage("OnClick");
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(0, profile.InGameItemQty["RI01"]);
+		Assert.Equal(hero.MaxHp, hero.Hp);
+		Assert.NotNull(hero.GetComponent<InvincibleBuff>());
+		Engine.RunFor(0.6f);
+		Assert.True(enemy.transform.parent.position.x > x);
+		Assert.Equal(PlayerWinLose.Normal, InGame.Level.PlayerWinLose);
+	}
+
+	static PausePopup Pause()
+	{
+		GameObject.Find("InGamePanel/PauseButton").SendMessage("OnClick");
+		Engine.RunFor(0.5f);
+		return (PausePopup)Object.FindObjectOfType(typeof(PausePopup));
+	}
+
+	[Fact]
+	public void PauseStopsTimeShowsTheBannerAndContinueResumes()
+	{
+		InGame.Play(1, 1, "PausePopup", "MessagePopup");
+		Engine.Frames(3);
+		PausePopup popup = Pause();
+		Assert.Equal(0f, Time.timeScale);
+		Assert.True(InGame.Level.isGamePaused());
+		Assert.Contains("Error: Banner ad failed to load: no ads", Engine.Log);
+		popup.transform.Find("Window/continueButton").SendMessage("OnClick");
+		Assert.Equal(1f, Time.timeScale);
+		Engine.RunFor(0.5f);
+		Assert.True(popup == null);
+	}
+
+	[Fact]
+	public void TheCameraFollowsTheHeroInTheMapAndTheHomeAlertShowsWhileTheHeroIsFar()
+	{
+		InGame.Play();
+		Engine.Frames(3);
+		Transform camera = GameObject.Find("Camera").transform;
+		Transform hero = InGame.Units.SummonedHero.transform.parent;
+		UISprite alert = GameObject.Find("InGamePanel/HomeAlert").GetComponent<UISprite>();
+		Character portal = InGame.Units.HomePortal;
+		Assert.Equal(5f, camera.position.x, 1);
+		portal.DealDamage(1f);
+		Assert.False(alert.enabled);
+		hero.position = new Vector3(12f, hero.position.y, hero.position.z);
+		Engine.RunFor(3f);
+		Assert.Equal(14f, camera.position.x, 1);
+		portal.DealDamage(1f);
+		Assert.True(alert.enabled);
+		Engine.RunFor(2.5f);
+		Assert.True(alert.enabled);
+		Engine.RunFor(0.6f);
+		Assert.False(alert.enabled);
+		hero.position = new Vector3(30f, hero.position.y, hero.position.z);
+		Engine.RunFor(3f);
+		Assert.Equal(29f, camera.position.x, 1);
 	}
 }
