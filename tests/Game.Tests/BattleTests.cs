@@ -262,6 +262,94 @@ public class BattleTests
 		Assert.Equal(PlayerWinLose.Normal, InGame.Level.PlayerWinLose);
 	}
 
+	// Runs a won or lost stage to its result popup, shows it and confirms it (GameEnd then loads the next scene).
+	static void ConfirmResult()
+	{
+		Engine.RunFor(7f);
+		GameObject.Find("ResultPopup(Clone)/okButton").SendMessage("OnClick");
+		Engine.RunFor(2f);
+		Manager.SceneManager.LoadNextScene();
+		Engine.Frame();
+	}
+
+	[Fact]
+	public void TheHeroDyingWithoutGemsForARevivalLosesWithoutAward()
+	{
+		UserProfile profile = InGame.Play(1, 1, "ResultPopup", "RevivePopup");
+		Engine.Frames(3);
+		InGame.Units.SummonedHero.DealDamage(100000f);
+		Assert.Equal(1f, Time.timeScale);
+		Engine.RunFor(1.2f);
+		Assert.Equal(PlayerWinLose.Lose, InGame.Level.PlayerWinLose);
+		ConfirmResult();
+		Assert.Equal(0, profile.Coins);
+		Assert.Equal(1, profile.CurrentStage);
+		Assert.Equal("Map", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void TheLastWaveKilledWinsAndAReplayGetsTheReplayShareOfTheAward()
+	{
+		UserProfile profile = InGame.Play(1, 1, "ResultPopup");
+		profile.LevelProgress[1] = 3;
+		Engine.Frames(3);
+		WaveResolver waves = InGame.Core.GetComponent<WaveResolver>();
+		Engine.RunFor(4.5f);
+		InGame.Unit("Wave01_01_E01").DealDamage(1000f);
+		InGame.Unit("Wave01_02_E01").DealDamage(1000f);
+		Engine.RunFor(12f);
+		Assert.True(waves.IsFinishWave);
+		foreach (string enemy in new[] { "Wave02_01_E01", "Wave02_02_E01", "Wave02_03_E02" })
+		{
+			Assert.Equal(PlayerWinLose.Normal, InGame.Level.PlayerWinLose);
+			InGame.Unit(enemy).DealDamage(1000f);
+			Engine.RunFor(1.2f);
+		}
+		Assert.Equal(PlayerWinLose.Win, InGame.Level.PlayerWinLose);
+		ConfirmResult();
+		Assert.Equal(50, profile.Coins);
+	}
+
+	[Fact]
+	public void WinningTheLastStageOfTheLastDungeonEndsTheGame()
+	{
+		UserProfile profile = InGame.Play(2, 3, "ResultPopup");
+		profile.LevelProgress[2] = 3;
+		Engine.Frames(3);
+		InGame.Unit("Unit/Enemy/U01").DealDamage(100000f);
+		Engine.RunFor(1.2f);
+		ConfirmResult();
+		Assert.True(profile.IsGameEnded);
+		Assert.Equal(200, profile.Coins);
+		Assert.Equal(2, profile.Gems);
+		Assert.Equal("Ending", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void WithoutAPotionTheRevivalIsBoughtWithGemsAndCancellingItLetsTheHeroDie()
+	{
+		UserProfile profile = InGame.Play(1, 1, "RevivePopup");
+		profile.Gems = 7;
+		Engine.Frames(3);
+		Hero hero = InGame.Units.SummonedHero;
+		hero.DealDamage(100000f);
+		Engine.RunFor(0.5f);
+		GameObject.Find("RevivePopup(Clone)/Window/okButton").SendMessage("OnClick");
+		Assert.Equal(2, profile.Gems);
+		Assert.Equal(0, profile.InGameItemQty["RI01"]);
+		Assert.Equal(hero.MaxHp, hero.Hp);
+		Engine.RunFor(5.5f);
+		Assert.Null(hero.GetComponent<InvincibleBuff>());
+		profile.Gems = 7;
+		hero.DealDamage(100000f);
+		Engine.RunFor(0.5f);
+		GameObject.Find("RevivePopup(Clone)/Window/cancelButton").SendMessage("OnClick");
+		Assert.Equal(1f, Time.timeScale);
+		Engine.RunFor(1.2f);
+		Assert.Equal(PlayerWinLose.Lose, InGame.Level.PlayerWinLose);
+		Assert.Equal(7, profile.Gems);
+	}
+
 	static PausePopup Pause()
 	{
 		GameObject.Find("InGamePanel/PauseButton").SendMessage("OnClick");
@@ -308,5 +396,43 @@ public class BattleTests
 		hero.position = new Vector3(30f, hero.position.y, hero.position.z);
 		Engine.RunFor(3f);
 		Assert.Equal(29f, camera.position.x, 1);
+	}
+
+	static void Confirm(PausePopup popup, string button)
+	{
+		popup.transform.Find("Window/" + button).SendMessage("OnClick");
+		Engine.RunFor(0.5f);
+		GameObject.Find("MessagePopup(Clone)/Window/okButton").SendMessage("OnClick");
+		Engine.RunFor(2f);
+	}
+
+	[Fact]
+	public void PauseRestartsTheStageOrExitsToTheMapOrBackToOptions()
+	{
+		InGame.Play(1, 1, "PausePopup", "MessagePopup");
+		Engine.Frames(3);
+		Confirm(Pause(), "restartButton");
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal("Loading", Application.loadedLevelName);
+		Manager.SceneManager.LoadNextScene();
+		Engine.Frame();
+		Assert.Equal("InGame", Application.loadedLevelName);
+
+		InGame.Load("PausePopup", "MessagePopup");
+		Engine.Frames(3);
+		Confirm(Pause(), "exitButton");
+		Manager.SceneManager.LoadNextScene();
+		Engine.Frame();
+		Assert.Equal("Map", Application.loadedLevelName);
+
+		Game.Load("Options");
+		Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.PlayGame);
+		Engine.RunFor(2f);
+		InGame.Load("PausePopup", "MessagePopup");
+		Engine.Frames(3);
+		Confirm(Pause(), "exitButton");
+		Manager.SceneManager.LoadNextScene();
+		Engine.Frame();
+		Assert.Equal("Options", Application.loadedLevelName);
 	}
 }
