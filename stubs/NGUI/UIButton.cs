@@ -1,5 +1,6 @@
 // Stand-in for NGUI's input pieces: UICamera (highlight and selection), UIEventListener, the button
-// components (UIButtonColor, UIButton, UIImageButton, UIButtonScale, UIButtonOffset) and UISlider.
+// components (UIButtonColor, UIButton, UIImageButton, UIButtonScale, UIButtonOffset) and UISlider (which
+// reports its value on Start and on each change).
 using UnityEngine;
 
 [StandIn]
@@ -82,6 +83,8 @@ public class UISlider : MonoBehaviour {
 	public int numberOfSteps;
 	float mValue = 1f;
 
+	void Start() { Notify(); }
+
 	public float sliderValue {
 		get { return mValue; }
 		set {
@@ -89,8 +92,12 @@ public class UISlider : MonoBehaviour {
 			if (numberOfSteps > 1) v = Mathf.Round(v * (numberOfSteps - 1)) / (numberOfSteps - 1);
 			if (v == mValue) return;
 			mValue = v;
-			if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
-				eventReceiver.SendMessage(functionName, v, SendMessageOptions.DontRequireReceiver);
+			Notify();
 		}
+	}
+
+	void Notify() {
+		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+			eventReceiver.SendMessage(functionName, mValue, SendMessageOptions.DontRequireReceiver);
 	}
 }

@@ -604,6 +604,7 @@ public class UserProfileManager : MonoBehaviour {
 	{
 		AddKeyPairConfig(KEY_PVP_WIN, "0");
 		AddKeyPairConfig(KEY_PVP_LOSE, "0");	
+		pvpWin = pvpLose = 0;
 	}
 
 	public List<string> loadAchievementList() {		

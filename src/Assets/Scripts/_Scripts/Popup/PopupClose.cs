@@ -7,7 +7,7 @@ public class PopupClose : MonoBehaviour
 {
 	public PopupController popController;
 	
-	public void Onclick()
+	public void OnClick()
 	{
 		popController.ClosePressed();
 	}

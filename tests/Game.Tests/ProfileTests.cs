@@ -1,0 +1,207 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// Hero profiles: saving and loading, choosing a hero on the Profile screen with the welcome gift, resetting a hero.
+public class ProfileTests
+{
+	public static void Set(object o, string field, object value)
+	{
+		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+	}
+
+	public static void Click(Component c, string path) { c.transform.Find(path).gameObject.SendMessage("OnClick"); }
+
+	// The Profile scene: its SoundControl and the UserProfilePanel with three hero images, status labels and buttons.
+	static UserProfilePanel Profile()
+	{
+		Game.Load("Profile", "MessagePopup");
+		new GameObject("SoundControl").AddComponent<SoundControl>();
+		GameObject go = new GameObject("UserProfilePanel");
+		go.SetActive(false);
+		UserProfilePanel panel = go.AddComponent<UserProfilePanel>();
+		GameObject[] heroes = new GameObject[3];
+		UILabel[] status = new UILabel[3];
+		for (int i = 0; i < 3; i++)
+		{
+			heroes[i] = new GameObject("hero" + i);
+			heroes[i].transform.parent = go.transform;
+			heroes[i].AddComponent<TweenPosition>();
+			new GameObject("fsm").AddComponent<PlayMakerFSM>().transform.parent = heroes[i].transform;
+			status[i] = new GameObject("status" + i).AddComponent<UILabel>();
+		}
+		Set(panel, "heroImages", heroes);
+		Set(panel, "statusText", status);
+		foreach (string b in new[] { "backButton", "continueButton", "leftButton", "rightButton", "resetButton" })
+			go.transform.Find(b).gameObject.AddComponent<UIButtonEventDispatcher>();
+		go.SetActive(true);
+		Engine.Frame();
+		return panel;
+	}
+
+	static string Name(UserProfilePanel panel) { return panel.transform.Find("heroNameLb").GetComponent<UILabel>().text; }
+
+	// Waits for the message popup to open, then presses one of its buttons.
+	public static void Answer(string button)
+	{
+		Engine.RunFor(0.5f);
+		Click(Manager.PopupManager.GetPopupByType(PopupType.Massage), "Window/" + button);
+		Engine.RunFor(0.5f);
+	}
+
+	[Fact]
+	public void AdvanceAndSaveKeepTheHerosProgressAndCoins()
+	{
+		Game.Start();
+		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
+		profile.Advance();
+		profile.SaveUserProfile();
+		Assert.Equal("1,2", PlayerPrefs.GetString("Hero1_LevelProgress"));
+		profile.Coins += 150;
+		profile.SaveCoinsGem();
+		Assert.Equal("150", PlayerPrefs.GetString("Hero1_CoinTotal"));
+		UserProfile loaded = new UserProfile(Manager.UserProfileManager, "Hero1");
+		Assert.Equal(2, loaded.CurrentStage);
+		Assert.Equal(150, loaded.Coins);
+	}
+
+	[Fact]
+	public void SavedUnitAndSupportLevelsLoadBack()
+	{
+		Game.Start();
+		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
+		profile.AllArmyLevel["G01"] = Manager.ArmyUnitConfig.GetSpecificLevel("G01", 2);
+		profile.AllSupportLevel["mpGeneratorLevel"] = Manager.GameConfig.GetSpecificLevel("mpGeneratorLevel", 2);
+		profile.SaveUserProfile();
+		profile.ReloadUserProfile();
+		Assert.Equal("2", profile.AllArmyLevel["G01"].LevelNum);
+		Assert.Equal(2, profile.MPLevel);
+	}
+
+	[Fact]
+	public void AdvancePastADungeonsLastStageOpensTheNextAndTheLastEndsTheGame()
+	{
+		Game.Start();
+		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
+		for (int i = 0; i < 3; i++) profile.Advance();
+		Assert.Equal(2, profile.CurrentDungeon);
+		Assert.Equal(1, profile.CurrentStage);
+		Assert.Equal("2", PlayerPrefs.GetString("Hero1_NewDungeon"));
+		Assert.Equal("1,4,2,1", PlayerPrefs.GetString("Hero1_LevelProgress"));
+		for (int i = 0; i < 3; i++) profile.Advance();
+		Assert.True(profile.IsGameEnded);
+		Assert.Equal(2, profile.CurrentDungeon);
+		Assert.Equal(3, profile.CurrentStage);
+	}
+
+	[Theory]
+	[InlineData("2,1,1,4", 2, 1)]
+	[InlineData("1,4,2", 1, 1)]
+	public void TheSavedProgressPicksTheFurthestDungeon(string progress, int dungeon, int stage)
+	{
+		Game.Start();
+		PlayerPrefs.SetString("Hero1_LevelProgress", progress);
+		UserProfile profile = new UserProfile(Manager.UserProfileManager, "Hero1");
+		Assert.Equal(dungeon, profile.CurrentDungeon);
+		Assert.Equal(stage, profile.CurrentStage);
+	}
+
+	[Fact]
+	public void TheBonusStageIsRecordedAndItsPresetReplacesHeroArmyAndMP()
+	{
+		Game.Start();
+		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
+		profile.CurrentDungeon = -10;
+		profile.Advance();
+		Assert.Equal("1", PlayerPrefs.GetString("Hero1_BounsStages00"));
+		profile.LoadPresetUserProfile(-10, 1);
+		Assert.Equal(2, profile.HeroLevel);
+		Assert.Equal("2", profile.AllArmyLevel[profile.IngameHeroKey].LevelNum);
+		Assert.Equal(new[] { "G01", "G02", "Lock", "Lock", "Lock", "Lock" }, profile.SelectedSummonArmy.OrderBy(k => k));
+		Assert.Equal(2, profile.MPLevel);
+	}
+
+	[Fact]
+	public void OpeningTheProfileGivesTheWelcomeGiftOnce()
+	{
+		Game.Start();
+		UserProfilePanel panel = Profile();
+		Assert.Equal("1", PlayerPrefs.GetString("WelcomeGift"));
+		Assert.Equal("10", PlayerPrefs.GetString("GemTotal"));
+		Assert.Equal("索尔", Name(panel));
+		Assert.True(Manager.PopupManager.IsShowing);
+		Engine.RunFor(0.5f);
+		Engine.PressKey(KeyCode.Escape);
+		Engine.RunFor(0.5f);
+		Assert.False(Manager.PopupManager.IsShowing);
+		Assert.Equal("Profile", Application.loadedLevelName);
+		Profile();
+		Assert.Equal("10", PlayerPrefs.GetString("GemTotal"));
+		Assert.False(Manager.PopupManager.IsShowing);
+	}
+
+	[Fact]
+	public void HeroButtonsAndArrowsChooseTheHeroAndContinueTakesIt()
+	{
+		Game.Start();
+		UserProfilePanel panel = Profile();
+		SelectHeroButton button = new GameObject("SelectHero3").AddComponent<SelectHeroButton>();
+		button.summonIndex = 2;
+		button.userProfilePanel = panel;
+		button.SendMessage("OnClick");
+		Assert.Equal("Hero3", PlayerPrefs.GetString("SelectedHero"));
+		Assert.Equal("芙蕾雅", Name(panel));
+		Click(panel, "rightButton");
+		Click(panel, "rightButton");
+		Assert.Equal("Hero2", PlayerPrefs.GetString("SelectedHero"));
+		Assert.Equal("布伦希尔德", Name(panel));
+		Engine.RunFor(1.1f);
+		Click(panel, "leftButton");
+		Engine.RunFor(1.1f);
+		Click(panel, "leftButton");
+		Assert.Equal("Hero3", PlayerPrefs.GetString("SelectedHero"));
+		List<string> levels = NavigationTests.Levels();
+		Click(panel, "continueButton");
+		Engine.RunFor(2);
+		Assert.Equal("Hero3", PlayerPrefs.GetString("SelectedHero"));
+		Assert.Equal(new[] { "Loading", "InGame" }, levels);
+	}
+
+	[Fact]
+	public void ResettingTheHeroOnTheProfileRestoresItsDefaults()
+	{
+		Game.Start();
+		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
+		profile.Coins = 500;
+		profile.Advance();
+		profile.SelectedArmy.Add("G01");
+		profile.SaveUserProfile();
+		UserProfilePanel panel = Profile();
+		Answer("okButton");
+		Click(panel, "resetButton");
+		Answer("okButton");
+		Assert.Equal("0", PlayerPrefs.GetString("Hero1_CoinTotal"));
+		Assert.False(PlayerPrefs.HasKey("Hero1_LevelProgress"));
+		Assert.Equal("Lock", PlayerPrefs.GetString("Hero1_SummonList00"));
+		Assert.Equal(0, Manager.UserProfileManager.GetSelectedProfile().Coins);
+	}
+
+	[Fact]
+	public void ResetButtonAsksFirstAndCancelKeepsTheHero()
+	{
+		Game.Start();
+		Game.Load("Profile", "MessagePopup");
+		new GameObject("SoundControl").AddComponent<SoundControl>();
+		Manager.UserProfileManager.SetSelectedHero("Hero2");
+		PlayerPrefs.SetString("Hero2_CoinTotal", "300");
+		ResetButton reset = new GameObject("ResetButton").AddComponent<ResetButton>();
+		reset.SendMessage("OnPress", true);
+		Answer("cancelButton");
+		Assert.Equal("300", PlayerPrefs.GetString("Hero2_CoinTotal"));
+		reset.SendMessage("OnPress", true);
+		Answer("okButton");
+		Assert.Equal("0", PlayerPrefs.GetString("Hero2_CoinTotal"));
+	}
+}
