@@ -1,5 +1,6 @@
 // Stand-in for NGUI's Localization: key = value language files (TextAssets under Resources/Localization),
-// the current language, and the OnLocalize broadcast when it changes.
+// the current language (kept in PlayerPrefs "Language" and restored on Awake), and the OnLocalize
+// broadcast when it changes.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -24,6 +25,8 @@ public class Localization : MonoBehaviour {
 
 	void Awake() {
 		if (mInstance == null) mInstance = this;
+		string saved = PlayerPrefs.GetString("Language");
+		if (saved.Length > 0) currentLanguage = saved;
 	}
 
 	public string currentLanguage {
@@ -35,6 +38,7 @@ public class Localization : MonoBehaviour {
 			if (asset == null) asset = Resources.Load("Localization/" + value, typeof(TextAsset)) as TextAsset;
 			if (asset == null) return;
 			mLanguage = value;
+			PlayerPrefs.SetString("Language", value);
 			mDictionary = Read(asset);
 			foreach (GameObject go in FindObjectsOfType(typeof(GameObject)))
 				if (go.transform.parent == null) go.BroadcastMessage("OnLocalize", this, SendMessageOptions.DontRequireReceiver);
