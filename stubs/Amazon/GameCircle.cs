@@ -1,6 +1,8 @@
 // Stand-in for Amazon's GameCircle plug-in (GameCircle, GameCircleManager): no Amazon service here, so it is
-// not ready and achievements are not recorded, unless a test's own call makes it ready (GameCircle.TestReady).
+// not ready and achievements are not recorded, unless a test's own call makes it ready (GameCircle.TestReady);
+// then each achievement update is logged.
 using System;
+using UnityEngine;
 
 public static class GameCircleManager {
 	public static System.Action serviceReadyEvent;
@@ -20,7 +22,9 @@ public static class GameCircle {
 	public static void showAchievementsOverlay() { }
 
 	public static void updateAchievementProgress(string achievementId, float progress) {
-		if (TestReady) GameCircleManager.updateAchievementSucceededEvent?.Invoke();
-		else GameCircleManager.updateAchievementFailedEvent?.Invoke("service not ready");
+		if (TestReady) {
+			Debug.Log("GameCircle achievement " + achievementId + " " + progress);
+			GameCircleManager.updateAchievementSucceededEvent?.Invoke();
+		} else GameCircleManager.updateAchievementFailedEvent?.Invoke("service not ready");
 	}
 }

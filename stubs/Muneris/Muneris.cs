@@ -1,6 +1,7 @@
 // Stand-in for the Muneris plug-in (ads, takeovers, offers, messages, cloud cargo, billing, analytics).
 // No such service here: ads and takeovers show nothing, and there are no offers, messages or cargo and a
 // purchase answers unpaid unless a test's own call supplies them through the static test hooks below.
+// What it is asked to show or record (closed ads, more apps, support, completed actions) it logs.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -37,14 +38,14 @@ public class Muneris : MonoBehaviour {
 
 	public static void LogEvent(string name) { }
 	public static void LogEventParams(string name, params object[] parameters) { }
-	public static void CompleteAction(string action) { }
+	public static void CompleteAction(string action) { Debug.Log("Muneris.CompleteAction " + action); }
 	public static string GetCargo() { return Cargo; }
 	public static bool HasOffers() { return Offers.Count > 0; }
 	public static void LoadAds(string zone, AdListener listener, AdAlignment alignment) { listener.OnBannerFailed("no ads"); }
-	public static void CloseAds() { }
+	public static void CloseAds() { Debug.Log("Muneris.CloseAds"); }
 	public static void LoadTakeover(string zone, TakeoverListener listener) { listener.DidFailedToLoadTakeover(); }
-	public static void ShowMoreApps() { }
-	public static void ShowCustomerSupport() { }
+	public static void ShowMoreApps() { Debug.Log("Muneris.ShowMoreApps"); }
+	public static void ShowCustomerSupport() { Debug.Log("Muneris.ShowCustomerSupport"); }
 
 	public static void CheckMessages(MessageType[] types, MessageListener listener) {
 		Message[] found = Messages.FindAll(m => System.Array.IndexOf(types, m.type) >= 0).ToArray();

@@ -1,7 +1,7 @@
 // Stand-in for Prime31's Facebook plug-in for Android (FacebookAndroid, FacebookManager, Facebook, HTTPVerb,
-// ResultLogger). No sign-in service here: nobody is logged in, a login fails, and graph and REST requests
-// fail unless a test's own call supplies a login (FacebookAndroid.TestAccessToken) or an answer
-// (FacebookAndroid.TestAnswers, by graph path or REST method).
+// ResultLogger). No sign-in service here: nobody is logged in, a login fails (always before init), and graph
+// and REST requests fail unless a test's own call supplies a login (FacebookAndroid.TestAccessToken) or an
+// answer (FacebookAndroid.TestAnswers, by graph path or REST method).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,16 +20,16 @@ public static class FacebookManager {
 public static class FacebookAndroid {
 	public static string TestAccessToken;
 	public static readonly Dictionary<string, object> TestAnswers = new Dictionary<string, object>();
-	static string accessToken;
+	static string accessToken, appId;
 
-	public static void init(string appId) { }
+	public static void init(string appId) { FacebookAndroid.appId = appId; }
 	public static bool isSessionValid() { return accessToken != null; }
 	public static string getAccessToken() { return accessToken; }
 	public static void logout() { accessToken = null; }
 	public static void showDialog(string dialogType, Dictionary<string, string> parameters) { }
 
 	public static void login() {
-		accessToken = TestAccessToken;
+		accessToken = appId != null ? TestAccessToken : null;
 		if (accessToken != null) FacebookManager.loginSucceededEvent?.Invoke();
 		else FacebookManager.loginFailedEvent?.Invoke("not logged in");
 	}

@@ -426,6 +426,7 @@ public class Manager : MonoBehaviour
         itemConfig = (ItemConfiguration)instance.gameObject.GetComponentInChildren<ItemConfiguration>();
         dungeonConfig = (DungeonConfiguration)instance.gameObject.GetComponentInChildren<DungeonConfiguration>();
         FacebookWrapper fbWrapper = FacebookWrapper;
+        fbWrapper.Init(FB_APP_ID);
 
         if (Application.loadedLevelName.Equals("InitScene"))
         {

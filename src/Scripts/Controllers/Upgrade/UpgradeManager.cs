@@ -226,6 +226,7 @@ public class UpgradeManager : MonoBehaviour
 	public int Purchase(BuyUnit buyUnit, int amount)
 	{
 		int retCash = 0;
+		userProfile = userProfileMgr.GetSelectedProfile();
 
 		if (buyUnit == BuyUnit.Coins)
 		{

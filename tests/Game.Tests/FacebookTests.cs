@@ -1,0 +1,137 @@
+using System;
+using System.Collections;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// Facebook through FacebookWrapper: the Lobby's login and invite buttons, the Lobby's "me", friend list and
+// feed, and NetworkEventManager's "me" at start. The sign-in stand-in logs nobody in but a test's own call.
+public class FacebookTests : IDisposable
+{
+	public FacebookTests() { Dispose(); }
+
+	public void Dispose()
+	{
+		FacebookAndroid.logout();
+		FacebookAndroid.TestAccessToken = null;
+		FacebookAndroid.TestAnswers.Clear();
+		FacebookManager.loginSucceededEvent = null;
+		FacebookManager.loginFailedEvent = null;
+		FacebookManager.customRequestReceivedEvent = null;
+		FacebookManager.customRequestFailedEvent = null;
+	}
+
+	// What the service answers once the player is logged in: "me" and the friends who play (FQL numbers are doubles).
+	static void LogInAs(string id, string name)
+	{
+		FacebookAndroid.TestAccessToken = "token";
+		FacebookAndroid.TestAnswers["me"] = new Hashtable { { "id", id }, { "name", name } };
+		FacebookAndroid.TestAnswers["fql.query"] = new ArrayList { new Hashtable { { "uid", 7.0 }, { "name", "Liz" }, { "pic_square", "liz.png" } } };
+	}
+
+	// A scene object with its collider, its fields wired as the scene wires them.
+	static T Add<T>(string name, params object[] fields) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.AddComponent<BoxCollider>();
+		return Set(go.AddComponent<T>(), fields);
+	}
+
+	static T Set<T>(T c, params object[] fields)
+	{
+		for (int i = 0; i < fields.Length; i += 2)
+		{
+			FieldInfo f = null;
+			for (Type t = typeof(T); f == null; t = t.BaseType) f = t.GetField((string)fields[i], BindingFlags.Instance | BindingFlags.NonPublic);
+			f.SetValue(c, fields[i + 1]);
+		}
+		return c;
+	}
+
+	LoginFacebookButton login;
+	InviteFriendButton invite;
+
+	// The Lobby scene: the friend list, the Lobby with its buttons and ready page, the invite button.
+	Lobby LoadLobby()
+	{
+		Game.Load("Lobby", "MessagePopup");
+		FriendList friends = Add<FriendList>("FriendList");
+		Lobby lobby = Add<Lobby>("Lobby");
+		LobbyBackButton back = Add<LobbyBackButton>("BackButton", "lobby", lobby);
+		GameObject infos = new GameObject("Infos");
+		infos.SetActive(false);
+		Set(lobby, "friendList", friends, "backButton", back, "facebookLoginButton", login = Add<LoginFacebookButton>("LoginFacebookButton", "lobby", lobby),
+			"readyPage", Add<ReadyPage>("ReadyPage", "lobby", lobby, "backButton", back, "readyBg", Add<tk2dSprite>("ReadyBg"),
+				"playerInfo", infos.AddComponent<PVPInfo>(), "enemyInfo", infos.AddComponent<PVPInfo>()),
+			"startButton", Add<StartButton>("StartButton"), "challengeButton", Add<ChallengeButton>("ChallengeButton"),
+			"randomMatchButton", Add<RandomMatchButton>("RandomMatchButton"), "lobbyUpgradeButton", Add<LobbyUpgradeButton>("LobbyUpgradeButton", "lobby", lobby));
+		invite = Add<InviteFriendButton>("InviteFriendButton", "lobby", lobby);
+		Engine.Frame();
+		return lobby;
+	}
+
+	static string Label(Component button) { return button.transform.Find("labelText").GetComponent<UILabel>().text; }
+	static int Logged(string line) { return Engine.Log.FindAll(l => l == line).Count; }
+
+	[Fact]
+	public void LoggingInFromTheLobbyFetchesThePlayerAndFriendsAndPostsTheFeed()
+	{
+		Game.Start();
+		Lobby lobby = LoadLobby();
+		Assert.True(login.Visible);
+		Assert.Equal("txt_LoginFacebook", Label(login));
+		Assert.False(invite.gameObject.activeSelf);
+
+		login.gameObject.SendMessage("OnClick");
+		Assert.True(login.gameObject.activeSelf);
+		Assert.False(PlayerPrefs.HasKey("FBLogin"));
+		Assert.Equal(0, Logged("facebook PostFeed"));
+
+		LogInAs("42", "Jon");
+		login.gameObject.SendMessage("OnClick");
+		Assert.False(login.gameObject.activeSelf);
+		Assert.Equal("Jon", Manager.NetworkEventManager.PlayerName);
+		Assert.Equal("Jon", Manager.UserProfileManager.PvpProfile.PlayerName);
+		Assert.Equal("https://graph.facebook.com/42/picture", Manager.NetworkEventManager.PlayerPic);
+		Assert.Equal("Liz", lobby.FriendList.FriendDict["7"]);
+		Assert.Equal(1, PlayerPrefs.GetInt("FBLogin"));
+		Assert.Equal(1, Logged("facebook PostFeed"));
+	}
+
+	[Fact]
+	public void InvitingFriendsTakesALiveSessionAndCompletesTheInviteAction()
+	{
+		Game.Start();
+		LogInAs("42", "Jon");
+		Manager.FacebookWrapper.Login();
+		Lobby lobby = LoadLobby();
+		Assert.False(login.Visible);
+		Assert.Equal("txt_InviteFriend", Label(invite));
+		Assert.Equal("Liz", lobby.FriendList.FriendDict["7"]);
+
+		invite.gameObject.SendMessage("OnClick");
+		Assert.Equal(1, PlayerPrefs.GetInt("InviteFBFriend"));
+		Assert.Equal(1, Logged("facebook PostAppRequest"));
+
+		FacebookAndroid.logout();
+		invite.gameObject.SendMessage("OnClick");
+		Assert.Equal(1, Logged("facebook PostAppRequest"));
+		Assert.NotNull(Manager.PopupManager.GetPopupByType(PopupType.Massage));
+	}
+
+	[Fact]
+	public void ASavedSessionNamesThePlayerWhenTheGameStarts()
+	{
+		Game.Start();
+		Assert.Equal("Player", Manager.NetworkEventManager.PlayerName);
+		LogInAs("42", "Jon");
+		Manager.FacebookWrapper.Login();
+		Game.Start(restart: true);
+		Assert.Equal("Jon", Manager.NetworkEventManager.PlayerName);
+		Assert.Equal("42", Manager.NetworkEventManager.PlayerID);
+
+		FacebookAndroid.TestAnswers.Clear();
+		Game.Start(restart: true);
+		Assert.Equal("000000", Manager.NetworkEventManager.PlayerID);
+	}
+}
