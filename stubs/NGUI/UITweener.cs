@@ -1,6 +1,6 @@
 // Stand-in for NGUI's tweens (UITweener, TweenPosition, TweenScale, TweenColor, TweenAlpha) and
-// ActiveAnimation: a tween runs over frames with Time.deltaTime and, when done, sends
-// callWhenFinished to eventReceiver.
+// ActiveAnimation: a tween runs over frames in real time (NGUI's tweens ignore the time scale) and,
+// when done, sends callWhenFinished to eventReceiver.
 using AnimationOrTween;
 using UnityEngine;
 
@@ -15,7 +15,9 @@ public abstract class UITweener : MonoBehaviour {
 	public float delay;
 	public GameObject eventReceiver;
 	public string callWhenFinished;
-	float mTime;
+	float mTime, mReal = -1f;
+
+	void OnEnable() { mReal = -1f; }
 
 	public void Reset() {
 		mTime = 0f;
@@ -23,7 +25,8 @@ public abstract class UITweener : MonoBehaviour {
 	}
 
 	void Update() {
-		mTime += Time.deltaTime;
+		mTime += mReal < 0f ? 0f : Time.realtimeSinceStartup - mReal;
+		mReal = Time.realtimeSinceStartup;
 		float t = mTime - delay;
 		if (t < 0f) return;
 		float f = duration > 0f ? t / duration : 1f;
