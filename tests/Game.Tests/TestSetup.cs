@@ -1,4 +1,33 @@
+using ExitGames.Client.Photon.LoadBalancing;
+using UnityEngine;
 using Xunit;
 
 // The engine stand-in is one process-wide world: tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// What Unity does when the game starts: the loaded level is InitScene, whose Manager object is the Manager view.
+static class Game
+{
+	public static void Start(bool restart = false)
+	{
+		Engine.Reset(restart);
+		LoadBalancingClient.ResetServer();
+		Engine.StartScene("InitScene");
+		Object.Instantiate(Resources.Load("Prefabs/Core/Manager", typeof(GameObject)));
+		Engine.Frame();
+	}
+
+	// Loads a level as the game does (at the end of the frame); the scene holds a PopupRoot with these popup views.
+	public static void Load(string level, params string[] popups)
+	{
+		Engine.LevelLoaded += Build;
+		void Build(string loaded)
+		{
+			Engine.LevelLoaded -= Build;
+			PopupRoot root = new GameObject(PopupManager.POPUP_ROOT_NAME).AddComponent<PopupRoot>();
+			root.preloadPopupList = System.Array.ConvertAll(popups, p => ((GameObject)Resources.Load(PopupManager.POPUP_RESOURCE_PATH + p, typeof(GameObject))).GetComponent<PopupController>());
+		}
+		Application.LoadLevel(level);
+		Engine.Frame();
+	}
+}
