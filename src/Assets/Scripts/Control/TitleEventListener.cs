@@ -106,7 +106,7 @@ public class TitleEventListener : MonoBehaviour,AlertListener {
 			bannerAttr.Add("imgUrl",advBanner["imgUrl"]);
 			Localization lz = Localization.instance;
 			bannerAttr.Add("Title",lz.Get("txt_Loading"));
-			bannerAttr.Add("OKButtonVisible",true);
+			bannerAttr.Add("OKButtonVisible","true");
 			Definition bannerDef = new Definition(((int)PopupType.Banner).ToString());
 			bannerDef.AttributeMap = bannerAttr;
 			Manager.PopupManager.ShowPopup(OnClickBannerPopup, bannerDef);

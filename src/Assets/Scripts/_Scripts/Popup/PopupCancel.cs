@@ -7,6 +7,6 @@ public class PopupCancel : MonoBehaviour
 	
 	public void OnClick()
 	{	
-		popController.ClosePressed();
+		popController.CancelPressed();
 	}
 }
