@@ -68,19 +68,22 @@ public class MenuJobsTests : IDisposable
 		Engine.RunFor(1);
 	}
 
-	static TitleEventListener Title()
+	// The title scene, with the cargo that Muneris hands on when the title asks for its advert banners.
+	static TitleEventListener Title(string cargo = null)
 	{
 		Start();
 		Game.Load("Title", "MessagePopup", "BannerPopup");
-		return Scene<TitleEventListener>(null, "startBt", "optionBt", "moregameBt", "likeBt", "privacyBt", "advBt");
+		Muneris.Cargo = cargo;
+		TitleEventListener title = Scene<TitleEventListener>(null, "startBt", "optionBt", "moregameBt", "likeBt", "privacyBt", "advBt");
+		Muneris.Cargo = null;
+		Engine.Frame();
+		return title;
 	}
 
 	[Fact]
 	public void TitleStartGoesToProfileThroughLoading()
 	{
-		Muneris.Cargo = null;
 		TitleEventListener title = Title();
-		Engine.Frame();
 		Click(title, "startBt");
 		Engine.RunFor(1);
 		Assert.Equal("Loading", Application.loadedLevelName);
@@ -91,9 +94,7 @@ public class MenuJobsTests : IDisposable
 	[Fact]
 	public void TitleButtonsOpenOptionsAndTheLinksAndTheAdvertIsHiddenWithoutCargo()
 	{
-		Muneris.Cargo = null;
 		TitleEventListener title = Title();
-		Engine.Frame();
 		Assert.False(Get(title, "advBt").activeSelf);
 		Click(title, "likeBt");
 		Click(title, "privacyBt");
@@ -106,10 +107,7 @@ public class MenuJobsTests : IDisposable
 	[Fact]
 	public void TitleAdvertFromTheCargoOpensItsBannerAndConfirmOpensItsUrl()
 	{
-		Muneris.Cargo = "{\"advBanner\":{\"1\":{\"url\":\"http://ad.example/go\",\"imgUrl\":\"http://ad.example/img.png\"}}}";
-		TitleEventListener title = Title();
-		Muneris.Cargo = null;
-		Engine.Frame();
+		TitleEventListener title = Title("{\"advBanner\":{\"1\":{\"url\":\"http://ad.example/go\",\"imgUrl\":\"http://ad.example/img.png\"}}}");
 		Click(title, "advBt");
 		Engine.RunFor(1);
 		Press<PopupConfirm>(PopupType.Banner);
@@ -190,10 +188,10 @@ public class MenuJobsTests : IDisposable
 		{
 			map.pointPrefabs = (GameObject)Resources.Load("Prefabs/Map/MapPoint", typeof(GameObject));
 			map.linePrefabs = (GameObject)Resources.Load("Prefabs/Map/MapLine", typeof(GameObject));
-			GameObject freeCoins = new GameObject("FreeCoinsButton", typeof(BoxCollider));
-			freeCoins.transform.parent = map.transform;
-			Hold(map, "freeCoinsBtn", typeof(UISprite)).transform.parent = new GameObject("Background").transform;
-			Get(map, "freeCoinsBtn").transform.parent.parent = freeCoins.transform;
+			Transform button = new GameObject("FreeCoinsButton", typeof(BoxCollider)).transform, background = new GameObject("Background").transform;
+			button.parent = map.transform;
+			background.parent = button;
+			Hold(map, "freeCoinsBtn", typeof(UISprite)).transform.parent = background;
 		}, "rewardButton", "backBtn", "continueBtn");
 	}
 
@@ -205,7 +203,8 @@ public class MenuJobsTests : IDisposable
 		Transform points = map.pointGroup.transform;
 		Assert.Equal(new[] { "MapPoint-1", "MapPoint-2", "MapPoint-", "MapPoint-3" }, Array.ConvertAll(points.GetComponentsInChildren<MapPoint>(), p => p.name));
 		points.GetComponentsInChildren<MapPoint>()[2].SendMessage("OnClick");
-		Assert.Equal(-10, Manager.UserProfileManager.GetSelectedProfile().CurrentDungeon);
+		Assert.Equal(-10, Profile.CurrentDungeon);
+		Assert.Equal(2, Profile.MPLevel);
 		Engine.RunFor(3);
 		Assert.Equal("SelectMenu", Application.loadedLevelName);
 	}
