@@ -51,12 +51,16 @@ public class MenuJobsTests : IDisposable
 		Get(owner, field).SendMessage("OnClick");
 	}
 
+	static readonly System.Collections.Generic.List<string> loaded = new System.Collections.Generic.List<string>();
+
 	// Each scene holds its SoundControl; the Loading scene holds a LoadingScene, which goes on to the next scene.
 	static void Start()
 	{
 		Game.Start();
+		loaded.Clear();
 		Engine.LevelLoaded += level =>
 		{
+			loaded.Add(level);
 			new GameObject("SoundControl").AddComponent<SoundControl>();
 			if (level == "Loading") new GameObject("Loading").AddComponent<LoadingScene>();
 		};
@@ -85,10 +89,8 @@ public class MenuJobsTests : IDisposable
 	{
 		TitleEventListener title = Title();
 		Click(title, "startBt");
-		Engine.RunFor(1);
-		Assert.Equal("Loading", Application.loadedLevelName);
-		Engine.RunFor(2);
-		Assert.Equal("Profile", Application.loadedLevelName);
+		Engine.RunFor(3);
+		Assert.Equal(new[] { "Title", "Loading", "Profile" }, loaded);
 	}
 
 	[Fact]
