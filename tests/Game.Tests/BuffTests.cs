@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using ixrinia.belrivik.Data;
+using UnityEngine;
+using Xunit;
+
+// Buffs: BuffManager adds the buff class a BuffData names; the buff changes its stat while it lasts.
+public class BuffTests
+{
+	[Fact]
+	public void ASlowingSkillHalvesTheTargetsSpeedForItsDuration()
+	{
+		Game.Start();
+		Hero hero = (Hero)Units.Spawn("Hero1", UnitOwner.Player, 3);
+		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 5);
+		Manager.SpConfig.SetupConfig(Manager.ArmyUnitConfig.GetDefinitionByInternalKey("Hero1"), hero, new List<string> { "HEROSP01", "HEROSP04" });
+		Units.See(hero, enemy, "SP02");
+		hero.DoHeroSPAttack(1, 1);
+		hero.SendMessage("DoSpecialMeleeDamage", 1);
+		Assert.Equal(100 - 25, enemy.Hp);
+		Assert.NotNull(enemy.GetComponent<MoveSpeedBuff>());
+		Assert.Equal(0.5f, enemy.MoveSpeed);
+		Assert.NotNull(enemy.transform.parent.Find("Slow(Clone)"));
+		Engine.RunFor(2.9f);
+		Assert.Equal(0.5f, enemy.MoveSpeed);
+		Engine.RunFor(0.2f);
+		Assert.Equal(1f, enemy.MoveSpeed);
+		Assert.Null(enemy.GetComponent<MoveSpeedBuff>());
+		Assert.Null(enemy.transform.parent.Find("Slow(Clone)"));
+	}
+
+	[Fact]
+	public void TheSameBuffOnlyLastsLongerAndOthersAddUp()
+	{
+		Game.Start();
+		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 5);
+		BuffManager.AddBuff(Data("A", 10, 2), enemy);
+		BuffManager.AddBuff(Data("A", 10, 1), enemy);
+		Assert.Equal(10, enemy.Defense);
+		BuffManager.AddBuff(Data("B", 5, 3), enemy);
+		Assert.Equal(15, enemy.Defense);
+		BuffData never = Data("C", 100, 3);
+		never.chance = 0;
+		BuffManager.AddBuff(never, enemy);
+		Assert.Equal(15, enemy.Defense);
+		Engine.RunFor(2.1f);
+		Assert.Equal(5, enemy.Defense);
+		Engine.RunFor(1f);
+		Assert.Equal(0, enemy.Defense);
+		Assert.Null(enemy.GetComponent<DefenseBuff>());
+	}
+
+	static BuffData Data(string id, float value, float length)
+	{
+		return new BuffData { id = id, name = "DefenseBuff", chance = 1, value = value, length = length, visualEffectName = "Defense" };
+	}
+}
