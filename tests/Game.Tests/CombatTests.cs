@@ -181,8 +181,22 @@ static class Units
 		c.GameMode = GamePlayMode.PVE;
 		if (c is Hero) ((Hero)c).HeroKey = key;
 		Manager.ArmyUnitConfig.SetupConfig(def, c, owner == UnitOwner.Player ? 1 : -1);
-		foreach (BoxCollider b in go.GetComponentsInChildren<BoxCollider>()) if (b.isTrigger) b.enabled = false;
+		Blind(c);
 		return c;
+	}
+
+	public static void Blind(Unit unit)
+	{
+		foreach (BoxCollider b in unit.transform.parent.GetComponentsInChildren<BoxCollider>()) if (b.isTrigger) b.enabled = false;
+	}
+
+	// The stage's units as they are summoned.
+	public static void BlindAll()
+	{
+		InGame.Units.itemEventHandler += (type, sender, args) =>
+		{
+			if (type == GameEventType.UnitSummon || type == GameEventType.HeroSummon) Blind((Unit)(args["Character"] ?? args["Hero"]));
+		};
 	}
 
 	public static FsmOwnerDefault Own(Component c) { return new FsmOwnerDefault { GameObject = c.gameObject }; }

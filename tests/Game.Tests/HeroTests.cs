@@ -1,0 +1,101 @@
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using UnityEngine;
+using Xunit;
+
+// The hero: walked by the control buttons within the map, its skills through the skill buttons, its life regained.
+public class HeroTests
+{
+	[Fact]
+	public void TheControlButtonsWalkTheHeroWithinTheMap()
+	{
+		InGame.Play();
+		Engine.Frames(3);
+		Hero hero = InGame.Units.SummonedHero;
+		GameObject right = Button("Right", Character.Direction.Right), left = Button("Left", Character.Direction.Left);
+		Fsm fsm = hero.Fsm.Fsm;
+		CheckNeedMove go = fsm.AddState("Stand").AddTransition("WALK", "Walk").AddAction<CheckNeedMove>();
+		go.gameObject = Units.Own(hero);
+		go.yesOrNo = true;
+		go.sendEvent = new FsmEvent("WALK");
+		FsmState walk = fsm.AddState("Walk").AddTransition("STOP", "Stand");
+		MoveCharacter move = walk.AddAction<MoveCharacter>();
+		move.gameObject = Units.Own(hero.transform.parent);
+		move.characterObject = Units.Own(hero);
+		CheckNeedMove stop = walk.AddAction<CheckNeedMove>();
+		stop.gameObject = Units.Own(hero);
+		stop.yesOrNo = false;
+		stop.sendEvent = new FsmEvent("STOP");
+		fsm.AddGlobalTransition("STAND", "Stand");
+		hero.Fsm.SendEvent("STAND");
+
+		float x = hero.transform.parent.position.x;
+		right.SendMessage("OnPress", true);
+		Engine.RunFor(2f);
+		Assert.Equal("Walk", hero.Fsm.ActiveStateName);
+		Assert.InRange(hero.transform.parent.position.x - x, 1.9f, 2.1f);
+		right.SendMessage("OnPress", false);
+		Engine.Frame();
+		Assert.Equal("Stand", hero.Fsm.ActiveStateName);
+		left.SendMessage("OnPress", true);
+		Engine.RunFor(10f);
+		Assert.Equal(1f, hero.transform.parent.position.x);
+	}
+
+	[Fact]
+	public void ASkillButtonStartsTheSpecialAttackThatSparesTheHeroAndCoolsDown()
+	{
+		InGame.Play();
+		Units.BlindAll();
+		Engine.Frames(3);
+		Hero hero = InGame.Units.SummonedHero;
+		Character enemy = InGame.Units.EnemyPortal;
+		Fsm fsm = hero.Fsm.Fsm;
+		fsm.AddState("Special Attack").AddTransition("SPECIAL_ATTACK_FINISHED", "Idle").AddAction<DoSpecialAttack>().gameObject = Units.Own(hero);
+		fsm.AddGlobalTransition("START_SPECIAL_ATTACK", "Special Attack");
+		hero.animation["SP01"].wrapMode = WrapMode.ClampForever;	// as the clip is made; the view sets one wrap mode for all clips
+		GameObject skill = GameObject.Find("SkillControl/Skill0");
+		skill.SendMessage("OnClick");
+		Assert.Equal("Special Attack", hero.Fsm.ActiveStateName);
+		Assert.True(hero.animation.IsPlaying("SP01"));
+		Assert.Equal(40f, hero.GetComponent<SpecialAttackPool>().SpecialAttacks[0].Power);
+		hero.DealDamage(100);
+		Assert.Equal(500f, hero.Hp);
+
+		Units.See(hero, enemy, "SP01");
+		hero.SendMessage("DoSpecialMeleeDamage", 0);
+		Assert.Equal(1000f - 40, enemy.Hp);
+		Engine.RunFor(2.1f);
+		Assert.Equal("Idle", hero.Fsm.ActiveStateName);
+		skill.SendMessage("OnClick");
+		Assert.Equal("Idle", hero.Fsm.ActiveStateName);
+		Engine.RunFor(8f);
+		skill.SendMessage("OnClick");
+		Assert.Equal("Special Attack", hero.Fsm.ActiveStateName);
+	}
+
+	[Fact]
+	public void TheHeroRegainsAHundredthOfItsLifeASecondButNotOnceDead()
+	{
+		InGame.Play();
+		Engine.Frames(3);
+		Hero hero = InGame.Units.SummonedHero;
+		hero.Hp = 100;
+		Engine.RunFor(2f);
+		Assert.InRange(hero.Hp, 109.5f, 110.5f);
+		hero.Hp = 495;
+		Engine.RunFor(2f);
+		Assert.Equal(500f, hero.Hp);
+		hero.Hp = 0;
+		Engine.Frame();
+		Assert.Equal(0f, hero.Hp);
+	}
+
+	// A control button as the scene holds it.
+	static GameObject Button(string name, Character.Direction direction)
+	{
+		GameObject button = new GameObject(name);
+		button.AddComponent<HeroControlButton>().direction = direction;
+		return button;
+	}
+}
