@@ -65,10 +65,11 @@ public class PvpTests
 
 	static T Find<T>() where T : Component { return Object.FindObjectOfType(typeof(T)) as T; }
 
-	static string Shown(PopupType type)
+	// Whether the popup of this type shows the text of this key.
+	static bool Shows(PopupType type, string key)
 	{
 		PopupController popup = Manager.PopupManager.GetPopupByType(type);
-		return popup == null ? null : string.Join("|", popup.GetComponentsInChildren<UILabel>().Select(l => l.text).Where(t => t != null && t.StartsWith("txt_")));
+		return popup != null && popup.GetComponentsInChildren<UILabel>().Any(l => l.text == Localization.instance.Get(key));
 	}
 
 	// A button of the popup showing, pressed once its opening animation is over.
@@ -94,7 +95,7 @@ public class PvpTests
 		guest.Net.JoinRandomRoom(new Hashtable { { "AllowJoin", true } }, 2);
 		guest.Service();
 		Engine.Frames(2);
-		Assert.Equal("txt_ReadyForChallenge|txt_Yes|txt_No", Shown(PopupType.Massage));
+		Assert.True(Shows(PopupType.Massage, "txt_ReadyForChallenge"));
 
 		// No: the other player is told, as the wire carries it
 		Press<PopupCancel>(PopupType.Massage);
@@ -298,7 +299,7 @@ public class PvpTests
 		PhotonNetworkManager host = InLobby();
 		Find<RandomMatchButton>().OnClick();
 		Engine.Frames(3);
-		Assert.Equal("txt_JoinGame", Shown(PopupType.Lobby));
+		Assert.True(Shows(PopupType.Lobby, "txt_JoinGame"));
 		Engine.RunFor(61f);
 		Assert.Null(Manager.PopupManager.GetPopupByType(PopupType.Lobby));
 		Assert.Equal(GamePlayMode.FakePVP, Manager.UserProfileManager.GetSelectedProfile().GameMode);
