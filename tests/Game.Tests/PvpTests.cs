@@ -6,8 +6,19 @@ using UnityEngine;
 using Xunit;
 
 // PvP over the Photon stand-in: the game on one side, and on the other a second client that the test drives as the other game would.
-public class PvpTests
+public class PvpTests : System.IDisposable
 {
+	// Manager keeps one Photon client for the process: each test here starts with a fresh one and leaves none behind,
+	// nor the Lobby's Facebook handlers.
+	public void Dispose()
+	{
+		typeof(Manager).GetField("photonNetworkManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		FacebookManager.loginSucceededEvent = null;
+		FacebookManager.loginFailedEvent = null;
+		FacebookManager.customRequestReceivedEvent = null;
+		FacebookManager.customRequestFailedEvent = null;
+	}
+
 	// The other player's client: what it is sent arrives as the wire delivers it.
 	class Peer
 	{
@@ -34,10 +45,10 @@ public class PvpTests
 		}
 	}
 
-	// The game as it starts, with a fresh client (Manager keeps one for the process), then on the Title scene.
-	static PhotonNetworkManager StartGame()
+	// The game as it starts, then on the Title scene.
+	PhotonNetworkManager StartGame()
 	{
-		typeof(Manager).GetField("photonNetworkManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		Dispose();
 		Game.Start();
 		Game.Load("Title", "MessagePopup");
 		Engine.Frames(3);
@@ -166,7 +177,7 @@ public class PvpTests
 	}
 
 	// The game in the Lobby scene, come from the Title as it goes there.
-	static PhotonNetworkManager InLobby()
+	PhotonNetworkManager InLobby()
 	{
 		PhotonNetworkManager host = StartGame();
 		BuildScenes();
@@ -319,7 +330,7 @@ public class PvpTests
 	}
 
 	// The two players' battle: the game in the room with the other player, its army set, GameCore holding DataSyncManager for the host.
-	static Peer Battle(bool gameHosts)
+	Peer Battle(bool gameHosts)
 	{
 		Peer other;
 		if (gameHosts)
@@ -339,16 +350,22 @@ public class PvpTests
 		other.Service();
 		Engine.Frames(2);
 		other.Service();
+		Fight(GamePlayMode.PVP);
+		InGame.Core.AddComponent<DataSyncManager>().enabled = false;
+		return other;
+	}
+
+	// The player's army is set (G01 and G02) and the battle scene loads in this mode, with an opponent made as the game makes a fake one.
+	static void Fight(GamePlayMode mode)
+	{
 		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
 		Manager.UserProfileManager.isPassedTutorial = true;
 		profile.SelectedArmy = new List<string> { "G01", "G02" };
 		profile.SelectedSummonArmy = new List<string> { "Lock", "Lock", "G01", "G02", "Lock", "Lock" };
-		profile.GameMode = GamePlayMode.PVP;
+		profile.GameMode = mode;
 		Manager.UserProfileManager.ReloadPVPProfile();
 		Manager.UserProfileManager.EnemyProfile = new PVPProfile(true, true);
 		InGame.Load("ResultPopup");
-		InGame.Core.AddComponent<DataSyncManager>().enabled = false;
-		return other;
 	}
 
 	[Fact]
@@ -425,5 +442,201 @@ public class PvpTests
 		Assert.Equal(PlayerWinLose.Lose, InGame.Level.PlayerWinLose);
 		Assert.Equal(3, InGame.Level.PvpAwardPoint);
 		Assert.Equal(1, Manager.UserProfileManager.PVPRecordLose);
+	}
+
+	[Fact]
+	public void AFakeOpponentSummonsOnItsOwnMPAndTimeUpIsADraw()
+	{
+		StartGame();
+		Fight(GamePlayMode.FakePVP);
+		PVPProfile fake = Manager.UserProfileManager.EnemyProfile;
+		Engine.RunFor(3.5f);
+		Assert.Equal("InGame", InGame.Fsm.ActiveStateName);
+		Assert.Equal(new[] { "G01", "G02", "G03", "G04" }, fake.SelectedSummonArmy);
+		Assert.Same(InGame.Units.SummonedEnemyHero, InGame.Unit("Unit/Enemy/Hero_" + fake.HeroKey));
+
+		// Its strongest unit (G04) comes as soon as its MP reaches that unit's 30
+		Assert.DoesNotContain(InGame.Units.UnitCounter.EnemySpawnList.Keys, k => k.StartsWith("Summon_"));
+		MPData mp = fake.MpData;
+		mp.CurrentMP = 30;
+		fake.MpData = mp;
+		Engine.Frame();
+		Assert.Single(InGame.Units.UnitCounter.EnemySpawnList.Keys, k => k.EndsWith("_G04"));
+		Assert.InRange(fake.MpData.CurrentMP, 0f, 1f);
+
+		// Every 4 to 6 s it summons one of its army at random, as its MP and that unit's cooldown allow
+		mp.CurrentMP = 50;
+		fake.MpData = mp;
+		Random.seed = 3;
+		Engine.RunFor(6.5f);
+		string[] summoned = InGame.Units.UnitCounter.EnemySpawnList.Keys.Where(k => k.StartsWith("Summon_")).ToArray();
+		Assert.Equal(2, summoned.Length);
+		Assert.Contains(summoned, k => k.EndsWith("_G03"));
+		Assert.InRange(fake.MpData.CurrentMP, 30f, 40f);
+
+		GameTimer timer = GameObject.Find("Timer").GetComponent<GameTimer>();
+		timer.TimeLimit = timer.EllapsedTime;
+		Engine.Frames(2);
+		Assert.Equal(PlayerWinLose.Draw, InGame.Level.PlayerWinLose);
+		Assert.Equal(0, Manager.UserProfileManager.PVPRecordWin + Manager.UserProfileManager.PVPRecordLose);
+	}
+
+	[Fact]
+	public void AnOpponentLeavingMidBattleEndsItAsADraw()
+	{
+		Peer client = Battle(true);
+		Engine.RunFor(3.5f);
+		client.Send(CustomResponse.StartGameReady);
+		Engine.Frames(2);
+		client.Net.LeaveRoom();
+		client.Service();
+		Engine.Frames(2);
+		Assert.Equal(PlayerWinLose.Draw, InGame.Level.PlayerWinLose);
+		Assert.Equal((int)DisconnectState.Opponent, InGame.Fsm.FsmVariables.GetFsmInt("playerDisconnect").Value);
+		Assert.Equal(0, Manager.UserProfileManager.PVPRecordWin + Manager.UserProfileManager.PVPRecordLose);
+	}
+
+	[Fact]
+	public void TheHostRefusesASummonOutOfRangeOrBeyondTheClientsMPAndAnswersItsMPUpgrade()
+	{
+		Peer client = Battle(true);
+		Engine.RunFor(3.5f);
+		client.Send(CustomResponse.StartGameReady);
+		Engine.Frames(2);
+		PVPProfile clientProfile = Manager.UserProfileManager.EnemyProfile;
+		object[] summon = { ParamKeySummonEvent.AllowSummon, true, ParamKeySummonEvent.SummonIndex, 9, ParamKeySummonEvent.CoolDownTimerIndex, 2, ParamKeySummonEvent.UnitOwner, UnitOwner.Player, ParamKeySummonEvent.SummonPosition, Vector3.zero };
+		client.Send(CustomRequest.SummonUnit, summon);
+		Engine.Frame();
+		client.Service();
+		Assert.Equal(false, client.Last(CustomResponse.SummonUnit)[(int)ParamKeySummonEvent.AllowSummon]);
+
+		// G04 costs 30 and the client has about 20
+		summon[3] = 5;
+		client.Got.Clear();
+		client.Send(CustomRequest.SummonUnit, summon);
+		Engine.Frame();
+		client.Service();
+		Assert.Equal(false, client.Last(CustomResponse.SummonUnit)[(int)ParamKeySummonEvent.AllowSummon]);
+		Assert.DoesNotContain(InGame.Units.UnitCounter.EnemySpawnList.Keys, k => k.StartsWith("Summon_"));
+
+		// An MP upgrade the client cannot afford fails; one it can takes the MP and raises its level
+		client.Send(CustomRequest.UpgradeMP, ParamKeyUpgradeMP.IsHostUpgrade, false);
+		Engine.Frame();
+		client.Service();
+		Assert.Equal(false, client.Last(CustomResponse.UpgradeMP)[(int)ParamKeyUpgradeMP.UpgradeSuccess]);
+		MPData grown = clientProfile.MpData;
+		grown.CurrentMP = 50;
+		clientProfile.MpData = grown;
+		Engine.Frame();
+		client.Got.Clear();
+		client.Send(CustomRequest.UpgradeMP, ParamKeyUpgradeMP.IsHostUpgrade, false);
+		Engine.Frame();
+		client.Service();
+		Hashtable upgraded = client.Last(CustomResponse.UpgradeMP);
+		Assert.Equal(true, upgraded[(int)ParamKeyUpgradeMP.UpgradeSuccess]);
+		Assert.Equal(1, ((MPData)upgraded[(int)ParamKeyUpgradeMP.MPData]).CurrentMPLevel);
+		Assert.Equal(1, clientProfile.MpData.CurrentMPLevel);
+	}
+
+	[Fact]
+	public void TheHostCastsTheClientsSkillAndUsesItsItem()
+	{
+		Peer client = Battle(true);
+		PVPProfile clientProfile = Manager.UserProfileManager.EnemyProfile;
+		string sp = Manager.SpConfig.GetHeroSPList(clientProfile.HeroKey)[0].Key;
+		clientProfile.SelectedSP = new List<string> { sp };
+		clientProfile.SelectedSPLevel = new Dictionary<string, int> { { sp, 1 } };
+		Engine.RunFor(3.5f);
+		client.Send(CustomResponse.StartGameReady);
+		Engine.Frames(2);
+
+		client.Send(CustomRequest.SpecialAttack, ParamKeyBasic.Sender, EventSender.Client, ParamKeySPAttack.SPIndex, 0, ParamKeySPAttack.Position, Vector3.zero);
+		Engine.Frame();
+		client.Service();
+		Hashtable cast = client.Last(CustomResponse.SpecialAttack);
+		Assert.Equal((int)EventSender.Host, cast[(int)ParamKeyBasic.Sender]);
+		Assert.Equal(InGame.Units.SummonedEnemyHero.transform.position, cast[(int)ParamKeySPAttack.Position]);
+
+		// The client's heal item heals its hero here; the host's own count of that item stays
+		Hero clientHero = InGame.Units.SummonedEnemyHero;
+		clientHero.Hp = 100;
+		client.Send(CustomRequest.UseItem, ParamKeyBasic.Sender, EventSender.Client, ParamKeyUseItem.ItemKey, "CI01");
+		Engine.Frame();
+		client.Service();
+		Hashtable used = client.Last(CustomResponse.UseItem);
+		Assert.Equal(true, used[(int)ParamKeyUseItem.ValidToUse]);
+		Assert.Equal((int)EventSender.Host, used[(int)ParamKeyBasic.Sender]);
+		Assert.True(clientHero.Hp > 100);
+		Assert.Equal(0, Manager.UserProfileManager.GetSelectedProfile().InGameItemQty["CI01"]);
+	}
+
+	[Fact]
+	public void AGuestToldNoByTheHostGetsAFakeOpponent()
+	{
+		PhotonNetworkManager game = InLobby();
+		Peer host = new Peer();
+		host.Net.CreateRoom("other", true, true, 2, new Hashtable { { "AllowJoin", true }, { "Priority", 1 } }, new[] { "AllowJoin", "Priority" });
+		host.Service();
+		Find<RandomMatchButton>().OnClick();
+		Engine.Frames(2);
+		Assert.Equal("other", game.CurrentRoom.Name);
+
+		host.Send(CustomRequest.SendRejectPVP, ParamKeyLobby.RejectPVPAlert, true);
+		Engine.Frames(2);
+		Assert.Null(game.CurrentRoom);
+		Assert.Equal(GamePlayMode.FakePVP, Manager.UserProfileManager.GetSelectedProfile().GameMode);
+		Assert.Equal("Player", Manager.UserProfileManager.EnemyProfile.PlayerName);
+		Assert.True(Find<StartButton>().Visible);
+	}
+
+	[Fact]
+	public void WithoutEnoughEnergyNoMatchIsSought()
+	{
+		PhotonNetworkManager game = InLobby();
+		Manager.UserProfileManager.PvpPoint = 29;
+		Find<RandomMatchButton>().OnClick();
+		Engine.Frames(3);
+		Assert.NotNull(Manager.PopupManager.GetPopupByType(PopupType.Lobby));
+		Assert.Equal(ClientState.JoinedLobby, game.State);
+	}
+
+	[Fact]
+	public void ABadReadyIsAnsweredNoAndAnOpponentLeavingReopensTheLobby()
+	{
+		PhotonNetworkManager game = InLobby();
+		Peer guest = Meet(new PVPProfile(true, true) { PlayerName = "Guest" });
+		Engine.RunFor(0.5f);
+		guest.Got.Clear();
+		guest.Send(CustomRequest.SendReady, ParamKeyLobby.ReturnBool, false);
+		Engine.Frame();
+		guest.Service();
+		Assert.Equal(false, guest.Last(CustomResponse.ClientReady)[(int)ParamKeyLobby.ReturnBool]);
+		Assert.Equal("Guest", Manager.UserProfileManager.EnemyProfile.PlayerName);
+
+		guest.Net.LeaveRoom();
+		guest.Service();
+		Engine.Frames(3);
+		Assert.True(Shows(PopupType.Lobby, "txt_OpponentDisconnectLobby"));
+		Assert.True(Find<Lobby>().showLobby);
+		Assert.Null(game.CurrentRoom);
+
+	}
+
+	[Fact]
+	public void LeavingTheReadyPageLeavesTheRoomAndBackGoesToTheMapHostingAgain()
+	{
+		PhotonNetworkManager game = InLobby();
+		Peer guest = Meet(new PVPProfile(true, true));
+		Engine.RunFor(0.5f);
+		Find<LobbyBackButton>().OnClick();
+		Engine.Frames(2);
+		Assert.True(Find<Lobby>().showLobby);
+		Assert.Null(game.CurrentRoom);
+		Assert.Equal(1, guest.Net.CurrentRoom.PlayerCount);
+
+		Manager.SceneManager.OnClickBack();
+		Engine.RunFor(2f);
+		Assert.Equal("Map", Application.loadedLevelName);
+		Assert.True(game.IsHost());
 	}
 }
