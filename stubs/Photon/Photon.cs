@@ -1,8 +1,8 @@
 // Stand-in for Photon's client library (ExitGames.Client.Photon with its LoadBalancing, Lite and
 // Encryption parts). A game's server is not rebuilt: a static in-process room registry answers the
 // clients, so that clients in one process connect, list, create, join and leave rooms, see players come
-// and go, and get each other's events. What a client is told waits in its queue until it calls Service().
-// No socket, no address.
+// and go, and get each other's events, whose enum keys and values arrive as numbers, as over Photon's wire.
+// What a client is told waits in its queue until it calls Service(). No socket, no address.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -9,9 +9,12 @@ using Xunit;
 public class PvpTests : System.IDisposable
 {
 	// Manager keeps one Photon client for the process: each test here starts with a fresh one and leaves none behind,
-	// nor the Lobby's Facebook handlers.
+	// nor a Facebook login or the Lobby's Facebook handlers.
 	public void Dispose()
 	{
+		FacebookAndroid.logout();
+		FacebookAndroid.TestAccessToken = null;
+		FacebookAndroid.TestAnswers.Clear();
 		typeof(Manager).GetField("photonNetworkManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		FacebookManager.loginSucceededEvent = null;
 		FacebookManager.loginFailedEvent = null;
@@ -245,63 +248,77 @@ public class PvpTests : System.IDisposable
 		Assert.Equal(60f, Manager.UserProfileManager.PvpPoint);
 	}
 
-	[Fact]
-	public void AGuestJoinsAFriendsRoomAndFollowsTheHostIntoTheMatch()
+	// The game logged in to Facebook and in the Lobby, where a friend who plays hosts a room.
+	Peer FriendsRoom()
 	{
+		StartGame();
 		FacebookAndroid.TestAccessToken = "token";
 		FacebookAndroid.TestAnswers["me"] = new Hashtable { { "id", "7" }, { "name", "Me" } };
 		FacebookAndroid.TestAnswers["fql.query"] = new ArrayList { new Hashtable { { "uid", 42d }, { "name", "Friend" }, { "pic_square", "" } } };
-		try
-		{
-			PhotonNetworkManager game = StartGame();
-			Manager.FacebookWrapper.LoginWithRequestedPermissions(new string[0]);
-			BuildScenes();
-			GoTo(Scene.Lobby);
-			Peer friend = new Peer();
-			string[] listed = { "HostPlayer", "AllowJoin", "HostPlayerID" };
-			friend.Net.CreateRoom("friends", true, true, 2, new Hashtable { { "AllowJoin", true }, { "HostPlayer", "Friend" }, { "HostPlayerID", "42" } }, listed);
-			friend.Service();
-			Engine.Frames(2);
+		Manager.FacebookWrapper.LoginWithRequestedPermissions(new string[0]);
+		BuildScenes();
+		GoTo(Scene.Lobby);
+		Peer friend = new Peer();
+		string[] listed = { "HostPlayer", "AllowJoin", "HostPlayerID" };
+		friend.Net.CreateRoom("friends", true, true, 2, new Hashtable { { "AllowJoin", true }, { "HostPlayer", "Friend" }, { "HostPlayerID", "42" } }, listed);
+		friend.Service();
+		Engine.Frames(2);
+		return friend;
+	}
 
-			Find<JoinButton>().OnClick();
-			Engine.Frames(2);
-			friend.Service();
-			Assert.Equal("friends", game.CurrentRoom.Name);
-			Assert.False(game.IsHost());
-			Hashtable ready = friend.Last(CustomRequest.SendReady);
-			Assert.Equal("Me", ((PVPProfile)ready[(int)ParamKeyLobby.PVPProfile]).PlayerName);
+	[Fact]
+	public void AGuestJoinsAFriendsRoomAndFollowsTheHostIntoTheMatch()
+	{
+		Peer friend = FriendsRoom();
+		PhotonNetworkManager game = Manager.PhotonNetworkManager;
+		Find<JoinButton>().OnClick();
+		Engine.Frames(2);
+		friend.Service();
+		Assert.Equal("friends", game.CurrentRoom.Name);
+		Assert.False(game.IsHost());
+		Hashtable ready = friend.Last(CustomRequest.SendReady);
+		Assert.Equal("Me", ((PVPProfile)ready[(int)ParamKeyLobby.PVPProfile]).PlayerName);
 
-			PVPProfile friendProfile = new PVPProfile(true, true) { HeroKey = "Hero3", PlayerName = "Friend" };
-			friend.Send(CustomResponse.ClientReady, ParamKeyLobby.ReturnBool, true, ParamKeyLobby.InLobby, true, ParamKeyLobby.PVPProfile, friendProfile);
-			Engine.Frames(2);
-			Assert.Same(friendProfile, Manager.UserProfileManager.EnemyProfile);
-			Assert.True(Manager.NetworkEventManager.ClientReady);
+		PVPProfile friendProfile = new PVPProfile(true, true) { HeroKey = "Hero3", PlayerName = "Friend" };
+		friend.Send(CustomResponse.ClientReady, ParamKeyLobby.ReturnBool, true, ParamKeyLobby.InLobby, true, ParamKeyLobby.PVPProfile, friendProfile);
+		Engine.Frames(2);
+		Assert.Same(friendProfile, Manager.UserProfileManager.EnemyProfile);
+		Assert.True(Manager.NetworkEventManager.ClientReady);
 
-			// The host starts the set-up; the guest's army is set and it says so back in the Lobby
-			friend.Send(CustomRequest.SendStartSetup, ParamKeyLobby.ReturnBool, false);
-			Engine.Frame();
-			Engine.RunFor(2f);
-			Assert.Equal("SelectMenu", Application.loadedLevelName);
-			Manager.SceneManager.OnClickContinue();
-			Manager.NetworkEventManager.StartGameState = StartGameState.WaitingStartGame;
-			Engine.RunFor(2f);
-			friend.Service();
-			Assert.Equal(true, friend.Last(CustomResponse.StartSetup)[(int)ParamKeyLobby.ReturnBool]);
+		// The host starts the set-up; the guest's army is set and it says so back in the Lobby
+		friend.Send(CustomRequest.SendStartSetup, ParamKeyLobby.ReturnBool, false);
+		Engine.Frame();
+		Engine.RunFor(2f);
+		Assert.Equal("SelectMenu", Application.loadedLevelName);
+		Manager.SceneManager.OnClickContinue();
+		Manager.NetworkEventManager.StartGameState = StartGameState.WaitingStartGame;
+		Engine.RunFor(2f);
+		friend.Service();
+		Assert.Equal(true, friend.Last(CustomResponse.StartSetup)[(int)ParamKeyLobby.ReturnBool]);
 
-			friend.Send(CustomRequest.SendStartGame, ParamKeyLobby.ReturnBool, false);
-			Engine.Frame();
-			Engine.RunFor(2f);
-			friend.Service();
-			Assert.Equal(true, friend.Last(CustomResponse.StartGame)[(int)ParamKeyLobby.ReturnBool]);
-			Assert.Equal("InGame", Application.loadedLevelName);
-			Assert.Equal(60f, Manager.UserProfileManager.PvpPoint);
-		}
-		finally
-		{
-			FacebookAndroid.logout();
-			FacebookAndroid.TestAccessToken = null;
-			FacebookAndroid.TestAnswers.Clear();
-		}
+		friend.Send(CustomRequest.SendStartGame, ParamKeyLobby.ReturnBool, false);
+		Engine.Frame();
+		Engine.RunFor(2f);
+		friend.Service();
+		Assert.Equal(true, friend.Last(CustomResponse.StartGame)[(int)ParamKeyLobby.ReturnBool]);
+		Assert.Equal("InGame", Application.loadedLevelName);
+		Assert.Equal(60f, Manager.UserProfileManager.PvpPoint);
+	}
+
+	[Fact]
+	public void AFriendsRoomFilledMeanwhileFailsTheJoinAndTheGameConnectsAgain()
+	{
+		Peer friend = FriendsRoom();
+		PhotonNetworkManager game = Manager.PhotonNetworkManager;
+		Peer other = new Peer();
+		other.Net.JoinRoom("friends");
+		other.Service();
+		Find<JoinButton>().OnClick();
+		Engine.RunFor(1f);
+		Assert.Null(game.CurrentRoom);
+		Assert.False(Shows(PopupType.Lobby, "txt_JoinFriendsGame"));
+		Assert.Equal(ClientState.JoinedLobby, game.State);
+		Assert.True(Find<Lobby>().showLobby);
 	}
 
 	[Fact]
