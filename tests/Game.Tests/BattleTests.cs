@@ -114,6 +114,7 @@ public class BattleTests
 		Assert.Equal(500f, hero.MaxHp);
 		Assert.Equal("HEROSP01", hero.SpDef[0].Key);
 		Assert.Equal(1000f, InGame.Unit("Unit/Player/PortalA").Hp);
+		Assert.Equal("PortalA", Manager.EnvUnitConfig.BaseDef.Key);
 		Assert.Equal(1000f, InGame.Unit("Unit/Enemy/U01").MaxHp);
 		Assert.InRange(MPGenerator.PlayerMP, 10f, 10.2f);
 		UILabel banner = GameObject.Find("InGamePanel/messageLabel").GetComponent<UILabel>();

@@ -54,7 +54,7 @@ namespace ixrinia.belrivik.Data
             return new ObjectLevelDefinition("-1");
         }
 
-        // Gets the child definitions whose attributes match every given pair (all children for an empty map).
+        // Gets the child definitions whose attributes match every given pair (all children for an empty map), in the order of their ids.
         public ArrayList filterByAttributeMap(Dictionary<string, string> attributeMap)
         {
             ArrayList result = new ArrayList();
@@ -70,6 +70,7 @@ namespace ixrinia.belrivik.Data
                     result.Add(definition);
                 }
             }
+            result.Sort(Comparer<Definition>.Create((a, b) => a.Id.CompareTo(b.Id)));
             return result;
         }
     }
