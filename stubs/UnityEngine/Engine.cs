@@ -22,7 +22,7 @@ namespace UnityEngine {
 		static readonly List<KeyValuePair<Object, float>> doomed = new List<KeyValuePair<Object, float>>();
 		static readonly HashSet<long> contacts = new HashSet<long>();
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
-		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
 		static readonly List<string> levels = new List<string>();
 		static string pendingLevel;
 		static AsyncOperation pendingLoad;
@@ -393,7 +393,7 @@ namespace UnityEngine {
 
 		// ---- messages ----
 		static MethodInfo Method(Type type, string name) {
-			string key = type.FullName + ":" + name;
+			KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(type, name);
 			MethodInfo m;
 			if (methods.TryGetValue(key, out m)) return m;
 			for (Type t = type; t != null && m == null; t = t.BaseType) {
@@ -510,38 +510,46 @@ namespace UnityEngine {
 		}
 
 		// ---- triggers and collisions ----
+		// Colliders of one rigidbody form one body and do not meet each other.
 		static void Physics() {
 			List<Collider> all = new List<Collider>();
+			List<Bounds> boxes = new List<Bounds>();
+			List<Rigidbody> bodies = new List<Rigidbody>();
 			foreach (GameObject go in scene) {
 				if (!go.activeInHierarchy) continue;
-				foreach (Component c in go.components) if (c is Collider && ((Collider)c).enabled && !c.destroyed) all.Add((Collider)c);
+				foreach (Component c in go.components) {
+					Collider col = c as Collider;
+					if (col == null || !col.enabled || c.destroyed) continue;
+					all.Add(col);
+					boxes.Add(col.bounds);
+					bodies.Add(col.attachedRigidbody);
+				}
 			}
 			HashSet<long> now = new HashSet<long>();
 			for (int i = 0; i < all.Count; i++) {
 				for (int j = i + 1; j < all.Count; j++) {
 					Collider a = all[i], b = all[j];
-					if (a.gameObject == b.gameObject || !a.bounds.Intersects(b.bounds)) continue;
+					if (a.gameObject == b.gameObject || ((object)bodies[i] != null && ReferenceEquals(bodies[i], bodies[j])) || !boxes[i].Intersects(boxes[j])) continue;
 					long key = Math.Min(a.GetInstanceID(), b.GetInstanceID()) * 1000000007L + Math.Max(a.GetInstanceID(), b.GetInstanceID());
 					now.Add(key);
-					string phase = contacts.Contains(key) ? "Stay" : "Enter";
-					Contact(a, b, phase);
+					Contact(a, b, contacts.Contains(key) ? "Stay" : "Enter", (object)bodies[i] != null || (object)bodies[j] != null);
 				}
 			}
 			Dictionary<long, Collider> byId = new Dictionary<long, Collider>();
 			foreach (Collider c in all) byId[c.GetInstanceID()] = c;
 			foreach (long key in contacts) {
 				Collider a, b;
-				if (!now.Contains(key) && byId.TryGetValue(key / 1000000007L, out a) && byId.TryGetValue(key % 1000000007L, out b)) Contact(a, b, "Exit");
+				if (!now.Contains(key) && byId.TryGetValue(key / 1000000007L, out a) && byId.TryGetValue(key % 1000000007L, out b)) Contact(a, b, "Exit", a.attachedRigidbody != null || b.attachedRigidbody != null);
 			}
 			contacts.Clear();
 			contacts.UnionWith(now);
 		}
 
-		static void Contact(Collider a, Collider b, string phase) {
+		static void Contact(Collider a, Collider b, string phase, bool hasBody) {
 			if (a.isTrigger || b.isTrigger) {
 				Send(a.gameObject, "OnTrigger" + phase, b, SendMessageOptions.DontRequireReceiver, false);
 				Send(b.gameObject, "OnTrigger" + phase, a, SendMessageOptions.DontRequireReceiver, false);
-			} else if (a.rigidbody != null || b.rigidbody != null) {
+			} else if (hasBody) {
 				Send(a.gameObject, "OnCollision" + phase, new Collision(b), SendMessageOptions.DontRequireReceiver, false);
 				Send(b.gameObject, "OnCollision" + phase, new Collision(a), SendMessageOptions.DontRequireReceiver, false);
 			}
