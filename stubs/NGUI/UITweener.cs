@@ -1,6 +1,6 @@
 // Stand-in for NGUI's tweens (UITweener, TweenPosition, TweenScale, TweenColor, TweenAlpha) and
-// ActiveAnimation: a tween runs over frames in real time (as NGUI ignores the time scale) and, when
-// done, sends callWhenFinished to eventReceiver.
+// ActiveAnimation: a tween runs over frames in real time (NGUI's tweens ignore the time scale) and,
+// when done, sends callWhenFinished to eventReceiver.
 using AnimationOrTween;
 using UnityEngine;
 
@@ -25,9 +25,8 @@ public abstract class UITweener : MonoBehaviour {
 	}
 
 	void Update() {
-		float real = Time.realtimeSinceStartup;
-		mTime += mReal >= 0f ? real - mReal : Time.timeScale > 0f ? Time.deltaTime / Time.timeScale : 0f;
-		mReal = real;
+		mTime += mReal < 0f ? 0f : Time.realtimeSinceStartup - mReal;
+		mReal = Time.realtimeSinceStartup;
 		float t = mTime - delay;
 		if (t < 0f) return;
 		float f = duration > 0f ? t / duration : 1f;
