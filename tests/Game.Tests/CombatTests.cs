@@ -97,8 +97,6 @@ public class CombatTests
 		Character archer = Units.Spawn("G02", UnitOwner.Player, 3);
 		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 5);
 		archer.BodyCollider.enabled = false;	// no layer matrix: the arrow leaves from inside its archer
-		RangedAttack ranged = archer.GetComponent<RangedAttack>();
-		ranged.bulletPrefabs = new[] { (GameObject)Resources.Load("Prefabs/Ammo/Arrow", typeof(GameObject)) };
 		archer.SendMessage("FireShot");
 		OffsetBullet arrow = (OffsetBullet)Object.FindObjectOfType(typeof(OffsetBullet));
 		Assert.Equal(Character.Direction.Right, arrow.FlyingDirection);
@@ -126,7 +124,6 @@ public class CombatTests
 		Assert.False(power.NeedToUse);
 
 		hero.BodyCollider.enabled = false;
-		power.bulletPrefabs = new[] { (GameObject)Resources.Load("Prefabs/Ammo/Blast", typeof(GameObject)) };
 		hero.SendMessage("FirePowerShot");
 		Engine.RunFor(0.5f);
 		Assert.Equal(85 - 30, near.Hp);
@@ -138,24 +135,23 @@ public class CombatTests
 	public void ATargetedShotFliesToItsTargetAndABlowoutHitsAllItCoversWhileItLasts()
 	{
 		Game.Start();
-		Character archer = Units.Spawn("G02", UnitOwner.Player, 3);
+		Character tower = Units.Spawn("S01", UnitOwner.Player, 3);
 		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 6);
 		Character other = Units.Spawn("E01", UnitOwner.Enemy, 7);
-		archer.BodyCollider.enabled = false;
-		Units.See(archer, enemy);
-		RangedAttack ranged = archer.GetComponent<RangedAttack>();
-		ranged.bulletPrefabs = new[] { (GameObject)Resources.Load("Prefabs/Ammo/TargetedBullet", typeof(GameObject)) };
-		archer.SendMessage("FireTargetedShot");
+		tower.BodyCollider.enabled = false;
+		Units.See(tower, enemy);
+		Random.seed = 0;	// draws 0.73: no critical
+		tower.SendMessage("FireTargetedShot");
 		TargetedBullet bullet = (TargetedBullet)Object.FindObjectOfType(typeof(TargetedBullet));
 		Assert.Equal(new Vector2(6, 0.3f), bullet.targetPosition);
 		Engine.RunFor(0.4f);
-		Assert.Equal(100 - 12, enemy.Hp);
+		Assert.Equal(100 - 10, enemy.Hp);
 		Assert.True(bullet == null);
 
 		Blowout blowout = ((GameObject)Object.Instantiate(Resources.Load("Prefabs/Ammo/Blowout", typeof(GameObject)), new Vector3(3, 0.8f, 0), Quaternion.identity)).GetComponent<Blowout>();
 		blowout.AttackPower = 20;
 		Engine.RunFor(0.45f);
-		Assert.Equal(88 - 20, enemy.Hp);
+		Assert.Equal(90 - 20, enemy.Hp);
 		Assert.Equal(100 - 20, other.Hp);
 		Engine.RunFor(0.1f);
 		Assert.True(blowout == null);
@@ -168,7 +164,8 @@ static class Units
 {
 	public static Character Spawn(string key, UnitOwner owner, float x)
 	{
-		Definition def = Manager.ArmyUnitConfig.GetDefinitionByInternalKey(key);
+		IConfiguration config = Manager.ArmyUnitConfig.IsUnitKey(key) ? (IConfiguration)Manager.ArmyUnitConfig : Manager.EnvUnitConfig;
+		Definition def = ((Configuration)config).GetDefinitionByInternalKey(key);
 		string view = owner == UnitOwner.Enemy ? UnitManager.RESOURCE_ENEMY_DIR + (def.GetAttributeValue("resourceName") ?? key) : UnitManager.RESOURCE_ARMY_DIR + "001/" + key;
 		GameObject go = (GameObject)Object.Instantiate(Resources.Load(view, typeof(GameObject)));
 		go.name = key;
@@ -180,7 +177,7 @@ static class Units
 		c.UnitType = (UnitType)System.Enum.Parse(typeof(UnitType), def.GetAttributeValue("unitType"));
 		c.GameMode = GamePlayMode.PVE;
 		if (c is Hero) ((Hero)c).HeroKey = key;
-		Manager.ArmyUnitConfig.SetupConfig(def, c, owner == UnitOwner.Player ? 1 : -1);
+		config.SetupConfig(def, c, owner == UnitOwner.Player ? 1 : -1);
 		Blind(c);
 		return c;
 	}
