@@ -49,6 +49,25 @@ public class BuffTests
 		Assert.Null(enemy.GetComponent<DefenseBuff>());
 	}
 
+	[Fact]
+	public void ACursedHerosSkillButtonsDoNothingUntilTheCurseEnds()
+	{
+		InGame.Play();
+		Engine.Frames(3);
+		Hero hero = InGame.Units.SummonedHero;
+		hero.Fsm.Fsm.AddState("Special Attack");
+		hero.Fsm.Fsm.AddGlobalTransition("START_SPECIAL_ATTACK", "Special Attack");
+		BuffManager.AddBuff(new BuffData { id = "CI05", name = "FreezeSkillBuff", chance = 1, value = 1, length = 5, visualEffectName = "FreezeSkill" }, hero);
+		Assert.True(InGame.Fsm.FsmVariables.GetFsmBool("freezeSkill").Value);
+		GameObject skill = GameObject.Find("SkillControl/Skill0");
+		skill.SendMessage("OnClick");
+		Assert.Equal("Idle", hero.Fsm.ActiveStateName);
+		Engine.RunFor(5.1f);
+		Assert.False(InGame.Fsm.FsmVariables.GetFsmBool("freezeSkill").Value);
+		skill.SendMessage("OnClick");
+		Assert.Equal("Special Attack", hero.Fsm.ActiveStateName);
+	}
+
 	static BuffData Data(string id, float value, float length)
 	{
 		return new BuffData { id = id, name = "DefenseBuff", chance = 1, value = value, length = length, visualEffectName = "Defense" };

@@ -156,6 +156,36 @@ public class CombatTests
 		Engine.RunFor(0.1f);
 		Assert.True(blowout == null);
 	}
+
+	[Fact]
+	public void AnAttackerCoolsDownForItsIntervalBeforeItStrikesAgain()
+	{
+		Game.Start();
+		Character hero = Units.Spawn("Hero1", UnitOwner.Player, 3);
+		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 4);
+		Units.See(hero, enemy);
+		Fsm fsm = hero.Fsm.Fsm;
+		CheckTarget check = fsm.AddState("Check").AddTransition("ATTACK", "Attack").AddTransition("COOL", "Cool").AddAction<CheckTarget>();
+		check.gameObject = Units.Own(hero);
+		check.meleeAttackEvent = new FsmEvent("ATTACK");
+		check.cooldownEvent = new FsmEvent("COOL");
+		PlayMeleeAttackAnimation play = fsm.AddState("Attack").AddTransition("STRUCK", "Check").AddAction<PlayMeleeAttackAnimation>();
+		play.gameObject = Units.Own(hero);
+		play.animName = "Attack";
+		FsmState cool = fsm.AddState("Cool").AddTransition("ATTACK", "Attack");
+		cool.AddAction<CoolDownMeleeAttack>().gameObject = Units.Own(hero);
+		CheckTarget again = cool.AddAction<CheckTarget>();
+		again.gameObject = Units.Own(hero);
+		again.meleeAttackEvent = new FsmEvent("ATTACK");
+		Engine.Frame();
+		hero.SendMessage("DoMeleeDamage");
+		hero.Fsm.SendEvent("STRUCK");
+		Assert.Equal("Cool", hero.Fsm.ActiveStateName);
+		Engine.RunFor(0.9f);
+		Assert.Equal("Cool", hero.Fsm.ActiveStateName);
+		Engine.RunFor(0.2f);
+		Assert.Equal("Attack", hero.Fsm.ActiveStateName);
+	}
 }
 
 // Units as UnitManager configures them. Their trigger colliders are off and the tests send the contacts the
