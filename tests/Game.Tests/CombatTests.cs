@@ -158,6 +158,29 @@ public class CombatTests
 	}
 
 	[Fact]
+	public void ATideSweepsFromTheFrontmostUnitAndSpendsItsPowerOnTheUnitsItMeets()
+	{
+		InGame.Play();
+		Units.BlindAll();
+		Engine.Frames(3);
+		InGame.Units.SummonedHero.BodyCollider.enabled = false;	// no layer matrix: the tide rises on the hero
+		Character first = InGame.Units.UnitSpawn("E01", new Vector3(6, 0.3f, 0), UnitOwner.Enemy).GetComponentInChildren<Character>();
+		Character second = InGame.Units.UnitSpawn("E01", new Vector3(7, 0.3f, 0), UnitOwner.Enemy).GetComponentInChildren<Character>();
+		Engine.Frame();
+		foreach (string view in new[] { "Tide", "TwinsTide" })
+		{
+			Tide tide = ((GameObject)Object.Instantiate(Resources.Load("Prefabs/Ammo/" + view, typeof(GameObject)))).GetComponent<Tide>();
+			tide.AttackPower = 75;
+			Engine.Frame();
+			Assert.Equal(3f, tide.transform.position.x, 1);
+			Engine.RunFor(0.5f);
+			Assert.True(tide == null);
+		}
+		Assert.Equal(100 - 75 - 25, first.Hp);
+		Assert.Equal(100 - 50, second.Hp);
+	}
+
+	[Fact]
 	public void AnAttackerCoolsDownForItsIntervalBeforeItStrikesAgain()
 	{
 		Game.Start();
