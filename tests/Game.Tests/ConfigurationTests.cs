@@ -73,9 +73,9 @@ public class ConfigurationTests
 		Assert.NotNull(gifts.GetDefinitionByInternalKey("8").ChildObjectMap["ItemGift"]);
 
 		PackageConfiguration packages = Load<PackageConfiguration>((c, t) => c.packageDefinitionXmlName = t, "packages");
-		Assert.Equal(6, packages.GetPackageList().Count);
-		Assert.Equal(new[] { "package1", "package2", "package3" }, Keys(packages.GetGemPackageList()).ToArray());
-		Assert.Equal(new[] { "package4", "package5", "package6" }, Keys(packages.GetCoinPackageList()).ToArray());
+		Assert.Equal(9, packages.GetPackageList().Count);
+		Assert.Equal(new[] { "package1", "package2", "package3", "package4", "package5", "package6" }, Keys(packages.GetGemPackageList()).ToArray());
+		Assert.Equal(new[] { "package7", "package8", "package9" }, Keys(packages.GetCoinPackageList()).ToArray());
 		Assert.Equal(0.99f, float.Parse(packages.GetDefinitionByInternalKey("package1").GetAttributeValue("price").Substring(3)));
 
 		AchievementConfiguration achievements = Load<AchievementConfiguration>((c, t) => c.achDefinitionXmlName = t, "achievements");

@@ -214,7 +214,7 @@ public class UpgradeButton : MonoBehaviour
 			if(notEnoughCash && !isMaxLevel)
 			{
 				Manager.Audio.SoundControl.PlayCommonSFX(SoundControl.CommonSFX.Button02);
-				upgradePopup = (UpgradePopup)Manager.PopupManager.ShowPopup(PopupType.Upgrade, new PopupController.PopupHandler(ConfirmUpgrade), config, def);		
+				ShowWarningPopup();
 			}
 			else
 			{
