@@ -7,8 +7,16 @@ using Xunit;
 using static UpgradeTests;
 
 // The loadout before a battle: allies, skills and items put in slots, saved to the profile, then the battle or the lobby.
-public class LoadoutTests
+public class LoadoutTests : System.IDisposable
 {
+	// Manager keeps one Photon client for the process: each PvP test starts with a fresh one and leaves none.
+	public void Dispose() { FreshPhoton(); }
+
+	static void FreshPhoton()
+	{
+		typeof(Manager).GetField("photonNetworkManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+	}
+
 	class Menu
 	{
 		public SelectionController Controller;
@@ -178,7 +186,7 @@ public class LoadoutTests
 
 	static UserProfile Pvp()
 	{
-		typeof(Manager).GetField("photonNetworkManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		FreshPhoton();
 		Game.Start();
 		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
 		profile.GameMode = GamePlayMode.PVP;
