@@ -1,0 +1,439 @@
+using System.Collections.Generic;
+using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
+using UnityEngine;
+using Xunit;
+
+// PlayMaker's built-in Send Message, as GameCore's graph starts the stage banner.
+public class SendMessageAction : FsmStateAction
+{
+	public string target, method;
+	public override void OnEnter() { GameObject.Find(target).SendMessage(method); Finish(); }
+}
+
+// PlayMaker's built-in Next Frame Event, as GameCore's graph leaves the states whose actions never finish.
+public class NextFrameEvent : FsmStateAction
+{
+	public string sendEvent;
+	public override void OnUpdate() { Fsm.Event(sendEvent); }
+}
+
+// The InGame scene as the scene would hold it (Scenes/InGame.prefab), and GameCore's FSM states as its graph runs them.
+static class InGame
+{
+	public static GameObject Core { get { return GameObject.Find("GameCore"); } }
+	public static UnitManager Units { get { return Core.GetComponent<UnitManager>(); } }
+	public static LevelManager Level { get { return Core.GetComponent<LevelManager>(); } }
+	public static PlayMakerFSM Fsm { get { return Core.GetComponent<PlayMakerFSM>(); } }
+
+	// A player who passed the tutorial plays the selected hero's current stage with these summons (auto heroes first).
+	public static UserProfile Play(int dungeon = 1, int stage = 1, params string[] popups)
+	{
+		Game.Start();
+		Manager.UserProfileManager.isPassedTutorial = true;
+		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
+		profile.CurrentDungeon = dungeon;
+		profile.CurrentStage = stage;
+		profile.SelectedArmy = new List<string> { "G01", "G02" };
+		profile.SelectedSummonArmy = new List<string> { "B02", "B03", "G01", "G02", "Lock", "Lock" };
+		Load(popups);
+		return profile;
+	}
+
+	public static void Load(params string[] popups)
+	{
+		Engine.LevelLoaded += Build;
+		void Build(string level)
+		{
+			Engine.LevelLoaded -= Build;
+			Object.Instantiate(Resources.Load("Scenes/InGame", typeof(GameObject)));
+			BuildGraph(Fsm.Fsm, GameObject.Find("Timer"));
+			Units.itemEventHandler += (type, sender, args) =>
+			{
+				if (type == GameEventType.UnitSummon || type == GameEventType.HeroSummon) Dies((Character)(args["Character"] ?? args["Hero"]));
+			};
+		}
+		Game.Load("InGame", popups);
+	}
+
+	// Each unit's graph: it idles until GO_TO_HELL takes it to Death (GoToHell fades it out) or START_KNOCKDOWN to Knockdown.
+	static void Dies(Character unit)
+	{
+		HutongGames.PlayMaker.Fsm fsm = unit.Fsm.Fsm;
+		fsm.AddState("Idle");
+		fsm.AddGlobalTransition(global::Unit.DEATH_EVENT_NAME, "Death");
+		Add<GoToHell>(fsm.AddState("Death")).gameObject = new FsmOwnerDefault { GameObject = unit.gameObject };
+		fsm.AddGlobalTransition(global::Unit.KNOCKDOWN_EVENT_NAME, "Knockdown");
+		Add<Knockback>(fsm.AddState("Knockdown")).gameObject = new FsmOwnerDefault { GameObject = unit.gameObject };
+	}
+
+	public static Character Unit(string path) { return GameObject.Find(path).GetComponentInChildren<Character>(); }
+
+	static T Add<T>(FsmState state) where T : FsmStateAction, new() { return state.AddAction<T>(); }
+
+	static void BuildGraph(HutongGames.PlayMaker.Fsm fsm, GameObject timer)
+	{
+		FsmOwnerDefault timerObject = new FsmOwnerDefault { GameObject = timer };
+		FsmState check = fsm.AddState("CheckTutorial").AddTransition("START_INGAME", "LoadStage");
+		CheckTutorial checkTutorial = Add<CheckTutorial>(check);
+		checkTutorial.startInGameEvent = new FsmEvent("START_INGAME");
+		checkTutorial.startTutorialEvent = new FsmEvent("START_TUTORIAL");
+		Add<LoadStage>(fsm.AddState("LoadStage").AddTransition("LOADED", "Setup")).sendEvent = new FsmEvent("LOADED");
+		FsmState setup = fsm.AddState("Setup").AddTransition("SETUP_DONE", "StartInGame");
+		Add<SummonSetup>(setup);
+		Add<SkillSetup>(setup);
+		Add<ItemSetup>(setup);
+		Add<NextFrameEvent>(setup).sendEvent = "SETUP_DONE";
+		FsmState start = fsm.AddState("StartInGame").AddTransition("STARTED", "InGame");
+		Add<StartInGame>(start).spawnTimerObject = timerObject;
+		SendMessageAction banner = Add<SendMessageAction>(start);
+		banner.target = "InGamePanel";
+		banner.method = "StartInGameEffect";
+		Add<NextFrameEvent>(start).sendEvent = "STARTED";
+		FsmState inGame = fsm.AddState("InGame").AddTransition("GameCore/GAME_END", "EndGameResult");
+		Add<SummonControl>(inGame);
+		Add<ItemControl>(inGame);
+		FsmState end = fsm.AddState("EndGameResult").AddTransition("RESULT_CONFIRMED", "GameEnd");
+		EndGameResult result = Add<EndGameResult>(end);
+		result.spawnTimerObject = timerObject;
+		result.sendEvent = new FsmEvent("RESULT_CONFIRMED");
+		Add<LoadStage>(fsm.AddState("GameEnd"));
+	}
+}
+
+public class BattleTests
+{
+	[Fact]
+	public void StartingAStageSpawnsThePortalsAndTheHeroAndShowsTheBanner()
+	{
+		UserProfile profile = InGame.Play();
+		Engine.Frames(3);
+		Assert.Equal("InGame", InGame.Fsm.ActiveStateName);
+		Hero hero = InGame.Units.SummonedHero;
+		Assert.Same(hero, InGame.Unit("Unit/Player/Hero_Hero1"));
+		Assert.Equal(500f, hero.MaxHp);
+		Assert.Equal("HEROSP01", hero.SpDef[0].Key);
+		Assert.Equal(1000f, InGame.Unit("Unit/Player/PortalA").Hp);
+		Assert.Equal("PortalA", Manager.EnvUnitConfig.BaseDef.Key);
+		Assert.Equal(1000f, InGame.Unit("Unit/Enemy/U01").MaxHp);
+		Assert.InRange(MPGenerator.PlayerMP, 10f, 10.2f);
+		UILabel banner = GameObject.Find("InGamePanel/messageLabel").GetComponent<UILabel>();
+		Assert.Equal(Localization.instance.Get("txt_Stage") + " 1", banner.text);
+		Engine.RunFor(2.5f);
+		Assert.Equal(Localization.instance.Get("txt_Fight"), banner.text);
+	}
+
+	[Fact]
+	public void MPGrowsUpToCapacityAndTheMPButtonLevelsUpTheGenerator()
+	{
+		InGame.Play();
+		Engine.Frames(3);
+		MPGenerator generator = InGame.Core.GetComponent<MPGenerator>();
+		GameObject button = GameObject.Find("InGamePanel/MPButton");
+		Engine.RunFor(5f);
+		Assert.InRange(MPGenerator.PlayerMP, 19.5f, 20.5f);
+		button.SendMessage("OnClick");
+		Assert.Equal(0, generator.CurrentMPLevel);
+		Engine.RunFor(20f);
+		Assert.Equal(50f, MPGenerator.PlayerMP);
+		button.SendMessage("OnClick");
+		Assert.Equal(1, generator.CurrentMPLevel);
+		Assert.Equal(20f, MPGenerator.PlayerMP);
+		Assert.Equal(3.0, generator.GenMPRate);
+		Assert.Equal(100.0, generator.Capacity);
+		Assert.Equal(60.0, generator.RequireMP);
+	}
+
+	[Fact]
+	public void ASummonTakesMPStartsTheCooldownAndSpawnsInItsLane()
+	{
+		InGame.Play();
+		Engine.Frames(3);
+		SummonButton g01 = GameObject.Find("SummonControl/Summon0").GetComponent<SummonButton>();
+		MPGenerator.PlayerMP = 40f;
+		Engine.Frame();
+		float mp = MPGenerator.PlayerMP;
+		g01.SendMessage("OnClick");
+		Character unit = InGame.Unit("Unit/Player/Summon_02_G01");
+		Assert.Equal("G01", unit.SummonKey);
+		Assert.Equal(mp - 10f, MPGenerator.PlayerMP, 2);
+		Assert.InRange(unit.transform.parent.position.y, 0.31f, 0.41f);
+		Assert.True(g01.FilledButton.filling);
+		Engine.RunFor(3f);
+		g01.SendMessage("OnClick");
+		Assert.Null(GameObject.Find("Summon_03_G01"));
+		Engine.RunFor(2.5f);
+		g01.SendMessage("OnClick");
+		Assert.NotNull(GameObject.Find("Unit/Player/Summon_03_G01"));
+	}
+
+	[Fact]
+	public void SummonsAreRefusedWithoutMPAndARestrictedHeroComesOnce()
+	{
+		InGame.Play();
+		Engine.Frames(3);
+		SummonButton b02 = GameObject.Find("AutoHeroControl/Hero0").GetComponent<SummonButton>();
+		b02.SendMessage("OnClick");
+		Assert.Equal(2, InGame.Units.UnitCounter.PlayerSpawnList.Count);
+		MPGenerator.PlayerMP = 45f;
+		Engine.Frame();
+		b02.SendMessage("OnClick");
+		Hero b02Hero = (Hero)InGame.Unit("Unit/Player/Summon_02_B02");
+		Assert.Equal(0f, b02Hero.LifeRegenRate);
+		Engine.RunFor(1f);
+		b02.SendMessage("OnClick");
+		Assert.Equal(3, InGame.Units.UnitCounter.PlayerSpawnList.Count);
+		Assert.False(InGame.Units.AbleSummonUnit("B02"));
+		Assert.True(InGame.Units.AbleSummonUnit("B03"));
+	}
+
+	[Fact]
+	public void WavesSpawnOneASecondAndTheCriticalWaveWaitsForFewEnemies()
+	{
+		InGame.Play();
+		Engine.Frames(3);
+		WaveResolver waves = InGame.Core.GetComponent<WaveResolver>();
+		Engine.RunFor(2.8f);
+		Assert.Null(GameObject.Find("Wave01_01_E01"));
+		Engine.RunFor(0.4f);
+		Assert.NotNull(GameObject.Find("Unit/Enemy/Wave01_01_E01"));
+		Assert.Null(GameObject.Find("Wave01_02_E01"));
+		Engine.RunFor(1f);
+		Assert.NotNull(GameObject.Find("Unit/Enemy/Wave01_02_E01"));
+		Engine.RunFor(20f);
+		Assert.Null(GameObject.Find("Wave02_01_E01"));
+		InGame.Unit("Wave01_01_E01").DealDamage(1000f);
+		Engine.RunFor(3f);
+		Assert.Null(GameObject.Find("Wave02_01_E01"));
+		InGame.Unit("Wave01_02_E01").DealDamage(1000f);
+		Engine.RunFor(2.5f);
+		Assert.Null(GameObject.Find("Wave02_01_E01"));
+		Engine.RunFor(1f);
+		Assert.NotNull(GameObject.Find("Unit/Enemy/Wave02_01_E01"));
+		Assert.False(waves.IsFinishWave);
+		Engine.RunFor(3f);
+		Assert.NotNull(GameObject.Find("Wave02_03_E02"));
+		Assert.True(waves.IsFinishWave);
+	}
+
+	[Fact]
+	public void DestroyingU01WinsAndTheResultCreditsTheAwardAndAdvancesToTheMap()
+	{
+		UserProfile profile = InGame.Play(1, 1, "ResultPopup");
+		Engine.Frames(3);
+		int coins = profile.Coins;
+		InGame.Unit("Unit/Enemy/U01").DealDamage(100000f);
+		Engine.RunFor(1.2f);
+		Assert.Equal(PlayerWinLose.Win, InGame.Level.PlayerWinLose);
+		Engine.RunFor(4f);
+		Assert.Equal("EndGameResult", InGame.Fsm.ActiveStateName);
+		Engine.RunFor(2.5f);
+		Assert.Equal(coins + 100, profile.Coins);
+		Assert.Equal(2, profile.CurrentStage);
+		GameObject.Find("ResultPopup(Clone)/okButton").SendMessage("OnClick");
+		Assert.Equal("GameEnd", InGame.Fsm.ActiveStateName);
+		Engine.RunFor(2f);
+		Assert.Equal("Loading", Application.loadedLevelName);
+		Manager.SceneManager.LoadNextScene();
+		Engine.Frame();
+		Assert.Equal("Map", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void ARevivePotionBringsTheHeroBackInvincibleAndKnocksTheEnemiesBack()
+	{
+		UserProfile profile = InGame.Play(1, 1, "RevivePopup");
+		profile.Gems = 10;
+		profile.InGameItemQty["RI01"] = 1;
+		Engine.Frames(3);
+		Engine.RunFor(3.5f);
+		Character enemy = InGame.Unit("Unit/Enemy/Wave01_01_E01");
+		Hero hero = InGame.Units.SummonedHero;
+		hero.DealDamage(100000f);
+		Assert.Equal(0f, Time.timeScale);
+		Engine.RunFor(0.5f);
+		float x = enemy.transform.parent.position.x;
+		GameObject.Find("RevivePopup(Clone)/Window/okButton").SendMessage("OnClick");
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(0, profile.InGameItemQty["RI01"]);
+		Assert.Equal(hero.MaxHp, hero.Hp);
+		Assert.NotNull(hero.GetComponent<InvincibleBuff>());
+		Engine.RunFor(0.6f);
+		Assert.True(enemy.transform.parent.position.x > x);
+		Assert.Equal(PlayerWinLose.Normal, InGame.Level.PlayerWinLose);
+	}
+
+	// Runs a won or lost stage to its result popup, shows it and confirms it (GameEnd then loads the next scene).
+	static void ConfirmResult()
+	{
+		Engine.RunFor(7f);
+		GameObject.Find("ResultPopup(Clone)/okButton").SendMessage("OnClick");
+		Engine.RunFor(2f);
+		Manager.SceneManager.LoadNextScene();
+		Engine.Frame();
+	}
+
+	[Fact]
+	public void TheHeroDyingWithoutGemsForARevivalLosesWithoutAward()
+	{
+		UserProfile profile = InGame.Play(1, 1, "ResultPopup", "RevivePopup");
+		Engine.Frames(3);
+		InGame.Units.SummonedHero.DealDamage(100000f);
+		Assert.Equal(1f, Time.timeScale);
+		Engine.RunFor(1.2f);
+		Assert.Equal(PlayerWinLose.Lose, InGame.Level.PlayerWinLose);
+		ConfirmResult();
+		Assert.Equal(0, profile.Coins);
+		Assert.Equal(1, profile.CurrentStage);
+		Assert.Equal("Map", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void TheLastWaveKilledWinsAndAReplayGetsTheReplayShareOfTheAward()
+	{
+		UserProfile profile = InGame.Play(1, 1, "ResultPopup");
+		profile.LevelProgress[1] = 3;
+		Engine.Frames(3);
+		WaveResolver waves = InGame.Core.GetComponent<WaveResolver>();
+		Engine.RunFor(4.5f);
+		InGame.Unit("Wave01_01_E01").DealDamage(1000f);
+		InGame.Unit("Wave01_02_E01").DealDamage(1000f);
+		Engine.RunFor(12f);
+		Assert.True(waves.IsFinishWave);
+		foreach (string enemy in new[] { "Wave02_01_E01", "Wave02_02_E01", "Wave02_03_E02" })
+		{
+			Assert.Equal(PlayerWinLose.Normal, InGame.Level.PlayerWinLose);
+			InGame.Unit(enemy).DealDamage(1000f);
+			Engine.RunFor(1.2f);
+		}
+		Assert.Equal(PlayerWinLose.Win, InGame.Level.PlayerWinLose);
+		ConfirmResult();
+		Assert.Equal(50, profile.Coins);
+	}
+
+	[Fact]
+	public void WinningTheLastStageOfTheLastDungeonEndsTheGame()
+	{
+		UserProfile profile = InGame.Play(2, 3, "ResultPopup");
+		profile.LevelProgress[2] = 3;
+		Engine.Frames(3);
+		InGame.Unit("Unit/Enemy/U01").DealDamage(100000f);
+		Engine.RunFor(1.2f);
+		ConfirmResult();
+		Assert.True(profile.IsGameEnded);
+		Assert.Equal(200, profile.Coins);
+		Assert.Equal(2, profile.Gems);
+		Assert.Equal("Ending", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void WithoutAPotionTheRevivalIsBoughtWithGemsAndCancellingItLetsTheHeroDie()
+	{
+		UserProfile profile = InGame.Play(1, 1, "RevivePopup");
+		profile.Gems = 7;
+		Engine.Frames(3);
+		Hero hero = InGame.Units.SummonedHero;
+		hero.DealDamage(100000f);
+		Engine.RunFor(0.5f);
+		GameObject.Find("RevivePopup(Clone)/Window/okButton").SendMessage("OnClick");
+		Assert.Equal(2, profile.Gems);
+		Assert.Equal(0, profile.InGameItemQty["RI01"]);
+		Assert.Equal(hero.MaxHp, hero.Hp);
+		Engine.RunFor(5.5f);
+		Assert.Null(hero.GetComponent<InvincibleBuff>());
+		profile.Gems = 7;
+		hero.DealDamage(100000f);
+		Engine.RunFor(0.5f);
+		GameObject.Find("RevivePopup(Clone)/Window/cancelButton").SendMessage("OnClick");
+		Assert.Equal(1f, Time.timeScale);
+		Engine.RunFor(1.2f);
+		Assert.Equal(PlayerWinLose.Lose, InGame.Level.PlayerWinLose);
+		Assert.Equal(7, profile.Gems);
+	}
+
+	static PausePopup Pause()
+	{
+		GameObject.Find("InGamePanel/PauseButton").SendMessage("OnClick");
+		Engine.RunFor(0.5f);
+		return (PausePopup)Object.FindObjectOfType(typeof(PausePopup));
+	}
+
+	[Fact]
+	public void PauseStopsTimeShowsTheBannerAndContinueResumes()
+	{
+		InGame.Play(1, 1, "PausePopup", "MessagePopup");
+		Engine.Frames(3);
+		PausePopup popup = Pause();
+		Assert.Equal(0f, Time.timeScale);
+		Assert.True(InGame.Level.isGamePaused());
+		Assert.Contains("Error: Banner ad failed to load: no ads", Engine.Log);
+		popup.transform.Find("Window/continueButton").SendMessage("OnClick");
+		Assert.Equal(1f, Time.timeScale);
+		Engine.RunFor(0.5f);
+		Assert.True(popup == null);
+	}
+
+	[Fact]
+	public void TheCameraFollowsTheHeroInTheMapAndTheHomeAlertShowsWhileTheHeroIsFar()
+	{
+		InGame.Play();
+		Engine.Frames(3);
+		Transform camera = GameObject.Find("Camera").transform;
+		Transform hero = InGame.Units.SummonedHero.transform.parent;
+		UISprite alert = GameObject.Find("InGamePanel/HomeAlert").GetComponent<UISprite>();
+		Character portal = InGame.Units.HomePortal;
+		Assert.Equal(5f, camera.position.x, 1);
+		portal.DealDamage(1f);
+		Assert.False(alert.enabled);
+		hero.position = new Vector3(12f, hero.position.y, hero.position.z);
+		Engine.RunFor(3f);
+		Assert.Equal(14f, camera.position.x, 1);
+		portal.DealDamage(1f);
+		Assert.True(alert.enabled);
+		Engine.RunFor(2.5f);
+		Assert.True(alert.enabled);
+		Engine.RunFor(0.6f);
+		Assert.False(alert.enabled);
+		hero.position = new Vector3(30f, hero.position.y, hero.position.z);
+		Engine.RunFor(3f);
+		Assert.Equal(29f, camera.position.x, 1);
+	}
+
+	static void Confirm(PausePopup popup, string button)
+	{
+		popup.transform.Find("Window/" + button).SendMessage("OnClick");
+		Engine.RunFor(0.5f);
+		GameObject.Find("MessagePopup(Clone)/Window/okButton").SendMessage("OnClick");
+		Engine.RunFor(2f);
+	}
+
+	[Fact]
+	public void PauseRestartsTheStageOrExitsToTheMapOrBackToOptions()
+	{
+		InGame.Play(1, 1, "PausePopup", "MessagePopup");
+		Engine.Frames(3);
+		Confirm(Pause(), "restartButton");
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal("Loading", Application.loadedLevelName);
+		Manager.SceneManager.LoadNextScene();
+		Engine.Frame();
+		Assert.Equal("InGame", Application.loadedLevelName);
+
+		InGame.Load("PausePopup", "MessagePopup");
+		Engine.Frames(3);
+		Confirm(Pause(), "exitButton");
+		Manager.SceneManager.LoadNextScene();
+		Engine.Frame();
+		Assert.Equal("Map", Application.loadedLevelName);
+
+		Game.Load("Options");
+		Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.PlayGame);
+		Engine.RunFor(2f);
+		InGame.Load("PausePopup", "MessagePopup");
+		Engine.Frames(3);
+		Confirm(Pause(), "exitButton");
+		Manager.SceneManager.LoadNextScene();
+		Engine.Frame();
+		Assert.Equal("Options", Application.loadedLevelName);
+	}
+}
