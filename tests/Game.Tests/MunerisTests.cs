@@ -133,11 +133,10 @@ public class MunerisTests : IDisposable
 		Assert.NotNull(Manager.PopupManager.GetPopupByType(PopupType.Massage));
 		Engine.Frames(30);
 
-		PlayerPrefs.SetString("Hero2_CoinTotal", "500");
 		Manager.UserProfileManager.SetSelectedHero("Hero2");
-		Manager.M2Wrapper.PurchasePackage("package4");
-		Assert.Equal(1500, Manager.UserProfileManager.GetSelectedProfile().Coins);
-		Assert.Equal("1500", PlayerPrefs.GetString("Hero2_CoinTotal"));
+		Manager.M2Wrapper.PurchasePackage("package1");
+		Assert.Equal(65, Manager.UserProfileManager.GetSelectedProfile().Gems);
+		Assert.Equal("65", PlayerPrefs.GetString("GemTotal"));
 		Assert.Equal(5.98, float.Parse(PlayerPrefs.GetString("PaidMoneyTotal")), 4);
 	}
 

@@ -41,11 +41,20 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void APaidPackageCreditsItsGemsAndPrice()
+	public void AShopPackageIsCreditedOnlyWhenPaid()
 	{
 		UserProfile profile = Scene(0, 3);
 		PopupController shop = Show(PopupType.Shop);
 		Assert.Equal(6, shop.GetComponentsInChildren<ShopPackage>().Length);
+		Manager.CurrentStore = Manager.Store.Google.ToString();
+		try { Click(Package<ShopPackage>(shop, "10")); }
+		finally { Manager.CurrentStore = Manager.Store.Others.ToString(); }
+		Assert.Equal(3, profile.Gems);
+		Assert.Null(PlayerPrefs.GetString("PaidMoneyTotal", null));
+		Assert.True(Says(PopupType.Massage, "txt_IAPFailedTitle"));
+		Manager.PopupManager.HideLastPopup();
+		Engine.RunFor(0.5f);
+
 		Muneris.PurchasePaid = true;
 		try { Click(Package<ShopPackage>(shop, "55")); }
 		finally { Muneris.PurchasePaid = false; }
@@ -53,20 +62,6 @@ public class ShopTests
 		Assert.Equal(58, profile.Gems);
 		Assert.Equal(4.99f, float.Parse(PlayerPrefs.GetString("PaidMoneyTotal")));
 		Assert.True(Says(PopupType.Massage, "txt_IAPSuccessTitle"));
-		Assert.Null(Manager.PopupManager.GetPopupByType(PopupType.Loading));
-	}
-
-	[Fact]
-	public void AnUnpaidPurchaseCreditsNothingAndSaysItFailed()
-	{
-		UserProfile profile = Scene(0, 3);
-		PopupController shop = Show(PopupType.Shop);
-		Manager.CurrentStore = Manager.Store.Google.ToString();
-		try { Click(Package<ShopPackage>(shop, "10")); }
-		finally { Manager.CurrentStore = Manager.Store.Others.ToString(); }
-		Assert.Equal(3, profile.Gems);
-		Assert.Null(PlayerPrefs.GetString("PaidMoneyTotal", null));
-		Assert.True(Says(PopupType.Massage, "txt_IAPFailedTitle"));
 		Assert.Null(Manager.PopupManager.GetPopupByType(PopupType.Loading));
 	}
 
