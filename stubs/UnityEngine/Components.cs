@@ -48,7 +48,7 @@ namespace UnityEngine {
 		internal bool Running { get { return playing && (wrapMode == WrapMode.Loop || wrapMode == WrapMode.ClampForever || wrapMode == WrapMode.PingPong || time < length); } }
 	}
 
-	// The clips of the legacy Animation are named in a view as "name length" (seconds).
+	// The clips of the legacy Animation are named in a view as "name length [wrapMode]" (seconds).
 	public class Animation : Behaviour, IEnumerable {
 		[SerializeField] string[] clips = new string[0];
 		public WrapMode wrapMode;
@@ -60,7 +60,7 @@ namespace UnityEngine {
 					states = new List<AnimationState>();
 					foreach (string clip in clips) {
 						string[] parts = clip.Split(' ');
-						states.Add(new AnimationState { owner = this, name = parts[0], length = parts.Length > 1 ? float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture) : 1f, wrapMode = wrapMode });
+						states.Add(new AnimationState { owner = this, name = parts[0], length = parts.Length > 1 ? float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture) : 1f, wrapMode = parts.Length > 2 ? (WrapMode)Enum.Parse(typeof(WrapMode), parts[2]) : wrapMode });
 					}
 				}
 				return states;

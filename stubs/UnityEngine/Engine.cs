@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 
 namespace UnityEngine {
@@ -69,19 +70,19 @@ namespace UnityEngine {
 			keysDown = keysPressed;
 			keysPressed = new HashSet<KeyCode>();
 			Time.Advance(FrameTime);
-			while (Time.fixedTime + Time.fixedDeltaTime <= Time.time) {
-				Time.fixedTime += Time.fixedDeltaTime;
-				Time.inFixed = true;
-				foreach (MonoBehaviour b in Live()) Call(b, "FixedUpdate", null, false);
-				Physics();
-				Time.inFixed = false;
-				StepCoroutines(typeof(WaitForFixedUpdate));
-			}
 			foreach (MonoBehaviour b in Live()) {
 				if (!b.started && b.live) {
 					b.started = true;
 					Run(b, "Start");
 				}
+			}
+			while (Time.fixedTime + Time.fixedDeltaTime <= Time.time) {
+				Time.fixedTime += Time.fixedDeltaTime;
+				Time.inFixed = true;
+				foreach (MonoBehaviour b in Live()) if (b.started) Call(b, "FixedUpdate", null, false);
+				Physics();
+				Time.inFixed = false;
+				StepCoroutines(typeof(WaitForFixedUpdate));
 			}
 			foreach (MonoBehaviour b in Live()) if (b.started) Call(b, "Update", null, false);
 			foreach (Pending p in invokes.ToArray()) {
@@ -315,7 +316,7 @@ namespace UnityEngine {
 			if (t.IsArray) return t.GetArrayRank() == 1 && SerializableType(t.GetElementType());
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return SerializableType(t.GetGenericArguments()[0]);
 			return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
-				|| (t.IsValueType && t.Namespace == "UnityEngine") || (t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !t.IsGenericType && t.Namespace != "System.Collections");
+				|| (t.IsValueType && t.Namespace == "UnityEngine") || (t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !t.IsGenericType && !(t.Namespace ?? "").StartsWith("System"));
 		}
 
 		static IEnumerable<FieldInfo> Fields(Type type) {
@@ -364,7 +365,8 @@ namespace UnityEngine {
 		}
 
 		// Each unset serialized field of an engine or UI-library type on a project component gets a blank
-		// child object named after the field (or a blank asset); arrays and lists of such types get empty ones.
+		// child object named after the field (or a blank asset); arrays, lists and [Serializable] classes get
+		// empty ones, as Unity's serializer gives them.
 		internal static void FillPlaceholders(Component c) {
 			for (Type t = c.GetType(); !IsLibrary(t); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
@@ -373,9 +375,9 @@ namespace UnityEngine {
 					if (v != null && !(v is Object && (Object)v == null)) continue;
 					Type ft = f.FieldType;
 					if (ft.IsArray) {
-						if (IsLibrary(ft.GetElementType())) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-					} else if (ft.IsGenericType) {
-						if (IsLibrary(ft.GetGenericArguments()[0])) f.SetValue(c, Activator.CreateInstance(ft));
+						f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+					} else if ((ft.IsGenericType || (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string))) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) {
+						f.SetValue(c, Activator.CreateInstance(ft, true));
 					} else if (IsLibrary(ft) && typeof(Object).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(TextAsset)) {
 						if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) {
 							GameObject child = new GameObject(f.Name);
@@ -529,7 +531,7 @@ namespace UnityEngine {
 			for (int i = 0; i < all.Count; i++) {
 				for (int j = i + 1; j < all.Count; j++) {
 					Collider a = all[i], b = all[j];
-					if (a.gameObject == b.gameObject || ((object)bodies[i] != null && ReferenceEquals(bodies[i], bodies[j])) || !boxes[i].Intersects(boxes[j])) continue;
+					if (a.gameObject == b.gameObject || ((object)bodies[i] != null && ReferenceEquals(bodies[i], bodies[j])) || !boxes[i].Intersects(boxes[j]) || !Meet(a.gameObject.layer, b.gameObject.layer)) continue;
 					long key = Math.Min(a.GetInstanceID(), b.GetInstanceID()) * 1000000007L + Math.Max(a.GetInstanceID(), b.GetInstanceID());
 					now.Add(key);
 					Contact(a, b, contacts.Contains(key) ? "Stay" : "Enter", (object)bodies[i] != null || (object)bodies[j] != null);
@@ -543,6 +545,25 @@ namespace UnityEngine {
 			}
 			contacts.Clear();
 			contacts.UnionWith(now);
+		}
+
+		// Unity's layer collision matrix, from the project's physics settings: "layer: the layers it meets";
+		// a layer that is not listed meets every layer.
+		static Dictionary<int, HashSet<int>> layerMatrix;
+		static bool Meet(int a, int b) {
+			if (layerMatrix == null) {
+				layerMatrix = new Dictionary<int, HashSet<int>>();
+				string file = Path.Combine(AppContext.BaseDirectory, "ProjectSettings", "LayerCollisionMatrix.txt");
+				foreach (string raw in File.Exists(file) ? File.ReadAllLines(file) : new string[0]) {
+					string[] row = raw.Split('#')[0].Split(':');
+					if (row.Length < 2) continue;
+					HashSet<int> meets = new HashSet<int>();
+					foreach (string n in row[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) meets.Add(int.Parse(n));
+					layerMatrix[int.Parse(row[0])] = meets;
+				}
+			}
+			HashSet<int> m;
+			return (!layerMatrix.TryGetValue(a, out m) || m.Contains(b)) && (!layerMatrix.TryGetValue(b, out m) || m.Contains(a));
 		}
 
 		static void Contact(Collider a, Collider b, string phase, bool hasBody) {

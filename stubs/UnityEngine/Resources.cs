@@ -1,6 +1,6 @@
 // Stand-in for Unity's Resources and TextAsset. Files under the output's Resources/ folder: a text file
 // (.txt .xml .json .bytes) loads as a TextAsset; a .prefab view builds a GameObject asset, one line per
-// object: `path/in/view: Component(field=value, ...), Component`. A value is a number, a word, a
+// object: `path/in/view: Component(field=value, ...), Component` (`GameObject(layer=8, active=false)` sets the object's own). A value is a number, a word, a
 // "quoted string", a resource path (a TextAsset or another view), @path (an object of the same view,
 // or its component of the field's type) or [a, b] (an array or list). Other assets (art, sound) are absent.
 using System;
@@ -50,7 +50,7 @@ namespace UnityEngine {
 			bool building = Engine.BuildingAsset;
 			Engine.BuildingAsset = true;
 			Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
-			List<KeyValuePair<Component, string>> fields = new List<KeyValuePair<Component, string>>();
+			List<KeyValuePair<object, string>> fields = new List<KeyValuePair<object, string>>();
 			GameObject root = null;
 			foreach (string raw in File.ReadAllLines(file)) {
 				string line = raw.Trim();
@@ -71,11 +71,11 @@ namespace UnityEngine {
 					string typeName = (open < 0 ? part : part.Substring(0, open)).Trim();
 					Type type = Engine.TypeNamed(typeName);
 					if (type == null) throw new InvalidDataException(file + ": no component " + typeName);
-					Component c = type == typeof(Transform) ? go.transform : Engine.Attach(go, type);
-					if (open >= 0) fields.Add(new KeyValuePair<Component, string>(c, part.Substring(open + 1, part.LastIndexOf(')') - open - 1)));
+					object target = type == typeof(GameObject) ? go : type == typeof(Transform) ? go.transform : (object)Engine.Attach(go, type);
+					if (open >= 0) fields.Add(new KeyValuePair<object, string>(target, part.Substring(open + 1, part.LastIndexOf(')') - open - 1)));
 				}
 			}
-			foreach (KeyValuePair<Component, string> kv in fields) {
+			foreach (KeyValuePair<object, string> kv in fields) {
 				foreach (string assignment in Split(kv.Value)) {
 					int eq = assignment.IndexOf('=');
 					Set(kv.Key, assignment.Substring(0, eq).Trim(), assignment.Substring(eq + 1).Trim(), objects);
@@ -105,7 +105,7 @@ namespace UnityEngine {
 			return parts;
 		}
 
-		static void Set(Component c, string name, string value, Dictionary<string, GameObject> objects) {
+		static void Set(object c, string name, string value, Dictionary<string, GameObject> objects) {
 			const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 			for (Type t = c.GetType(); t != null; t = t.BaseType) {
 				FieldInfo f = t.GetField(name, all | BindingFlags.DeclaredOnly);
