@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 
 namespace UnityEngine {
@@ -22,7 +23,7 @@ namespace UnityEngine {
 		static readonly List<KeyValuePair<Object, float>> doomed = new List<KeyValuePair<Object, float>>();
 		static readonly HashSet<long> contacts = new HashSet<long>();
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
-		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
 		static readonly List<string> levels = new List<string>();
 		static string pendingLevel;
 		static AsyncOperation pendingLoad;
@@ -69,19 +70,19 @@ namespace UnityEngine {
 			keysDown = keysPressed;
 			keysPressed = new HashSet<KeyCode>();
 			Time.Advance(FrameTime);
-			while (Time.fixedTime + Time.fixedDeltaTime <= Time.time) {
-				Time.fixedTime += Time.fixedDeltaTime;
-				Time.inFixed = true;
-				foreach (MonoBehaviour b in Live()) Call(b, "FixedUpdate", null, false);
-				Physics();
-				Time.inFixed = false;
-				StepCoroutines(typeof(WaitForFixedUpdate));
-			}
 			foreach (MonoBehaviour b in Live()) {
 				if (!b.started && b.live) {
 					b.started = true;
 					Run(b, "Start");
 				}
+			}
+			while (Time.fixedTime + Time.fixedDeltaTime <= Time.time) {
+				Time.fixedTime += Time.fixedDeltaTime;
+				Time.inFixed = true;
+				foreach (MonoBehaviour b in Live()) if (b.started) Call(b, "FixedUpdate", null, false);
+				Physics();
+				Time.inFixed = false;
+				StepCoroutines(typeof(WaitForFixedUpdate));
 			}
 			foreach (MonoBehaviour b in Live()) if (b.started) Call(b, "Update", null, false);
 			foreach (Pending p in invokes.ToArray()) {
@@ -315,7 +316,7 @@ namespace UnityEngine {
 			if (t.IsArray) return t.GetArrayRank() == 1 && SerializableType(t.GetElementType());
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return SerializableType(t.GetGenericArguments()[0]);
 			return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
-				|| (t.IsValueType && t.Namespace == "UnityEngine") || (t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !t.IsGenericType && t.Namespace != "System.Collections");
+				|| (t.IsValueType && t.Namespace == "UnityEngine") || (t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !t.IsGenericType && !(t.Namespace ?? "").StartsWith("System"));
 		}
 
 		static IEnumerable<FieldInfo> Fields(Type type) {
@@ -364,7 +365,8 @@ namespace UnityEngine {
 		}
 
 		// Each unset serialized field of an engine or UI-library type on a project component gets a blank
-		// child object named after the field (or a blank asset); arrays and lists of such types get empty ones.
+		// child object named after the field (or a blank asset); arrays, lists and [Serializable] classes get
+		// empty ones, as Unity's serializer gives them.
 		internal static void FillPlaceholders(Component c) {
 			for (Type t = c.GetType(); !IsLibrary(t); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
@@ -373,9 +375,9 @@ namespace UnityEngine {
 					if (v != null && !(v is Object && (Object)v == null)) continue;
 					Type ft = f.FieldType;
 					if (ft.IsArray) {
-						if (IsLibrary(ft.GetElementType())) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-					} else if (ft.IsGenericType) {
-						if (IsLibrary(ft.GetGenericArguments()[0])) f.SetValue(c, Activator.CreateInstance(ft));
+						f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+					} else if ((ft.IsGenericType || (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string))) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) {
+						f.SetValue(c, Activator.CreateInstance(ft, true));
 					} else if (IsLibrary(ft) && typeof(Object).IsAssignableFrom(ft) && !ft.IsAbstract && ft != typeof(TextAsset)) {
 						if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft)) {
 							GameObject child = new GameObject(f.Name);
@@ -393,7 +395,7 @@ namespace UnityEngine {
 
 		// ---- messages ----
 		static MethodInfo Method(Type type, string name) {
-			string key = type.FullName + ":" + name;
+			KeyValuePair<Type, string> key = new KeyValuePair<Type, string>(type, name);
 			MethodInfo m;
 			if (methods.TryGetValue(key, out m)) return m;
 			for (Type t = type; t != null && m == null; t = t.BaseType) {
@@ -510,38 +512,65 @@ namespace UnityEngine {
 		}
 
 		// ---- triggers and collisions ----
+		// Colliders of one rigidbody form one body and do not meet each other.
 		static void Physics() {
 			List<Collider> all = new List<Collider>();
+			List<Bounds> boxes = new List<Bounds>();
+			List<Rigidbody> bodies = new List<Rigidbody>();
 			foreach (GameObject go in scene) {
 				if (!go.activeInHierarchy) continue;
-				foreach (Component c in go.components) if (c is Collider && ((Collider)c).enabled && !c.destroyed) all.Add((Collider)c);
+				foreach (Component c in go.components) {
+					Collider col = c as Collider;
+					if (col == null || !col.enabled || c.destroyed) continue;
+					all.Add(col);
+					boxes.Add(col.bounds);
+					bodies.Add(col.attachedRigidbody);
+				}
 			}
 			HashSet<long> now = new HashSet<long>();
 			for (int i = 0; i < all.Count; i++) {
 				for (int j = i + 1; j < all.Count; j++) {
 					Collider a = all[i], b = all[j];
-					if (a.gameObject == b.gameObject || !a.bounds.Intersects(b.bounds)) continue;
+					if (a.gameObject == b.gameObject || ((object)bodies[i] != null && ReferenceEquals(bodies[i], bodies[j])) || !boxes[i].Intersects(boxes[j]) || !Meet(a.gameObject.layer, b.gameObject.layer)) continue;
 					long key = Math.Min(a.GetInstanceID(), b.GetInstanceID()) * 1000000007L + Math.Max(a.GetInstanceID(), b.GetInstanceID());
 					now.Add(key);
-					string phase = contacts.Contains(key) ? "Stay" : "Enter";
-					Contact(a, b, phase);
+					Contact(a, b, contacts.Contains(key) ? "Stay" : "Enter", (object)bodies[i] != null || (object)bodies[j] != null);
 				}
 			}
 			Dictionary<long, Collider> byId = new Dictionary<long, Collider>();
 			foreach (Collider c in all) byId[c.GetInstanceID()] = c;
 			foreach (long key in contacts) {
 				Collider a, b;
-				if (!now.Contains(key) && byId.TryGetValue(key / 1000000007L, out a) && byId.TryGetValue(key % 1000000007L, out b)) Contact(a, b, "Exit");
+				if (!now.Contains(key) && byId.TryGetValue(key / 1000000007L, out a) && byId.TryGetValue(key % 1000000007L, out b)) Contact(a, b, "Exit", a.attachedRigidbody != null || b.attachedRigidbody != null);
 			}
 			contacts.Clear();
 			contacts.UnionWith(now);
 		}
 
-		static void Contact(Collider a, Collider b, string phase) {
+		// Unity's layer collision matrix, from the project's physics settings: "layer: the layers it meets";
+		// a layer that is not listed meets every layer.
+		static Dictionary<int, HashSet<int>> layerMatrix;
+		static bool Meet(int a, int b) {
+			if (layerMatrix == null) {
+				layerMatrix = new Dictionary<int, HashSet<int>>();
+				string file = Path.Combine(AppContext.BaseDirectory, "ProjectSettings", "LayerCollisionMatrix.txt");
+				foreach (string raw in File.Exists(file) ? File.ReadAllLines(file) : new string[0]) {
+					string[] row = raw.Split('#')[0].Split(':');
+					if (row.Length < 2) continue;
+					HashSet<int> meets = new HashSet<int>();
+					foreach (string n in row[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) meets.Add(int.Parse(n));
+					layerMatrix[int.Parse(row[0])] = meets;
+				}
+			}
+			HashSet<int> m;
+			return (!layerMatrix.TryGetValue(a, out m) || m.Contains(b)) && (!layerMatrix.TryGetValue(b, out m) || m.Contains(a));
+		}
+
+		static void Contact(Collider a, Collider b, string phase, bool hasBody) {
 			if (a.isTrigger || b.isTrigger) {
 				Send(a.gameObject, "OnTrigger" + phase, b, SendMessageOptions.DontRequireReceiver, false);
 				Send(b.gameObject, "OnTrigger" + phase, a, SendMessageOptions.DontRequireReceiver, false);
-			} else if (a.rigidbody != null || b.rigidbody != null) {
+			} else if (hasBody) {
 				Send(a.gameObject, "OnCollision" + phase, new Collision(b), SendMessageOptions.DontRequireReceiver, false);
 				Send(b.gameObject, "OnCollision" + phase, new Collision(a), SendMessageOptions.DontRequireReceiver, false);
 			}

@@ -97,8 +97,6 @@ public class CombatTests
 		Character archer = Units.Spawn("G02", UnitOwner.Player, 3);
 		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 5);
 		archer.BodyCollider.enabled = false;	// no layer matrix: the arrow leaves from inside its archer
-		RangedAttack ranged = archer.GetComponent<RangedAttack>();
-		ranged.bulletPrefabs = new[] { (GameObject)Resources.Load("Prefabs/Ammo/Arrow", typeof(GameObject)) };
 		archer.SendMessage("FireShot");
 		OffsetBullet arrow = (OffsetBullet)Object.FindObjectOfType(typeof(OffsetBullet));
 		Assert.Equal(Character.Direction.Right, arrow.FlyingDirection);
@@ -126,7 +124,6 @@ public class CombatTests
 		Assert.False(power.NeedToUse);
 
 		hero.BodyCollider.enabled = false;
-		power.bulletPrefabs = new[] { (GameObject)Resources.Load("Prefabs/Ammo/Blast", typeof(GameObject)) };
 		hero.SendMessage("FirePowerShot");
 		Engine.RunFor(0.5f);
 		Assert.Equal(85 - 30, near.Hp);
@@ -138,27 +135,79 @@ public class CombatTests
 	public void ATargetedShotFliesToItsTargetAndABlowoutHitsAllItCoversWhileItLasts()
 	{
 		Game.Start();
-		Character archer = Units.Spawn("G02", UnitOwner.Player, 3);
+		Character tower = Units.Spawn("S01", UnitOwner.Player, 3);
 		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 6);
 		Character other = Units.Spawn("E01", UnitOwner.Enemy, 7);
-		archer.BodyCollider.enabled = false;
-		Units.See(archer, enemy);
-		RangedAttack ranged = archer.GetComponent<RangedAttack>();
-		ranged.bulletPrefabs = new[] { (GameObject)Resources.Load("Prefabs/Ammo/TargetedBullet", typeof(GameObject)) };
-		archer.SendMessage("FireTargetedShot");
+		tower.BodyCollider.enabled = false;
+		Units.See(tower, enemy);
+		Random.seed = 0;	// draws 0.73: no critical
+		tower.SendMessage("FireTargetedShot");
 		TargetedBullet bullet = (TargetedBullet)Object.FindObjectOfType(typeof(TargetedBullet));
 		Assert.Equal(new Vector2(6, 0.3f), bullet.targetPosition);
 		Engine.RunFor(0.4f);
-		Assert.Equal(100 - 12, enemy.Hp);
+		Assert.Equal(100 - 10, enemy.Hp);
 		Assert.True(bullet == null);
 
 		Blowout blowout = ((GameObject)Object.Instantiate(Resources.Load("Prefabs/Ammo/Blowout", typeof(GameObject)), new Vector3(3, 0.8f, 0), Quaternion.identity)).GetComponent<Blowout>();
 		blowout.AttackPower = 20;
 		Engine.RunFor(0.45f);
-		Assert.Equal(88 - 20, enemy.Hp);
+		Assert.Equal(90 - 20, enemy.Hp);
 		Assert.Equal(100 - 20, other.Hp);
 		Engine.RunFor(0.1f);
 		Assert.True(blowout == null);
+	}
+
+	[Fact]
+	public void ATideSweepsFromTheFrontmostUnitAndSpendsItsPowerOnTheUnitsItMeets()
+	{
+		InGame.Play();
+		Units.BlindAll();
+		Engine.Frames(3);
+		InGame.Units.SummonedHero.BodyCollider.enabled = false;	// no layer matrix: the tide rises on the hero
+		Character first = InGame.Units.UnitSpawn("E01", new Vector3(6, 0.3f, 0), UnitOwner.Enemy).GetComponentInChildren<Character>();
+		Character second = InGame.Units.UnitSpawn("E01", new Vector3(7, 0.3f, 0), UnitOwner.Enemy).GetComponentInChildren<Character>();
+		Engine.Frame();
+		foreach (string view in new[] { "Tide", "TwinsTide" })
+		{
+			Tide tide = ((GameObject)Object.Instantiate(Resources.Load("Prefabs/Ammo/" + view, typeof(GameObject)))).GetComponent<Tide>();
+			tide.AttackPower = 75;
+			Engine.Frame();
+			Assert.Equal(3f, tide.transform.position.x, 1);
+			Engine.RunFor(0.5f);
+			Assert.True(tide == null);
+		}
+		Assert.Equal(100 - 75 - 25, first.Hp);
+		Assert.Equal(100 - 50, second.Hp);
+	}
+
+	[Fact]
+	public void AnAttackerCoolsDownForItsIntervalBeforeItStrikesAgain()
+	{
+		Game.Start();
+		Character hero = Units.Spawn("Hero1", UnitOwner.Player, 3);
+		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 4);
+		Units.See(hero, enemy);
+		Fsm fsm = hero.Fsm.Fsm;
+		CheckTarget check = fsm.AddState("Check").AddTransition("ATTACK", "Attack").AddTransition("COOL", "Cool").AddAction<CheckTarget>();
+		check.gameObject = Units.Own(hero);
+		check.meleeAttackEvent = new FsmEvent("ATTACK");
+		check.cooldownEvent = new FsmEvent("COOL");
+		PlayMeleeAttackAnimation play = fsm.AddState("Attack").AddTransition("STRUCK", "Check").AddAction<PlayMeleeAttackAnimation>();
+		play.gameObject = Units.Own(hero);
+		play.animName = "Attack";
+		FsmState cool = fsm.AddState("Cool").AddTransition("ATTACK", "Attack");
+		cool.AddAction<CoolDownMeleeAttack>().gameObject = Units.Own(hero);
+		CheckTarget again = cool.AddAction<CheckTarget>();
+		again.gameObject = Units.Own(hero);
+		again.meleeAttackEvent = new FsmEvent("ATTACK");
+		Engine.Frame();
+		hero.SendMessage("DoMeleeDamage");
+		hero.Fsm.SendEvent("STRUCK");
+		Assert.Equal("Cool", hero.Fsm.ActiveStateName);
+		Engine.RunFor(0.9f);
+		Assert.Equal("Cool", hero.Fsm.ActiveStateName);
+		Engine.RunFor(0.2f);
+		Assert.Equal("Attack", hero.Fsm.ActiveStateName);
 	}
 }
 
@@ -168,7 +217,8 @@ static class Units
 {
 	public static Character Spawn(string key, UnitOwner owner, float x)
 	{
-		Definition def = Manager.ArmyUnitConfig.GetDefinitionByInternalKey(key);
+		IConfiguration config = Manager.ArmyUnitConfig.IsUnitKey(key) ? (IConfiguration)Manager.ArmyUnitConfig : Manager.EnvUnitConfig;
+		Definition def = ((Configuration)config).GetDefinitionByInternalKey(key);
 		string view = owner == UnitOwner.Enemy ? UnitManager.RESOURCE_ENEMY_DIR + (def.GetAttributeValue("resourceName") ?? key) : UnitManager.RESOURCE_ARMY_DIR + "001/" + key;
 		GameObject go = (GameObject)Object.Instantiate(Resources.Load(view, typeof(GameObject)));
 		go.name = key;
@@ -180,7 +230,7 @@ static class Units
 		c.UnitType = (UnitType)System.Enum.Parse(typeof(UnitType), def.GetAttributeValue("unitType"));
 		c.GameMode = GamePlayMode.PVE;
 		if (c is Hero) ((Hero)c).HeroKey = key;
-		Manager.ArmyUnitConfig.SetupConfig(def, c, owner == UnitOwner.Player ? 1 : -1);
+		config.SetupConfig(def, c, owner == UnitOwner.Player ? 1 : -1);
 		Blind(c);
 		return c;
 	}
