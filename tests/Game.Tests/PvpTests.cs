@@ -556,7 +556,7 @@ public class PvpTests : System.IDisposable
 	}
 
 	[Fact]
-	public void TheHostCastsTheClientsSkillAndUsesItsItem()
+	public void TheHostMovesCastsAndUsesItemsForTheClient()
 	{
 		Peer client = Battle(true);
 		PVPProfile clientProfile = Manager.UserProfileManager.EnemyProfile;
@@ -573,6 +573,12 @@ public class PvpTests : System.IDisposable
 		Hashtable cast = client.Last(CustomResponse.SpecialAttack);
 		Assert.Equal((int)EventSender.Host, cast[(int)ParamKeyBasic.Sender]);
 		Assert.Equal(InGame.Units.SummonedEnemyHero.transform.position, cast[(int)ParamKeySPAttack.Position]);
+
+		// The client's hero moves: the host puts it there, seen from its own side
+		client.Send(CustomRequest.HeroMove, (byte)ParamKeyHeroMove.Direction, Character.Direction.Right, (byte)ParamKeyHeroMove.Position, new Vector3(5, 0, 1));
+		Engine.Frame();
+		Assert.Equal(new Vector3(25, 0, 1), InGame.Units.SummonedEnemyHero.transform.parent.position);
+		Assert.Equal(Character.Direction.Right, InGame.Units.SummonedEnemyHero.MoveDirection);
 
 		// The client's heal item heals its hero here; the host's own count of that item stays
 		Hero clientHero = InGame.Units.SummonedEnemyHero;
@@ -655,5 +661,56 @@ public class PvpTests : System.IDisposable
 		Engine.RunFor(2f);
 		Assert.Equal("Map", Application.loadedLevelName);
 		Assert.True(game.IsHost());
+	}
+
+	[Fact]
+	public void ThePvpAlertFlashesWhenSomeoneJoinsAndLeadsFromTheMapToTheLobby()
+	{
+		PhotonNetworkManager game = StartGame();
+		BuildScenes();
+		GoTo(Scene.MapSelection);
+		GameObject alert = new GameObject("PVPAlert");
+		alert.AddComponent<BoxCollider>().enabled = false;
+		alert.AddComponent<PVPAlert>();
+		Engine.Frame();
+		Peer guest = new Peer();
+		guest.Net.JoinRoom(game.CurrentRoom.Name);
+		guest.Service();
+		Engine.Frames(2);
+		Assert.True(alert.collider.enabled);
+
+		alert.SendMessage("OnClick");
+		Engine.RunFor(2f);
+		Assert.Equal("Lobby", Application.loadedLevelName);
+		guest.Service();
+		Assert.Equal("Hero1", ((PVPProfile)guest.Last(CustomRequest.PVPProfile)[(int)ParamKeyLobby.PVPProfile]).HeroKey);
+	}
+
+	[Fact]
+	public void ChallengeAsksForAFacebookLoginThenHostsAndEscapeLeaves()
+	{
+		PhotonNetworkManager game = InLobby();
+		Find<ChallengeButton>().OnClick();
+		Engine.Frames(2);
+		Assert.True(Shows(PopupType.Lobby, "txt_RemindFBLogin"));
+		Assert.Null(game.CurrentRoom);
+		Manager.PopupManager.HideLastPopup();
+		Engine.RunFor(1f);
+
+		FacebookAndroid.TestAccessToken = "token";
+		Manager.FacebookWrapper.LoginWithRequestedPermissions(new string[0]);
+		Find<ChallengeButton>().OnClick();
+		Engine.Frames(3);
+		Assert.True(Shows(PopupType.Lobby, "txt_WaitOpponent"));
+		Assert.Equal(1, game.CurrentRoom.CustomProperties["Priority"]);
+		Engine.PressKey(KeyCode.Escape);
+		Engine.Frames(3);
+		Assert.Null(game.CurrentRoom);
+		Assert.False(Find<Lobby>().PendingCreateRoom);
+
+		// The upgrade button goes to the upgrade menu
+		Find<LobbyUpgradeButton>().OnClick();
+		Engine.RunFor(2f);
+		Assert.Equal("Upgrade", Application.loadedLevelName);
 	}
 }
