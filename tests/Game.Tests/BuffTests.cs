@@ -13,7 +13,7 @@ public class BuffTests
 		Hero hero = (Hero)Units.Spawn("Hero1", UnitOwner.Player, 3);
 		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 5);
 		Manager.SpConfig.SetupConfig(Manager.ArmyUnitConfig.GetDefinitionByInternalKey("Hero1"), hero, new List<string> { "HEROSP01", "HEROSP04" });
-		Units.See(hero, enemy, "SP02");
+		Engine.Frame();
 		hero.DoHeroSPAttack(1, 1);
 		hero.SendMessage("DoSpecialMeleeDamage", 1);
 		Assert.Equal(100 - 25, enemy.Hp);

@@ -13,7 +13,6 @@ public class CombatTests
 		Game.Start();
 		Character hero = Units.Spawn("Hero1", UnitOwner.Player, 3);
 		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 4);
-		Units.See(hero, enemy);
 		Fsm fsm = hero.Fsm.Fsm;
 		CheckTarget check = fsm.AddState("Check").AddTransition("ATTACK", "Attack").AddAction<CheckTarget>();
 		check.gameObject = Units.Own(hero);
@@ -25,7 +24,7 @@ public class CombatTests
 		object dead = null, gone = null;
 		enemy.unitDeadEvent += s => dead = s;
 		enemy.unitDestroyEvent += s => gone = s;
-		Engine.Frame();
+		Engine.Frames(2);
 		Assert.Equal("Attack", hero.Fsm.ActiveStateName);
 		Assert.True(hero.GetComponent<exSpriteAnimation>().IsPlaying("Attack00"));
 
@@ -38,6 +37,7 @@ public class CombatTests
 		Assert.Same(enemy, dead);
 		Assert.Null(gone);
 		Engine.RunFor(1.1f);
+		Assert.False(hero.GetComponent<MeleeAttack>().HasTarget);
 		Assert.Same(enemy, gone);
 		Assert.True(enemy == null);
 	}
@@ -48,7 +48,6 @@ public class CombatTests
 		Game.Start();
 		Character hero = Units.Spawn("Hero1", UnitOwner.Player, 3);
 		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 4);
-		Units.See(hero, enemy);
 		Units.Mortal(enemy);
 		Engine.Frame();
 		enemy.Defense = 10;
@@ -76,8 +75,7 @@ public class CombatTests
 		Character healer = Units.Spawn("G03", UnitOwner.Player, 3);
 		Character first = Units.Spawn("G01", UnitOwner.Player, 4);
 		Character second = Units.Spawn("G04", UnitOwner.Player, 4.5f);
-		Units.See(healer, first);
-		Units.See(healer, second);
+		Engine.Frame();
 		HealingSpell spell = healer.GetComponent<HealingSpell>();
 		Assert.False(spell.NeedToUse);
 		first.Hp = 115;
@@ -96,7 +94,6 @@ public class CombatTests
 		Game.Start();
 		Character archer = Units.Spawn("G02", UnitOwner.Player, 3);
 		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 5);
-		archer.BodyCollider.enabled = false;	// no layer matrix: the arrow leaves from inside its archer
 		archer.SendMessage("FireShot");
 		OffsetBullet arrow = (OffsetBullet)Object.FindObjectOfType(typeof(OffsetBullet));
 		Assert.Equal(Character.Direction.Right, arrow.FlyingDirection);
@@ -114,8 +111,7 @@ public class CombatTests
 		Character hero = Units.Spawn("Hero3", UnitOwner.Player, 3);
 		Character near = Units.Spawn("E01", UnitOwner.Enemy, 4);
 		Character far = Units.Spawn("E01", UnitOwner.Enemy, 5);
-		Units.See(hero, near);
-		Units.See(hero, far);
+		Engine.Frame();
 		PowerAttack power = hero.GetComponent<PowerAttack>();
 		Assert.True(power.NeedToUse);
 		hero.SendMessage("DoPowerDamage");
@@ -123,7 +119,6 @@ public class CombatTests
 		Assert.Equal(100 - 15, far.Hp);
 		Assert.False(power.NeedToUse);
 
-		hero.BodyCollider.enabled = false;
 		hero.SendMessage("FirePowerShot");
 		Engine.RunFor(0.5f);
 		Assert.Equal(85 - 30, near.Hp);
@@ -136,14 +131,13 @@ public class CombatTests
 	{
 		Game.Start();
 		Character tower = Units.Spawn("S01", UnitOwner.Player, 3);
-		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 6);
+		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 4.5f);
 		Character other = Units.Spawn("E01", UnitOwner.Enemy, 7);
-		tower.BodyCollider.enabled = false;
-		Units.See(tower, enemy);
+		Engine.Frame();
 		Random.seed = 0;	// draws 0.73: no critical
 		tower.SendMessage("FireTargetedShot");
 		TargetedBullet bullet = (TargetedBullet)Object.FindObjectOfType(typeof(TargetedBullet));
-		Assert.Equal(new Vector2(6, 0.3f), bullet.targetPosition);
+		Assert.Equal(new Vector2(4.5f, 0.3f), bullet.targetPosition);
 		Engine.RunFor(0.4f);
 		Assert.Equal(100 - 10, enemy.Hp);
 		Assert.True(bullet == null);
@@ -161,9 +155,7 @@ public class CombatTests
 	public void ATideSweepsFromTheFrontmostUnitAndSpendsItsPowerOnTheUnitsItMeets()
 	{
 		InGame.Play();
-		Units.BlindAll();
 		Engine.Frames(3);
-		InGame.Units.SummonedHero.BodyCollider.enabled = false;	// no layer matrix: the tide rises on the hero
 		Character first = InGame.Units.UnitSpawn("E01", new Vector3(6, 0.3f, 0), UnitOwner.Enemy).GetComponentInChildren<Character>();
 		Character second = InGame.Units.UnitSpawn("E01", new Vector3(7, 0.3f, 0), UnitOwner.Enemy).GetComponentInChildren<Character>();
 		Engine.Frame();
@@ -185,8 +177,7 @@ public class CombatTests
 	{
 		Game.Start();
 		Character hero = Units.Spawn("Hero1", UnitOwner.Player, 3);
-		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 4);
-		Units.See(hero, enemy);
+		Units.Spawn("E01", UnitOwner.Enemy, 4);
 		Fsm fsm = hero.Fsm.Fsm;
 		CheckTarget check = fsm.AddState("Check").AddTransition("ATTACK", "Attack").AddTransition("COOL", "Cool").AddAction<CheckTarget>();
 		check.gameObject = Units.Own(hero);
@@ -195,24 +186,69 @@ public class CombatTests
 		PlayMeleeAttackAnimation play = fsm.AddState("Attack").AddTransition("STRUCK", "Check").AddAction<PlayMeleeAttackAnimation>();
 		play.gameObject = Units.Own(hero);
 		play.animName = "Attack";
+		play.finishEvent = new FsmEvent("STRUCK");
 		FsmState cool = fsm.AddState("Cool").AddTransition("ATTACK", "Attack");
 		cool.AddAction<CoolDownMeleeAttack>().gameObject = Units.Own(hero);
 		CheckTarget again = cool.AddAction<CheckTarget>();
 		again.gameObject = Units.Own(hero);
 		again.meleeAttackEvent = new FsmEvent("ATTACK");
-		Engine.Frame();
-		hero.SendMessage("DoMeleeDamage");
-		hero.Fsm.SendEvent("STRUCK");
+		Engine.Frames(2);
+		Assert.Equal("Attack", hero.Fsm.ActiveStateName);
+		hero.SendMessage("DoMeleeDamage");	// at the clip's event frame
+		Engine.RunFor(0.4f);
+		Assert.Equal("Attack", hero.Fsm.ActiveStateName);
+		Engine.RunFor(0.1f);
 		Assert.Equal("Cool", hero.Fsm.ActiveStateName);
 		Engine.RunFor(0.9f);
 		Assert.Equal("Cool", hero.Fsm.ActiveStateName);
 		Engine.RunFor(0.2f);
 		Assert.Equal("Attack", hero.Fsm.ActiveStateName);
 	}
+
+	[Fact]
+	public void ASummonerAtItsMarkerCallsTheUnitsItsWaveListsUnderIt()
+	{
+		InGame.Play(1, 3);
+		Engine.Frames(3);
+		Character summoner = InGame.Units.UnitSpawn("E03", new Vector3(20, 0.3f, 0), UnitOwner.Enemy).GetComponentInChildren<Character>();
+		Transform walker = summoner.transform.parent;
+		GameObject marker = new GameObject("Marker");	// as the stage's scene holds it
+		marker.layer = (int)CustomLayer.AllySight;
+		marker.transform.position = walker.position - new Vector3(4, 0, 0);
+		marker.AddComponent<Rigidbody>().isKinematic = true;
+		marker.AddComponent<BoxCollider>().isTrigger = true;
+		marker.AddComponent<Marker>();
+		Fsm fsm = summoner.Fsm.Fsm;
+		CheckMarker check = fsm.AddState("Walk").AddTransition("SUMMON", "Summon").AddAction<CheckMarker>();
+		check.gameObject = Units.Own(summoner);
+		check.summoningEvent = new FsmEvent("SUMMON");
+		fsm.AddState("Summon");
+		fsm.AddGlobalTransition("WALK", "Walk");
+		Engine.Frame();
+		summoner.Fsm.SendEvent("WALK");
+		void WalkBy(float dx) { walker.position += new Vector3(dx, 0, 0); Engine.Frames(2); }
+		SummoningSpell spell = summoner.GetComponent<SummoningSpell>();
+		spell.MarkerId = 1;
+		WalkBy(-4);
+		Assert.Equal("Walk", summoner.Fsm.ActiveStateName);
+		spell.MarkerId = 0;
+		WalkBy(4);
+		WalkBy(-4);
+		Assert.Equal("Summon", summoner.Fsm.ActiveStateName);
+
+		int enemies = InGame.Units.UnitCounter.EnemySpawnList.Count;
+		summoner.SendMessage("Summon");	// at the summoning clip's event frame
+		Engine.RunFor(0.35f);
+		Assert.Equal(enemies + 1, InGame.Units.UnitCounter.EnemySpawnList.Count);
+		Engine.RunFor(0.3f);
+		Character[] summoned = System.Array.FindAll(GameObject.Find("Unit/Enemy").GetComponentsInChildren<Character>(), c => c.transform.parent.position == walker.position);
+		Assert.Equal(3, summoned.Length);
+		Assert.All(summoned, c => Assert.Equal(UnitOwner.Enemy, c.UnitOwner));
+		Assert.Equal(2, System.Array.FindAll(summoned, c => c.SummonKey == "E01").Length);
+	}
 }
 
-// Units as UnitManager configures them. Their trigger colliders are off and the tests send the contacts the
-// engine would: the Unity stand-in has no layer collision matrix, so a sight would touch its own body.
+// Units as UnitManager configures them.
 static class Units
 {
 	public static Character Spawn(string key, UnitOwner owner, float x)
@@ -231,31 +267,10 @@ static class Units
 		c.GameMode = GamePlayMode.PVE;
 		if (c is Hero) ((Hero)c).HeroKey = key;
 		config.SetupConfig(def, c, owner == UnitOwner.Player ? 1 : -1);
-		Blind(c);
 		return c;
 	}
 
-	public static void Blind(Unit unit)
-	{
-		foreach (BoxCollider b in unit.transform.parent.GetComponentsInChildren<BoxCollider>()) if (b.isTrigger) b.enabled = false;
-	}
-
-	// The stage's units as they are summoned.
-	public static void BlindAll()
-	{
-		InGame.Units.itemEventHandler += (type, sender, args) =>
-		{
-			if (type == GameEventType.UnitSummon || type == GameEventType.HeroSummon) Blind((Unit)(args["Character"] ?? args["Hero"]));
-		};
-	}
-
 	public static FsmOwnerDefault Own(Component c) { return new FsmOwnerDefault { GameObject = c.gameObject }; }
-
-	// The unit's sight (or the given trigger) touches the target's body.
-	public static void See(Component unit, Unit target, string sight = "Colliders/Sight")
-	{
-		unit.transform.Find(sight).SendMessage("OnTriggerEnter", target.BodyCollider);
-	}
 
 	// A graph that idles, goes to hell on GO_TO_HELL and is knocked back on START_KNOCKDOWN.
 	public static void Mortal(Character unit)

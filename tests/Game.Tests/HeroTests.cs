@@ -46,14 +46,13 @@ public class HeroTests
 	public void ASkillButtonStartsTheSpecialAttackThatSparesTheHeroAndCoolsDown()
 	{
 		InGame.Play();
-		Units.BlindAll();
 		Engine.Frames(3);
 		Hero hero = InGame.Units.SummonedHero;
 		Character enemy = InGame.Units.EnemyPortal;
+		hero.transform.parent.position = enemy.transform.parent.position - new Vector3(3, 0, 0);	// walked up to the enemy's portal
 		Fsm fsm = hero.Fsm.Fsm;
 		fsm.AddState("Special Attack").AddTransition("SPECIAL_ATTACK_FINISHED", "Idle").AddAction<DoSpecialAttack>().gameObject = Units.Own(hero);
 		fsm.AddGlobalTransition("START_SPECIAL_ATTACK", "Special Attack");
-		hero.animation["SP01"].wrapMode = WrapMode.ClampForever;	// as the clip is made; the view sets one wrap mode for all clips
 		GameObject skill = GameObject.Find("SkillControl/Skill0");
 		skill.SendMessage("OnClick");
 		Assert.Equal("Special Attack", hero.Fsm.ActiveStateName);
@@ -62,7 +61,7 @@ public class HeroTests
 		hero.DealDamage(100);
 		Assert.Equal(500f, hero.Hp);
 
-		Units.See(hero, enemy, "SP01");
+		Engine.Frame();
 		hero.SendMessage("DoSpecialMeleeDamage", 0);
 		Assert.Equal(1000f - 40, enemy.Hp);
 		Engine.RunFor(2.1f);
