@@ -566,14 +566,18 @@ namespace UnityEngine {
 			return (!layerMatrix.TryGetValue(a, out m) || m.Contains(b)) && (!layerMatrix.TryGetValue(b, out m) || m.Contains(a));
 		}
 
+		// The message goes to the collider's object and, where that is another, to its rigidbody's object.
 		static void Contact(Collider a, Collider b, string phase, bool hasBody) {
-			if (a.isTrigger || b.isTrigger) {
-				Send(a.gameObject, "OnTrigger" + phase, b, SendMessageOptions.DontRequireReceiver, false);
-				Send(b.gameObject, "OnTrigger" + phase, a, SendMessageOptions.DontRequireReceiver, false);
-			} else if (hasBody) {
-				Send(a.gameObject, "OnCollision" + phase, new Collision(b), SendMessageOptions.DontRequireReceiver, false);
-				Send(b.gameObject, "OnCollision" + phase, new Collision(a), SendMessageOptions.DontRequireReceiver, false);
-			}
+			bool trigger = a.isTrigger || b.isTrigger;
+			if (!trigger && !hasBody) return;
+			Notify(a, trigger ? "OnTrigger" + phase : "OnCollision" + phase, trigger ? (object)b : new Collision(b));
+			Notify(b, trigger ? "OnTrigger" + phase : "OnCollision" + phase, trigger ? (object)a : new Collision(a));
+		}
+
+		static void Notify(Collider c, string message, object other) {
+			Send(c.gameObject, message, other, SendMessageOptions.DontRequireReceiver, false);
+			Rigidbody body = c.attachedRigidbody;
+			if (body != null && body.gameObject != c.gameObject) Send(body.gameObject, message, other, SendMessageOptions.DontRequireReceiver, false);
 		}
 	}
 }
