@@ -499,6 +499,38 @@ public class PvpTests : System.IDisposable
 	}
 
 	[Fact]
+	public void TheFakeHeroComesOnUntilAUnitIsInItsSightInsideTheMapThenGoesBack()
+	{
+		StartGame();
+		Fight(GamePlayMode.FakePVP);
+		Engine.RunFor(3.5f);
+		Hero fake = InGame.Units.SummonedEnemyHero;
+		HutongGames.PlayMaker.Fsm graph = fake.Fsm.Fsm;
+		HutongGames.PlayMaker.Actions.CheckFakeHeroTarget check = graph.AddState("Check").AddAction<HutongGames.PlayMaker.Actions.CheckFakeHeroTarget>();
+		check.root = new HutongGames.PlayMaker.FsmOwnerDefault { GameObject = fake.transform.parent.gameObject };
+		check.gameObject = new HutongGames.PlayMaker.FsmOwnerDefault { GameObject = fake.gameObject };
+		check.visionObject = new HutongGames.PlayMaker.FsmOwnerDefault { GameObject = fake.GetComponentInChildren<Vision>().gameObject };
+		check.goForwardEvent = new HutongGames.PlayMaker.FsmEvent("FORWARD");
+		check.goBackwardEvent = new HutongGames.PlayMaker.FsmEvent("BACKWARD");
+		graph.AddState("Forward");
+		graph.AddState("Backward");
+		graph.AddGlobalTransition("CHECK", "Check");
+		graph.AddGlobalTransition("FORWARD", "Forward");
+		graph.AddGlobalTransition("BACKWARD", "Backward");
+		fake.transform.parent.position = new Vector3(15, 0, 1);
+		Engine.Frames(2);
+		graph.Event("CHECK");
+		Engine.Frames(2);
+		Assert.Equal("Forward", graph.ActiveStateName);
+
+		InGame.Units.UnitSpawn("G01").transform.position = fake.transform.parent.position;
+		Engine.Frames(2);
+		graph.Event("CHECK");
+		Engine.Frames(2);
+		Assert.Equal("Backward", graph.ActiveStateName);
+	}
+
+	[Fact]
 	public void AnOpponentLeavingMidBattleEndsItAsADraw()
 	{
 		Peer client = Battle(true);
