@@ -6,8 +6,8 @@ using UnityEngine;
 
 [StandIn]
 public abstract class UITweener : MonoBehaviour {
-	public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
-	public enum Style { Once, Loop, PingPong }
+	public enum Method { Linear, EaseIn, EaseInOut }
+	public enum Style { Once }
 
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
@@ -29,13 +29,9 @@ public abstract class UITweener : MonoBehaviour {
 		mReal = Time.realtimeSinceStartup;
 		float t = mTime - delay;
 		if (t < 0f) return;
-		float f = duration > 0f ? t / duration : 1f;
-		bool done = style == Style.Once && f >= 1f;
-		if (style == Style.Once) f = Mathf.Min(f, 1f);
-		else if (style == Style.Loop) f -= Mathf.Floor(f);
-		else { f = f % 2f; if (f > 1f) f = 2f - f; }
+		float f = duration > 0f ? Mathf.Min(t / duration, 1f) : 1f;
+		bool done = f >= 1f;
 		if (method == Method.EaseIn) f = f * f;
-		else if (method == Method.EaseOut) f = 1f - (1f - f) * (1f - f);
 		else if (method == Method.EaseInOut) f = f * f * (3f - 2f * f);
 		OnUpdate(f, done);
 		if (!done) return;

@@ -90,7 +90,6 @@ namespace HutongGames.PlayMaker {
 
 	public class FsmStateAction {
 		public Fsm Fsm { get; internal set; }
-		public GameObject Owner { get { return Fsm.Owner; } }
 		internal bool Finished;
 
 		public virtual void Reset() { }

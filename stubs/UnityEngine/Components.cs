@@ -19,21 +19,17 @@ namespace UnityEngine {
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
-		public bool loop, mute, playOnAwake = true;
+		public bool loop;
 		float startedAt = -1f;
 		public bool isPlaying { get { return startedAt >= 0 && (loop || (clip != null && Time.time - startedAt < clip.length)); } }
 		public void Play() { startedAt = Time.time; }
 		public void Stop() { startedAt = -1f; }
-		public void Pause() { startedAt = -1f; }
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
 	public class AnimationState {
-		internal Animation owner;
 		internal bool playing;
 		float baseTime, since, rate = 1f;
 		public string name;
@@ -44,30 +40,26 @@ namespace UnityEngine {
 			set { baseTime = value; since = Time.time; }
 		}
 		public float speed { get { return rate; } set { baseTime = time; since = Time.time; rate = value; } }
-		public float normalizedTime { get { return length > 0 ? time / length : 1f; } set { time = value * length; } }
 		internal bool Running { get { return playing && (wrapMode == WrapMode.Loop || wrapMode == WrapMode.ClampForever || wrapMode == WrapMode.PingPong || time < length); } }
+
+		// A view names the clips of the legacy Animation (and of ex2D's exSpriteAnimation) as "name length [wrapMode]" (seconds).
+		internal static List<T> Read<T>(string[] clips, WrapMode wrap) where T : AnimationState, new() {
+			List<T> states = new List<T>();
+			foreach (string clip in clips) {
+				string[] parts = clip.Split(' ');
+				states.Add(new T { name = parts[0], length = parts.Length > 1 ? float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture) : 1f, wrapMode = parts.Length > 2 ? (WrapMode)Enum.Parse(typeof(WrapMode), parts[2]) : wrap });
+			}
+			return states;
+		}
 	}
 
-	// The clips of the legacy Animation are named in a view as "name length [wrapMode]" (seconds).
 	public class Animation : Behaviour, IEnumerable {
 		[SerializeField] string[] clips = new string[0];
 		public WrapMode wrapMode;
 		List<AnimationState> states;
 
-		List<AnimationState> States {
-			get {
-				if (states == null) {
-					states = new List<AnimationState>();
-					foreach (string clip in clips) {
-						string[] parts = clip.Split(' ');
-						states.Add(new AnimationState { owner = this, name = parts[0], length = parts.Length > 1 ? float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture) : 1f, wrapMode = parts.Length > 2 ? (WrapMode)Enum.Parse(typeof(WrapMode), parts[2]) : wrapMode });
-					}
-				}
-				return states;
-			}
-		}
+		List<AnimationState> States { get { return states ?? (states = AnimationState.Read<AnimationState>(clips, wrapMode)); } }
 		public AnimationState this[string name] { get { return States.Find(s => s.name == name); } }
-		public bool isPlaying { get { return States.Exists(s => s.Running); } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.Running; }
 		public bool Play() { return States.Count > 0 && Play(States[0].name); }
 		public bool Play(string name) { return Play(name, PlayMode.StopSameLayer); }
@@ -79,9 +71,7 @@ namespace UnityEngine {
 			s.time = 0;
 			return true;
 		}
-		public void CrossFade(string name) { Play(name); }
 		public void Stop() { foreach (AnimationState s in States) { s.playing = false; s.time = 0; } }
-		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.playing = false; s.time = 0; } }
 		public IEnumerator GetEnumerator() { return States.GetEnumerator(); }
 	}
 
@@ -115,29 +105,17 @@ namespace UnityEngine {
 		public Vector3 velocity;
 		public bool isKinematic, useGravity = true;
 		public void Sleep() { velocity = Vector3.zero; }
-		public void WakeUp() { }
 	}
 
-	public class Collision {
-		public readonly Collider collider;
-		public Collision(Collider collider) { this.collider = collider; }
-		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
-	}
+	public class Collision { }
 
 	public class Shader : Object {
 		public static Shader Find(string name) { return new Shader { name = name }; }
 	}
 
-	public class Texture : Object {
-		public int width, height;
-	}
+	public class Texture : Object { }
 
-	public class Texture2D : Texture {
-		public Texture2D() { }
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-	}
+	public class Texture2D : Texture { }
 
 	public class Material : Object {
 		public Shader shader;
@@ -150,14 +128,8 @@ namespace UnityEngine {
 
 	public class Renderer : Component {
 		[SerializeField] bool enabledFlag = true;
-		public Material sharedMaterial;
 		public bool enabled { get { return enabledFlag; } set { enabledFlag = value; } }
-		public Material material {
-			get { return sharedMaterial; }
-			set { sharedMaterial = value; }
-		}
 	}
-
 
 	public class Camera : Behaviour {
 		public float orthographicSize = 1f;

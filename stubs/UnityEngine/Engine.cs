@@ -29,7 +29,7 @@ namespace UnityEngine {
 		static AsyncOperation pendingLoad;
 		internal static HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>(), keysPressed = new HashSet<KeyCode>();
 
-		class Pending { public MonoBehaviour owner; public string method; public float at, rate; }
+		class Pending { public MonoBehaviour owner; public string method; public float at; }
 
 		// ---- host side ----
 		public static void Reset() { Reset(false); }
@@ -88,7 +88,7 @@ namespace UnityEngine {
 			foreach (Pending p in invokes.ToArray()) {
 				if (p.owner == null) { invokes.Remove(p); continue; }
 				if (Time.time < p.at) continue;
-				if (p.rate < 0) invokes.Remove(p); else p.at += Mathf.Max(p.rate, Time.deltaTime);
+				invokes.Remove(p);
 				Call(p.owner, p.method, null, false);
 			}
 			StepCoroutines(null);
@@ -133,7 +133,6 @@ namespace UnityEngine {
 				foreach (Component c in go.components.ToArray()) if (c is MonoBehaviour) Call(c, "OnLevelWasLoaded", Application.loadedLevel, false);
 			}
 			op.isDone = true;
-			op.progress = 1f;
 		}
 
 		// ---- objects ----
@@ -229,10 +228,6 @@ namespace UnityEngine {
 				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 			}
 			return null;
-		}
-
-		internal static GameObject[] FindWithTag(string tag) {
-			return scene.FindAll(go => go.tag == tag && go.activeInHierarchy).ToArray();
 		}
 
 		internal static Object[] FindObjectsOfType(Type type) {
@@ -499,8 +494,8 @@ namespace UnityEngine {
 			co.wait = w;
 		}
 
-		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate) {
-			invokes.Add(new Pending { owner = owner, method = method, at = Time.time + time, rate = rate });
+		internal static void AddInvoke(MonoBehaviour owner, string method, float time) {
+			invokes.Add(new Pending { owner = owner, method = method, at = Time.time + time });
 		}
 
 		internal static void CancelInvoke(MonoBehaviour owner, string method) {
@@ -570,8 +565,8 @@ namespace UnityEngine {
 		static void Contact(Collider a, Collider b, string phase, bool hasBody) {
 			bool trigger = a.isTrigger || b.isTrigger;
 			if (!trigger && !hasBody) return;
-			Notify(a, trigger ? "OnTrigger" + phase : "OnCollision" + phase, trigger ? (object)b : new Collision(b));
-			Notify(b, trigger ? "OnTrigger" + phase : "OnCollision" + phase, trigger ? (object)a : new Collision(a));
+			Notify(a, trigger ? "OnTrigger" + phase : "OnCollision" + phase, trigger ? (object)b : new Collision());
+			Notify(b, trigger ? "OnTrigger" + phase : "OnCollision" + phase, trigger ? (object)a : new Collision());
 		}
 
 		static void Notify(Collider c, string message, object other) {

@@ -9,15 +9,12 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
-using System.Text;
 
 namespace UnityEngine {
 	public class TextAsset : Object {
 		string content;
-		public TextAsset() { }
 		internal TextAsset(string name, string text) { this.name = name; content = text; }
 		public string text { get { return content; } }
-		public byte[] bytes { get { return Encoding.UTF8.GetBytes(content); } }
 	}
 
 	public static class Resources {
@@ -38,7 +35,7 @@ namespace UnityEngine {
 			}
 			return null;
 		}
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 
 		static Object Cached(string key, Func<Object> make) {
 			Object o;

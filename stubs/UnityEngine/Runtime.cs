@@ -35,7 +35,6 @@ namespace UnityEngine {
 		public static bool HasKey(string key) { return prefs.ContainsKey(key); }
 		public static void DeleteKey(string key) { prefs.Remove(key); }
 		public static void DeleteAll() { prefs.Clear(); }
-		public static void Save() { }
 		public static void SetInt(string key, int value) { prefs[key] = value; }
 		public static void SetFloat(string key, float value) { prefs[key] = value; }
 		public static void SetString(string key, string value) { prefs[key] = value; }
@@ -53,11 +52,8 @@ namespace UnityEngine {
 
 	public static class Debug {
 		public static void Log(object message) { Write("", message); }
-		public static void Log(object message, Object context) { Write("", message); }
 		public static void LogWarning(object message) { Write("Warning: ", message); }
-		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
-		public static void LogError(object message, Object context) { Write("Error: ", message); }
 		static void Write(string level, object message) {
 			string line = level + (message == null ? "Null" : message.ToString());
 			Engine.Log.Add(line);
@@ -65,7 +61,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
+	public enum RuntimePlatform { Android }
 
 	public static class Application {
 		public static string loadedLevelName = "";
@@ -81,14 +77,13 @@ namespace UnityEngine {
 
 	public class AsyncOperation : YieldInstruction {
 		public bool isDone;
-		public float progress;
 	}
 
 	public static class Screen {
 		public static int width = 960, height = 640;
 	}
 
-	public enum KeyCode { None = 0, Escape = 27, Menu = 319 }
+	public enum KeyCode { Escape = 27 }
 
 	public static class Input {
 		public static bool GetKeyDown(KeyCode key) { return Engine.keysDown.Contains(key); }
@@ -121,18 +116,15 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum iPhoneNetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum iPhoneNetworkReachability { ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public static class iPhoneSettings {
 		public static iPhoneNetworkReachability internetReachability { get { return iPhoneNetworkReachability.ReachableViaLocalAreaNetwork; } }
 	}
 
 	public class WWW : IDisposable {
-		public readonly string url;
-		public WWW(string url) { this.url = url; }
+		public WWW(string url) { }
 		public bool isDone { get { return true; } }
-		public string error { get { return "no network"; } }
-		public string text { get { return ""; } }
 		public Texture2D texture { get { return null; } }
 		public void Dispose() { }
 	}
@@ -144,7 +136,6 @@ namespace UnityEngine {
 		public T Call<T>(string method, params object[] args) { return Default<T>(); }
 		public void CallStatic(string method, params object[] args) { }
 		public T CallStatic<T>(string method, params object[] args) { return Default<T>(); }
-		public T GetStatic<T>(string field) { return Default<T>(); }
 		public void Dispose() { }
 		static T Default<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("java.lang.Object") : default(T); }
 	}

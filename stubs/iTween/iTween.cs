@@ -7,7 +7,7 @@ using UnityEngine;
 [StandIn]
 public class iTween : MonoBehaviour {
 	public enum EaseType { linear, easeInOutQuint }
-	public enum LoopType { none, loop, pingPong }
+	public enum LoopType { none, pingPong }
 
 	string type;
 	Hashtable args;
@@ -76,10 +76,9 @@ public class iTween : MonoBehaviour {
 		else if (type == "scale") transform.localScale = v;
 		else Send("onupdate", v.x);
 		if (p < 1f) return;
-		LoopType loop = (LoopType)(args["looptype"] ?? LoopType.none);
-		if (loop != LoopType.none) {
+		if ((LoopType)(args["looptype"] ?? LoopType.none) == LoopType.pingPong) {
 			elapsed = 0f;
-			if (loop == LoopType.pingPong) reverse = !reverse;
+			reverse = !reverse;
 			return;
 		}
 		stopped = true;

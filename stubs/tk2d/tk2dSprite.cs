@@ -48,7 +48,6 @@ public class tk2dSpriteAnimationFrame {
 }
 
 public class tk2dSpriteAnimationClip {
-	public string name;
 	public float fps;
 	public WrapMode wrapMode;
 	public tk2dSpriteAnimationFrame[] frames;
@@ -99,7 +98,7 @@ public class tk2dAnimatedSprite : tk2dSprite {
 
 	static tk2dSpriteAnimationClip Clip(string line) {
 		string[] parts = line.Split(' ');
-		tk2dSpriteAnimationClip clip = new tk2dSpriteAnimationClip { name = parts[0], fps = float.Parse(parts[1], CultureInfo.InvariantCulture), wrapMode = (WrapMode)Enum.Parse(typeof(WrapMode), parts[2]) };
+		tk2dSpriteAnimationClip clip = new tk2dSpriteAnimationClip { fps = float.Parse(parts[1], CultureInfo.InvariantCulture), wrapMode = (WrapMode)Enum.Parse(typeof(WrapMode), parts[2]) };
 		clip.frames = new tk2dSpriteAnimationFrame[parts.Length - 3];
 		for (int i = 0; i < clip.frames.Length; i++) clip.frames[i] = new tk2dSpriteAnimationFrame { eventInfo = parts[i + 3] == "-" ? "" : parts[i + 3] };
 		return clip;
