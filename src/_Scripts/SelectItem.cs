@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 public class SelectItem : SelectPanel
 {
-	private List<SelectButton> selectButtons;
 	private Dictionary<string, int> itemQty;
 	[SerializeField] private GameObject 			selectButtonObject;
 	[SerializeField] private SlotGroupControl 	slotGroupControl;
@@ -37,18 +36,9 @@ public class SelectItem : SelectPanel
 				itemQty[key]--;
 		}
 
-		selectButtons = new List<SelectButton>();
 		foreach (string key in itemQty.Keys)
 		{
-			var go = (GameObject)Instantiate(selectButtonObject);
-			go.transform.parent = transform;
-			go.transform.localScale = Vector3.one;
-
-			var selectButton = go.GetComponentInChildren<SelectButton>();
-			selectButton.pressHandler = SelectButtonPressed;
-			selectButton.SetupButton(config.GetDefinitionByInternalKey(key));
-			selectButton.Labels[0].text = "X" + itemQty[key];
-			selectButtons.Add(selectButton);
+			AddButton(selectButtonObject, config.GetDefinitionByInternalKey(key), SelectButtonPressed).Labels[0].text = "X" + itemQty[key];
 		}
 
 		gameObject.GetComponent<UITable>().Reposition();
@@ -57,34 +47,7 @@ public class SelectItem : SelectPanel
 
 	public override void Refresh()
 	{
-		int curLayer = 2;
-		if(uiTabHost.CurrentTab != null && uiTabHost.CurrentTab.Panel.name == "Item")
-			curLayer = LayerMask.NameToLayer("UI");
-		foreach (SelectButton selectButton in selectButtons)
-		{
-			selectButton.gameObject.layer = curLayer;
-			selectButton.LockButton(selectButton.inSlot || itemQty[selectButton.Def.Key] <= 0);
-		}
-	}
-
-	public SelectButton GetSelectedItemByKey(string itemKey)
-	{
-		foreach (SelectButton selectButton in selectButtons)
-		{
-			if(selectButton.Def.Key == itemKey)
-			{
-				return selectButton;
-			}
-		}
-		return null;
-	}
-
-	public void LockAllButton(bool isLock)
-	{
-		foreach (SelectButton selectButton in selectButtons)
-		{
-			selectButton.LockButton(isLock);
-		}
+		RefreshButtons("Item", selectButton => selectButton.inSlot || itemQty[selectButton.Def.Key] <= 0);
 	}
 
 	public void SelectButtonPressed(SelectButton selectButton)
