@@ -1,13 +1,12 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// A list of items of which one is selected: a new selection is shown on the label and sent to functionName on eventReceiver
+// A list of items of which one is selected: a new selection is sent to functionName on eventReceiver
 public class UIPopupListAdv : MonoBehaviour {
 
 	public List<string> items = new List<string>();
-	public UILabel textLabel;
 	public GameObject eventReceiver;
-	public string functionName = "OnSelectionChange";
+	public string functionName;
 
 	private string selectedItem;
 
@@ -18,8 +17,6 @@ public class UIPopupListAdv : MonoBehaviour {
 			if(selectedItem == value)
 				return;
 			selectedItem = value;
-			if(textLabel != null)
-				textLabel.text = value;
 			if(eventReceiver != null)
 				eventReceiver.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
 		}
