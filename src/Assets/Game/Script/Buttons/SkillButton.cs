@@ -54,14 +54,14 @@ public class SkillButton : MonoBehaviour, IComparable
 	{
 		this.spDef = spDef;
 		spIndex = index;
-		SetIcon(spDef.GetAttributeValue("icon"));
+		filledButton.SetIcon(spDef.GetAttributeValue("icon"));
 		filledButton.TriggerButton(false);
 	}
 
 	public void LockButton()
 	{
 		locked = true;
-		SetIcon(LOCK_ICON_NAME);
+		filledButton.SetIcon(LOCK_ICON_NAME);
 	}
 
 	public void UnLockButton()
@@ -69,19 +69,8 @@ public class SkillButton : MonoBehaviour, IComparable
 		locked = false;
 		if(spDef != null)
 		{
-			SetIcon(spDef.GetAttributeValue("icon"));
+			filledButton.SetIcon(spDef.GetAttributeValue("icon"));
 		}
-	}
-
-	void SetIcon(string iconName)
-	{
-		filledButton.normalSprite = iconName;
-		filledButton.hoverSprite = iconName;
-		filledButton.pressedSprite = iconName;
-		filledButton.disabledSprite = iconName;
-		filledButton.fillTarget.spriteName = iconName;
-		filledButton.target.spriteName = iconName;
-		filledButton.target.MakePixelPerfect();
 	}
 
 	public void DisableButton(bool disable)

@@ -48,13 +48,7 @@ public class SlotItemButton : MonoBehaviour, IComparable
 	public void SetupButton(Definition itemDef)
 	{
 		itemKey = itemDef.Key;
-		filledButton.normalSprite = itemDef.GetAttributeValue("icon");
-		filledButton.hoverSprite = filledButton.normalSprite;
-		filledButton.pressedSprite = filledButton.normalSprite;
-		filledButton.disabledSprite = filledButton.normalSprite;
-		filledButton.fillTarget.spriteName = filledButton.normalSprite;
-		filledButton.target.spriteName = filledButton.normalSprite;
-		filledButton.target.MakePixelPerfect();
+		filledButton.SetIcon(itemDef.GetAttributeValue("icon"));
 		filledButton.TriggerButton(false);
 
 		int qty = 0;

@@ -78,13 +78,7 @@ public class SummonButton : MonoBehaviour
 		coolDownTime = float.Parse(unitDef.GetAttributeValue("coolDownTime"));
 		buttonOnImageName = unitDef.GetAttributeValue("icon");
 		buttonOffImageName = unitDef.GetAttributeValue("icon");
-		filledButton.normalSprite = buttonOnImageName;
-		filledButton.hoverSprite = filledButton.normalSprite;
-		filledButton.pressedSprite = filledButton.normalSprite;
-		filledButton.disabledSprite = buttonOffImageName;
-		filledButton.fillTarget.spriteName = filledButton.normalSprite;
-		filledButton.target.spriteName = filledButton.normalSprite;
-		filledButton.target.MakePixelPerfect();
+		filledButton.SetIcon(buttonOnImageName);
 		filledButton.target.enabled = true;
 		filledButton.fillTarget.enabled = true;
 		filledButton.enabled = true;

@@ -51,6 +51,18 @@ public class UIFilledImageButton : UIEnhancedImageButton
 		}
 	}
 
+	// the button shows the icon in every state
+	public void SetIcon(string iconName)
+	{
+		normalSprite = iconName;
+		hoverSprite = iconName;
+		pressedSprite = iconName;
+		disabledSprite = iconName;
+		fillTarget.spriteName = iconName;
+		target.spriteName = iconName;
+		target.MakePixelPerfect();
+	}
+
 	public void TriggerButton(bool trigger)
 	{
 		filling = trigger;
