@@ -2,13 +2,16 @@ using UnityEngine;
 using System.Collections.Generic;
 public class SelectAlly : SelectPanel
 {
+	private List<SelectButton> selectButtons;
 	[SerializeField] private GameObject 			selectButtonObject;
 	[SerializeField] private SlotGroupControl 	slotGroupControl;
+
 	public void Start ()
 	{
 		TitleKey = "txt_SelectAlly";
 		uiTabHost = NGUITools.FindInParents<UITabHost>(gameObject);
 
+		selectButtons = new List<SelectButton>();
 		var armyConfig = Manager.ArmyUnitConfig;
 		foreach (KeyValuePair<string,ObjectLevelDefinition> kvp in Manager.UserProfileManager.GetSelectedProfile().AllArmyLevel)
 		{
@@ -18,9 +21,16 @@ public class SelectAlly : SelectPanel
 			if ((string)def.AttributeMap["unitType"] != "SummonUnit")
 				continue;
 
-			var selectButton = AddButton(selectButtonObject, def, SelectButtonPressed);
+			var go = (GameObject)Instantiate(selectButtonObject);
+			go.transform.parent = transform;
+			go.transform.localScale = Vector3.one;
+
+			var selectButton = go.GetComponentInChildren<SelectButton>();
+			selectButton.pressHandler = SelectButtonPressed;
+			selectButton.SetupButton(def);
 			//label shows the upgraded attribute of the unit's level
 			selectButton.Labels[0].text = kvp.Value.GetAttributeValue((string)def.AttributeMap["upgradeAttribute"] ?? "attackDamage");
+			selectButtons.Add(selectButton);
 		}
 
 		gameObject.GetComponent<UITable>().Reposition();
@@ -29,7 +39,34 @@ public class SelectAlly : SelectPanel
 
 	public override void Refresh()
 	{
-		RefreshButtons("Ally", selectButton => selectButton.inSlot);
+		int curLayer = 2;
+		if(uiTabHost.CurrentTab != null && uiTabHost.CurrentTab.Panel.name == "Ally")
+			curLayer = LayerMask.NameToLayer("UI");
+		foreach (SelectButton selectButton in selectButtons)
+		{
+			selectButton.gameObject.layer = curLayer;
+			selectButton.LockButton(selectButton.inSlot);
+		}
+	}
+
+	public SelectButton GetSelectedItemByKey(string itemKey)
+	{
+		foreach (SelectButton selectButton in selectButtons)
+		{
+			if(selectButton.Def.Key == itemKey)
+			{
+				return selectButton;
+			}
+		}
+		return null;
+	}
+
+	public void LockAllButton(bool isLock)
+	{
+		foreach (SelectButton selectButton in selectButtons)
+		{
+			selectButton.LockButton(isLock);
+		}
 	}
 
 	public void SelectButtonPressed(SelectButton selectButton)

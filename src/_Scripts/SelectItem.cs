@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 public class SelectItem : SelectPanel
 {
+	private List<SelectButton> selectButtons;
 	private Dictionary<string, int> itemQty;
 	[SerializeField] private GameObject 			selectButtonObject;
 	[SerializeField] private SlotGroupControl 	slotGroupControl;
@@ -36,9 +37,18 @@ public class SelectItem : SelectPanel
 				itemQty[key]--;
 		}
 
+		selectButtons = new List<SelectButton>();
 		foreach (string key in itemQty.Keys)
 		{
-			AddButton(selectButtonObject, config.GetDefinitionByInternalKey(key), SelectButtonPressed).Labels[0].text = "X" + itemQty[key];
+			var go = (GameObject)Instantiate(selectButtonObject);
+			go.transform.parent = transform;
+			go.transform.localScale = Vector3.one;
+
+			var selectButton = go.GetComponentInChildren<SelectButton>();
+			selectButton.pressHandler = SelectButtonPressed;
+			selectButton.SetupButton(config.GetDefinitionByInternalKey(key));
+			selectButton.Labels[0].text = "X" + itemQty[key];
+			selectButtons.Add(selectButton);
 		}
 
 		gameObject.GetComponent<UITable>().Reposition();
@@ -47,7 +57,34 @@ public class SelectItem : SelectPanel
 
 	public override void Refresh()
 	{
-		RefreshButtons("Item", selectButton => selectButton.inSlot || itemQty[selectButton.Def.Key] <= 0);
+		int curLayer = 2;
+		if(uiTabHost.CurrentTab != null && uiTabHost.CurrentTab.Panel.name == "Item")
+			curLayer = LayerMask.NameToLayer("UI");
+		foreach (SelectButton selectButton in selectButtons)
+		{
+			selectButton.gameObject.layer = curLayer;
+			selectButton.LockButton(selectButton.inSlot || itemQty[selectButton.Def.Key] <= 0);
+		}
+	}
+
+	public SelectButton GetSelectedItemByKey(string itemKey)
+	{
+		foreach (SelectButton selectButton in selectButtons)
+		{
+			if(selectButton.Def.Key == itemKey)
+			{
+				return selectButton;
+			}
+		}
+		return null;
+	}
+
+	public void LockAllButton(bool isLock)
+	{
+		foreach (SelectButton selectButton in selectButtons)
+		{
+			selectButton.LockButton(isLock);
+		}
 	}
 
 	public void SelectButtonPressed(SelectButton selectButton)
