@@ -50,21 +50,10 @@ static class InGame
 			BuildGraph(Fsm.Fsm, GameObject.Find("Timer"));
 			Units.itemEventHandler += (type, sender, args) =>
 			{
-				if (type == GameEventType.UnitSummon || type == GameEventType.HeroSummon) Dies((Character)(args["Character"] ?? args["Hero"]));
+				if (type == GameEventType.UnitSummon || type == GameEventType.HeroSummon) global::Units.Mortal((Character)(args["Character"] ?? args["Hero"]));
 			};
 		}
 		Game.Load("InGame", popups);
-	}
-
-	// Each unit's graph: it idles until GO_TO_HELL takes it to Death (GoToHell fades it out) or START_KNOCKDOWN to Knockdown.
-	static void Dies(Character unit)
-	{
-		HutongGames.PlayMaker.Fsm fsm = unit.Fsm.Fsm;
-		fsm.AddState("Idle");
-		fsm.AddGlobalTransition(global::Unit.DEATH_EVENT_NAME, "Death");
-		Add<GoToHell>(fsm.AddState("Death")).gameObject = new FsmOwnerDefault { GameObject = unit.gameObject };
-		fsm.AddGlobalTransition(global::Unit.KNOCKDOWN_EVENT_NAME, "Knockdown");
-		Add<Knockback>(fsm.AddState("Knockdown")).gameObject = new FsmOwnerDefault { GameObject = unit.gameObject };
 	}
 
 	public static Character Unit(string path) { return GameObject.Find(path).GetComponentInChildren<Character>(); }

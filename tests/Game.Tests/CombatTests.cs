@@ -272,7 +272,7 @@ static class Units
 
 	public static FsmOwnerDefault Own(Component c) { return new FsmOwnerDefault { GameObject = c.gameObject }; }
 
-	// A graph that idles, goes to hell on GO_TO_HELL and is knocked back on START_KNOCKDOWN.
+	// Each unit's graph: it idles until GO_TO_HELL takes it to Death (GoToHell fades it out) or START_KNOCKDOWN to Knockdown.
 	public static void Mortal(Character unit)
 	{
 		Fsm fsm = unit.Fsm.Fsm;

@@ -2,60 +2,53 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
 using ixrinia.belrivik.Data;
 using Xunit;
 
 // The configurations load the shipped data files as the Manager view wires them, and answer what their callers rely on.
 public class ConfigurationTests
 {
-	public ConfigurationTests() { Engine.Reset(); }
-
-	// As the Manager view: the TextAsset field is set before the component wakes.
-	static T Load<T>(Action<T, TextAsset> wire, string file) where T : Configuration
-	{
-		GameObject go = new GameObject("Config");
-		go.SetActive(false);
-		T config = go.AddComponent<T>();
-		wire(config, (TextAsset)Resources.Load("Config/" + file, typeof(TextAsset)));
-		go.SetActive(true);
-		Assert.True(config.DefinitionsLoaded);
-		return config;
-	}
-
 	static List<string> Keys(IEnumerable definitions)
 	{
 		return definitions.Cast<Definition>().Select(d => d.Key).OrderBy(k => k, StringComparer.Ordinal).ToList();
 	}
 
-	static Hashtable Children(string file)
+	static Hashtable Children(Configuration config) { return config.DefParser.GetChildObjectMap(); }
+
+	[Fact]
+	public void EveryConfigurationOfTheManagerViewLoadsItsFileAndAnswersItsCallers()
 	{
-		return new DefinitionParser().ParseObject(((TextAsset)Resources.Load("Config/" + file, typeof(TextAsset))).text).GetChildObjectMap();
+		Game.Start();
+		Configuration[] configs = Manager.GameConfig.GetComponents<Configuration>();
+		Assert.Equal(11, configs.Length);
+		Assert.All(configs, c => Assert.True(c.DefinitionsLoaded, c.GetType().Name));
+		Assert.True(Manager.DungeonConfig.GetTotalDungeons() > 0);
+		Assert.True(Manager.LevelConfig.GetLevel(1, 1).HasNextWave());
+		Assert.Equal(new[] { "SPSlotLimit", "mpGeneratorLevel", "summonSlotLimit" }, Keys(Manager.GameConfig.SupportList).ToArray());
+		Exception e = Assert.ThrowsAny<Exception>(() => Manager.GameConfig.GetDefinitionByInternalKey("nothing"));
+		Assert.Contains("nothing", e.Message);
 	}
 
 	[Fact]
-	public void GameConfigurationGivesSupportLevelsAndReportsMissingKeys()
+	public void ALevelThatADefinitionDoesNotHoldHasNoAttributesAndAMissingAttributeItsDefault()
 	{
-		GameConfiguration game = Load<GameConfiguration>((c, t) => c.gameConfigXmlName = t, "game");
-		Assert.Equal(new[] { "SPSlotLimit", "mpGeneratorLevel", "summonSlotLimit" }, Keys(game.SupportList).ToArray());
+		Game.Start();
+		GameConfiguration game = Manager.GameConfig;
 		Assert.Equal(3f, float.Parse(game.GetDefinitionByInternalKey("game").GetAttributeValue("summonCoolDownTime")));
-
 		ObjectLevelDefinition level = game.GetSpecificLevel("mpGeneratorLevel", 2);
 		Assert.Equal("2", level.LevelNum);
 		Assert.Equal("100", level.GetAttributeValue("capacity"));
 		Assert.Equal("7", level.GetAttributeValue("missing", 7));
 		Assert.Equal("-1", game.GetSpecificLevel("SPSlotLimit", -1).LevelNum);
 		Assert.Null(game.GetSpecificLevel("SPSlotLimit", -1).GetAttributeValue("size"));
-
-		Exception e = Assert.ThrowsAny<Exception>(() => game.GetDefinitionByInternalKey("nothing"));
-		Assert.Contains("nothing", e.Message);
 		Assert.ThrowsAny<Exception>(() => new DefinitionParser().ParseObject("<level name=\"1\"/>"));
 	}
 
 	[Fact]
 	public void ItemConfigurationSplitsItemsByTypeAndMode()
 	{
-		ItemConfiguration items = Load<ItemConfiguration>((c, t) => c.itemDefinitionXmlName = t, "items");
+		Game.Start();
+		ItemConfiguration items = Manager.ItemConfig;
 		Assert.Equal(new[] { "CI01", "CI02", "CI03", "CI04" }, Keys(items.GetSharedInGameItemList()).ToArray());
 		Assert.Equal(new[] { "RI01" }, Keys(items.GetPVEInGameItemList()).ToArray());
 		Assert.Equal(new[] { "CI05" }, Keys(items.GetPVPInGameItemList()).ToArray());
@@ -68,24 +61,25 @@ public class ConfigurationTests
 	[Fact]
 	public void GiftsPackagesAndAchievementsLoad()
 	{
-		GiftConfiguration gifts = Load<GiftConfiguration>((c, t) => c.giftDefinitionXMLName = t, "gifts");
+		Game.Start();
+		GiftConfiguration gifts = Manager.GiftConfig;
 		Assert.Equal(new[] { "1", "2", "3", "4", "5", "6", "7" }, gifts.DailyRewardGift.Cast<Definition>().Select(d => d.Key).ToArray());
 		Assert.NotNull(gifts.GetDefinitionByInternalKey("8").ChildObjectMap["ItemGift"]);
 
-		PackageConfiguration packages = Load<PackageConfiguration>((c, t) => c.packageDefinitionXmlName = t, "packages");
+		PackageConfiguration packages = Manager.PackageConfig;
 		Assert.Equal(9, packages.GetPackageList().Count);
 		Assert.Equal(new[] { "package1", "package2", "package3", "package4", "package5", "package6" }, Keys(packages.GetGemPackageList()).ToArray());
 		Assert.Equal(new[] { "package7", "package8", "package9" }, Keys(packages.GetCoinPackageList()).ToArray());
 		Assert.Equal(0.99f, float.Parse(packages.GetDefinitionByInternalKey("package1").GetAttributeValue("price").Substring(3)));
 
-		AchievementConfiguration achievements = Load<AchievementConfiguration>((c, t) => c.achDefinitionXmlName = t, "achievements");
-		Assert.Equal(new[] { "ach_dungeon1", "ach_dungeon2" }, Keys(achievements.CompleteMapList).ToArray());
+		Assert.Equal(new[] { "ach_dungeon1", "ach_dungeon2" }, Keys(Manager.AchConfig.CompleteMapList).ToArray());
 	}
 
 	[Fact]
 	public void TutorialSectionsLeadToTheEnd()
 	{
-		TutorialConfiguration tutorial = Load<TutorialConfiguration>((c, t) => c.tutorialDefinitionXmlName = t, "tutorials");
+		Game.Start();
+		TutorialConfiguration tutorial = Manager.TutorialConfig;
 		int section = 1;
 		for (int visited = 0; visited < 20; visited++)
 		{
@@ -101,7 +95,8 @@ public class ConfigurationTests
 	[Fact]
 	public void ShippedDataFilesReferToEachOther()
 	{
-		Hashtable units = Children("armyunits"), levels = Children("levels"), dungeons = Children("dungeons"), env = Children("envunits");
+		Game.Start();
+		Hashtable units = Children(Manager.ArmyUnitConfig), levels = Children(Manager.LevelConfig), dungeons = Children(Manager.DungeonConfig), env = Children(Manager.EnvUnitConfig);
 		foreach (string key in new[] { "Hero1", "Hero2", "Hero3", "B01", "B02", "B03", "G01", "G02", "G03", "G04", "E01", "T01", "T02", "T10" })
 			Assert.True(units.ContainsKey(key), key);
 		foreach (Definition level in levels.Values)
@@ -117,7 +112,7 @@ public class ConfigurationTests
 		foreach (string level in ((Definition)((Definition)dungeons["ExtraStages"]).ChildObjectMap["levelConfig"]).AttributeMap.Values)
 			Assert.True(levels.ContainsKey(level), level);
 		Assert.Equal(dungeons.Count - 1, ((Definition)env["U01"]).LevelArray.Count);
-		foreach (Definition sp in Children("specialattacks").Values)
+		foreach (Definition sp in Children(Manager.SpConfig).Values)
 			Assert.Equal("Hero", ((Definition)units[sp.GetAttributeValue("owner")]).GetAttributeValue("unitType"));
 	}
 }

@@ -1,16 +1,9 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
 // Localisation: the first-run language from the device, and UIEnhancedLocalize on OnLocalize.
 public class LocalizationTests
 {
-	// The languages that the Manager view's Localization holds (GameLanguage order).
-	public static void Languages()
-	{
-		Localization.instance.languages = new[] { "English", "Japanese", "zh_Hant", "zh_Hans" }.Select(l => (TextAsset)Resources.Load("Localization/" + l, typeof(TextAsset))).ToArray();
-	}
-
 	static T View<T>(string path) where T : Component { return ((GameObject)Resources.Load(path, typeof(GameObject))).GetComponent<T>(); }
 
 	[Fact]
@@ -28,7 +21,6 @@ public class LocalizationTests
 	public void EnhancedLocalizeSwapsTextFontAtlasAndSpriteWithTheLanguage()
 	{
 		Game.Start();
-		Languages();
 		UILabel label = new GameObject("Label").AddComponent<UILabel>();
 		label.text = "txt_Reset";
 		label.font = new GameObject("ThorTxt_Small_en").AddComponent<UIFont>();

@@ -51,19 +51,14 @@ public class MenuJobsTests : IDisposable
 		Get(owner, field).SendMessage("OnClick");
 	}
 
-	static readonly System.Collections.Generic.List<string> loaded = new System.Collections.Generic.List<string>();
+	static System.Collections.Generic.List<string> loaded;
 
-	// Each scene holds its SoundControl; the Loading scene holds a LoadingScene, which goes on to the next scene.
+	// Each scene holds its SoundControl.
 	static void Start()
 	{
 		Game.Start();
-		loaded.Clear();
-		Engine.LevelLoaded += level =>
-		{
-			loaded.Add(level);
-			new GameObject("SoundControl").AddComponent<SoundControl>();
-			if (level == "Loading") new GameObject("Loading").AddComponent<LoadingScene>();
-		};
+		loaded = Game.Levels();
+		Engine.LevelLoaded += level => new GameObject("SoundControl").AddComponent<SoundControl>();
 	}
 
 	static void Press<TButton>(PopupType type) where TButton : Component

@@ -65,7 +65,7 @@ public class OptionTests
 		Slider(panel, "bgmSlider").sliderValue = 0.2f;
 		Assert.Equal(0.2f, PlayerPrefs.GetFloat("BGMVolume"), 3);
 		Assert.Equal(0.2f, Music(), 3);
-		List<string> levels = NavigationTests.Levels();
+		List<string> levels = Game.Levels();
 		ProfileTests.Click(panel, "backButton");
 		Engine.RunFor(2);
 		Assert.Equal(new[] { "Loading", "Title" }, levels);
@@ -77,7 +77,7 @@ public class OptionTests
 		Game.Start();
 		Manager.UserProfileManager.isPassedTutorial = true;
 		OptionPanel panel = Panel();
-		List<string> levels = NavigationTests.Levels();
+		List<string> levels = Game.Levels();
 		ProfileTests.Click(panel, "tutorialButton");
 		Assert.True(Manager.UserProfileManager.ActiveTutorial);
 		Engine.RunFor(2);
@@ -141,7 +141,7 @@ public class OptionTests
 	{
 		Game.Start();
 		OptionPopup popup = Popup();
-		List<string> levels = NavigationTests.Levels();
+		List<string> levels = Game.Levels();
 		popup.SendMessage("TutorialPressed");
 		Engine.RunFor(2);
 		Assert.Empty(levels);
@@ -155,7 +155,6 @@ public class OptionTests
 	public void LanguageButtonsShowEachLanguageAndSwitchTheGameToOne()
 	{
 		Game.Start();
-		LocalizationTests.Languages();
 		Game.Load("Options");
 		GameObject go = new GameObject("LanguageButtons");
 		go.SetActive(false);
@@ -173,7 +172,7 @@ public class OptionTests
 		Assert.Equal("日本語", japanese.text);
 		Assert.Equal(((GameObject)Resources.Load("Fonts/Japanese/ThorTxt_Small_en", typeof(GameObject))).GetComponent<UIFont>(), japanese.font);
 		Assert.False(buttons[4].gameObject.activeSelf);
-		List<string> levels = NavigationTests.Levels();
+		List<string> levels = Game.Levels();
 		buttons[3].SendMessage("OnClick");
 		Engine.RunFor(2);
 		Assert.Empty(levels);

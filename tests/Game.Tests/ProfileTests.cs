@@ -162,7 +162,7 @@ public class ProfileTests
 		Engine.RunFor(1.1f);
 		Click(panel, "leftButton");
 		Assert.Equal("Hero3", PlayerPrefs.GetString("SelectedHero"));
-		List<string> levels = NavigationTests.Levels();
+		List<string> levels = Game.Levels();
 		Click(panel, "continueButton");
 		Engine.RunFor(2);
 		Assert.Equal("Hero3", PlayerPrefs.GetString("SelectedHero"));

@@ -61,8 +61,8 @@ public class PvpTests : System.IDisposable
 	// The scenes the game loads itself, holding what these jobs need (Loading moves on; Lobby as the scene holds it).
 	static void BuildScenes()
 	{
+		Game.Levels();
 		Engine.LevelLoaded += level => {
-			if (level == "Loading") new GameObject("Loading").AddComponent<LoadingScene>();
 			if (level != "Lobby") return;
 			Object.Instantiate(Resources.Load("Scenes/Lobby", typeof(GameObject)));
 			PopupRoot root = new GameObject(PopupManager.POPUP_ROOT_NAME).AddComponent<PopupRoot>();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ExitGames.Client.Photon.LoadBalancing;
 using UnityEngine;
 using Xunit;
@@ -29,5 +30,17 @@ static class Game
 		}
 		Application.LoadLevel(level);
 		Engine.Frame();
+	}
+
+	// Records the levels loaded from now on; the Loading scene holds its LoadingScene, which goes on to the next scene.
+	public static List<string> Levels()
+	{
+		List<string> levels = new List<string>();
+		Engine.LevelLoaded += level =>
+		{
+			levels.Add(level);
+			if (level == "Loading") new GameObject("LoadingScene").AddComponent<LoadingScene>();
+		};
+		return levels;
 	}
 }

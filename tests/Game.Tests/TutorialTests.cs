@@ -113,9 +113,9 @@ public class TutorialTests
 	// The Loading scene holds a LoadingScene; the given level holds the Tutorial scene's objects (and a PopupRoot).
 	static void Loads(string level, bool popupRoot = false)
 	{
+		Game.Levels();
 		Engine.LevelLoaded += l =>
 		{
-			if (l == "Loading") new GameObject("Loading").AddComponent<LoadingScene>();
 			if (l != level) return;
 			Build(l);
 			if (popupRoot) new GameObject(PopupManager.POPUP_ROOT_NAME).AddComponent<PopupRoot>().preloadPopupList = new[] { ((GameObject)Resources.Load("Popup/MessagePopup", typeof(GameObject))).GetComponent<PopupController>() };
