@@ -12,8 +12,7 @@ public class AudioTests
 		Manager.UserProfileManager.SoundEffectVolume = 0.6f;
 		Game.Load("Title");
 		SoundControl sound = new GameObject("SoundControl").AddComponent<SoundControl>();
-		ProfileTests.Set(sound, "automaticalPlayBGM", true);
-		ProfileTests.Set(sound, "CommonSFXList", new[] { new AudioClip { name = "Unlock" }, new AudioClip { name = "Message" } });
+		UpgradeTests.Set(UpgradeTests.Set(sound, "automaticalPlayBGM", true), "CommonSFXList", new[] { new AudioClip { name = "Unlock" }, new AudioClip { name = "Message" } });
 		Engine.Frame();
 		AudioSource music = GameObject.Find("Background Music").GetComponent<AudioSource>();
 		Assert.Equal(0.3f, music.volume, 3);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,16 +9,7 @@ public class FacebookTests : IDisposable
 {
 	public FacebookTests() { Dispose(); }
 
-	public void Dispose()
-	{
-		FacebookAndroid.logout();
-		FacebookAndroid.TestAccessToken = null;
-		FacebookAndroid.TestAnswers.Clear();
-		FacebookManager.loginSucceededEvent = null;
-		FacebookManager.loginFailedEvent = null;
-		FacebookManager.customRequestReceivedEvent = null;
-		FacebookManager.customRequestFailedEvent = null;
-	}
+	public void Dispose() { Game.FreshServices(); }
 
 	// What the service answers once the player is logged in: "me" and the friends who play (FQL numbers are doubles).
 	static void LogInAs(string id, string name)
@@ -29,45 +19,18 @@ public class FacebookTests : IDisposable
 		FacebookAndroid.TestAnswers["fql.query"] = new ArrayList { new Hashtable { { "uid", 7.0 }, { "name", "Liz" }, { "pic_square", "liz.png" } } };
 	}
 
-	// A scene object with its collider, its fields wired as the scene wires them.
-	static T Add<T>(string name, params object[] fields) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.AddComponent<BoxCollider>();
-		return Set(go.AddComponent<T>(), fields);
-	}
-
-	static T Set<T>(T c, params object[] fields)
-	{
-		for (int i = 0; i < fields.Length; i += 2)
-		{
-			FieldInfo f = null;
-			for (Type t = typeof(T); f == null; t = t.BaseType) f = t.GetField((string)fields[i], BindingFlags.Instance | BindingFlags.NonPublic);
-			f.SetValue(c, fields[i + 1]);
-		}
-		return c;
-	}
-
 	LoginFacebookButton login;
 	InviteFriendButton invite;
 
-	// The Lobby scene: the friend list, the Lobby with its buttons and ready page, the invite button.
+	// The Lobby scene (Scenes/Lobby.prefab), with a PopupRoot holding the message popup.
 	Lobby LoadLobby()
 	{
 		Game.Load("Lobby", "MessagePopup");
-		FriendList friends = Add<FriendList>("FriendList");
-		Lobby lobby = Add<Lobby>("Lobby");
-		LobbyBackButton back = Add<LobbyBackButton>("BackButton", "lobby", lobby);
-		GameObject infos = new GameObject("Infos");
-		infos.SetActive(false);
-		Set(lobby, "friendList", friends, "backButton", back, "facebookLoginButton", login = Add<LoginFacebookButton>("LoginFacebookButton", "lobby", lobby),
-			"readyPage", Add<ReadyPage>("ReadyPage", "lobby", lobby, "backButton", back, "readyBg", Add<tk2dSprite>("ReadyBg"),
-				"playerInfo", infos.AddComponent<PVPInfo>(), "enemyInfo", infos.AddComponent<PVPInfo>()),
-			"startButton", Add<StartButton>("StartButton"), "challengeButton", Add<ChallengeButton>("ChallengeButton"),
-			"randomMatchButton", Add<RandomMatchButton>("RandomMatchButton"), "lobbyUpgradeButton", Add<LobbyUpgradeButton>("LobbyUpgradeButton", "lobby", lobby));
-		invite = Add<InviteFriendButton>("InviteFriendButton", "lobby", lobby);
+		Transform scene = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Scenes/Lobby", typeof(GameObject)))).transform;
+		login = scene.Find("LoginButton").GetComponent<LoginFacebookButton>();
+		invite = scene.Find("InviteButton").GetComponent<InviteFriendButton>();
 		Engine.Frame();
-		return lobby;
+		return scene.Find("Panel").GetComponent<Lobby>();
 	}
 
 	static string Label(Component button) { return button.transform.Find("labelText").GetComponent<UILabel>().text; }

@@ -1,7 +1,5 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ExitGames.Client.Photon.LoadBalancing;
 using UnityEngine;
 using Xunit;
 using static UpgradeTests;
@@ -9,13 +7,8 @@ using static UpgradeTests;
 // The loadout before a battle: allies, skills and items put in slots, saved to the profile, then the battle or the lobby.
 public class LoadoutTests : System.IDisposable
 {
-	// Manager keeps one Photon client for the process: each PvP test starts with a fresh one and leaves none.
-	public void Dispose() { FreshPhoton(); }
-
-	static void FreshPhoton()
-	{
-		typeof(Manager).GetField("photonNetworkManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-	}
+	// Each PvP test starts with a fresh Photon client and leaves none.
+	public void Dispose() { Game.FreshServices(); }
 
 	class Menu
 	{
@@ -186,7 +179,7 @@ public class LoadoutTests : System.IDisposable
 
 	static UserProfile Pvp()
 	{
-		FreshPhoton();
+		Game.FreshServices();
 		Game.Start();
 		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
 		profile.GameMode = GamePlayMode.PVP;

@@ -95,7 +95,9 @@ public class MenuJobsTests : IDisposable
 		Assert.False(Get(title, "advBt").activeSelf);
 		Click(title, "likeBt");
 		Click(title, "privacyBt");
+		Click(title, "moregameBt");
 		Assert.Equal(2, Engine.Log.FindAll(l => l.StartsWith("Application.OpenURL http")).Count);
+		Assert.Contains("Muneris.ShowMoreApps", Engine.Log);
 		Click(title, "optionBt");
 		Engine.RunFor(3);
 		Assert.Equal("Options", Application.loadedLevelName);

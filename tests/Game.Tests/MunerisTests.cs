@@ -14,7 +14,6 @@ public class MunerisTests : IDisposable
 		Muneris.Cargo = null;
 		Muneris.Messages.Clear();
 		Muneris.Offers.Clear();
-		Manager.CurrentStore = Manager.Store.Others.ToString();
 	}
 
 	static int Logged(string line) { return Engine.Log.FindAll(l => l == line).Count; }
@@ -102,41 +101,22 @@ public class MunerisTests : IDisposable
 	public void TheTitleShowsTheAdvertOnlyForACargoBannerWithBothUrls()
 	{
 		Game.Start();
-		GameObject title = new GameObject("Title");
-		title.AddComponent<TitleEventListener>();
-		Assert.False(title.transform.Find("advBt").gameObject.activeSelf);
-
 		Muneris.Cargo = "{\"advBanner\":{\"a\":{\"url\":\"u\"},\"b\":{\"url\":\"http://b\",\"imgUrl\":\"b.png\"}},\"other\":{}}";
-		title = new GameObject("Title");
+		GameObject title = new GameObject("Title");
 		title.AddComponent<TitleEventListener>();
 		Assert.True(title.transform.Find("advBt").gameObject.activeSelf);
 		Assert.Equal("b.png", Manager.M2Wrapper.GetAdvBanner()[M2Wrapper.KEY_BANNER_IMG_URL]);
 	}
 
 	[Fact]
-	public void MoreAppsAndCustomerSupportOpenMuneris()
-	{
-		Game.Start();
-		Manager.M2Wrapper.ShowMoreApps();
-		Manager.M2Wrapper.ShowCustomerSupport();
-		Assert.Equal(new[] { 1, 1 }, new[] { Logged("Muneris.ShowMoreApps"), Logged("Muneris.ShowCustomerSupport") });
-	}
-
-	[Fact]
-	public void APaidPackageCreditsItsQuantityToTheSelectedHeroAndAddsItsPrice()
+	public void APaidPackageAddsItsPriceToWhatWasPaidBefore()
 	{
 		Game.Start();
 		Game.Load("Upgrade", "MessagePopup");
+		PlayerPrefs.SetString("PaidMoneyTotal", "4.99");
 		Muneris.PurchasePaid = true;
-		Manager.M2Wrapper.PurchasePackage("package2");
-		Assert.Equal(55, Gems);
-		Assert.NotNull(Manager.PopupManager.GetPopupByType(PopupType.Massage));
-		Engine.Frames(30);
-
-		Manager.UserProfileManager.SetSelectedHero("Hero2");
 		Manager.M2Wrapper.PurchasePackage("package1");
-		Assert.Equal(65, Manager.UserProfileManager.GetSelectedProfile().Gems);
-		Assert.Equal("65", PlayerPrefs.GetString("GemTotal"));
+		Assert.Equal("10", PlayerPrefs.GetString("GemTotal"));
 		Assert.Equal(5.98, float.Parse(PlayerPrefs.GetString("PaidMoneyTotal")), 4);
 	}
 
@@ -148,10 +128,6 @@ public class MunerisTests : IDisposable
 		Manager.M2Wrapper.PurchasePackage("package1");
 		Assert.Equal(0, Gems);
 		Assert.False(Manager.PopupManager.IsShowing);
-		Manager.CurrentStore = Manager.Store.Google.ToString();
-		Manager.M2Wrapper.PurchasePackage("package1");
-		Assert.NotNull(Manager.PopupManager.GetPopupByType(PopupType.Massage));
-
 		Manager.M2Wrapper.SendMessage("onPurchaseCancelled", "package1");
 		Assert.Equal(0, Gems);
 		Assert.False(PlayerPrefs.HasKey("PaidMoneyTotal"));

@@ -65,6 +65,8 @@ public class OptionTests
 		Slider(panel, "bgmSlider").sliderValue = 0.2f;
 		Assert.Equal(0.2f, PlayerPrefs.GetFloat("BGMVolume"), 3);
 		Assert.Equal(0.2f, Music(), 3);
+		ProfileTests.Click(panel, "csButton");
+		Assert.Contains("Muneris.ShowCustomerSupport", Engine.Log);
 		List<string> levels = Game.Levels();
 		ProfileTests.Click(panel, "backButton");
 		Engine.RunFor(2);
@@ -166,7 +168,7 @@ public class OptionTests
 			buttons[i].transform.parent = go.transform;
 			new GameObject("Label").AddComponent<UILabel>().transform.parent = buttons[i].transform;
 		}
-		ProfileTests.Set(control, "langButtonDispatchers", buttons);
+		UpgradeTests.Set(control, "langButtonDispatchers", buttons);
 		go.SetActive(true);
 		UILabel japanese = buttons[1].GetComponentInChildren<UILabel>();
 		Assert.Equal("日本語", japanese.text);

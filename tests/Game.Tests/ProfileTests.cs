@@ -1,17 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 // Hero profiles: saving and loading, choosing a hero on the Profile screen with the welcome gift, resetting a hero.
 public class ProfileTests
 {
-	public static void Set(object o, string field, object value)
-	{
-		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
-	}
-
 	public static void Click(Component c, string path) { c.transform.Find(path).gameObject.SendMessage("OnClick"); }
 
 	// The Profile scene: its SoundControl and the UserProfilePanel with three hero images, status labels and buttons.
@@ -32,8 +26,7 @@ public class ProfileTests
 			new GameObject("fsm").AddComponent<PlayMakerFSM>().transform.parent = heroes[i].transform;
 			status[i] = new GameObject("status" + i).AddComponent<UILabel>();
 		}
-		Set(panel, "heroImages", heroes);
-		Set(panel, "statusText", status);
+		UpgradeTests.Set(UpgradeTests.Set(panel, "heroImages", heroes), "statusText", status);
 		foreach (string b in new[] { "backButton", "continueButton", "leftButton", "rightButton", "resetButton" })
 			go.transform.Find(b).gameObject.AddComponent<UIButtonEventDispatcher>();
 		go.SetActive(true);

@@ -8,19 +8,8 @@ using Xunit;
 // PvP over the Photon stand-in: the game on one side, and on the other a second client that the test drives as the other game would.
 public class PvpTests : System.IDisposable
 {
-	// Manager keeps one Photon client for the process: each test here starts with a fresh one and leaves none behind,
-	// nor a Facebook login or the Lobby's Facebook handlers.
-	public void Dispose()
-	{
-		FacebookAndroid.logout();
-		FacebookAndroid.TestAccessToken = null;
-		FacebookAndroid.TestAnswers.Clear();
-		typeof(Manager).GetField("photonNetworkManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-		FacebookManager.loginSucceededEvent = null;
-		FacebookManager.loginFailedEvent = null;
-		FacebookManager.customRequestReceivedEvent = null;
-		FacebookManager.customRequestFailedEvent = null;
-	}
+	// Each test here starts with a fresh Photon client and leaves none behind, nor a Facebook login or the Lobby's Facebook handlers.
+	public void Dispose() { Game.FreshServices(); }
 
 	// The other player's client: what it is sent arrives as the wire delivers it.
 	class Peer

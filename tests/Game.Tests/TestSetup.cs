@@ -43,4 +43,17 @@ static class Game
 		};
 		return levels;
 	}
+
+	// Leaves no Facebook login, answer or handler, and Manager (which keeps one Photon client for the process) a fresh client.
+	public static void FreshServices()
+	{
+		FacebookAndroid.logout();
+		FacebookAndroid.TestAccessToken = null;
+		FacebookAndroid.TestAnswers.Clear();
+		FacebookManager.loginSucceededEvent = null;
+		FacebookManager.loginFailedEvent = null;
+		FacebookManager.customRequestReceivedEvent = null;
+		FacebookManager.customRequestFailedEvent = null;
+		typeof(Manager).GetField("photonNetworkManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+	}
 }
