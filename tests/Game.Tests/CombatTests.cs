@@ -10,9 +10,10 @@ public class CombatTests
 	[Fact]
 	public void AHeroStrikesAnEnemyUntilItDiesAndGoes()
 	{
-		Game.Start();
-		Character hero = Units.Spawn("Hero1", UnitOwner.Player, 3);
-		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 4);
+		InGame.Play();
+		Engine.Frames(3);
+		Hero hero = InGame.Units.SummonedHero;
+		Character enemy = InGame.Units.UnitSpawn("E01", hero.transform.parent.position + new Vector3(1, 0, 0), UnitOwner.Enemy).GetComponentInChildren<Character>();
 		Fsm fsm = hero.Fsm.Fsm;
 		CheckTarget check = fsm.AddState("Check").AddTransition("ATTACK", "Attack").AddAction<CheckTarget>();
 		check.gameObject = Units.Own(hero);
@@ -20,10 +21,11 @@ public class CombatTests
 		PlayMeleeAttackAnimation play = fsm.AddState("Attack").AddAction<PlayMeleeAttackAnimation>();
 		play.gameObject = Units.Own(hero);
 		play.animName = "Attack";
-		Units.Mortal(enemy);
+		fsm.AddGlobalTransition("CHECK", "Check");
 		object dead = null, gone = null;
 		enemy.unitDeadEvent += s => dead = s;
 		enemy.unitDestroyEvent += s => gone = s;
+		hero.Fsm.SendEvent("CHECK");
 		Engine.Frames(2);
 		Assert.Equal("Attack", hero.Fsm.ActiveStateName);
 		Assert.True(hero.GetComponent<exSpriteAnimation>().IsPlaying("Attack00"));
