@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // Muneris through M2Wrapper: banners per scene, the takeover on resume, messages, offers, actions, the cargo's
-// banners, more apps, support and the purchase callbacks. The stand-in has nothing to give but a test's own.
+// banners and the purchase callbacks (more apps and support: the Title and Options tests). The stand-in has nothing to give but a test's own.
 public class MunerisTests : IDisposable
 {
 	public MunerisTests() { Dispose(); }
