@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Muneris through M2Wrapper: banners per scene, the takeover on resume, messages, offers, actions, the cargo's
-// banners and the purchase callbacks (more apps and support: the Title and Options tests). The stand-in has nothing to give but a test's own.
+// Muneris through M2Wrapper: banners per scene, the takeover on resume, messages, offers, actions, the cargo's banners
+// and the purchase callbacks (more apps and support: the Title and Options tests). The stand-in gives only a test's own.
 public class MunerisTests : IDisposable
 {
 	public MunerisTests() { Dispose(); }
