@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using ExitGames.Client.Photon.LoadBalancing;
 using UnityEngine;
 using Xunit;
@@ -29,5 +30,30 @@ static class Game
 		}
 		Application.LoadLevel(level);
 		Engine.Frame();
+	}
+
+	// Records the levels loaded from now on; the Loading scene holds its LoadingScene, which goes on to the next scene.
+	public static List<string> Levels()
+	{
+		List<string> levels = new List<string>();
+		Engine.LevelLoaded += level =>
+		{
+			levels.Add(level);
+			if (level == "Loading") new GameObject("LoadingScene").AddComponent<LoadingScene>();
+		};
+		return levels;
+	}
+
+	// Leaves no Facebook login, answer or handler, and Manager (which keeps one Photon client for the process) a fresh client.
+	public static void FreshServices()
+	{
+		FacebookAndroid.logout();
+		FacebookAndroid.TestAccessToken = null;
+		FacebookAndroid.TestAnswers.Clear();
+		FacebookManager.loginSucceededEvent = null;
+		FacebookManager.loginFailedEvent = null;
+		FacebookManager.customRequestReceivedEvent = null;
+		FacebookManager.customRequestFailedEvent = null;
+		typeof(Manager).GetField("photonNetworkManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 	}
 }
