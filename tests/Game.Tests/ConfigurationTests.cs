@@ -19,7 +19,7 @@ public class ConfigurationTests
 	public void EveryConfigurationOfTheManagerViewLoadsItsFileAndAnswersItsCallers()
 	{
 		Game.Start();
-		Configuration[] configs = Manager.GameConfig.GetComponents<Configuration>();
+		Configuration[] configs = Manager.GameConfig.gameObject.GetComponents<Configuration>();
 		Assert.Equal(11, configs.Length);
 		Assert.All(configs, c => Assert.True(c.DefinitionsLoaded, c.GetType().Name));
 		Assert.True(Manager.DungeonConfig.GetTotalDungeons() > 0);
