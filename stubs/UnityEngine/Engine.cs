@@ -61,6 +61,12 @@ namespace UnityEngine {
 
 		public static void PressKey(KeyCode key) { keysPressed.Add(key); }
 
+		// A tap on an object, as NGUI's UICamera passes it on: it reaches an active object through its enabled collider.
+		public static void Tap(GameObject go) {
+			Collider c = go.GetComponent<Collider>();
+			if (go.activeInHierarchy && c != null && c.enabled) Send(go, "OnClick", null, SendMessageOptions.DontRequireReceiver, false);
+		}
+
 		public static void Frames(int count) { for (int i = 0; i < count; i++) Frame(); }
 		public static void RunFor(float seconds) { Frames(Mathf.CeilToInt(seconds / FrameTime)); }
 

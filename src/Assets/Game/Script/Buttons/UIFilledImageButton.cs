@@ -5,12 +5,18 @@ using System.Collections.Generic;
 public class UIFilledImageButton : UIEnhancedImageButton
 {
 	public UIFilledSprite fillTarget;
-	public bool allowPress = true;
 	public bool filling;
 
 	float fillDuration;
 	float fillTime;
 	List<UIFilledImageButton> coolDownGroup;
+
+	// a button that does not allow presses takes no taps, as NGUI stops a disabled button's clicks
+	public bool allowPress
+	{
+		get{return collider.enabled;}
+		set{collider.enabled = value;}
+	}
 
 	public bool AllowPress
 	{

@@ -195,7 +195,7 @@ public class TutorialManager : MonoBehaviour
 	
 	public void AddItem (string key, Vector3 pos)
 	{
-		Definition itemDef = Manager.ItemConfig.GetDefinitionByInternalKey (key);
+		Definition itemDef = Manager.ItemConfig.GetDefinitionByInternalKey (key).DeepClone<Definition> ();
 		itemDef.AttributeMap["affectedValue"] = "1";			
 		dropItem = objectCollector.dropItemsManager.LoadItem (itemDef).GetComponent<Item>();
 		dropItem.SetAppearTime (10000f);

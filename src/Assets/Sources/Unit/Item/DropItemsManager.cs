@@ -49,8 +49,7 @@ public class DropItemsManager : MonoBehaviour
 
 	//an item lying on the ground, with the item class its definition names
 	public GameObject LoadItem(Definition itemDef){
-		UnityEngine.Object prefab = Resources.Load(RESOURCE_ITEM_DIR + itemDef.GetAttributeValue(ItemConfiguration.KEY_ITEM_RESOURCE_NAME), typeof(GameObject));
-		GameObject itemObj = prefab != null ? (GameObject)Instantiate(prefab) : new GameObject(itemDef.Key);
+		GameObject itemObj = (GameObject)Instantiate(Resources.Load(RESOURCE_ITEM_DIR + itemDef.GetAttributeValue(ItemConfiguration.KEY_ITEM_RESOURCE_NAME), typeof(GameObject)));
 		Item item = (Item)itemObj.AddComponent(Type.GetType(itemDef.GetAttributeValue("itemClass")));
 		item.ItemDef = itemDef;
 		item.SetAppearTime(float.Parse(itemDef.GetAttributeValue(ItemConfiguration.KEY_ITEM_APPEAR_DURATION)));
