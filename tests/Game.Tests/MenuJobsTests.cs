@@ -227,8 +227,8 @@ public class MenuJobsTests : IDisposable
 		Assert.Equal((coins + 100).ToString(), PlayerPrefs.GetString("Hero1_CoinTotal"));
 		Assert.Equal(1, PlayerPrefs.GetInt("LastAwardDay"));
 		Assert.False(Manager.DailyRewardManager.HasDailyReward());
-		Manager.PopupManager.HideLastPopup();
-		Engine.RunFor(1);
+		Press<PopupClose>(PopupType.DailyReward);
+		Assert.Null(Manager.PopupManager.GetPopupByType(PopupType.DailyReward));
 		Manager.DailyRewardManager.ShowDailyRewardPopup();
 		Assert.Equal(coins + 100, Profile.Coins);
 	}

@@ -36,6 +36,15 @@ public class ProfileTests
 
 	static string Name(UserProfilePanel panel) { return panel.transform.Find("heroNameLb").GetComponent<UILabel>().text; }
 
+	// The scene's button for this hero, tapped.
+	static void Pick(UserProfilePanel panel, int hero)
+	{
+		SelectHeroButton button = new GameObject("SelectHero" + (hero + 1)).AddComponent<SelectHeroButton>();
+		button.summonIndex = hero;
+		button.userProfilePanel = panel;
+		button.SendMessage("OnClick");
+	}
+
 	// Waits for the message popup to open, then presses one of its buttons.
 	public static void Answer(string button)
 	{
@@ -108,7 +117,11 @@ public class ProfileTests
 		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
 		profile.CurrentDungeon = -10;
 		profile.Advance();
-		Assert.Equal("1", PlayerPrefs.GetString("Hero1_BounsStages00"));
+		profile.CurrentStage = 2;
+		profile.Advance();
+		Game.Start(restart: true);
+		profile = Manager.UserProfileManager.GetSelectedProfile();
+		Assert.Equal(new[] { 1, 2 }, profile.BounsStages);
 		profile.LoadPresetUserProfile(-10, 1);
 		Assert.Equal(2, profile.HeroLevel);
 		Assert.Equal("2", profile.AllArmyLevel[profile.IngameHeroKey].LevelNum);
@@ -140,21 +153,19 @@ public class ProfileTests
 	{
 		Game.Start();
 		UserProfilePanel panel = Profile();
-		SelectHeroButton button = new GameObject("SelectHero3").AddComponent<SelectHeroButton>();
-		button.summonIndex = 2;
-		button.userProfilePanel = panel;
-		button.SendMessage("OnClick");
+		Pick(panel, 2);
 		Assert.Equal("Hero3", PlayerPrefs.GetString("SelectedHero"));
 		Assert.Equal("芙蕾雅", Name(panel));
 		Click(panel, "rightButton");
 		Click(panel, "rightButton");
+		Assert.Equal("Hero1", PlayerPrefs.GetString("SelectedHero"));
+		Assert.Equal("索尔", Name(panel));
+		Engine.RunFor(1.1f);
+		Click(panel, "leftButton");
+		Engine.RunFor(1.1f);
+		Click(panel, "leftButton");
 		Assert.Equal("Hero2", PlayerPrefs.GetString("SelectedHero"));
-		Assert.Equal("布伦希尔德", Name(panel));
-		Engine.RunFor(1.1f);
-		Click(panel, "leftButton");
-		Engine.RunFor(1.1f);
-		Click(panel, "leftButton");
-		Assert.Equal("Hero3", PlayerPrefs.GetString("SelectedHero"));
+		Pick(panel, 2);
 		List<string> levels = Game.Levels();
 		Click(panel, "continueButton");
 		Engine.RunFor(2);
@@ -173,6 +184,8 @@ public class ProfileTests
 		profile.SaveUserProfile();
 		UserProfilePanel panel = Profile();
 		Answer("okButton");
+		Click(panel, "rightButton");
+		Pick(panel, 0);
 		Click(panel, "resetButton");
 		Answer("okButton");
 		Assert.Equal("0", PlayerPrefs.GetString("Hero1_CoinTotal"));

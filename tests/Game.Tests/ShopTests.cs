@@ -2,16 +2,16 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The shop (gem packages bought through the billing stand-in), the transfer of gems into coins, and Amazon shopping.
+// The shop (gem packages bought through the billing stand-in, free coins from an offer), the transfer of gems into coins, and Amazon shopping.
 public class ShopTests
 {
-	static UserProfile Scene(int coins, int gems)
+	static UserProfile Scene(int coins, int gems, string level = "Upgrade")
 	{
 		Game.Start();
 		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
 		profile.Coins = coins;
 		profile.Gems = gems;
-		UpgradeTests.Scene("Upgrade", "LoadingPopup");
+		UpgradeTests.Scene(level, "LoadingPopup");
 		return profile;
 	}
 
@@ -63,6 +63,17 @@ public class ShopTests
 		Assert.Equal(4.99f, float.Parse(PlayerPrefs.GetString("PaidMoneyTotal")));
 		Assert.True(Says(PopupType.Massage, "txt_IAPSuccessTitle"));
 		Assert.Null(Manager.PopupManager.GetPopupByType(PopupType.Loading));
+	}
+
+	[Fact]
+	public void TheFreeCoinsButtonCreditsAnOffer()
+	{
+		UserProfile profile = Scene(0, 3, "Map");
+		Muneris.Offers.Add(new Muneris.Message(Muneris.MessageType.Credit, "offer", 30));
+		try { Click(Show(PopupType.Shop).transform.Find("Window/FreeCoins")); }
+		finally { Muneris.Offers.Clear(); }
+		Assert.Equal(33, profile.Gems);
+		Assert.True(Says(PopupType.Massage, "txt_IAPSuccessTitle"));
 	}
 
 	[Fact]

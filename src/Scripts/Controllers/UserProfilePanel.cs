@@ -180,6 +180,7 @@ public class UserProfilePanel : MonoBehaviour
 	/// <param name="summonIndex">Summon index.</param>
 	public bool SetupUserProfile(int summonIndex)
 	{
+		selectHeroIndex			= summonIndex;
 		string summonName		= ConvertIndexToHeroName(summonIndex);
 		userProfileMgr.SetSelectedHero(summonName);
 		UserProfile userProfile = userProfileMgr.GetSelectedProfile();

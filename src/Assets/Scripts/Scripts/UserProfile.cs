@@ -706,6 +706,7 @@ public class UserProfile
 
 	public void SaveBounsStage()
 	{
+		userProfileMgr.ResetListConfig(heroKey + "_BounsStages");
 		for (int i = 0; i < bounsStages.Count; i++)
 		{
 			userProfileMgr.AddListConfig(heroKey + "_BounsStages", bounsStages[i].ToString());
