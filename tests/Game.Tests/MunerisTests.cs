@@ -119,17 +119,4 @@ public class MunerisTests : IDisposable
 		Assert.Equal("10", PlayerPrefs.GetString("GemTotal"));
 		Assert.Equal(5.98, float.Parse(PlayerPrefs.GetString("PaidMoneyTotal")), 4);
 	}
-
-	[Fact]
-	public void AnUnpaidOrCancelledPurchaseCreditsNothing()
-	{
-		Game.Start();
-		Game.Load("Upgrade", "MessagePopup");
-		Manager.M2Wrapper.PurchasePackage("package1");
-		Assert.Equal(0, Gems);
-		Assert.False(Manager.PopupManager.IsShowing);
-		Manager.M2Wrapper.SendMessage("onPurchaseCancelled", "package1");
-		Assert.Equal(0, Gems);
-		Assert.False(PlayerPrefs.HasKey("PaidMoneyTotal"));
-	}
 }

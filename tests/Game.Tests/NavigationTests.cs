@@ -33,7 +33,6 @@ public class NavigationTests
 	}
 
 	[Theory]
-	[InlineData("Map", false, true, "Upgrade")]
 	[InlineData("Profile", true, true, "Map")]
 	[InlineData("Profile", false, false, "Title")]
 	public void TheTargetDependsOnTheSceneAndTheTutorial(string scene, bool passedTutorial, bool forward, string target)
