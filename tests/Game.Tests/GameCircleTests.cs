@@ -35,30 +35,33 @@ public class GameCircleTests : IDisposable
 		Assert.True(Controller() != null);
 	}
 
-	// Each PvE win advances the profile and then processes the map achievements, as EndGameResult does.
-	static void WinStages(int count)
+	// Wins the loaded stage as the battle does (U01 destroyed): EndGameResult advances the profile and processes the map
+	// achievements; the result confirmed, the game leaves the stage.
+	static void Win()
 	{
-		for (int i = 0; i < count; i++)
-		{
-			Manager.UserProfileManager.GetSelectedProfile().Advance();
-			Manager.AchManager.ProcessMapAchievemnt();
-		}
+		Engine.Frames(3);
+		InGame.Unit("Unit/Enemy/U01").DealDamage(100000f);
+		Engine.RunFor(8f);
+		GameObject.Find("ResultPopup(Clone)/okButton").SendMessage("OnClick");
+		Engine.RunFor(2f);
 	}
 
 	[Fact]
 	public void EachReachedMapAchievementIsReportedOnceOnAmazon()
 	{
-		Game.Start();
-		WinStages(3);
+		UserProfile profile = InGame.Play(1, 3, "ResultPopup");
+		Win();
 		Assert.False(PlayerPrefs.HasKey("AchList00"));
 
 		Manager.CurrentStore = Manager.Store.Amazon.ToString();
 		GameCircle.TestReady = true;
-		WinStages(1);
+		InGame.Load("ResultPopup");
+		Win();
 		Assert.Equal("ach_dungeon1", PlayerPrefs.GetString("AchList00"));
-		WinStages(1);
 		Assert.False(PlayerPrefs.HasKey("AchList01"));
-		WinStages(2);
+		profile.CurrentStage = 3;
+		InGame.Load("ResultPopup");
+		Win();
 		Assert.Equal("ach_dungeon2", PlayerPrefs.GetString("AchList01"));
 		Assert.Equal(new[] { "GameCircle achievement ach_dungeon1 100", "GameCircle achievement ach_dungeon2 100" }, Engine.Log.FindAll(l => l.StartsWith("GameCircle achievement")));
 	}
