@@ -26,14 +26,6 @@ public class SkillButton : MonoBehaviour, IComparable
 		get{return filledButton;}
 	}
 
-	void Awake()
-	{
-		if(filledButton == null)
-		{
-			filledButton = GetComponent<UIFilledImageButton>();
-		}
-	}
-
 	void Start()
 	{
 		GameObject gameCore = GameObject.Find("GameCore");

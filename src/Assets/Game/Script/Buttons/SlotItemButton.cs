@@ -32,14 +32,6 @@ public class SlotItemButton : MonoBehaviour, IComparable
 		set{itemControl=value;}
 	}
 
-	void Awake()
-	{
-		if(filledButton == null)
-		{
-			filledButton = GetComponent<UIFilledImageButton>();
-		}
-	}
-
 	public int CompareTo(object obj)
 	{
 		return string.CompareOrdinal(name, ((SlotItemButton)obj).name);
