@@ -5,10 +5,9 @@ using UnityEngine;
 
 [StandIn]
 public class UICamera : MonoBehaviour {
-	public static GameObject hoveredObject;
 	static GameObject mSelected;
 
-	public static bool IsHighlighted(GameObject go) { return hoveredObject != null && hoveredObject == go; }
+	public static bool IsHighlighted(GameObject go) { return false; }
 
 	public static GameObject selectedObject {
 		get { return mSelected; }

@@ -10,7 +10,6 @@ public class UIPanel : MonoBehaviour {
 
 [StandIn]
 public class UITable : MonoBehaviour {
-	public int columns;
 	public Vector2 padding;
 	public bool repositionNow;
 
@@ -23,23 +22,12 @@ public class UITable : MonoBehaviour {
 		List<Transform> children = new List<Transform>();
 		foreach (Transform t in transform) if (t.gameObject.activeSelf) children.Add(t);
 		children.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
-		float x = 0f, y = 0f, rowHeight = 0f;
-		int col = 0;
+		float x = 0f;
 		foreach (Transform t in children) {
-			Vector2 size = Vector2.zero;
-			foreach (UIWidget w in t.GetComponentsInChildren<UIWidget>()) {
-				size.x = Mathf.Max(size.x, w.transform.localScale.x);
-				size.y = Mathf.Max(size.y, w.transform.localScale.y);
-			}
-			t.localPosition = new Vector3(x + padding.x, -y - padding.y, t.localPosition.z);
-			x += size.x + padding.x * 2f;
-			rowHeight = Mathf.Max(rowHeight, size.y + padding.y * 2f);
-			if (columns > 0 && ++col >= columns) {
-				col = 0;
-				x = 0f;
-				y += rowHeight;
-				rowHeight = 0f;
-			}
+			float width = 0f;
+			foreach (UIWidget w in t.GetComponentsInChildren<UIWidget>()) width = Mathf.Max(width, w.transform.localScale.x);
+			t.localPosition = new Vector3(x + padding.x, -padding.y, t.localPosition.z);
+			x += width + padding.x * 2f;
 		}
 	}
 }

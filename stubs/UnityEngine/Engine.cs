@@ -32,8 +32,6 @@ namespace UnityEngine {
 		class Pending { public MonoBehaviour owner; public string method; public float at; }
 
 		// ---- host side ----
-		public static void Reset() { Reset(false); }
-
 		// Clears the world; a restart of the game on the same device keeps the saved PlayerPrefs.
 		public static void Reset(bool keepPlayerPrefs) {
 			foreach (GameObject go in scene) foreach (Transform t in go.transform.Tree()) {
@@ -285,7 +283,6 @@ namespace UnityEngine {
 			GameObject go = new GameObject(t.name);
 			go.activeSelfFlag = t.owner.activeSelfFlag;
 			go.layer = t.owner.layer;
-			go.tag = t.owner.tag;
 			map[t.owner] = go;
 			map[t] = go.transform;
 			if (parent != null) {

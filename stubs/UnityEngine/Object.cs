@@ -47,7 +47,6 @@ namespace UnityEngine {
 		internal readonly List<Component> components = new List<Component>();
 		internal bool activeSelfFlag = true, kept;
 		public int layer;
-		public string tag = "Untagged";
 
 		public GameObject(string name) {
 			this.name = name;

@@ -10,7 +10,7 @@ namespace UnityEngine {
 		internal static bool inFixed;
 		internal static float fixedTime, now;
 		public static float timeScale = 1f, fixedDeltaTime = 0.02f, realtimeSinceStartup;
-		public static int frameCount, renderedFrameCount;
+		public static int renderedFrameCount;
 		public static float time { get { return inFixed ? fixedTime : now; } }
 		public static float deltaTime { get { return inFixed ? fixedDeltaTime : frameDelta; } }
 		public static float smoothDeltaTime { get { return frameDelta; } }
@@ -19,12 +19,11 @@ namespace UnityEngine {
 			frameDelta = dt * timeScale;
 			now += frameDelta;
 			realtimeSinceStartup += dt;
-			frameCount++;
 			renderedFrameCount++;
 		}
 		internal static void Reset() {
 			frameDelta = fixedTime = now = realtimeSinceStartup = 0;
-			frameCount = renderedFrameCount = 0;
+			renderedFrameCount = 0;
 			timeScale = 1f;
 			inFixed = false;
 		}
