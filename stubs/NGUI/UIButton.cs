@@ -7,6 +7,7 @@ using UnityEngine;
 public class UICamera : MonoBehaviour {
 	static GameObject mSelected;
 
+	// a touch screen hovers over nothing: no object stays highlighted
 	public static bool IsHighlighted(GameObject go) { return false; }
 
 	public static GameObject selectedObject {

@@ -31,8 +31,6 @@ public class PanelManager : MonoBehaviour {
 			if(tweenAlpha == null)
 			{
 				tweenAlpha = ScreenPlaneClone.GetComponent<TweenAlpha>();
-				if(tweenAlpha == null)
-					tweenAlpha = ScreenPlaneClone.AddComponent<TweenAlpha>();
 				tweenAlpha.enabled = false;
 			}
 			return tweenAlpha;
