@@ -101,10 +101,9 @@ namespace UnityEngine {
 		}
 	}
 
+	// Bodies are moved by the game's code only: nothing moves them by itself, so a sleeping body has nothing to stop.
 	public class Rigidbody : Component {
-		public Vector3 velocity;
-		public bool isKinematic, useGravity = true;
-		public void Sleep() { velocity = Vector3.zero; }
+		public void Sleep() { }
 	}
 
 	public class Collision { }

@@ -1,14 +1,16 @@
 using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
+using ixrinia.belrivik.Data;
 using UnityEngine;
 using Xunit;
 
-// PlayMaker's built-in Send Message, as GameCore's graph starts the stage banner.
+// PlayMaker's built-in Send Message, as GameCore's graph starts the stage banner and a strike's clip deals its damage.
 public class SendMessageAction : FsmStateAction
 {
-	public string target, method;
-	public override void OnEnter() { GameObject.Find(target).SendMessage(method); Finish(); }
+	public FsmOwnerDefault gameObject;
+	public string method;
+	public override void OnEnter() { Fsm.GetOwnerDefaultTarget(gameObject).SendMessage(method); Finish(); }
 }
 
 // PlayMaker's built-in Next Frame Event, as GameCore's graph leaves the states whose actions never finish.
@@ -58,6 +60,15 @@ static class InGame
 
 	public static Character Unit(string path) { return GameObject.Find(path).GetComponentInChildren<Character>(); }
 
+	// A unit as UnitManager spawns its side's summons and waves (its lane's height and depth), moved along its lane to x.
+	public static Character Spawn(string key, UnitOwner owner, float x)
+	{
+		Definition def = Manager.ArmyUnitConfig.GetDefinitionByInternalKey(key);
+		Transform unit = Units.UnitSpawn(def, Units.GetNextSpawnPosition(def, owner), owner, true).transform;
+		unit.position = new Vector3(x, unit.position.y, unit.position.z);
+		return unit.GetComponentInChildren<Character>();
+	}
+
 	static T Add<T>(FsmState state) where T : FsmStateAction, new() { return state.AddAction<T>(); }
 
 	static void BuildGraph(HutongGames.PlayMaker.Fsm fsm, GameObject timer)
@@ -76,7 +87,7 @@ static class InGame
 		FsmState start = fsm.AddState("StartInGame").AddTransition("STARTED", "InGame");
 		Add<StartInGame>(start).spawnTimerObject = timerObject;
 		SendMessageAction banner = Add<SendMessageAction>(start);
-		banner.target = "InGamePanel";
+		banner.gameObject = global::Units.Own(GameObject.Find("InGamePanel").transform);
 		banner.method = "StartInGameEffect";
 		Add<NextFrameEvent>(start).sendEvent = "STARTED";
 		FsmState inGame = fsm.AddState("InGame").AddTransition("GameCore/GAME_END", "EndGameResult");
@@ -174,6 +185,37 @@ public class BattleTests
 		Assert.Equal(3, InGame.Units.UnitCounter.PlayerSpawnList.Count);
 		Assert.False(InGame.Units.AbleSummonUnit("B02"));
 		Assert.True(InGame.Units.AbleSummonUnit("B03"));
+
+		b02Hero.DealDamage(100000f);
+		Engine.RunFor(2f);
+		Assert.True(b02.FilledButton.filling);
+		Engine.Tap(b02.gameObject);
+		Assert.Null(GameObject.Find("Unit/Player/Summon_03_B02"));
+		Engine.RunFor(b02.FilledButton.RemainTime + 0.1f);
+		Engine.Tap(b02.gameObject);
+		Assert.NotNull(GameObject.Find("Unit/Player/Summon_03_B02"));
+	}
+
+	[Fact]
+	public void ASummonedAllyAndAWaveEnemyInAnotherLaneMeetAndFightUntilOneDies()
+	{
+		UserProfile profile = InGame.Play();
+		profile.SelectedSummonArmy[2] = "G04";	// the first summon button: it walks the MID lane; the first wave's E01 come along the FRONT lane
+		Engine.Frames(3);
+		InGame.Units.itemEventHandler += (type, sender, args) => { if (type == GameEventType.UnitSummon) Units.Fighter((Character)args["Character"]); };
+		MPGenerator.PlayerMP = 40f;
+		Engine.Frame();
+		Engine.Tap(GameObject.Find("SummonControl/Summon0"));
+		Character ally = InGame.Unit("Unit/Player/Summon_02_G04");
+		Engine.RunFor(3.5f);
+		Character enemy = InGame.Unit("Unit/Enemy/Wave01_01_E01");
+		object dead = null;
+		ally.unitDeadEvent += s => dead = s;
+		enemy.unitDeadEvent += s => dead = s;
+		Engine.RunFor(30f);
+		Assert.NotNull(dead);
+		Character survivor = dead == (object)ally ? enemy : ally;
+		Assert.InRange(survivor.Hp, 1f, survivor.MaxHp - 10);
 	}
 
 	[Fact]

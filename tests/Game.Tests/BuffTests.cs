@@ -9,10 +9,11 @@ public class BuffTests
 	[Fact]
 	public void ASlowingSkillHalvesTheTargetsSpeedForItsDuration()
 	{
-		Game.Start();
-		Hero hero = (Hero)Units.Spawn("Hero1", UnitOwner.Player, 3);
-		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 5);
-		Manager.SpConfig.SetupConfig(Manager.ArmyUnitConfig.GetDefinitionByInternalKey("Hero1"), hero, new List<string> { "HEROSP01", "HEROSP04" });
+		UserProfile profile = InGame.Play();
+		profile.SelectedSP = new List<string> { "HEROSP01", "HEROSP04" };
+		Engine.Frames(3);
+		Hero hero = InGame.Units.SummonedHero;
+		Character enemy = InGame.Spawn("E01", UnitOwner.Enemy, 5);
 		Engine.Frame();
 		hero.DoHeroSPAttack(1, 1);
 		hero.SendMessage("DoSpecialMeleeDamage", 1);
@@ -31,8 +32,9 @@ public class BuffTests
 	[Fact]
 	public void TheSameBuffOnlyLastsLongerAndOthersAddUp()
 	{
-		Game.Start();
-		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 5);
+		InGame.Play();
+		Engine.Frames(3);
+		Character enemy = InGame.Spawn("E01", UnitOwner.Enemy, 5);
 		BuffManager.AddBuff(Data("A", 10, 2), enemy);
 		BuffManager.AddBuff(Data("A", 10, 1), enemy);
 		Assert.Equal(10, enemy.Defense);

@@ -1,6 +1,5 @@
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
-using ixrinia.belrivik.Data;
 using UnityEngine;
 using Xunit;
 
@@ -13,7 +12,7 @@ public class CombatTests
 		InGame.Play();
 		Engine.Frames(3);
 		Hero hero = InGame.Units.SummonedHero;
-		Character enemy = InGame.Units.UnitSpawn("E01", hero.transform.parent.position + new Vector3(1, 0, 0), UnitOwner.Enemy).GetComponentInChildren<Character>();
+		Character enemy = InGame.Spawn("E01", UnitOwner.Enemy, hero.transform.parent.position.x + 1);
 		Fsm fsm = hero.Fsm.Fsm;
 		CheckTarget check = fsm.AddState("Check").AddTransition("ATTACK", "Attack").AddAction<CheckTarget>();
 		check.gameObject = Units.Own(hero);
@@ -47,10 +46,10 @@ public class CombatTests
 	[Fact]
 	public void DefenceTakesFromTheDamageAndACriticalDoublesItAndKnocksBack()
 	{
-		Game.Start();
-		Character hero = Units.Spawn("Hero1", UnitOwner.Player, 3);
-		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 4);
-		Units.Mortal(enemy);
+		InGame.Play();
+		Engine.Frames(3);
+		Character hero = InGame.Units.SummonedHero;
+		Character enemy = InGame.Spawn("E01", UnitOwner.Enemy, 4);
 		Engine.Frame();
 		enemy.Defense = 10;
 		hero.SendMessage("DoMeleeDamage");
@@ -73,10 +72,11 @@ public class CombatTests
 	[Fact]
 	public void AHealerHealsOneWoundedAllyACastUpToItsMaxHp()
 	{
-		Game.Start();
-		Character healer = Units.Spawn("G03", UnitOwner.Player, 3);
-		Character first = Units.Spawn("G01", UnitOwner.Player, 4);
-		Character second = Units.Spawn("G04", UnitOwner.Player, 4.5f);
+		InGame.Play();
+		Engine.Frames(3);
+		Character healer = InGame.Spawn("G03", UnitOwner.Player, 3);
+		Character first = InGame.Spawn("G01", UnitOwner.Player, 4);
+		Character second = InGame.Spawn("G04", UnitOwner.Player, 4.5f);
 		Engine.Frame();
 		HealingSpell spell = healer.GetComponent<HealingSpell>();
 		Assert.False(spell.NeedToUse);
@@ -93,9 +93,10 @@ public class CombatTests
 	[Fact]
 	public void AShotFliesToTheFirstEnemyAndExplodes()
 	{
-		Game.Start();
-		Character archer = Units.Spawn("G02", UnitOwner.Player, 3);
-		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 5);
+		InGame.Play();
+		Engine.Frames(3);
+		Character archer = InGame.Spawn("G02", UnitOwner.Player, 3);
+		Character enemy = InGame.Spawn("E01", UnitOwner.Enemy, 5);
 		archer.SendMessage("FireShot");
 		OffsetBullet arrow = (OffsetBullet)Object.FindObjectOfType(typeof(OffsetBullet));
 		Assert.Equal(Character.Direction.Right, arrow.FlyingDirection);
@@ -109,10 +110,11 @@ public class CombatTests
 	[Fact]
 	public void APowerAttackSplitsItsPowerAndItsBlastStopsAtTheFirstEnemy()
 	{
-		Game.Start();
-		Character hero = Units.Spawn("Hero3", UnitOwner.Player, 3);
-		Character near = Units.Spawn("E01", UnitOwner.Enemy, 4);
-		Character far = Units.Spawn("E01", UnitOwner.Enemy, 5);
+		InGame.Play();
+		Engine.Frames(3);
+		Character hero = InGame.Units.HeroSpawn("Hero3", new Vector3(3, 0.3f, 0));
+		Character near = InGame.Spawn("E01", UnitOwner.Enemy, 4);
+		Character far = InGame.Spawn("E01", UnitOwner.Enemy, 5);
 		Engine.Frame();
 		PowerAttack power = hero.GetComponent<PowerAttack>();
 		Assert.True(power.NeedToUse);
@@ -131,20 +133,23 @@ public class CombatTests
 	[Fact]
 	public void ATargetedShotFliesToItsTargetAndABlowoutHitsAllItCoversWhileItLasts()
 	{
-		Game.Start();
-		Character tower = Units.Spawn("S01", UnitOwner.Player, 3);
-		Character enemy = Units.Spawn("E01", UnitOwner.Enemy, 4.5f);
-		Character other = Units.Spawn("E01", UnitOwner.Enemy, 7);
+		UserProfile profile = InGame.Play();
+		profile.AllArmyLevel["S01"] = new ObjectLevelDefinition("1");	// the tower stands at its spawn point
+		Engine.Frames(3);
+		Character tower = System.Array.Find(GameObject.Find("Unit/Player").GetComponentsInChildren<Character>(), c => c.SummonKey == "S01");
+		float x = tower.transform.parent.position.x;
+		Character enemy = InGame.Spawn("E01", UnitOwner.Enemy, x + 1.5f);
+		Character other = InGame.Spawn("E01", UnitOwner.Enemy, x + 4);
 		Engine.Frame();
 		Random.seed = 0;	// draws 0.73: no critical
 		tower.SendMessage("FireTargetedShot");
 		TargetedBullet bullet = (TargetedBullet)Object.FindObjectOfType(typeof(TargetedBullet));
-		Assert.Equal(new Vector2(4.5f, 0.3f), bullet.targetPosition);
+		Assert.Equal(x + 1.5f, bullet.targetPosition.x);
 		Engine.RunFor(0.4f);
 		Assert.Equal(100 - 10, enemy.Hp);
 		Assert.True(bullet == null);
 
-		Blowout blowout = ((GameObject)Object.Instantiate(Resources.Load("Prefabs/Ammo/Blowout", typeof(GameObject)), new Vector3(3, 0.8f, 0), Quaternion.identity)).GetComponent<Blowout>();
+		Blowout blowout = ((GameObject)Object.Instantiate(Resources.Load("Prefabs/Ammo/Blowout", typeof(GameObject)), new Vector3(x, 0.8f, 0), Quaternion.identity)).GetComponent<Blowout>();
 		blowout.AttackPower = 20;
 		Engine.RunFor(0.45f);
 		Assert.Equal(90 - 20, enemy.Hp);
@@ -158,8 +163,8 @@ public class CombatTests
 	{
 		InGame.Play();
 		Engine.Frames(3);
-		Character first = InGame.Units.UnitSpawn("E01", new Vector3(6, 0.3f, 0), UnitOwner.Enemy).GetComponentInChildren<Character>();
-		Character second = InGame.Units.UnitSpawn("E01", new Vector3(7, 0.3f, 0), UnitOwner.Enemy).GetComponentInChildren<Character>();
+		Character first = InGame.Spawn("E01", UnitOwner.Enemy, 6);
+		Character second = InGame.Spawn("E01", UnitOwner.Enemy, 7);
 		Engine.Frame();
 		foreach (string view in new[] { "Tide", "TwinsTide" })
 		{
@@ -175,36 +180,25 @@ public class CombatTests
 	}
 
 	[Fact]
-	public void AnAttackerCoolsDownForItsIntervalBeforeItStrikesAgain()
+	public void AFighterStrikesWhenItsSightMeetsAnEnemyAndCoolsDownForItsIntervalBeforeItStrikesAgain()
 	{
-		Game.Start();
-		Character hero = Units.Spawn("Hero1", UnitOwner.Player, 3);
-		Units.Spawn("E01", UnitOwner.Enemy, 4);
-		Fsm fsm = hero.Fsm.Fsm;
-		CheckTarget check = fsm.AddState("Check").AddTransition("ATTACK", "Attack").AddTransition("COOL", "Cool").AddAction<CheckTarget>();
-		check.gameObject = Units.Own(hero);
-		check.meleeAttackEvent = new FsmEvent("ATTACK");
-		check.cooldownEvent = new FsmEvent("COOL");
-		PlayMeleeAttackAnimation play = fsm.AddState("Attack").AddTransition("STRUCK", "Check").AddAction<PlayMeleeAttackAnimation>();
-		play.gameObject = Units.Own(hero);
-		play.animName = "Attack";
-		play.finishEvent = new FsmEvent("STRUCK");
-		FsmState cool = fsm.AddState("Cool").AddTransition("ATTACK", "Attack");
-		cool.AddAction<CoolDownMeleeAttack>().gameObject = Units.Own(hero);
-		CheckTarget again = cool.AddAction<CheckTarget>();
-		again.gameObject = Units.Own(hero);
-		again.meleeAttackEvent = new FsmEvent("ATTACK");
+		InGame.Play();
+		Engine.Frames(3);
+		Character enemy = InGame.Spawn("E01", UnitOwner.Enemy, 12);
+		InGame.Units.itemEventHandler += (type, sender, args) => { if (type == GameEventType.UnitSummon) Units.Fighter((Character)args["Character"]); };
+		Character unit = InGame.Spawn("G01", UnitOwner.Player, 9);
 		Engine.Frames(2);
-		Assert.Equal("Attack", hero.Fsm.ActiveStateName);
-		hero.SendMessage("DoMeleeDamage");	// at the clip's event frame
-		Engine.RunFor(0.4f);
-		Assert.Equal("Attack", hero.Fsm.ActiveStateName);
-		Engine.RunFor(0.1f);
-		Assert.Equal("Cool", hero.Fsm.ActiveStateName);
-		Engine.RunFor(0.9f);
-		Assert.Equal("Cool", hero.Fsm.ActiveStateName);
+		Assert.Equal("Walk", unit.Fsm.ActiveStateName);
+		Engine.RunFor(0.6f);
+		Assert.Equal("Attack", unit.Fsm.ActiveStateName);
+		Assert.Equal(100 - 12, enemy.Hp);
+		Engine.RunFor(0.5f);
+		Assert.Equal("Cool", unit.Fsm.ActiveStateName);
+		Engine.RunFor(0.8f);
+		Assert.Equal("Cool", unit.Fsm.ActiveStateName);
 		Engine.RunFor(0.2f);
-		Assert.Equal("Attack", hero.Fsm.ActiveStateName);
+		Assert.Equal("Attack", unit.Fsm.ActiveStateName);
+		Assert.Equal(100 - 24, enemy.Hp);
 	}
 
 	[Fact]
@@ -217,7 +211,7 @@ public class CombatTests
 		GameObject marker = new GameObject("Marker");	// as the stage's scene holds it
 		marker.layer = (int)CustomLayer.AllySight;
 		marker.transform.position = walker.position - new Vector3(4, 0, 0);
-		marker.AddComponent<Rigidbody>().isKinematic = true;
+		marker.AddComponent<Rigidbody>();
 		marker.AddComponent<BoxCollider>().isTrigger = true;
 		marker.AddComponent<Marker>();
 		Fsm fsm = summoner.Fsm.Fsm;
@@ -250,28 +244,9 @@ public class CombatTests
 	}
 }
 
-// Units as UnitManager configures them.
+// The units' graphs (engine assets) as the tests build them.
 static class Units
 {
-	public static Character Spawn(string key, UnitOwner owner, float x)
-	{
-		IConfiguration config = Manager.ArmyUnitConfig.IsUnitKey(key) ? (IConfiguration)Manager.ArmyUnitConfig : Manager.EnvUnitConfig;
-		Definition def = ((Configuration)config).GetDefinitionByInternalKey(key);
-		string view = owner == UnitOwner.Enemy ? UnitManager.RESOURCE_ENEMY_DIR + (def.GetAttributeValue("resourceName") ?? key) : UnitManager.RESOURCE_ARMY_DIR + "001/" + key;
-		GameObject go = (GameObject)Object.Instantiate(Resources.Load(view, typeof(GameObject)));
-		go.name = key;
-		go.transform.position = new Vector3(x, 0.3f, 0);
-		Character c = go.GetComponentInChildren<Character>();
-		c.SummonKey = key;
-		c.SummonName = key;
-		c.UnitOwner = owner;
-		c.UnitType = (UnitType)System.Enum.Parse(typeof(UnitType), def.GetAttributeValue("unitType"));
-		c.GameMode = GamePlayMode.PVE;
-		if (c is Hero) ((Hero)c).HeroKey = key;
-		config.SetupConfig(def, c, owner == UnitOwner.Player ? 1 : -1);
-		return c;
-	}
-
 	public static FsmOwnerDefault Own(Component c) { return new FsmOwnerDefault { GameObject = c.gameObject }; }
 
 	// Each unit's graph: it idles until GO_TO_HELL takes it to Death (GoToHell fades it out) or START_KNOCKDOWN to Knockdown.
@@ -283,5 +258,37 @@ static class Units
 		fsm.AddState("Knockdown").AddAction<Knockback>().gameObject = Own(unit);
 		fsm.AddGlobalTransition(Unit.DEATH_EVENT_NAME, "Death");
 		fsm.AddGlobalTransition(Unit.KNOCKDOWN_EVENT_NAME, "Knockdown");
+	}
+
+	// A melee unit's graph beside Mortal's states: from Idle it walks its lane until its sight meets an enemy, strikes
+	// (the strike's clip deals the damage at its event frame), and cools down for its interval.
+	public static void Fighter(Character unit)
+	{
+		Fsm fsm = unit.Fsm.Fsm;
+		FsmState walk = fsm.AddState("Walk").AddTransition("COOL", "Cool");
+		MoveCharacter move = walk.AddAction<MoveCharacter>();
+		move.gameObject = Own(unit.transform.parent);
+		move.characterObject = Own(unit);
+		Check(walk, unit).cooldownEvent = new FsmEvent("COOL");
+		FsmState attack = fsm.AddState("Attack").AddTransition("STRUCK", "Cool");
+		PlayMeleeAttackAnimation play = attack.AddAction<PlayMeleeAttackAnimation>();
+		play.gameObject = Own(unit);
+		play.animName = "Attack";
+		play.finishEvent = new FsmEvent("STRUCK");
+		SendMessageAction strike = attack.AddAction<SendMessageAction>();
+		strike.gameObject = Own(unit);
+		strike.method = "DoMeleeDamage";
+		FsmState cool = fsm.AddState("Cool").AddTransition("WALK", "Walk");
+		cool.AddAction<CoolDownMeleeAttack>().gameObject = Own(unit);
+		Check(cool, unit).noTargetsEvent = new FsmEvent("WALK");
+		fsm.AddGlobalTransition("FINISHED", "Walk");
+	}
+
+	static CheckTarget Check(FsmState state, Character unit)
+	{
+		CheckTarget check = state.AddTransition("ATTACK", "Attack").AddAction<CheckTarget>();
+		check.gameObject = Own(unit);
+		check.meleeAttackEvent = new FsmEvent("ATTACK");
+		return check;
 	}
 }

@@ -47,9 +47,11 @@ public class HeroTests
 	{
 		InGame.Play();
 		Engine.Frames(3);
+		Engine.RunFor(3.5f);
 		Hero hero = InGame.Units.SummonedHero;
-		Character enemy = InGame.Units.EnemyPortal;
-		hero.transform.parent.position = enemy.transform.parent.position - new Vector3(3, 0, 0);	// walked up to the enemy's portal
+		Character enemy = InGame.Unit("Unit/Enemy/Wave01_01_E01");
+		Transform walker = hero.transform.parent;
+		walker.position = new Vector3(enemy.transform.parent.position.x - 3, walker.position.y, walker.position.z);	// walked up to the wave's first enemy
 		Fsm fsm = hero.Fsm.Fsm;
 		fsm.AddState("Special Attack").AddTransition("SPECIAL_ATTACK_FINISHED", "Idle").AddAction<DoSpecialAttack>().gameObject = Units.Own(hero);
 		fsm.AddGlobalTransition("START_SPECIAL_ATTACK", "Special Attack");
@@ -63,7 +65,8 @@ public class HeroTests
 
 		Engine.Frame();
 		hero.SendMessage("DoSpecialMeleeDamage", 0);
-		Assert.Equal(1000f - 40, enemy.Hp);
+		Assert.Equal(100f - 20, enemy.Hp);	// the power splits between the enemy and its portal behind it
+		Assert.Equal(1000f - 20, InGame.Units.EnemyPortal.Hp);
 		Engine.RunFor(2.1f);
 		Assert.Equal("Idle", hero.Fsm.ActiveStateName);
 		skill.SendMessage("OnClick");

@@ -55,37 +55,38 @@ public class ItemTests
 	}
 
 	[Fact]
-	public void ADroppedItemIsPickedByATapOrGoesAfterAWhile()
+	public void ADroppedItemIsPickedByATapOrGoesAfterAWhileAndAWinKeepsWhatWasPicked()
 	{
-		Play(p => { });
-		DropItemsManager drops = InGame.Core.GetComponent<DropItemsManager>();
-		Kill(new Vector3(10, 0.3f, 0), 0);	// draws 0.73: no drop
-		Assert.Null(Object.FindObjectOfType(typeof(Item)));
-		Kill(new Vector3(12, 0.3f, 0), 1);	// draws 0.25: one of the items with a resource name drops
-		Assert.Equal(12f, ((Item)Object.FindObjectOfType(typeof(Item))).transform.position.x);
-		Item coins = drops.LoadItem(Manager.ItemConfig.GetDefinitionByInternalKey("Coins")).GetComponent<Item>();
-		Item mp = drops.LoadItem(Manager.ItemConfig.GetDefinitionByInternalKey("CI04")).GetComponent<Item>();
-		coins.SendMessage("OnClick");
-		Assert.Equal(10, drops.CollectedCoins);
+		UserProfile profile = InGame.Play(1, 1, "ResultPopup");
+		Engine.Frames(3);
+		int coins = profile.Coins;
+		Assert.Null(Drop(10, 0));	// draws 0.73: no drop
+		Item[] items = { Drop(12, 1), Drop(14, 3) };	// draw 0.25 and 0.29, then each of the two items with a resource name
+		int mpSeed = items[0].ItemDef.Key == "CI04" ? 1 : 3;
+		Item coin = System.Array.Find(items, i => i.ItemDef.Key == "Coins"), mp = System.Array.Find(items, i => i.ItemDef.Key == "CI04");
+		Assert.NotNull(coin.GetComponent<tk2dSprite>());
+		Engine.Tap(coin.gameObject);
 		Engine.Frame();
-		Assert.True(coins == null);
+		Assert.True(coin == null);
 		Engine.RunFor(8.1f);
 		Assert.True(mp == null);
-		Assert.Empty(drops.PickedList);
+		Engine.Tap(Drop(16, mpSeed).gameObject);
 
-		mp = drops.LoadItem(Manager.ItemConfig.GetDefinitionByInternalKey("CI04")).GetComponent<Item>();
-		mp.SendMessage("OnClick");
-		drops.SavePickedItem();
-		Assert.Equal(1, Manager.UserProfileManager.GetSelectedProfile().InGameItemQty["CI04"]);
+		InGame.Unit("Unit/Enemy/U01").DealDamage(100000f);
+		Engine.RunFor(8f);
+		Assert.Equal(coins + 100 + 10, profile.Coins);
+		Assert.Equal(1, profile.InGameItemQty["CI04"]);
 		Assert.Equal("1", PlayerPrefs.GetString("Hero1_CI04_ItemQty"));
 	}
 
-	static void Kill(Vector3 at, int seed)
+	// An enemy killed at x, with the random draws that follow seeded; the item it dropped there, if any.
+	static Item Drop(float x, int seed)
 	{
-		Character enemy = InGame.Units.UnitSpawn("E01", at, UnitOwner.Enemy).GetComponentInChildren<Character>();
+		Character enemy = InGame.Spawn("E01", UnitOwner.Enemy, x);
 		Engine.Frame();
 		Random.seed = seed;
 		enemy.DealDamage(1000);
+		return System.Array.Find((Item[])Object.FindObjectsOfType(typeof(Item)), i => i.transform.position.x == x);
 	}
 
 	// A player who passed the tutorial starts stage 1-1 with this kit.

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
 using UnityEngine;
@@ -26,7 +27,11 @@ public class TutorialTests
 		Assert.Equal("T0_T01", tutorial.enemy.SummonName);
 		Next();
 		Assert.Equal(TutorialManager.TutorialChecking.KILL_ENEMY, tutorial.tutorialChecking);
-		Kill(tutorial.enemy);
+		Transform walker = hero.transform.parent;
+		walker.position = new Vector3(tutorial.enemy.transform.parent.position.x - 1, walker.position.y, walker.position.z);	// walked up to T01
+		Engine.Frames(2);
+		for (int strike = 0; strike < 3; strike++) hero.SendMessage("DoMeleeDamage");	// each at its clip's event frame
+		Engine.Frames(2);
 		Assert.Equal(TutorialManager.TutorialChecking.ENEMY_ATTACK, tutorial.tutorialChecking);
 		hero.DealDamage(10);
 		Engine.Frames(2);
@@ -45,7 +50,7 @@ public class TutorialTests
 		Kill(tutorial.enemy);
 		Next();
 		Assert.Equal(TutorialManager.TutorialChecking.PICK_ITEM, tutorial.tutorialChecking);
-		tutorial.dropItem.SendMessage("OnClick");
+		Engine.Tap(tutorial.dropItem.gameObject);
 		Next();
 		Assert.Equal(TutorialManager.TutorialChecking.USE_ITEM, tutorial.tutorialChecking);
 		float mp = MPGenerator.PlayerMP;
@@ -64,6 +69,15 @@ public class TutorialTests
 		Assert.False(Manager.UserProfileManager.ActiveTutorial);
 		Engine.RunFor(2f);
 		Assert.Equal("Map", Application.loadedLevelName);
+
+		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();	// the next battle, with an MP potion in a slot
+		profile.SlotItemKey[0] = new List<string> { "CI04" };
+		profile.InGameItemQty["CI04"] = 1;
+		InGame.Load();
+		Engine.Frames(4);
+		mp = MPGenerator.PlayerMP;
+		Engine.Tap(GameObject.Find("ItemControl/Item0"));
+		Assert.Equal(mp + 30, MPGenerator.PlayerMP);
 	}
 
 	[Fact]
