@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static UpgradeTests;
 
-// The Ending scene after the last stage is won: the hero's picture and message, then Continue goes back to the map.
+// The Ending scene after the last stage is won: the hero's picture and the message naming the hero, then Continue goes back to the map.
 public class EndingTests
 {
 	class Ending
@@ -12,6 +12,7 @@ public class EndingTests
 		public Renderer[] Heroes;
 		public UIButtonEventDispatcher Continue;
 		public UILabel Message;
+		public UILabel Named;
 	}
 
 	// What the Ending scene holds: the EndingPanel with a sprite per hero, and its FSM's state running the ending actions.
@@ -26,6 +27,7 @@ public class EndingTests
 		GameObject panel = new GameObject("EndingPanel");
 		panel.SetActive(false);
 		Set(panel.AddComponent<EndingPanel>(), "heroSprite", ending.Heroes.Select(r => r.gameObject).ToArray());
+		ending.Named = panel.transform.Find("endingMessage").GetComponent<UILabel>();
 		panel.SetActive(true);
 		HutongGames.PlayMaker.FsmState state = new GameObject("FSM").AddComponent<PlayMakerFSM>().Fsm.AddState("Ending");
 		UpdateEndingScene update = state.AddAction<UpdateEndingScene>();
@@ -44,7 +46,8 @@ public class EndingTests
 	{
 		Ending ending = Scene();
 		Assert.Equal(new[] { true, false, false }, ending.Heroes.Select(r => r.enabled));
-		Assert.Equal("txt_EndGameMsg", ending.Message.text);
+		Assert.Contains("索尔", ending.Named.text);
+		Assert.DoesNotContain("txt_", ending.Message.text);
 		ending.Continue.SendMessage("OnClick");
 		Travel();
 		Assert.Equal("Map", Application.loadedLevelName);

@@ -42,7 +42,7 @@ public class FacebookTests : IDisposable
 		Game.Start();
 		Lobby lobby = LoadLobby();
 		Assert.True(login.Visible);
-		Assert.Equal("txt_LoginFacebook", Label(login));
+		Assert.Equal(Localization.instance.Get("txt_LoginFacebook"), Label(login));
 		Assert.False(invite.gameObject.activeSelf);
 
 		login.gameObject.SendMessage("OnClick");
@@ -69,7 +69,7 @@ public class FacebookTests : IDisposable
 		Manager.FacebookWrapper.Login();
 		Lobby lobby = LoadLobby();
 		Assert.False(login.Visible);
-		Assert.Equal("txt_InviteFriend", Label(invite));
+		Assert.Equal(Localization.instance.Get("txt_InviteFriend"), Label(invite));
 		Assert.Equal("Liz", lobby.FriendList.FriendDict["7"]);
 
 		invite.gameObject.SendMessage("OnClick");

@@ -1,9 +1,14 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Localisation: the first-run language from the device, and UIEnhancedLocalize on OnLocalize.
-public class LocalizationTests
+// Localisation: the first-run language from the device, UIEnhancedLocalize on OnLocalize, and screens showing texts, not keys.
+public class LocalizationTests : System.IDisposable
 {
+	// The Lobby leaves no Facebook handler nor Photon client behind.
+	public void Dispose() { Game.FreshServices(); }
+
 	static T View<T>(string path) where T : Component { return ((GameObject)Resources.Load(path, typeof(GameObject))).GetComponent<T>(); }
 
 	[Fact]
@@ -41,5 +46,68 @@ public class LocalizationTests
 		Assert.Equal(1f, label.transform.localScale.x);
 		Assert.Equal("title_en", sprite.spriteName);
 		Assert.Equal(View<UIAtlas>("Atlas/English/Title"), sprite.atlas);
+	}
+
+	// The game in a language goes from the Title through Profile, Map, Upgrade, a won battle and its result to
+	// the Lobby; no label on the way shows a key.
+	[Theory]
+	[InlineData("English")]
+	[InlineData("Japanese")]
+	public void NoScreenShowsAKey(string language)
+	{
+		Game.Start();
+		Localization.instance.currentLanguage = language;
+		List<string> shown = new List<string>();
+		void Look(float seconds)
+		{
+			Engine.RunFor(seconds);
+			foreach (UILabel label in Object.FindObjectsOfType(typeof(UILabel))) shown.Add(label.text ?? "");
+		}
+
+		Game.Load("Title", "MessagePopup");
+		new GameObject("Title").AddComponent<TitleEventListener>();
+		Engine.PressKey(KeyCode.Escape);
+		Look(1f);
+
+		Game.Load("Profile", "MessagePopup");
+		new GameObject("SoundControl").AddComponent<SoundControl>();
+		GameObject profile = new GameObject("UserProfilePanel");
+		profile.SetActive(false);
+		UpgradeTests.Set(profile.AddComponent<UserProfilePanel>(), "statusText", new[] { 0, 1, 2 }.Select(i => new GameObject("status" + i).AddComponent<UILabel>()).ToArray());
+		profile.SetActive(true);
+		Look(1f);
+
+		Game.Load("Map", "MessagePopup", "BannerPopup", "DailyRewardPopup");
+		GameObject map = new GameObject("MapPanel");
+		map.SetActive(false);
+		MapPanel panel = map.AddComponent<MapPanel>();
+		panel.pointPrefabs = UpgradeTests.View("Prefabs/Map/MapPoint");
+		panel.linePrefabs = UpgradeTests.View("Prefabs/Map/MapLine");
+		Transform freeCoins = new GameObject("FreeCoinsButton", typeof(BoxCollider)).transform, background = new GameObject("Background").transform;
+		freeCoins.parent = map.transform;
+		background.parent = freeCoins;
+		map.transform.Find("freeCoinsBtn").parent = background;
+		map.SetActive(true);
+		Look(3f);
+
+		UpgradeTests.Scene("Upgrade");
+		UpgradeTests.Panel();
+		UITabHost tabs = UpgradeTests.Tabs(typeof(UpgradeHero), typeof(UpgradeCreature), typeof(UpgradeSupport), typeof(UpgradeItem));
+		foreach (UITab tab in tabs.GetComponentsInChildren<UITab>(true))
+		{
+			tab.SendMessage("OnClick");
+			Look(0.5f);
+		}
+
+		Manager.UserProfileManager.isPassedTutorial = true;
+		InGame.Load("ResultPopup");
+		Look(1f);
+		InGame.Unit("Unit/Enemy/U01").DealDamage(100000f);
+		Look(8f);
+
+		Game.Load("Lobby", "LobbyPopup", "MessagePopup");
+		Object.Instantiate(Resources.Load("Scenes/Lobby", typeof(GameObject)));
+		Look(1f);
+		Assert.DoesNotContain(shown, text => text.Contains("txt_"));
 	}
 }

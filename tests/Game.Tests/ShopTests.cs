@@ -28,10 +28,10 @@ public class ShopTests
 		Engine.RunFor(0.5f);
 	}
 
-	static bool Says(PopupType type, string text)
+	static bool Says(PopupType type, string key)
 	{
 		PopupController popup = Manager.PopupManager.GetPopupByType(type);
-		return popup != null && popup.GetComponentsInChildren<UILabel>().Any(l => l.text == text);
+		return popup != null && popup.GetComponentsInChildren<UILabel>().Any(l => l.text == Localization.instance.Get(key));
 	}
 
 	// The package whose labels show this text.
