@@ -60,6 +60,16 @@ static class InGame
 
 	public static Character Unit(string path) { return GameObject.Find(path).GetComponentInChildren<Character>(); }
 
+	// Runs a won or lost stage to its result popup, shows it and confirms it (GameEnd then loads the next scene).
+	public static void ConfirmResult()
+	{
+		Engine.RunFor(7f);
+		GameObject.Find("ResultPopup(Clone)/okButton").SendMessage("OnClick");
+		Engine.RunFor(2f);
+		Manager.SceneManager.LoadNextScene();
+		Engine.Frame();
+	}
+
 	// A unit as UnitManager spawns its side's summons and waves (its lane's height and depth), moved along its lane to x.
 	public static Character Spawn(string key, UnitOwner owner, float x)
 	{
@@ -202,7 +212,7 @@ public class BattleTests
 		UserProfile profile = InGame.Play();
 		profile.SelectedSummonArmy[2] = "G04";	// the first summon button: it walks the MID lane; the first wave's E01 come along the FRONT lane
 		Engine.Frames(3);
-		InGame.Units.itemEventHandler += (type, sender, args) => { if (type == GameEventType.UnitSummon) Units.Fighter((Character)args["Character"]); };
+		Units.FightFromNowOn();
 		MPGenerator.PlayerMP = 40f;
 		Engine.Frame();
 		Engine.Tap(GameObject.Find("SummonControl/Summon0"));
@@ -294,16 +304,6 @@ public class BattleTests
 		Assert.Equal(PlayerWinLose.Normal, InGame.Level.PlayerWinLose);
 	}
 
-	// Runs a won or lost stage to its result popup, shows it and confirms it (GameEnd then loads the next scene).
-	static void ConfirmResult()
-	{
-		Engine.RunFor(7f);
-		GameObject.Find("ResultPopup(Clone)/okButton").SendMessage("OnClick");
-		Engine.RunFor(2f);
-		Manager.SceneManager.LoadNextScene();
-		Engine.Frame();
-	}
-
 	[Fact]
 	public void TheHeroDyingWithoutGemsForARevivalLosesWithoutAward()
 	{
@@ -313,7 +313,7 @@ public class BattleTests
 		Assert.Equal(1f, Time.timeScale);
 		Engine.RunFor(1.2f);
 		Assert.Equal(PlayerWinLose.Lose, InGame.Level.PlayerWinLose);
-		ConfirmResult();
+		InGame.ConfirmResult();
 		Assert.Equal(0, profile.Coins);
 		Assert.Equal(1, profile.CurrentStage);
 		Assert.Equal("Map", Application.loadedLevelName);
@@ -338,7 +338,7 @@ public class BattleTests
 			Engine.RunFor(1.2f);
 		}
 		Assert.Equal(PlayerWinLose.Win, InGame.Level.PlayerWinLose);
-		ConfirmResult();
+		InGame.ConfirmResult();
 		Assert.Equal(50, profile.Coins);
 	}
 
@@ -350,7 +350,7 @@ public class BattleTests
 		Engine.Frames(3);
 		InGame.Unit("Unit/Enemy/U01").DealDamage(100000f);
 		Engine.RunFor(1.2f);
-		ConfirmResult();
+		InGame.ConfirmResult();
 		Assert.True(profile.IsGameEnded);
 		Assert.Equal(200, profile.Coins);
 		Assert.Equal(2, profile.Gems);

@@ -185,7 +185,7 @@ public class CombatTests
 		InGame.Play();
 		Engine.Frames(3);
 		Character enemy = InGame.Spawn("E01", UnitOwner.Enemy, 12);
-		InGame.Units.itemEventHandler += (type, sender, args) => { if (type == GameEventType.UnitSummon) Units.Fighter((Character)args["Character"]); };
+		Units.FightFromNowOn();
 		Character unit = InGame.Spawn("G01", UnitOwner.Player, 9);
 		Engine.Frames(2);
 		Assert.Equal("Walk", unit.Fsm.ActiveStateName);
@@ -262,7 +262,7 @@ static class Units
 
 	// A melee unit's graph beside Mortal's states: from Idle it walks its lane until its sight meets an enemy, strikes
 	// (the strike's clip deals the damage at its event frame), and cools down for its interval.
-	public static void Fighter(Character unit)
+	static void Fighter(Character unit)
 	{
 		Fsm fsm = unit.Fsm.Fsm;
 		FsmState walk = fsm.AddState("Walk").AddTransition("COOL", "Cool");
@@ -282,6 +282,12 @@ static class Units
 		cool.AddAction<CoolDownMeleeAttack>().gameObject = Own(unit);
 		Check(cool, unit).noTargetsEvent = new FsmEvent("WALK");
 		fsm.AddGlobalTransition("FINISHED", "Walk");
+	}
+
+	// Each unit that UnitManager summons from now on fights.
+	public static void FightFromNowOn()
+	{
+		InGame.Units.itemEventHandler += (type, sender, args) => { if (type == GameEventType.UnitSummon) Fighter((Character)args["Character"]); };
 	}
 
 	static CheckTarget Check(FsmState state, Character unit)

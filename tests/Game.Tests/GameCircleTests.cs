@@ -36,14 +36,13 @@ public class GameCircleTests : IDisposable
 	}
 
 	// Wins the loaded stage as the battle does (U01 destroyed): EndGameResult advances the profile and processes the map
-	// achievements; the result confirmed, the game leaves the stage.
+	// achievements; the result confirmed, the game goes on to the map.
 	static void Win()
 	{
 		Engine.Frames(3);
 		InGame.Unit("Unit/Enemy/U01").DealDamage(100000f);
-		Engine.RunFor(8f);
-		GameObject.Find("ResultPopup(Clone)/okButton").SendMessage("OnClick");
-		Engine.RunFor(2f);
+		Engine.RunFor(1.2f);
+		InGame.ConfirmResult();
 	}
 
 	[Fact]
