@@ -53,6 +53,9 @@ public class LocalizationTests : System.IDisposable
 	[Theory]
 	[InlineData("English")]
 	[InlineData("Japanese")]
+	[InlineData("Korean")]
+	[InlineData("French")]
+	[InlineData("German")]
 	public void NoScreenShowsAKey(string language)
 	{
 		Game.Start();

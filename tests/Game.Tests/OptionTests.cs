@@ -153,35 +153,47 @@ public class OptionTests
 		Assert.Equal(new[] { "Loading", "Tutorial" }, levels.GetRange(levels.Count - 2, 2));
 	}
 
-	[Fact]
-	public void LanguageButtonsShowEachLanguageAndSwitchTheGameToOne()
+	// The Options scene's language buttons, one per GameLanguage, each with its collider and label.
+	static UIButtonEventDispatcher[] LanguageButtons()
 	{
-		Game.Start();
-		Game.Load("Options");
 		GameObject go = new GameObject("LanguageButtons");
 		go.SetActive(false);
 		LanguageButtonControl control = go.AddComponent<LanguageButtonControl>();
-		UIButtonEventDispatcher[] buttons = new UIButtonEventDispatcher[5];
+		UIButtonEventDispatcher[] buttons = new UIButtonEventDispatcher[System.Enum.GetValues(typeof(GameLanguage)).Length];
 		for (int i = 0; i < buttons.Length; i++)
 		{
-			buttons[i] = new GameObject("Language" + i).AddComponent<UIButtonEventDispatcher>();
+			buttons[i] = new GameObject("Language" + i, typeof(BoxCollider)).AddComponent<UIButtonEventDispatcher>();
 			buttons[i].transform.parent = go.transform;
 			new GameObject("Label").AddComponent<UILabel>().transform.parent = buttons[i].transform;
 		}
 		UpgradeTests.Set(control, "langButtonDispatchers", buttons);
 		go.SetActive(true);
+		return buttons;
+	}
+
+	[Fact]
+	public void LanguageButtonsShowEachLanguageAndSwitchTheGameToOne()
+	{
+		Game.Start();
+		Game.Load("Options");
+		UIButtonEventDispatcher[] buttons = LanguageButtons();
 		UILabel japanese = buttons[1].GetComponentInChildren<UILabel>();
 		Assert.Equal("日本語", japanese.text);
 		Assert.Equal(((GameObject)Resources.Load("Fonts/Japanese/ThorTxt_Small_en", typeof(GameObject))).GetComponent<UIFont>(), japanese.font);
-		Assert.False(buttons[4].gameObject.activeSelf);
+		Assert.Equal("Deutsch", buttons[(int)GameLanguage.German].GetComponentInChildren<UILabel>().text);
+		Assert.False(buttons[(int)GameLanguage.Spanish].gameObject.activeSelf);
 		List<string> levels = Game.Levels();
-		buttons[3].SendMessage("OnClick");
+		Engine.Tap(buttons[3].gameObject);
 		Engine.RunFor(2);
 		Assert.Empty(levels);
-		buttons[1].SendMessage("OnClick");
-		Assert.Equal("Japanese", PlayerPrefs.GetString("GameLanguage"));
-		Assert.Equal("Japanese", Localization.instance.currentLanguage);
-		Engine.RunFor(2);
-		Assert.Equal(new[] { "Loading", "Options" }, levels);
+		foreach (GameLanguage language in new[] { GameLanguage.Korean, GameLanguage.French, GameLanguage.German })
+		{
+			Engine.Tap(LanguageButtons()[(int)language].gameObject);
+			Assert.Equal(language.ToString(), PlayerPrefs.GetString("GameLanguage"));
+			Assert.Equal(language.ToString(), Localization.instance.currentLanguage);
+			Engine.RunFor(2);
+			Assert.Equal(new[] { "Loading", "Options" }, levels);
+			levels.Clear();
+		}
 	}
 }
