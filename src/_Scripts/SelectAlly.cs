@@ -29,7 +29,7 @@ public class SelectAlly : SelectPanel
 			selectButton.pressHandler = SelectButtonPressed;
 			selectButton.SetupButton(def);
 			//label shows the upgraded attribute of the unit's level
-			selectButton.Labels[0].text = kvp.Value.GetAttributeValue((string)def.AttributeMap["upgradeAttribute"] ?? "attackDamage");
+			selectButton.Labels[0].text = kvp.Value.GetAttributeValue((string)def.AttributeMap["upgradeAttribute"]);
 			selectButtons.Add(selectButton);
 		}
 

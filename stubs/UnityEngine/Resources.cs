@@ -132,6 +132,10 @@ namespace UnityEngine {
 				string[] xyz = value.Split(' ');
 				return new Vector3(float.Parse(xyz[0], CultureInfo.InvariantCulture), float.Parse(xyz[1], CultureInfo.InvariantCulture), float.Parse(xyz[2], CultureInfo.InvariantCulture));
 			}
+			if (type == typeof(Vector2)) {
+				string[] xy = value.Split(' ');
+				return new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+			}
 			if (!typeof(Object).IsAssignableFrom(type)) throw new InvalidDataException("cannot read " + value + " as " + type.Name);
 			GameObject go = null;
 			if (value.StartsWith("@")) go = objects[value.Substring(1)];

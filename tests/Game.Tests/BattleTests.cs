@@ -228,6 +228,52 @@ public class BattleTests
 		Assert.InRange(survivor.Hp, 1f, survivor.MaxHp - 10);
 	}
 
+	// Shots leave the shooter's body and meet bodies in every lane: a summoned G02 (BACK lane) hits the wave's E01
+	// (FRONT) far from the hero, and Hero2 (below the lanes) and the wave's E02 (BACK) hit each other.
+	[Fact]
+	public void ShotsMeetEnemiesInOtherLanes()
+	{
+		Hero Battle(int dungeon, int stage)
+		{
+			Game.Start();
+			Manager.UserProfileManager.isPassedTutorial = true;
+			Manager.UserProfileManager.SetSelectedHero("Hero2");
+			UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
+			profile.CurrentDungeon = dungeon;
+			profile.CurrentStage = stage;
+			profile.SelectedSummonArmy = new List<string> { "B02", "B03", "G02", "Lock", "Lock", "Lock" };
+			InGame.Load();
+			Engine.Frames(3);
+			Units.FightFromNowOn();
+			Units.Fighter(InGame.Units.SummonedHero);
+			return InGame.Units.SummonedHero;
+		}
+
+		Battle(1, 1);
+		MPGenerator.PlayerMP = 40f;
+		Engine.Frame();
+		Engine.Tap(GameObject.Find("SummonControl/Summon0"));
+		Character archer = InGame.Unit("Unit/Player/Summon_02_G02");
+		Engine.RunFor(3f);
+		Character enemy = InGame.Unit("Unit/Enemy/Wave01_01_E01");
+		Engine.RunFor(20f);
+		Assert.InRange(archer.transform.position.y - enemy.transform.position.y, 0.2f, 0.5f);
+		Assert.InRange(enemy.Hp, 1f, 99f);
+		Assert.True(enemy.transform.position.x > 10f);
+
+		// the hero walks ahead of its portal to meet the E02s of dungeon 2's second stage
+		Hero hero = Battle(2, 2);
+		GameObject right = HeroTests.Button("Right", Character.Direction.Right);
+		right.SendMessage("OnPress", true);
+		Engine.RunFor(10f);
+		right.SendMessage("OnPress", false);
+		enemy = InGame.Unit("Unit/Enemy/Wave01_01_E02");
+		Engine.RunFor(20f);
+		Assert.True(enemy.transform.position.y - hero.transform.position.y > 0.3f);
+		Assert.True(enemy.Hp < 100f);
+		Assert.InRange(hero.Hp, 1f, hero.MaxHp - 10);
+	}
+
 	[Fact]
 	public void WavesSpawnOneASecondAndTheCriticalWaveWaitsForFewEnemies()
 	{

@@ -260,9 +260,9 @@ static class Units
 		fsm.AddGlobalTransition(Unit.KNOCKDOWN_EVENT_NAME, "Knockdown");
 	}
 
-	// A melee unit's graph beside Mortal's states: from Idle it walks its lane until its sight meets an enemy, strikes
-	// (the strike's clip deals the damage at its event frame), and cools down for its interval.
-	static void Fighter(Character unit)
+	// A fighter's graph beside Mortal's states: from Idle it walks its lane until its sight meets an enemy, strikes or
+	// shoots (the clip deals the damage or fires at its event frame), and cools down for its interval.
+	public static void Fighter(Character unit)
 	{
 		Fsm fsm = unit.Fsm.Fsm;
 		FsmState walk = fsm.AddState("Walk").AddTransition("COOL", "Cool");
@@ -278,8 +278,17 @@ static class Units
 		SendMessageAction strike = attack.AddAction<SendMessageAction>();
 		strike.gameObject = Own(unit);
 		strike.method = "DoMeleeDamage";
+		FsmState shoot = fsm.AddState("Shoot").AddTransition("SHOT", "Cool");
+		PlayRangedAttackAnimation aim = shoot.AddAction<PlayRangedAttackAnimation>();
+		aim.gameObject = Own(unit);
+		aim.animName = "Attack";
+		aim.finishEvent = new FsmEvent("SHOT");
+		SendMessageAction fire = shoot.AddAction<SendMessageAction>();
+		fire.gameObject = Own(unit);
+		fire.method = "FireShot";
 		FsmState cool = fsm.AddState("Cool").AddTransition("WALK", "Walk");
 		cool.AddAction<CoolDownMeleeAttack>().gameObject = Own(unit);
+		cool.AddAction<CoolDownRangedAttack>().gameObject = Own(unit);
 		Check(cool, unit).noTargetsEvent = new FsmEvent("WALK");
 		fsm.AddGlobalTransition("FINISHED", "Walk");
 	}
@@ -295,6 +304,8 @@ static class Units
 		CheckTarget check = state.AddTransition("ATTACK", "Attack").AddAction<CheckTarget>();
 		check.gameObject = Own(unit);
 		check.meleeAttackEvent = new FsmEvent("ATTACK");
+		state.AddTransition("SHOOT", "Shoot");
+		check.rangedAttackEvent = new FsmEvent("SHOOT");
 		return check;
 	}
 }

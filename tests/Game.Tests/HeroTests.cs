@@ -94,7 +94,7 @@ public class HeroTests
 	}
 
 	// A control button as the scene holds it.
-	static GameObject Button(string name, Character.Direction direction)
+	internal static GameObject Button(string name, Character.Direction direction)
 	{
 		GameObject button = new GameObject(name);
 		button.AddComponent<HeroControlButton>().direction = direction;

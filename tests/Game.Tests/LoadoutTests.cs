@@ -214,12 +214,18 @@ public class LoadoutTests : System.IDisposable
 		guest.JoinRoom(host.CurrentRoom.Name);
 		for (int i = 0; i < 2; i++) { guest.Service(); host.Service(); }
 		Menu menu = SelectMenu();
+		Pick("G02");
 		Pick("G01");
 		Engine.RunFor(9f);
 		Assert.Equal("SelectMenu", Application.loadedLevelName);
 		Travel();
-		Assert.Equal(new[] { "G01" }, Manager.UserProfileManager.GetListConfig("Hero1_ArmySummonList"));
+		Assert.Equal(new[] { "G02", "G01" }, Manager.UserProfileManager.GetListConfig("Hero1_ArmySummonList"));
 		Assert.Equal("Lobby", Application.loadedLevelName);
+		// the Lobby's ready page shows the chosen allies in their slots
+		Object.Instantiate(Resources.Load("Scenes/Lobby", typeof(GameObject)));
+		Engine.Frame();
+		UISprite[] army = Enumerable.Range(0, 5).Select(i => GameObject.Find("PlayerInfo/Army" + i).GetComponent<UISprite>()).ToArray();
+		Assert.Equal(new[] { "icon_G02", "icon_G01", null, null, null }, army.Select(a => a.enabled ? a.spriteName : null));
 	}
 
 	// The tab variant: a tab host whose tabs show the Ally and Item panels, and the slot group above them.
@@ -268,6 +274,8 @@ public class LoadoutTests : System.IDisposable
 		Game.Start();
 		Manager.UserProfileManager.GetSelectedProfile().BeforeGameItemQty["BI01"] = 2;
 		SlotGroupControl slots = TabbedSelect(out UITab[] tabs);
+		foreach (string unit in new[] { "G01", "G02" })
+			Assert.Equal("12", Object.FindObjectsOfType(typeof(SelectButton)).Cast<SelectButton>().First(b => b.Def.Key == unit).Labels[0].text);
 		Select("G01");
 		Select("G02");
 		Assert.Equal(new[] { "G01", "G02" }, slots.GetSelectedSlotKeyList());

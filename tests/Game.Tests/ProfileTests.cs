@@ -36,6 +36,9 @@ public class ProfileTests
 
 	static string Name(UserProfilePanel panel) { return panel.transform.Find("heroNameLb").GetComponent<UILabel>().text; }
 
+	// The hero's maxLife, attackDamage and rangeAtkDamage as the status labels show them.
+	static string Status() { return string.Join(",", new[] { 0, 1, 2 }.Select(i => GameObject.Find("status" + i).GetComponent<UILabel>().text)); }
+
 	// The scene's button for this hero, tapped.
 	static void Pick(UserProfilePanel panel, int hero)
 	{
@@ -156,15 +159,18 @@ public class ProfileTests
 		Pick(panel, 2);
 		Assert.Equal("Hero3", PlayerPrefs.GetString("SelectedHero"));
 		Assert.Equal("芙蕾雅", Name(panel));
+		Assert.Equal("500,30,30", Status());
 		Click(panel, "rightButton");
 		Click(panel, "rightButton");
 		Assert.Equal("Hero1", PlayerPrefs.GetString("SelectedHero"));
 		Assert.Equal("索尔", Name(panel));
+		Assert.Equal("500,30,0", Status());
 		Engine.RunFor(1.1f);
 		Click(panel, "leftButton");
 		Engine.RunFor(1.1f);
 		Click(panel, "leftButton");
 		Assert.Equal("Hero2", PlayerPrefs.GetString("SelectedHero"));
+		Assert.Equal("500,0,30", Status());
 		Pick(panel, 2);
 		List<string> levels = Game.Levels();
 		Click(panel, "continueButton");

@@ -45,7 +45,7 @@ public class ShopTests
 	{
 		UserProfile profile = Scene(0, 3);
 		PopupController shop = Show(PopupType.Shop);
-		Assert.Equal(6, shop.GetComponentsInChildren<ShopPackage>().Length);
+		Assert.Equal(new[] { "10", "55", "120", "250", "650", "1400" }, shop.GetComponentsInChildren<ShopPackage>().Select(p => p.transform.Find("quantityLabel").GetComponent<UILabel>().text));
 		Manager.CurrentStore = Manager.Store.Google.ToString();
 		try { Click(Package<ShopPackage>(shop, "10")); }
 		finally { Manager.CurrentStore = Manager.Store.Others.ToString(); }

@@ -36,12 +36,9 @@ public class SummonButton : MonoBehaviour
 		get{return disabled;}
 	}
 
+	// the scene wires filledButton; AutoHeroSummonButton extends Awake
 	public virtual void Awake()
 	{
-		if(filledButton == null)
-		{
-			filledButton = GetComponent<UIFilledImageButton>();
-		}
 	}
 
 	public virtual void LockButton()
