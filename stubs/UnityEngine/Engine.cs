@@ -59,10 +59,22 @@ namespace UnityEngine {
 
 		public static void PressKey(KeyCode key) { keysPressed.Add(key); }
 
-		// A tap on an object, as NGUI's UICamera passes it on: it reaches an active object through its enabled collider.
+		// A touch on an object, as NGUI's UICamera passes it on: it reaches an active object through its enabled collider.
+		// A tap presses, releases and clicks; a held button is pressed, and released later.
 		public static void Tap(GameObject go) {
+			if (!Touchable(go)) return;
+			Send(go, "OnPress", true, SendMessageOptions.DontRequireReceiver, false);
+			Send(go, "OnPress", false, SendMessageOptions.DontRequireReceiver, false);
+			Send(go, "OnClick", null, SendMessageOptions.DontRequireReceiver, false);
+		}
+
+		public static void Press(GameObject go, bool pressed) {
+			if (Touchable(go)) Send(go, "OnPress", pressed, SendMessageOptions.DontRequireReceiver, false);
+		}
+
+		static bool Touchable(GameObject go) {
 			Collider c = go.GetComponent<Collider>();
-			if (go.activeInHierarchy && c != null && c.enabled) Send(go, "OnClick", null, SendMessageOptions.DontRequireReceiver, false);
+			return go.activeInHierarchy && c != null && c.enabled;
 		}
 
 		public static void Frames(int count) { for (int i = 0; i < count; i++) Frame(); }

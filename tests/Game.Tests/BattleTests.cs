@@ -64,7 +64,7 @@ static class InGame
 	public static void ConfirmResult()
 	{
 		Engine.RunFor(7f);
-		GameObject.Find("ResultPopup(Clone)/okButton").SendMessage("OnClick");
+		Engine.Tap(GameObject.Find("ResultPopup(Clone)/okButton"));
 		Engine.RunFor(2f);
 		Manager.SceneManager.LoadNextScene();
 		Engine.Frame();
@@ -142,11 +142,11 @@ public class BattleTests
 		GameObject button = GameObject.Find("InGamePanel/MPButton");
 		Engine.RunFor(5f);
 		Assert.InRange(MPGenerator.PlayerMP, 19.5f, 20.5f);
-		button.SendMessage("OnClick");
+		Engine.Tap(button.gameObject);
 		Assert.Equal(0, generator.CurrentMPLevel);
 		Engine.RunFor(20f);
 		Assert.Equal(50f, MPGenerator.PlayerMP);
-		button.SendMessage("OnClick");
+		Engine.Tap(button.gameObject);
 		Assert.Equal(1, generator.CurrentMPLevel);
 		Assert.Equal(20f, MPGenerator.PlayerMP);
 		Assert.Equal(3.0, generator.GenMPRate);
@@ -163,17 +163,17 @@ public class BattleTests
 		MPGenerator.PlayerMP = 40f;
 		Engine.Frame();
 		float mp = MPGenerator.PlayerMP;
-		g01.SendMessage("OnClick");
+		Engine.Tap(g01.gameObject);
 		Character unit = InGame.Unit("Unit/Player/Summon_02_G01");
 		Assert.Equal("G01", unit.SummonKey);
 		Assert.Equal(mp - 10f, MPGenerator.PlayerMP, 2);
 		Assert.InRange(unit.transform.parent.position.y, 0.31f, 0.41f);
 		Assert.True(g01.FilledButton.filling);
 		Engine.RunFor(3f);
-		g01.SendMessage("OnClick");
+		Engine.Tap(g01.gameObject);
 		Assert.Null(GameObject.Find("Summon_03_G01"));
 		Engine.RunFor(2.5f);
-		g01.SendMessage("OnClick");
+		Engine.Tap(g01.gameObject);
 		Assert.NotNull(GameObject.Find("Unit/Player/Summon_03_G01"));
 	}
 
@@ -183,15 +183,15 @@ public class BattleTests
 		InGame.Play();
 		Engine.Frames(3);
 		SummonButton b02 = GameObject.Find("AutoHeroControl/Hero0").GetComponent<SummonButton>();
-		b02.SendMessage("OnClick");
+		Engine.Tap(b02.gameObject);
 		Assert.Equal(2, InGame.Units.UnitCounter.PlayerSpawnList.Count);
 		MPGenerator.PlayerMP = 45f;
 		Engine.Frame();
-		b02.SendMessage("OnClick");
+		Engine.Tap(b02.gameObject);
 		Hero b02Hero = (Hero)InGame.Unit("Unit/Player/Summon_02_B02");
 		Assert.Equal(0f, b02Hero.LifeRegenRate);
 		Engine.RunFor(1f);
-		b02.SendMessage("OnClick");
+		Engine.Tap(b02.gameObject);
 		Assert.Equal(3, InGame.Units.UnitCounter.PlayerSpawnList.Count);
 		Assert.False(InGame.Units.AbleSummonUnit("B02"));
 		Assert.True(InGame.Units.AbleSummonUnit("B03"));
@@ -264,9 +264,9 @@ public class BattleTests
 		// the hero walks ahead of its portal to meet the E02s of dungeon 2's second stage
 		Hero hero = Battle(2, 2);
 		GameObject right = HeroTests.Button("Right", Character.Direction.Right);
-		right.SendMessage("OnPress", true);
+		Engine.Press(right, true);
 		Engine.RunFor(10f);
-		right.SendMessage("OnPress", false);
+		Engine.Press(right, false);
 		enemy = InGame.Unit("Unit/Enemy/Wave01_01_E02");
 		Engine.RunFor(20f);
 		Assert.True(enemy.transform.position.y - hero.transform.position.y > 0.3f);
@@ -317,7 +317,7 @@ public class BattleTests
 		Engine.RunFor(2.5f);
 		Assert.Equal(coins + 100, profile.Coins);
 		Assert.Equal(2, profile.CurrentStage);
-		GameObject.Find("ResultPopup(Clone)/okButton").SendMessage("OnClick");
+		Engine.Tap(GameObject.Find("ResultPopup(Clone)/okButton"));
 		Assert.Equal("GameEnd", InGame.Fsm.ActiveStateName);
 		Engine.RunFor(2f);
 		Assert.Equal("Loading", Application.loadedLevelName);
@@ -340,7 +340,7 @@ public class BattleTests
 		Assert.Equal(0f, Time.timeScale);
 		Engine.RunFor(0.5f);
 		float x = enemy.transform.parent.position.x;
-		GameObject.Find("RevivePopup(Clone)/Window/okButton").SendMessage("OnClick");
+		Engine.Tap(GameObject.Find("RevivePopup(Clone)/Window/okButton"));
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(0, profile.InGameItemQty["RI01"]);
 		Assert.Equal(hero.MaxHp, hero.Hp);
@@ -412,7 +412,7 @@ public class BattleTests
 		Hero hero = InGame.Units.SummonedHero;
 		hero.DealDamage(100000f);
 		Engine.RunFor(0.5f);
-		GameObject.Find("RevivePopup(Clone)/Window/okButton").SendMessage("OnClick");
+		Engine.Tap(GameObject.Find("RevivePopup(Clone)/Window/okButton"));
 		Assert.Equal(2, profile.Gems);
 		Assert.Equal(0, profile.InGameItemQty["RI01"]);
 		Assert.Equal(hero.MaxHp, hero.Hp);
@@ -421,7 +421,7 @@ public class BattleTests
 		profile.Gems = 7;
 		hero.DealDamage(100000f);
 		Engine.RunFor(0.5f);
-		GameObject.Find("RevivePopup(Clone)/Window/cancelButton").SendMessage("OnClick");
+		Engine.Tap(GameObject.Find("RevivePopup(Clone)/Window/cancelButton"));
 		Assert.Equal(1f, Time.timeScale);
 		Engine.RunFor(1.2f);
 		Assert.Equal(PlayerWinLose.Lose, InGame.Level.PlayerWinLose);
@@ -430,7 +430,7 @@ public class BattleTests
 
 	static PausePopup Pause()
 	{
-		GameObject.Find("InGamePanel/PauseButton").SendMessage("OnClick");
+		Engine.Tap(GameObject.Find("InGamePanel/PauseButton"));
 		Engine.RunFor(0.5f);
 		return (PausePopup)Object.FindObjectOfType(typeof(PausePopup));
 	}
@@ -444,7 +444,7 @@ public class BattleTests
 		Assert.Equal(0f, Time.timeScale);
 		Assert.True(InGame.Level.isGamePaused());
 		Assert.Contains("Error: Banner ad failed to load: no ads", Engine.Log);
-		popup.transform.Find("Window/continueButton").SendMessage("OnClick");
+		Engine.Tap(popup.transform.Find("Window/continueButton").gameObject);
 		Assert.Equal(1f, Time.timeScale);
 		Engine.RunFor(0.5f);
 		Assert.True(popup == null);
@@ -478,9 +478,9 @@ public class BattleTests
 
 	static void Confirm(PausePopup popup, string button)
 	{
-		popup.transform.Find("Window/" + button).SendMessage("OnClick");
+		Engine.Tap(popup.transform.Find("Window/" + button).gameObject);
 		Engine.RunFor(0.5f);
-		GameObject.Find("MessagePopup(Clone)/Window/okButton").SendMessage("OnClick");
+		Engine.Tap(GameObject.Find("MessagePopup(Clone)/Window/okButton"));
 		Engine.RunFor(2f);
 	}
 

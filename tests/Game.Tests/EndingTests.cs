@@ -22,7 +22,7 @@ public class EndingTests
 		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
 		profile.IsGameEnded = true;
 		UpgradeTests.Scene("Ending");
-		Ending ending = new Ending { Continue = new GameObject("Continue").AddComponent<UIButtonEventDispatcher>() };
+		Ending ending = new Ending { Continue = new GameObject("Continue", typeof(BoxCollider)).AddComponent<UIButtonEventDispatcher>() };
 		ending.Heroes = new[] { "Hero1", "Hero2", "Hero3" }.Select(n => new GameObject(n).AddComponent<Renderer>()).ToArray();
 		GameObject panel = new GameObject("EndingPanel");
 		panel.SetActive(false);
@@ -48,7 +48,7 @@ public class EndingTests
 		Assert.Equal(new[] { true, false, false }, ending.Heroes.Select(r => r.enabled));
 		Assert.Contains("索尔", ending.Named.text);
 		Assert.DoesNotContain("txt_", ending.Message.text);
-		ending.Continue.SendMessage("OnClick");
+		Engine.Tap(ending.Continue.gameObject);
 		Travel();
 		Assert.Equal("Map", Application.loadedLevelName);
 	}

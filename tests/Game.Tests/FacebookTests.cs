@@ -45,13 +45,13 @@ public class FacebookTests : IDisposable
 		Assert.Equal(Localization.instance.Get("txt_LoginFacebook"), Label(login));
 		Assert.False(invite.gameObject.activeSelf);
 
-		login.gameObject.SendMessage("OnClick");
+		Engine.Tap(login.gameObject);
 		Assert.True(login.gameObject.activeSelf);
 		Assert.False(PlayerPrefs.HasKey("FBLogin"));
 		Assert.Equal(0, Logged("facebook PostFeed"));
 
 		LogInAs("42", "Jon");
-		login.gameObject.SendMessage("OnClick");
+		Engine.Tap(login.gameObject);
 		Assert.False(login.gameObject.activeSelf);
 		Assert.Equal("Jon", Manager.NetworkEventManager.PlayerName);
 		Assert.Equal("Jon", Manager.UserProfileManager.PvpProfile.PlayerName);
@@ -72,12 +72,12 @@ public class FacebookTests : IDisposable
 		Assert.Equal(Localization.instance.Get("txt_InviteFriend"), Label(invite));
 		Assert.Equal("Liz", lobby.FriendList.FriendDict["7"]);
 
-		invite.gameObject.SendMessage("OnClick");
+		Engine.Tap(invite.gameObject);
 		Assert.Equal(1, PlayerPrefs.GetInt("InviteFBFriend"));
 		Assert.Equal(1, Logged("facebook PostAppRequest"));
 
 		FacebookAndroid.logout();
-		invite.gameObject.SendMessage("OnClick");
+		Engine.Tap(invite.gameObject);
 		Assert.Equal(1, Logged("facebook PostAppRequest"));
 		Assert.NotNull(Manager.PopupManager.GetPopupByType(PopupType.Massage));
 	}

@@ -30,14 +30,14 @@ public class HeroTests
 		hero.Fsm.SendEvent("STAND");
 
 		float x = hero.transform.parent.position.x;
-		right.SendMessage("OnPress", true);
+		Engine.Press(right, true);
 		Engine.RunFor(2f);
 		Assert.Equal("Walk", hero.Fsm.ActiveStateName);
 		Assert.InRange(hero.transform.parent.position.x - x, 1.9f, 2.1f);
-		right.SendMessage("OnPress", false);
+		Engine.Press(right, false);
 		Engine.Frame();
 		Assert.Equal("Stand", hero.Fsm.ActiveStateName);
-		left.SendMessage("OnPress", true);
+		Engine.Press(left, true);
 		Engine.RunFor(10f);
 		Assert.Equal(1f, hero.transform.parent.position.x);
 	}
@@ -56,7 +56,7 @@ public class HeroTests
 		fsm.AddState("Special Attack").AddTransition("SPECIAL_ATTACK_FINISHED", "Idle").AddAction<DoSpecialAttack>().gameObject = Units.Own(hero);
 		fsm.AddGlobalTransition("START_SPECIAL_ATTACK", "Special Attack");
 		GameObject skill = GameObject.Find("SkillControl/Skill0");
-		skill.SendMessage("OnClick");
+		Engine.Tap(skill.gameObject);
 		Assert.Equal("Special Attack", hero.Fsm.ActiveStateName);
 		Assert.True(hero.animation.IsPlaying("SP01"));
 		Assert.Equal(40f, hero.GetComponent<SpecialAttackPool>().SpecialAttacks[0].Power);
@@ -69,10 +69,10 @@ public class HeroTests
 		Assert.Equal(1000f - 20, InGame.Units.EnemyPortal.Hp);
 		Engine.RunFor(2.1f);
 		Assert.Equal("Idle", hero.Fsm.ActiveStateName);
-		skill.SendMessage("OnClick");
+		Engine.Tap(skill.gameObject);
 		Assert.Equal("Idle", hero.Fsm.ActiveStateName);
 		Engine.RunFor(8f);
-		skill.SendMessage("OnClick");
+		Engine.Tap(skill.gameObject);
 		Assert.Equal("Special Attack", hero.Fsm.ActiveStateName);
 	}
 
@@ -96,7 +96,7 @@ public class HeroTests
 	// A control button as the scene holds it.
 	internal static GameObject Button(string name, Character.Direction direction)
 	{
-		GameObject button = new GameObject(name);
+		GameObject button = new GameObject(name, typeof(BoxCollider));
 		button.AddComponent<HeroControlButton>().direction = direction;
 		return button;
 	}

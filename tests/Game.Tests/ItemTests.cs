@@ -20,16 +20,16 @@ public class ItemTests
 		Assert.Equal("CI01", heal.ItemKey);
 		Assert.Equal("1", defense.FilledButton.Label.text);
 		hero.Hp = 200;
-		heal.SendMessage("OnClick");
+		Engine.Tap(heal.gameObject);
 		Assert.InRange(hero.Hp, 400f, 401f);
 		Assert.Equal(1, profile.InGameItemQty["CI01"]);
 		Assert.Equal("1", heal.FilledButton.Label.text);
 		Assert.True(defense.FilledButton.filling);
-		defense.SendMessage("OnClick");
+		Engine.Tap(defense.gameObject);
 		Assert.Equal(0f, hero.Defense);
 
 		Engine.RunFor(3.1f);
-		defense.SendMessage("OnClick");
+		Engine.Tap(defense.gameObject);
 		Assert.Equal(50f, hero.Defense);
 		Assert.Equal(0, profile.InGameItemQty["CI02"]);
 		Assert.False(defense.FilledButton.allowPress);
@@ -99,7 +99,7 @@ public class ItemTests
 		profile.SelectedSummonArmy = new List<string> { "B02", "B03", "G01", "Lock", "Lock", "Lock" };
 		kit(profile);
 		InGame.Load();
-		Engine.Frames(3);
+		Engine.Frames(4);
 		return profile;
 	}
 }

@@ -20,7 +20,7 @@ public class LoadoutTests : System.IDisposable
 
 	static UIButtonEventDispatcher Dispatcher(string name)
 	{
-		return new GameObject(name).AddComponent<UIButtonEventDispatcher>();
+		return new GameObject(name, typeof(BoxCollider)).AddComponent<UIButtonEventDispatcher>();
 	}
 
 	static SelectTableController Table(string name)
@@ -84,19 +84,19 @@ public class LoadoutTests : System.IDisposable
 	static void Pick(string key)
 	{
 		SelectTableCell cell = Object.FindObjectsOfType(typeof(SelectTableCell)).Cast<SelectTableCell>().First(c => c.Def != null && c.Def.Key == key);
-		cell.GetComponentInChildren<UIButtonEventDispatcher>().SendMessage("OnClick");
+		Engine.Tap(cell.GetComponentInChildren<UIButtonEventDispatcher>().gameObject);
 		Engine.Frame();
 	}
 
 	static void Clear(Menu menu, int slot)
 	{
-		menu.Slots.slotList[slot].GetComponentInChildren<UIButtonEventDispatcher>().SendMessage("OnClick");
+		Engine.Tap(menu.Slots.slotList[slot].GetComponentInChildren<UIButtonEventDispatcher>().gameObject);
 		Engine.Frame();
 	}
 
 	static void Press(UIButtonEventDispatcher button)
 	{
-		button.SendMessage("OnClick");
+		Engine.Tap(button.gameObject);
 		Engine.Frames(2);
 	}
 
@@ -247,6 +247,7 @@ public class LoadoutTests : System.IDisposable
 			Transform tab = Child(host, name + "Tab");
 			tab.gameObject.AddComponent<Animation>();
 			tab.gameObject.AddComponent<UIButton>();
+			tab.gameObject.AddComponent<BoxCollider>();
 			GameObject panel = Child(tab.gameObject, name).gameObject;
 			panel.AddComponent<UIDraggablePanel>();
 			panel.AddComponent<UITable>();
@@ -265,7 +266,7 @@ public class LoadoutTests : System.IDisposable
 
 	static void Select(string key)
 	{
-		Object.FindObjectsOfType(typeof(SelectButton)).Cast<SelectButton>().First(b => b.Def.Key == key).SendMessage("OnClick");
+		Engine.Tap(Object.FindObjectsOfType(typeof(SelectButton)).Cast<SelectButton>().First(b => b.Def.Key == key).gameObject);
 	}
 
 	[Fact]
@@ -279,12 +280,12 @@ public class LoadoutTests : System.IDisposable
 		Select("G01");
 		Select("G02");
 		Assert.Equal(new[] { "G01", "G02" }, slots.GetSelectedSlotKeyList());
-		slots.GetComponentInChildren<SlotButton>().OnPress(true);
+		Engine.Tap(slots.GetComponentInChildren<SlotButton>().gameObject);
 		Assert.Equal(new[] { "G02" }, slots.GetSelectedSlotKeyList());
 		slots.SendMessage("SaveSlot");
 		Assert.Equal(new[] { "G02" }, Manager.UserProfileManager.GetListConfig("Hero1_ArmySummonList"));
 
-		tabs[1].SendMessage("OnClick");
+		Engine.Tap(tabs[1].gameObject);
 		slots.SendMessage("RefreshSlotGroup");
 		Select("BI01");
 		Select("BI01");

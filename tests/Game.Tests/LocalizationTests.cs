@@ -98,7 +98,7 @@ public class LocalizationTests : System.IDisposable
 		UITabHost tabs = UpgradeTests.Tabs(typeof(UpgradeHero), typeof(UpgradeCreature), typeof(UpgradeSupport), typeof(UpgradeItem));
 		foreach (UITab tab in tabs.GetComponentsInChildren<UITab>(true))
 		{
-			tab.SendMessage("OnClick");
+			Engine.Tap(tab.gameObject);
 			Look(0.5f);
 		}
 

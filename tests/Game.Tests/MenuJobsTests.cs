@@ -19,7 +19,7 @@ public class MenuJobsTests : IDisposable
 		GameObject go = new GameObject(typeof(T).Name);
 		go.SetActive(false);
 		T c = go.AddComponent<T>();
-		foreach (string button in buttons) Hold(c, button, typeof(UIButtonEventDispatcher));
+		foreach (string button in buttons) Hold(c, button, typeof(UIButtonEventDispatcher), typeof(BoxCollider));
 		if (wire != null) wire(c);
 		go.SetActive(true);
 		return c;
@@ -48,7 +48,7 @@ public class MenuJobsTests : IDisposable
 
 	static void Click(Component owner, string field)
 	{
-		Get(owner, field).SendMessage("OnClick");
+		Engine.Tap(Get(owner, field).gameObject);
 	}
 
 	static System.Collections.Generic.List<string> loaded;
@@ -63,7 +63,7 @@ public class MenuJobsTests : IDisposable
 
 	static void Press<TButton>(PopupType type) where TButton : Component
 	{
-		Manager.PopupManager.GetPopupByType(type).GetComponentInChildren<TButton>().SendMessage("OnClick");
+		Engine.Tap(Manager.PopupManager.GetPopupByType(type).GetComponentInChildren<TButton>().gameObject);
 		Engine.RunFor(1);
 	}
 
@@ -201,7 +201,7 @@ public class MenuJobsTests : IDisposable
 		Engine.RunFor(3);
 		Transform points = map.pointGroup.transform;
 		Assert.Equal(new[] { "MapPoint-1", "MapPoint-2", "MapPoint-", "MapPoint-3" }, Array.ConvertAll(points.GetComponentsInChildren<MapPoint>(), p => p.name));
-		points.GetComponentsInChildren<MapPoint>()[2].SendMessage("OnClick");
+		Engine.Tap(points.GetComponentsInChildren<MapPoint>()[2].gameObject);
 		Assert.Equal(-10, Profile.CurrentDungeon);
 		Assert.Equal(2, Profile.MPLevel);
 		Engine.RunFor(3);
@@ -274,6 +274,8 @@ public class MenuJobsTests : IDisposable
 		Assert.False(PlayerPrefs.HasKey("pReward00"));
 		UILabel[] quantities = Manager.PopupManager.GetPopupByType(PopupType.Reward).GetComponentsInChildren<UILabel>();
 		Assert.Contains(quantities, l => l.text == "x 3");
+		Press<PopupConfirm>(PopupType.Reward);
+		Assert.Null(Manager.PopupManager.GetPopupByType(PopupType.Reward));
 		rewards.ProcessOneOffReward("8");
 		Assert.Empty(Manager.UserProfileManager.PendRewardList);
 	}
@@ -354,6 +356,8 @@ public class MenuJobsTests : IDisposable
 		Assert.Equal("icon_G03", UnlockImage());
 		Assert.True(labels[0].enabled);
 		Assert.Equal("2", PlayerPrefs.GetString("Hero1_UnlockNotificationLevel"));
+		Press<PopupConfirm>(PopupType.Unlock);
+		Assert.Null(UnlockImage());
 	}
 
 	[Fact]
@@ -395,7 +399,7 @@ public class MenuJobsTests : IDisposable
 		Profile.Coins = 600;
 		PopupController popup = Dungeon(2);
 		Assert.Equal("500", Text(popup, "priceLabel"));
-		popup.GetComponentInChildren<PopupConfirm>().SendMessage("OnClick");
+		Engine.Tap(popup.GetComponentInChildren<PopupConfirm>().gameObject);
 		Assert.Equal(100, Profile.Coins);
 		Assert.Equal("100", PlayerPrefs.GetString("Hero1_CoinTotal"));
 	}
@@ -410,13 +414,13 @@ public class MenuJobsTests : IDisposable
 		PopupController popup = Dungeon(2);
 		Assert.Equal(string.Format(words.Get("txt_DungeonNotEnoughCoins"), words.Get("txt_Coins")), Text(popup, "messageLabel"));
 		Assert.False(popup.GetComponentInChildren<UIEnhancedImageButton>().enabled);
-		popup.GetComponentInChildren<PopupConfirm>().SendMessage("OnClick");
+		Engine.Tap(popup.GetComponentInChildren<PopupConfirm>().gameObject);
 		Engine.RunFor(1);
 		Assert.Equal(499, Profile.Coins);
 
 		popup = Dungeon(1);
 		Assert.Equal(words.Get("txt_DungeonUnlocked1"), Text(popup, "messageLabel"));
-		popup.GetComponentInChildren<PopupConfirm>().SendMessage("OnClick");
+		Engine.Tap(popup.GetComponentInChildren<PopupConfirm>().gameObject);
 		Assert.Equal(499, Profile.Coins);
 	}
 }

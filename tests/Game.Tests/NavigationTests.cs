@@ -11,7 +11,7 @@ public class NavigationTests
 		Game.Start();
 		Game.Load("Map");
 		List<string> levels = Game.Levels();
-		new GameObject("ContinueButton").AddComponent<ContinueButton>().SendMessage("OnClick");
+		Engine.Tap(new GameObject("ContinueButton", typeof(BoxCollider)).AddComponent<ContinueButton>().gameObject);
 		Engine.Frame();
 		Assert.True(Manager.PanelManager.ScreenPlaneClone.activeSelf);
 		Assert.Equal("Map", Application.loadedLevelName);
@@ -27,7 +27,7 @@ public class NavigationTests
 		Game.Start();
 		Game.Load("Map");
 		List<string> levels = Game.Levels();
-		new GameObject("BackButton").AddComponent<BackButton>().SendMessage("OnClick");
+		Engine.Tap(new GameObject("BackButton", typeof(BoxCollider)).AddComponent<BackButton>().gameObject);
 		Engine.RunFor(2);
 		Assert.Equal(new[] { "Loading", "Profile" }, levels);
 	}
@@ -53,7 +53,7 @@ public class NavigationTests
 		Game.Load("Profile");
 		Manager.UserProfileManager.SetSelectedHero("Hero2");
 		List<string> levels = Game.Levels();
-		new GameObject("ContinueButton").AddComponent<ContinueButton>().SendMessage("OnClick");
+		Engine.Tap(new GameObject("ContinueButton", typeof(BoxCollider)).AddComponent<ContinueButton>().gameObject);
 		Engine.RunFor(2);
 		Assert.Equal(new[] { "Loading", "OP_odie" }, levels);
 	}

@@ -6,7 +6,8 @@ using Xunit;
 // Options: the Options scene's OptionPanel, the OptionPopup and the language buttons.
 public class OptionTests
 {
-	// The Options scene: its SoundControl and the OptionPanel, whose sliders report to it and whose buttons dispatch clicks.
+	// The Options scene: its SoundControl and the OptionPanel, whose sliders report to it, whose buttons dispatch clicks
+	// and whose volume step buttons send it their messages.
 	static OptionPanel Panel()
 	{
 		Game.Load("Options");
@@ -14,7 +15,14 @@ public class OptionTests
 		GameObject go = new GameObject("OptionPanel");
 		go.SetActive(false);
 		OptionPanel panel = go.AddComponent<OptionPanel>();
-		foreach (string b in new[] { "backButton", "tutorialButton", "csButton" }) go.transform.Find(b).gameObject.AddComponent<UIButtonEventDispatcher>();
+		foreach (string b in new[] { "backButton", "tutorialButton", "csButton" }) go.transform.Find(b).gameObject.AddComponent<UIButtonEventDispatcher>().gameObject.AddComponent<BoxCollider>();
+		foreach (string step in new[] { "SFXdecrease", "SFXincrease", "BGMdecrease", "BGMincrease" })
+		{
+			UIButtonMessage message = new GameObject(step, typeof(BoxCollider)).AddComponent<UIButtonMessage>();
+			message.transform.parent = go.transform;
+			message.target = go;
+			message.functionName = step;
+		}
 		foreach (string s in new[] { "sfx", "bgm" })
 		{
 			UISlider slider = Slider(panel, s + "Slider");
@@ -54,13 +62,13 @@ public class OptionTests
 		Manager.UserProfileManager.BackgroundMusicVolume = 0.6f;
 		OptionPanel panel = Panel();
 		Assert.Equal(Manager.Version, panel.transform.Find("versionLabel").GetComponent<UILabel>().text);
-		panel.SendMessage("SFXdecrease");
-		panel.SendMessage("BGMincrease");
+		ProfileTests.Click(panel, "SFXdecrease");
+		ProfileTests.Click(panel, "BGMincrease");
 		Assert.Equal(0.8f, PlayerPrefs.GetFloat("SFXVolume"), 3);
 		Assert.Equal(0.8f, PlayerPrefs.GetFloat("BGMVolume"), 3);
 		Assert.Equal(0.8f, Music(), 3);
-		panel.SendMessage("SFXincrease");
-		panel.SendMessage("SFXincrease");
+		ProfileTests.Click(panel, "SFXincrease");
+		ProfileTests.Click(panel, "SFXincrease");
 		Assert.Equal(1f, PlayerPrefs.GetFloat("SFXVolume"), 3);
 		Slider(panel, "bgmSlider").sliderValue = 0.2f;
 		Assert.Equal(0.2f, PlayerPrefs.GetFloat("BGMVolume"), 3);
@@ -127,7 +135,7 @@ public class OptionTests
 		profiles.SavePVPRecord(PlayerWinLose.Win);
 		profiles.SavePVPRecord(PlayerWinLose.Lose);
 		OptionPopup popup = Popup();
-		popup.SendMessage("ResetDatePressed");
+		ProfileTests.Click(popup, "Window/resetButton");
 		ProfileTests.Answer("okButton");
 		Assert.Equal(1f, PlayerPrefs.GetFloat("SFXVolume"), 3);
 		Assert.Equal(1, PlayerPrefs.GetInt("AutoLogin"));
@@ -144,11 +152,11 @@ public class OptionTests
 		Game.Start();
 		OptionPopup popup = Popup();
 		List<string> levels = Game.Levels();
-		popup.SendMessage("TutorialPressed");
+		ProfileTests.Click(popup, "Window/tutorialButton");
 		Engine.RunFor(2);
 		Assert.Empty(levels);
 		Manager.UserProfileManager.isPassedTutorial = true;
-		Popup().SendMessage("TutorialPressed");
+		ProfileTests.Click(Popup(), "Window/tutorialButton");
 		Engine.RunFor(2);
 		Assert.Equal(new[] { "Loading", "Tutorial" }, levels.GetRange(levels.Count - 2, 2));
 	}

@@ -6,7 +6,7 @@ using Xunit;
 // Hero profiles: saving and loading, choosing a hero on the Profile screen with the welcome gift, resetting a hero.
 public class ProfileTests
 {
-	public static void Click(Component c, string path) { c.transform.Find(path).gameObject.SendMessage("OnClick"); }
+	public static void Click(Component c, string path) { Engine.Tap(c.transform.Find(path).gameObject); }
 
 	// The Profile scene: its SoundControl and the UserProfilePanel with three hero images, status labels and buttons.
 	static UserProfilePanel Profile()
@@ -28,7 +28,7 @@ public class ProfileTests
 		}
 		UpgradeTests.Set(UpgradeTests.Set(panel, "heroImages", heroes), "statusText", status);
 		foreach (string b in new[] { "backButton", "continueButton", "leftButton", "rightButton", "resetButton" })
-			go.transform.Find(b).gameObject.AddComponent<UIButtonEventDispatcher>();
+			go.transform.Find(b).gameObject.AddComponent<UIButtonEventDispatcher>().gameObject.AddComponent<BoxCollider>();
 		go.SetActive(true);
 		Engine.Frame();
 		return panel;
@@ -42,10 +42,10 @@ public class ProfileTests
 	// The scene's button for this hero, tapped.
 	static void Pick(UserProfilePanel panel, int hero)
 	{
-		SelectHeroButton button = new GameObject("SelectHero" + (hero + 1)).AddComponent<SelectHeroButton>();
+		SelectHeroButton button = new GameObject("SelectHero" + (hero + 1), typeof(BoxCollider)).AddComponent<SelectHeroButton>();
 		button.summonIndex = hero;
 		button.userProfilePanel = panel;
-		button.SendMessage("OnClick");
+		Engine.Tap(button.gameObject);
 	}
 
 	// Waits for the message popup to open, then presses one of its buttons.
@@ -208,11 +208,11 @@ public class ProfileTests
 		new GameObject("SoundControl").AddComponent<SoundControl>();
 		Manager.UserProfileManager.SetSelectedHero("Hero2");
 		PlayerPrefs.SetString("Hero2_CoinTotal", "300");
-		ResetButton reset = new GameObject("ResetButton").AddComponent<ResetButton>();
-		reset.SendMessage("OnPress", true);
+		ResetButton reset = new GameObject("ResetButton", typeof(BoxCollider)).AddComponent<ResetButton>();
+		Engine.Tap(reset.gameObject);
 		Answer("cancelButton");
 		Assert.Equal("300", PlayerPrefs.GetString("Hero2_CoinTotal"));
-		reset.SendMessage("OnPress", true);
+		Engine.Tap(reset.gameObject);
 		Answer("okButton");
 		Assert.Equal("0", PlayerPrefs.GetString("Hero2_CoinTotal"));
 	}

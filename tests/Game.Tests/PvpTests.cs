@@ -79,7 +79,7 @@ public class PvpTests : System.IDisposable
 	static void Press<T>(PopupType type) where T : Component
 	{
 		Engine.RunFor(0.5f);
-		Manager.PopupManager.GetPopupByType(type).GetComponentInChildren<T>().SendMessage("OnClick");
+		Engine.Tap(Manager.PopupManager.GetPopupByType(type).GetComponentInChildren<T>().gameObject);
 		Engine.RunFor(0.5f);
 	}
 
@@ -180,7 +180,7 @@ public class PvpTests : System.IDisposable
 	// Random match: the game finds no room and hosts one; the other player joins it and says it is ready.
 	static Peer Meet(PVPProfile guestProfile)
 	{
-		Find<RandomMatchButton>().OnClick();
+		Engine.Tap(Find<RandomMatchButton>().gameObject);
 		Engine.Frames(3);
 		Peer guest = new Peer();
 		guest.Net.JoinRandomRoom(new Hashtable { { "AllowJoin", true }, { "Priority", 1 } }, 2);
@@ -210,7 +210,7 @@ public class PvpTests : System.IDisposable
 		Assert.Contains(Object.FindObjectsOfType(typeof(UILabel)), l => ((UILabel)l).text == "Guest");
 
 		// Start: both go to set up their armies
-		Find<StartButton>().OnPress(true);
+		Engine.Tap(Find<StartButton>().gameObject);
 		GoTo(Scene.SelectionMenu);
 		Assert.Equal("SelectMenu", Application.loadedLevelName);
 		guest.Service();
@@ -227,7 +227,7 @@ public class PvpTests : System.IDisposable
 		Assert.Equal(StartGameState.WaitingStartGame, Manager.NetworkEventManager.ClientStartState);
 
 		// Start again: the guest agrees and the match begins, 30 energy each
-		Find<StartButton>().OnPress(true);
+		Engine.Tap(Find<StartButton>().gameObject);
 		guest.Service();
 		Assert.NotNull(guest.Last(CustomRequest.SendStartGame));
 		guest.Send(CustomResponse.StartGame, ParamKeyLobby.ReturnBool, true);
@@ -260,7 +260,7 @@ public class PvpTests : System.IDisposable
 	{
 		Peer friend = FriendsRoom();
 		PhotonNetworkManager game = Manager.PhotonNetworkManager;
-		Find<JoinButton>().OnClick();
+		Engine.Tap(Find<JoinButton>().gameObject);
 		Engine.Frames(2);
 		friend.Service();
 		Assert.Equal("friends", game.CurrentRoom.Name);
@@ -302,7 +302,7 @@ public class PvpTests : System.IDisposable
 		Peer other = new Peer();
 		other.Net.JoinRoom("friends");
 		other.Service();
-		Find<JoinButton>().OnClick();
+		Engine.Tap(Find<JoinButton>().gameObject);
 		Engine.RunFor(1f);
 		Assert.Null(game.CurrentRoom);
 		Assert.False(Shows(PopupType.Lobby, "txt_JoinFriendsGame"));
@@ -314,7 +314,7 @@ public class PvpTests : System.IDisposable
 	public void NoOpponentInTimeBringsAFakeOneAndItsMatchCostsThirty()
 	{
 		PhotonNetworkManager host = InLobby();
-		Find<RandomMatchButton>().OnClick();
+		Engine.Tap(Find<RandomMatchButton>().gameObject);
 		Engine.Frames(3);
 		Assert.True(Shows(PopupType.Lobby, "txt_JoinGame"));
 		Engine.RunFor(61f);
@@ -322,14 +322,14 @@ public class PvpTests : System.IDisposable
 		Assert.Equal(GamePlayMode.FakePVP, Manager.UserProfileManager.GetSelectedProfile().GameMode);
 		Assert.Equal("Player", Manager.UserProfileManager.EnemyProfile.PlayerName);
 
-		Find<StartButton>().OnPress(true);
+		Engine.Tap(Find<StartButton>().gameObject);
 		GoTo(Scene.SelectionMenu);
 		Assert.Equal("SelectMenu", Application.loadedLevelName);
 		Manager.NetworkEventManager.StartGameState = StartGameState.WaitingStartGame;
 		Manager.NetworkEventManager.ClientStartState = StartGameState.WaitingStartGame;
 		Manager.SceneManager.OnClickContinue();
 		Engine.RunFor(2f);
-		Find<StartButton>().OnPress(true);
+		Engine.Tap(Find<StartButton>().gameObject);
 		Engine.RunFor(2f);
 		Assert.Equal("InGame", Application.loadedLevelName);
 		Assert.Equal(60f, Manager.UserProfileManager.PvpPoint);
@@ -351,7 +351,7 @@ public class PvpTests : System.IDisposable
 			other = new Peer();
 			other.Net.CreateRoom("other", true, true, 2, new Hashtable { { "AllowJoin", true }, { "Priority", 1 } }, new[] { "AllowJoin", "Priority" });
 			other.Service();
-			Find<RandomMatchButton>().OnClick();
+			Engine.Tap(Find<RandomMatchButton>().gameObject);
 		}
 		other.Service();
 		Engine.Frames(2);
@@ -424,7 +424,7 @@ public class PvpTests : System.IDisposable
 		Assert.Equal("InGame", InGame.Fsm.ActiveStateName);
 
 		// A summon button asks the host; the unit comes when the host allows it
-		GameObject.Find("SummonControl/Summon0").SendMessage("OnClick");
+		Engine.Tap(GameObject.Find("SummonControl/Summon0"));
 		Engine.Frame();
 		host.Service();
 		Hashtable asked = host.Last(CustomRequest.SummonUnit);
@@ -621,7 +621,7 @@ public class PvpTests : System.IDisposable
 		Peer host = new Peer();
 		host.Net.CreateRoom("other", true, true, 2, new Hashtable { { "AllowJoin", true }, { "Priority", 1 } }, new[] { "AllowJoin", "Priority" });
 		host.Service();
-		Find<RandomMatchButton>().OnClick();
+		Engine.Tap(Find<RandomMatchButton>().gameObject);
 		Engine.Frames(2);
 		Assert.Equal("other", game.CurrentRoom.Name);
 
@@ -638,7 +638,7 @@ public class PvpTests : System.IDisposable
 	{
 		PhotonNetworkManager game = InLobby();
 		Manager.UserProfileManager.PvpPoint = 29;
-		Find<RandomMatchButton>().OnClick();
+		Engine.Tap(Find<RandomMatchButton>().gameObject);
 		Engine.Frames(3);
 		Assert.NotNull(Manager.PopupManager.GetPopupByType(PopupType.Lobby));
 		Assert.Equal(ClientState.JoinedLobby, game.State);
@@ -672,7 +672,7 @@ public class PvpTests : System.IDisposable
 		PhotonNetworkManager game = InLobby();
 		Peer guest = Meet(new PVPProfile(true, true));
 		Engine.RunFor(0.5f);
-		Find<LobbyBackButton>().OnClick();
+		Engine.Tap(Find<LobbyBackButton>().gameObject);
 		Engine.Frames(2);
 		Assert.True(Find<Lobby>().showLobby);
 		Assert.Null(game.CurrentRoom);
@@ -700,7 +700,7 @@ public class PvpTests : System.IDisposable
 		Engine.Frames(2);
 		Assert.True(alert.collider.enabled);
 
-		alert.SendMessage("OnClick");
+		Engine.Tap(alert.gameObject);
 		Engine.RunFor(2f);
 		Assert.Equal("Lobby", Application.loadedLevelName);
 		guest.Service();
@@ -711,7 +711,7 @@ public class PvpTests : System.IDisposable
 	public void ChallengeAsksForAFacebookLoginThenHostsAndEscapeLeaves()
 	{
 		PhotonNetworkManager game = InLobby();
-		Find<ChallengeButton>().OnClick();
+		Engine.Tap(Find<ChallengeButton>().gameObject);
 		Engine.Frames(2);
 		Assert.True(Shows(PopupType.Lobby, "txt_RemindFBLogin"));
 		Assert.Null(game.CurrentRoom);
@@ -720,7 +720,7 @@ public class PvpTests : System.IDisposable
 
 		FacebookAndroid.TestAccessToken = "token";
 		Manager.FacebookWrapper.LoginWithRequestedPermissions(new string[0]);
-		Find<ChallengeButton>().OnClick();
+		Engine.Tap(Find<ChallengeButton>().gameObject);
 		Engine.Frames(3);
 		Assert.True(Shows(PopupType.Lobby, "txt_WaitOpponent"));
 		Assert.Equal(1, game.CurrentRoom.CustomProperties["Priority"]);
@@ -730,7 +730,7 @@ public class PvpTests : System.IDisposable
 		Assert.False(Find<Lobby>().PendingCreateRoom);
 
 		// The upgrade button goes to the upgrade menu
-		Find<LobbyUpgradeButton>().OnClick();
+		Engine.Tap(Find<LobbyUpgradeButton>().gameObject);
 		Engine.RunFor(2f);
 		Assert.Equal("Upgrade", Application.loadedLevelName);
 	}

@@ -24,7 +24,7 @@ public class ShopTests
 
 	static void Click(Component c)
 	{
-		c.SendMessage("OnClick");
+		Engine.Tap(c.gameObject);
 		Engine.RunFor(0.5f);
 	}
 
@@ -110,7 +110,7 @@ public class ShopTests
 		Muneris.Cargo = "{\"amazonShopping\":{\"exchangeRate\":2}}";
 		try
 		{
-			panel.transform.Find("amazonButton").SendMessage("OnPress", false);
+			Engine.Tap(panel.transform.Find("amazonButton").gameObject);
 			Assert.Equal(3, profile.Gems);
 			new GameObject("AmazonShoppingManager").AddComponent<AmazonShoppingManager>().OnPurchaseResponse("100,25");
 		}

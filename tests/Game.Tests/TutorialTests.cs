@@ -37,13 +37,13 @@ public class TutorialTests
 		Engine.Frames(2);
 		Next();
 		Assert.Equal(TutorialManager.TutorialChecking.SKILL_ATTACK, tutorial.tutorialChecking);
-		GameObject.Find("Skill01").SendMessage("OnClick");
+		Engine.Tap(GameObject.Find("Skill01"));
 		Assert.Equal(TutorialManager.TutorialChecking.DROP_COINS, tutorial.tutorialChecking);
 		Kill(tutorial.enemy);
 		Assert.Equal("Coins", tutorial.dropItem.ItemDef.Key);
 		Next();
 		Assert.Equal(TutorialManager.TutorialChecking.SUMMON_ALLY, tutorial.tutorialChecking);
-		GameObject.Find("Summon01").SendMessage("OnClick");
+		Engine.Tap(GameObject.Find("Summon01"));
 		Assert.Equal("G01", tutorial.ally.SummonKey);
 		Next();
 		Assert.Equal(TutorialManager.TutorialChecking.DROP_MP, tutorial.tutorialChecking);
@@ -54,11 +54,11 @@ public class TutorialTests
 		Next();
 		Assert.Equal(TutorialManager.TutorialChecking.USE_ITEM, tutorial.tutorialChecking);
 		float mp = MPGenerator.PlayerMP;
-		GameObject.Find("ItemButton07").SendMessage("OnClick");
+		Engine.Tap(GameObject.Find("ItemButton07"));
 		Assert.Equal(mp + 30, MPGenerator.PlayerMP);
 		Next();
 		Assert.Equal(TutorialManager.TutorialChecking.MP_LEVEL_UP, tutorial.tutorialChecking);
-		GameObject.Find("PopCorn").SendMessage("OnClick");
+		Engine.Tap(GameObject.Find("PopCorn"));
 		Next();
 		Assert.Equal(TutorialManager.TutorialChecking.DESTROY_PORTA, tutorial.tutorialChecking);
 		Kill(InGame.Units.EnemyPortal);
@@ -95,7 +95,7 @@ public class TutorialTests
 		Engine.Frames(2);
 		Assert.True(InGame.Level.isGamePaused());
 		Engine.RunFor(1f);
-		Manager.PopupManager.GetPopupByType(PopupType.Massage).GetComponentInChildren<PopupConfirm>().SendMessage("OnClick");
+		Engine.Tap(Manager.PopupManager.GetPopupByType(PopupType.Massage).GetComponentInChildren<PopupConfirm>().gameObject);
 		Engine.RunFor(2f);
 		Assert.False(Manager.UserProfileManager.ActiveTutorial);
 		Assert.Equal("Options", Application.loadedLevelName);
@@ -106,11 +106,11 @@ public class TutorialTests
 	{
 		Game.Start();
 		Game.Load("Map", "MessagePopup");
-		new GameObject("Tutorial").AddComponent<TutorialButton>().SendMessage("OnClick");
+		Engine.Tap(new GameObject("Tutorial", typeof(BoxCollider)).AddComponent<TutorialButton>().gameObject);
 		MessagePopup ask = (MessagePopup)Manager.PopupManager.GetPopupByType(PopupType.Massage);
 		Loads("Tutorial");
 		Engine.RunFor(1f);
-		ask.GetComponentInChildren<PopupConfirm>().SendMessage("OnClick");
+		Engine.Tap(ask.GetComponentInChildren<PopupConfirm>().gameObject);
 		Engine.RunFor(2f);
 		Assert.Equal("Tutorial", Application.loadedLevelName);
 		Assert.NotNull(Object.FindObjectOfType(typeof(TutorialManager)));
@@ -140,7 +140,7 @@ public class TutorialTests
 
 	static void Next()
 	{
-		GameObject.Find("Dialog/Next").SendMessage("OnClick");
+		Engine.Tap(GameObject.Find("Dialog/Next"));
 		Engine.Frames(2);
 	}
 
