@@ -128,13 +128,9 @@ namespace UnityEngine {
 			if (type == typeof(string)) return value;
 			if (type.IsEnum) return Enum.Parse(type, value);
 			if (type.IsPrimitive) return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
-			if (type == typeof(Vector3)) {
-				string[] xyz = value.Split(' ');
-				return new Vector3(float.Parse(xyz[0], CultureInfo.InvariantCulture), float.Parse(xyz[1], CultureInfo.InvariantCulture), float.Parse(xyz[2], CultureInfo.InvariantCulture));
-			}
-			if (type == typeof(Vector2)) {
-				string[] xy = value.Split(' ');
-				return new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+			if (type == typeof(Vector3) || type == typeof(Vector2)) {
+				float[] v = Array.ConvertAll(value.Split(' '), n => float.Parse(n, CultureInfo.InvariantCulture));
+				return type == typeof(Vector3) ? (object)new Vector3(v[0], v[1], v[2]) : new Vector2(v[0], v[1]);
 			}
 			if (!typeof(Object).IsAssignableFrom(type)) throw new InvalidDataException("cannot read " + value + " as " + type.Name);
 			GameObject go = null;

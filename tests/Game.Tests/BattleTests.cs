@@ -142,11 +142,11 @@ public class BattleTests
 		GameObject button = GameObject.Find("InGamePanel/MPButton");
 		Engine.RunFor(5f);
 		Assert.InRange(MPGenerator.PlayerMP, 19.5f, 20.5f);
-		Engine.Tap(button.gameObject);
+		Engine.Tap(button);
 		Assert.Equal(0, generator.CurrentMPLevel);
 		Engine.RunFor(20f);
 		Assert.Equal(50f, MPGenerator.PlayerMP);
-		Engine.Tap(button.gameObject);
+		Engine.Tap(button);
 		Assert.Equal(1, generator.CurrentMPLevel);
 		Assert.Equal(20f, MPGenerator.PlayerMP);
 		Assert.Equal(3.0, generator.GenMPRate);

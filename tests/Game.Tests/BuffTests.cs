@@ -62,11 +62,11 @@ public class BuffTests
 		BuffManager.AddBuff(new BuffData { id = "CI05", name = "FreezeSkillBuff", chance = 1, value = 1, length = 5, visualEffectName = "FreezeSkill" }, hero);
 		Assert.True(InGame.Fsm.FsmVariables.GetFsmBool("freezeSkill").Value);
 		GameObject skill = GameObject.Find("SkillControl/Skill0");
-		Engine.Tap(skill.gameObject);
+		Engine.Tap(skill);
 		Assert.Equal("Idle", hero.Fsm.ActiveStateName);
 		Engine.RunFor(5.1f);
 		Assert.False(InGame.Fsm.FsmVariables.GetFsmBool("freezeSkill").Value);
-		Engine.Tap(skill.gameObject);
+		Engine.Tap(skill);
 		Assert.Equal("Special Attack", hero.Fsm.ActiveStateName);
 	}
 

@@ -56,7 +56,7 @@ public class HeroTests
 		fsm.AddState("Special Attack").AddTransition("SPECIAL_ATTACK_FINISHED", "Idle").AddAction<DoSpecialAttack>().gameObject = Units.Own(hero);
 		fsm.AddGlobalTransition("START_SPECIAL_ATTACK", "Special Attack");
 		GameObject skill = GameObject.Find("SkillControl/Skill0");
-		Engine.Tap(skill.gameObject);
+		Engine.Tap(skill);
 		Assert.Equal("Special Attack", hero.Fsm.ActiveStateName);
 		Assert.True(hero.animation.IsPlaying("SP01"));
 		Assert.Equal(40f, hero.GetComponent<SpecialAttackPool>().SpecialAttacks[0].Power);
@@ -69,10 +69,10 @@ public class HeroTests
 		Assert.Equal(1000f - 20, InGame.Units.EnemyPortal.Hp);
 		Engine.RunFor(2.1f);
 		Assert.Equal("Idle", hero.Fsm.ActiveStateName);
-		Engine.Tap(skill.gameObject);
+		Engine.Tap(skill);
 		Assert.Equal("Idle", hero.Fsm.ActiveStateName);
 		Engine.RunFor(8f);
-		Engine.Tap(skill.gameObject);
+		Engine.Tap(skill);
 		Assert.Equal("Special Attack", hero.Fsm.ActiveStateName);
 	}
 

@@ -264,9 +264,14 @@ public class LoadoutTests : System.IDisposable
 		return slots;
 	}
 
+	static SelectButton SelectButtonOf(string key)
+	{
+		return Object.FindObjectsOfType(typeof(SelectButton)).Cast<SelectButton>().First(b => b.Def.Key == key);
+	}
+
 	static void Select(string key)
 	{
-		Engine.Tap(Object.FindObjectsOfType(typeof(SelectButton)).Cast<SelectButton>().First(b => b.Def.Key == key).gameObject);
+		Engine.Tap(SelectButtonOf(key).gameObject);
 	}
 
 	[Fact]
@@ -276,7 +281,7 @@ public class LoadoutTests : System.IDisposable
 		Manager.UserProfileManager.GetSelectedProfile().BeforeGameItemQty["BI01"] = 2;
 		SlotGroupControl slots = TabbedSelect(out UITab[] tabs);
 		foreach (string unit in new[] { "G01", "G02" })
-			Assert.Equal("12", Object.FindObjectsOfType(typeof(SelectButton)).Cast<SelectButton>().First(b => b.Def.Key == unit).Labels[0].text);
+			Assert.Equal("12", SelectButtonOf(unit).Labels[0].text);
 		Select("G01");
 		Select("G02");
 		Assert.Equal(new[] { "G01", "G02" }, slots.GetSelectedSlotKeyList());
@@ -290,7 +295,7 @@ public class LoadoutTests : System.IDisposable
 		Select("BI01");
 		Select("BI01");
 		Assert.Equal(new[] { "BI01" }, slots.GetSelectedSlotKeyList());
-		Assert.Equal("X1", Object.FindObjectsOfType(typeof(SelectButton)).Cast<SelectButton>().First(b => b.Def.Key == "BI01").Labels[0].text);
+		Assert.Equal("X1", SelectButtonOf("BI01").Labels[0].text);
 		slots.SendMessage("SaveSlot");
 		Assert.Equal(new[] { "BI01" }, Manager.UserProfileManager.GetListConfig("Hero1_UsedItem"));
 	}

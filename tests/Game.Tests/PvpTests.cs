@@ -700,7 +700,7 @@ public class PvpTests : System.IDisposable
 		Engine.Frames(2);
 		Assert.True(alert.collider.enabled);
 
-		Engine.Tap(alert.gameObject);
+		Engine.Tap(alert);
 		Engine.RunFor(2f);
 		Assert.Equal("Lobby", Application.loadedLevelName);
 		guest.Service();
