@@ -330,7 +330,7 @@ public class BattleTests
 	public void ARevivePotionBringsTheHeroBackInvincibleAndKnocksTheEnemiesBack()
 	{
 		UserProfile profile = InGame.Play(1, 1, "RevivePopup");
-		profile.Gems = 10;
+		profile.Gems = 2;
 		profile.InGameItemQty["RI01"] = 1;
 		Engine.Frames(3);
 		Engine.RunFor(3.5f);
@@ -338,6 +338,7 @@ public class BattleTests
 		Hero hero = InGame.Units.SummonedHero;
 		hero.DealDamage(100000f);
 		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal(string.Format(Localization.instance.Get("txt_ReviveMsg"), 1), GameObject.Find("RevivePopup(Clone)/message").GetComponent<UILabel>().text);
 		Engine.RunFor(0.5f);
 		float x = enemy.transform.parent.position.x;
 		Engine.Tap(GameObject.Find("RevivePopup(Clone)/Window/okButton"));
@@ -354,6 +355,7 @@ public class BattleTests
 	public void TheHeroDyingWithoutGemsForARevivalLosesWithoutAward()
 	{
 		UserProfile profile = InGame.Play(1, 1, "ResultPopup", "RevivePopup");
+		profile.Gems = 2;
 		Engine.Frames(3);
 		InGame.Units.SummonedHero.DealDamage(100000f);
 		Assert.Equal(1f, Time.timeScale);
@@ -361,6 +363,7 @@ public class BattleTests
 		Assert.Equal(PlayerWinLose.Lose, InGame.Level.PlayerWinLose);
 		InGame.ConfirmResult();
 		Assert.Equal(0, profile.Coins);
+		Assert.Equal(2, profile.Gems);
 		Assert.Equal(1, profile.CurrentStage);
 		Assert.Equal("Map", Application.loadedLevelName);
 	}

@@ -101,6 +101,16 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void TheTransfersGetGemsButtonClosesItAndOpensTheShop()
+	{
+		Scene(20, 60);
+		PopupController transfer = Show(PopupType.Transfer);
+		Click(transfer.transform.Find("Window/getGemsButton"));
+		Assert.Null(Manager.PopupManager.GetPopupByType(PopupType.Transfer));
+		Assert.NotNull(Manager.PopupManager.GetPopupByType(PopupType.Shop));
+	}
+
+	[Fact]
 	public void AmazonShoppingCreditsGemsOnlyForAPurchaseItDelivers()
 	{
 		UserProfile profile = Scene(0, 3);

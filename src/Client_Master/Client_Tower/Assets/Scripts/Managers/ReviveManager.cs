@@ -45,16 +45,16 @@ public class ReviveManager : MonoBehaviour
 		if(reviveItem.AttributeMap["upgradePrice"] != null)
 			itemPrice = int.Parse(reviveItem.GetAttributeValue("upgradePrice"));
 		
-		if(userProfile.Gems < itemPrice)
+		int reviveCount = 0;
+		if(userProfile.InGameItemQty.ContainsKey(reviveItemKey))
+			reviveCount = userProfile.InGameItemQty[reviveItemKey];
+		
+		if(reviveCount == 0 && userProfile.Gems < itemPrice)
 		{
 			targetUnit.ProcessRevive(false);
 			isReviving = false;
 			return;
 		}
-		
-		int reviveCount = 0;
-		if(userProfile.InGameItemQty.ContainsKey(reviveItemKey))
-			reviveCount = userProfile.InGameItemQty[reviveItemKey];
 		
 		reviveTargetName = targetUnit.SummonName;
 		
