@@ -222,10 +222,19 @@ public class BattleTests
 		object dead = null;
 		ally.unitDeadEvent += s => dead = s;
 		enemy.unitDeadEvent += s => dead = s;
+		Assert.True(GapWhenFirstHurt(ally, enemy) > 1f);
 		Engine.RunFor(30f);
 		Assert.NotNull(dead);
 		Character survivor = dead == (object)ally ? enemy : ally;
 		Assert.InRange(survivor.Hp, 1f, survivor.MaxHp - 10);
+	}
+
+	// Runs until the enemy first hurts the unit, and answers how far apart their centres (bodies 1 wide) then stand.
+	static float GapWhenFirstHurt(Character unit, Character enemy)
+	{
+		for (float t = 0f; t < 20f && unit.Hp == unit.MaxHp; t += 0.1f)
+			Engine.RunFor(0.1f);
+		return Mathf.Abs(unit.transform.position.x - enemy.transform.position.x);
 	}
 
 	// Shots leave the shooter's body and meet bodies in every lane: a summoned G02 (BACK lane) hits the wave's E01
@@ -268,8 +277,9 @@ public class BattleTests
 		Engine.RunFor(10f);
 		Engine.Press(right, false);
 		enemy = InGame.Unit("Unit/Enemy/Wave01_01_E02");
-		Engine.RunFor(20f);
+		Assert.True(GapWhenFirstHurt(hero, enemy) > 1f);
 		Assert.True(enemy.transform.position.y - hero.transform.position.y > 0.3f);
+		Engine.RunFor(5f);
 		Assert.True(enemy.Hp < 100f);
 		Assert.InRange(hero.Hp, 1f, hero.MaxHp - 10);
 	}

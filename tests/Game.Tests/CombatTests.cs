@@ -260,7 +260,7 @@ static class Units
 		fsm.AddGlobalTransition(Unit.KNOCKDOWN_EVENT_NAME, "Knockdown");
 	}
 
-	// A fighter's graph beside Mortal's states: from Idle it walks its lane until its sight meets an enemy, strikes or
+	// A fighter's graph beside Mortal's states: from Idle it walks its lane, facing the way it walks, until its sight meets an enemy, strikes or
 	// shoots (the clip deals the damage or fires at its event frame), and cools down for its interval.
 	public static void Fighter(Character unit)
 	{
@@ -269,6 +269,7 @@ static class Units
 		MoveCharacter move = walk.AddAction<MoveCharacter>();
 		move.gameObject = Own(unit.transform.parent);
 		move.characterObject = Own(unit);
+		walk.AddAction<RefreshCharacterDirection>().gameObject = Own(unit);
 		Check(walk, unit).cooldownEvent = new FsmEvent("COOL");
 		FsmState attack = fsm.AddState("Attack").AddTransition("STRUCK", "Cool");
 		PlayMeleeAttackAnimation play = attack.AddAction<PlayMeleeAttackAnimation>();
