@@ -270,8 +270,8 @@ public class BattleTests
 		Assert.InRange(enemy.Hp, 1f, 99f);
 		Assert.True(enemy.transform.position.x > 10f);
 
-		// the hero walks ahead of its portal to meet the E02s of dungeon 2's second stage
-		Hero hero = Battle(2, 2);
+		// the hero walks ahead of its portal to meet the E02s of dungeon 1's fifth stage
+		Hero hero = Battle(1, 5);
 		GameObject right = HeroTests.Button("Right", Character.Direction.Right);
 		Engine.Press(right, true);
 		Engine.RunFor(10f);
@@ -402,18 +402,30 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void WinningTheLastStageOfTheLastDungeonEndsTheGame()
+	public void WinningTheLastStageOfTheLastDungeonEndsTheGameAndItsReplayPaysTheReplayAward()
 	{
-		UserProfile profile = InGame.Play(2, 3, "ResultPopup");
-		profile.LevelProgress[2] = 3;
-		Engine.Frames(3);
-		InGame.Unit("Unit/Enemy/U01").DealDamage(100000f);
-		Engine.RunFor(1.2f);
-		InGame.ConfirmResult();
+		UserProfile profile = InGame.Play(2, 20, "ResultPopup");
+		profile.LevelProgress[2] = 20;
+		void Win()
+		{
+			Engine.Frames(3);
+			InGame.Unit("Unit/Enemy/U01").DealDamage(100000f);
+			Engine.RunFor(1.2f);
+			InGame.ConfirmResult();
+		}
+		Win();
 		Assert.True(profile.IsGameEnded);
-		Assert.Equal(200, profile.Coins);
-		Assert.Equal(2, profile.Gems);
+		Assert.Equal(880, profile.Coins);
+		Assert.Equal(13, profile.Gems);
 		Assert.Equal("Ending", Application.loadedLevelName);
+
+		MapPanel map = MenuJobsTests.MapScene();
+		Engine.RunFor(3);
+		Assert.Equal("MapPoint-40", System.Array.Find(map.pointGroup.GetComponentsInChildren<UIEnhancedImageButton>(), p => p.normalSprite == "icon_current").name);
+		InGame.Load("ResultPopup");
+		Win();
+		Assert.Equal(880 + 440, profile.Coins);
+		Assert.Equal(13, profile.Gems);
 	}
 
 	[Fact]

@@ -48,7 +48,7 @@ public class GameCircleTests : IDisposable
 	[Fact]
 	public void EachReachedMapAchievementIsReportedOnceOnAmazon()
 	{
-		UserProfile profile = InGame.Play(1, 3, "ResultPopup");
+		UserProfile profile = InGame.Play(1, 20, "ResultPopup");
 		Win();
 		Assert.False(PlayerPrefs.HasKey("AchList00"));
 
@@ -58,7 +58,7 @@ public class GameCircleTests : IDisposable
 		Win();
 		Assert.Equal("ach_dungeon1", PlayerPrefs.GetString("AchList00"));
 		Assert.False(PlayerPrefs.HasKey("AchList01"));
-		profile.CurrentStage = 3;
+		profile.CurrentStage = 20;
 		InGame.Load("ResultPopup");
 		Win();
 		Assert.Equal("ach_dungeon2", PlayerPrefs.GetString("AchList01"));

@@ -180,7 +180,7 @@ public class MenuJobsTests : IDisposable
 		return MapScene();
 	}
 
-	static MapPanel MapScene()
+	internal static MapPanel MapScene()
 	{
 		Game.Load("Map", "MessagePopup", "BannerPopup", "DailyRewardPopup");
 		return Scene<MapPanel>(map =>
@@ -306,8 +306,8 @@ public class MenuJobsTests : IDisposable
 		{
 			MapPanel map = Map(p =>
 			{
-				p.LevelProgress[2] = 2;
-				p.UnlockNotificationDungeon = 2;
+				p.LevelProgress[1] = 5;
+				p.UnlockNotificationDungeon = 1;
 				Manager.UserProfileManager.isWatchedBounsStageAnnounce = true;
 			});
 			Engine.RunFor(3);
@@ -369,7 +369,7 @@ public class MenuJobsTests : IDisposable
 		Unlocks(1, 2);
 		Unlocks(1, 2);
 		Assert.Null(UnlockImage());
-		UILabel[] labels = Unlocks(2, 1);
+		UILabel[] labels = Unlocks(1, 4);
 		Assert.Equal(Manager.ArmyUnitConfig.GetDefinitionByInternalKey("B03").GetAttributeValue("icon"), UnlockImage());
 		Assert.True(labels[2].enabled);
 	}

@@ -90,15 +90,15 @@ public class ProfileTests
 	{
 		Game.Start();
 		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
-		for (int i = 0; i < 3; i++) profile.Advance();
+		for (int i = 0; i < 20; i++) profile.Advance();
 		Assert.Equal(2, profile.CurrentDungeon);
 		Assert.Equal(1, profile.CurrentStage);
 		Assert.Equal("2", PlayerPrefs.GetString("Hero1_NewDungeon"));
-		Assert.Equal("1,4,2,1", PlayerPrefs.GetString("Hero1_LevelProgress"));
-		for (int i = 0; i < 3; i++) profile.Advance();
+		Assert.Equal("1,21,2,1", PlayerPrefs.GetString("Hero1_LevelProgress"));
+		for (int i = 0; i < 20; i++) profile.Advance();
 		Assert.True(profile.IsGameEnded);
 		Assert.Equal(2, profile.CurrentDungeon);
-		Assert.Equal(3, profile.CurrentStage);
+		Assert.Equal(20, profile.CurrentStage);
 	}
 
 	[Theory]
