@@ -70,6 +70,16 @@ static class InGame
 		Engine.Frame();
 	}
 
+	// Wins the loaded stage as the battle does (U01 destroyed): EndGameResult advances the profile and processes the map
+	// achievements; the result confirmed, the game goes on to the next scene.
+	public static void Win()
+	{
+		Engine.Frames(3);
+		Unit("Unit/Enemy/U01").DealDamage(100000f);
+		Engine.RunFor(1.2f);
+		ConfirmResult();
+	}
+
 	// A unit as UnitManager spawns its side's summons and waves (its lane's height and depth), moved along its lane to x.
 	public static Character Spawn(string key, UnitOwner owner, float x)
 	{
@@ -406,14 +416,7 @@ public class BattleTests
 	{
 		UserProfile profile = InGame.Play(2, 20, "ResultPopup");
 		profile.LevelProgress[2] = 20;
-		void Win()
-		{
-			Engine.Frames(3);
-			InGame.Unit("Unit/Enemy/U01").DealDamage(100000f);
-			Engine.RunFor(1.2f);
-			InGame.ConfirmResult();
-		}
-		Win();
+		InGame.Win();
 		Assert.True(profile.IsGameEnded);
 		Assert.Equal(880, profile.Coins);
 		Assert.Equal(13, profile.Gems);
@@ -423,7 +426,7 @@ public class BattleTests
 		Engine.RunFor(3);
 		Assert.Equal("MapPoint-40", System.Array.Find(map.pointGroup.GetComponentsInChildren<UIEnhancedImageButton>(), p => p.normalSprite == "icon_current").name);
 		InGame.Load("ResultPopup");
-		Win();
+		InGame.Win();
 		Assert.Equal(880 + 440, profile.Coins);
 		Assert.Equal(13, profile.Gems);
 	}

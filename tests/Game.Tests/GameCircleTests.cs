@@ -35,32 +35,22 @@ public class GameCircleTests : IDisposable
 		Assert.True(Controller() != null);
 	}
 
-	// Wins the loaded stage as the battle does (U01 destroyed): EndGameResult advances the profile and processes the map
-	// achievements; the result confirmed, the game goes on to the map.
-	static void Win()
-	{
-		Engine.Frames(3);
-		InGame.Unit("Unit/Enemy/U01").DealDamage(100000f);
-		Engine.RunFor(1.2f);
-		InGame.ConfirmResult();
-	}
-
 	[Fact]
 	public void EachReachedMapAchievementIsReportedOnceOnAmazon()
 	{
 		UserProfile profile = InGame.Play(1, 20, "ResultPopup");
-		Win();
+		InGame.Win();
 		Assert.False(PlayerPrefs.HasKey("AchList00"));
 
 		Manager.CurrentStore = Manager.Store.Amazon.ToString();
 		GameCircle.TestReady = true;
 		InGame.Load("ResultPopup");
-		Win();
+		InGame.Win();
 		Assert.Equal("ach_dungeon1", PlayerPrefs.GetString("AchList00"));
 		Assert.False(PlayerPrefs.HasKey("AchList01"));
 		profile.CurrentStage = 20;
 		InGame.Load("ResultPopup");
-		Win();
+		InGame.Win();
 		Assert.Equal("ach_dungeon2", PlayerPrefs.GetString("AchList01"));
 		Assert.Equal(new[] { "GameCircle achievement ach_dungeon1 100", "GameCircle achievement ach_dungeon2 100" }, Engine.Log.FindAll(l => l.StartsWith("GameCircle achievement")));
 	}
