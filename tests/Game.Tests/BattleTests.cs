@@ -412,7 +412,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void WinningTheLastStageOfTheLastDungeonEndsTheGameAndItsReplayPaysTheReplayAward()
+	public void WinningTheLastStageOfTheLastDungeonEndsTheGameAndEachReplayPaysTheReplayAward()
 	{
 		UserProfile profile = InGame.Play(2, 20, "ResultPopup");
 		profile.LevelProgress[2] = 20;
@@ -422,13 +422,48 @@ public class BattleTests
 		Assert.Equal(13, profile.Gems);
 		Assert.Equal("Ending", Application.loadedLevelName);
 
+		for (int replay = 1; replay <= 2; replay++)
+		{
+			MapPanel map = MenuJobsTests.MapScene();
+			Engine.RunFor(3);
+			Assert.Equal("MapPoint-40", System.Array.Find(map.pointGroup.GetComponentsInChildren<UIEnhancedImageButton>(), p => p.normalSprite == "icon_current").name);
+			InGame.Load("ResultPopup");
+			InGame.Win();
+			Assert.Equal(880 + 440 * replay, profile.Coins);
+			Assert.Equal(13, profile.Gems);
+			Assert.Equal(21, profile.LevelProgress[2]);
+		}
+	}
+
+	// levelB001 and level001 both hold level 1: asked in turn, each starts with its own settings.
+	[Fact]
+	public void ABonusStageAndTheMainStageOfItsLevelStartInTurnWithTheirOwnSettings()
+	{
+		UserProfile profile = InGame.Play(1, 1);
+		Engine.Frame();
+		Assert.Equal(10f, MPGenerator.PlayerMP);
+		profile.LevelProgress[1] = 3;
 		MapPanel map = MenuJobsTests.MapScene();
 		Engine.RunFor(3);
-		Assert.Equal("MapPoint-40", System.Array.Find(map.pointGroup.GetComponentsInChildren<UIEnhancedImageButton>(), p => p.normalSprite == "icon_current").name);
+		Engine.Tap(map.pointGroup.GetComponentsInChildren<MapPoint>()[2].gameObject);
+		Assert.Equal(2, profile.MPLevel);
 		InGame.Load("ResultPopup");
+		Engine.Frame();
+		Assert.Equal(30f, MPGenerator.PlayerMP);
+		Assert.Equal(120f, GameObject.Find("Timer").GetComponent<GameTimer>().TimeLimit);
 		InGame.Win();
-		Assert.Equal(880 + 440, profile.Coins);
-		Assert.Equal(13, profile.Gems);
+		Assert.Equal(new[] { 1 }, profile.BounsStages);
+		Manager.UserProfileManager.SetSelectedHero("Hero2");
+		profile = Manager.UserProfileManager.GetSelectedProfile();
+		profile.CurrentDungeon = 1;
+		profile.CurrentStage = 1;
+		InGame.Load();
+		Engine.Frame();
+		Assert.Equal(10f, MPGenerator.PlayerMP);
+		Assert.Equal(0f, GameObject.Find("Timer").GetComponent<GameTimer>().TimeLimit);
+		Engine.RunFor(8f);
+		Assert.NotNull(GameObject.Find("Wave01_02_E01"));
+		Assert.Null(GameObject.Find("Wave01_03_E01"));
 	}
 
 	[Fact]

@@ -22,6 +22,7 @@ public class LevelConfiguration : Configuration
     private Dictionary<string, ArrayList> levelArray;
     private ArmyUnitConfiguration unitConfiguration;
     private LevelDefinition levelDefinition;
+    private bool levelDefinitionBouns;
 
 
     public LevelConfiguration()
@@ -115,7 +116,7 @@ public class LevelConfiguration : Configuration
 
     private LevelDefinition GetLevel(bool bounsStage, int levelStage)
     {
-        if (levelDefinition != null && levelDefinition.Level == levelStage)
+        if (levelDefinition != null && levelDefinition.Level == levelStage && levelDefinitionBouns == bounsStage)
         {
             return levelDefinition;
         }
@@ -198,6 +199,7 @@ public class LevelConfiguration : Configuration
         }
 
         levelDefinition.Level = level;
+        levelDefinitionBouns = bounsStage;
 
         return levelDefinition;
     }

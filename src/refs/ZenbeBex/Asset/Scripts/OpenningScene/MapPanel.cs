@@ -170,6 +170,7 @@ public class MapPanel : MonoBehaviour {
 				this.comingSoon = bool.Parse(dungeonSetting.GetAttributeValue("ComingSoon"));
 			}
 			this.lastStage = 20;
+			this.userProfile.CurrentStage = this.lastStage;
 		}
 		
 		drawExtraStages = Manager.DungeonConfig.ExtraStages;
