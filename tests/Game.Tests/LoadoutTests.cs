@@ -114,6 +114,9 @@ public class LoadoutTests : System.IDisposable
 		Menu menu = SelectMenu();
 		Pick("G02");
 		Pick("G01");
+		// Slots locked and unlocked again take taps.
+		menu.Slots.LockAllCells(true);
+		menu.Slots.LockAllCells(false);
 		Clear(menu, 0);
 		Pick("G01");
 		Assert.Equal(new[] { null, "G01" }, Slotted(menu));

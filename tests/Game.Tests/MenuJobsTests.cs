@@ -171,6 +171,30 @@ public class MenuJobsTests : IDisposable
 		Engine.RunFor(3);
 		Assert.Equal("Profile", Application.loadedLevelName);
 		Assert.Equal(0, PlayerPrefs.GetInt("WatchedOpening"));
+
+		opening = Opening("OP_garfield");
+		Manager.UserProfileManager.isPassedTutorial = true;
+		opening.SendMessage("EnableSkip");
+		Engine.PressKey(KeyCode.Escape);
+		Engine.RunFor(3);
+		Assert.Equal("Profile", Application.loadedLevelName);
+	}
+
+	// A message or lobby popup whose definition gives its buttons captions and shows them keeps the captions.
+	[Fact]
+	public void PopupButtonsShownWithTheirCaptionsKeepThem()
+	{
+		Start();
+		Game.Load("Title", "MessagePopup", "LobbyPopup");
+		foreach (PopupType type in new[] { PopupType.Massage, PopupType.Lobby })
+		{
+			Definition def = new Definition(((int)type).ToString());
+			def.AttributeMap = new System.Collections.Hashtable { { "OKButtonLabel", "Yes" }, { "OKButtonVisible", "True" }, { "CancelButtonLabel", "No" }, { "CancelButtonVisible", "True" } };
+			PopupController popup = Manager.PopupManager.ShowPopup(null, def);
+			Assert.Equal("Yes", ((UILabel)Field(popup, "okButtonLabel").GetValue(popup)).text);
+			Assert.Equal("No", ((UILabel)Field(popup, "cancelButtonLabel").GetValue(popup)).text);
+			Engine.RunFor(1);
+		}
 	}
 
 	static MapPanel Map(Action<UserProfile> progress)

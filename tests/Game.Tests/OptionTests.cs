@@ -73,8 +73,10 @@ public class OptionTests
 		Slider(panel, "bgmSlider").sliderValue = 0.2f;
 		Assert.Equal(0.2f, PlayerPrefs.GetFloat("BGMVolume"), 3);
 		Assert.Equal(0.2f, Music(), 3);
+		panel.gameObject.SetActive(false);
+		panel.gameObject.SetActive(true);
 		ProfileTests.Click(panel, "csButton");
-		Assert.Contains("Muneris.ShowCustomerSupport", Engine.Log);
+		Assert.Single(Engine.Log, "Muneris.ShowCustomerSupport");
 		List<string> levels = Game.Levels();
 		ProfileTests.Click(panel, "backButton");
 		Engine.RunFor(2);

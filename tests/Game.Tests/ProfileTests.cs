@@ -136,6 +136,9 @@ public class ProfileTests
 	public void OpeningTheProfileGivesTheWelcomeGiftOnce()
 	{
 		Game.Start();
+		// The MessagePopup view assigns no image background: its field stays empty, as in Unity.
+		MessagePopup view = ((GameObject)Resources.Load("Popup/MessagePopup", typeof(GameObject))).GetComponent<MessagePopup>();
+		typeof(MessagePopup).GetField("imageBG", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(view, null);
 		UserProfilePanel panel = Profile();
 		Assert.Equal("1", PlayerPrefs.GetString("WelcomeGift"));
 		Assert.Equal("10", PlayerPrefs.GetString("GemTotal"));

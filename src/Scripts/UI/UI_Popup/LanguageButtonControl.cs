@@ -10,7 +10,7 @@ public class LanguageButtonControl : UnityEngine.MonoBehaviour {
 	void OnEnable ()
 	{
 		foreach( UIButtonEventDispatcher dispatcher in langButtonDispatchers) {
-			dispatcher.ClickHandler += HandleLanguageButtonClick;
+			dispatcher.ClickHandler -= HandleLanguageButtonClick;
 		}
 		
 		// 게임이 지원하는 언어 버튼 활성화

@@ -142,7 +142,9 @@ public class LobbyPopup : PopupController {
 			bool isVisible =  bool.Parse((string)pDef.AttributeMap["OKButtonVisible"]);
 			this.okButton.target.enabled = isVisible;
 			this.okButton.gameObject.active = isVisible;
-			okButtonLabel.text = " ";
+			if(!isVisible) {
+				okButtonLabel.text = " ";
+			}
 		}
 		
 		isReady = true;

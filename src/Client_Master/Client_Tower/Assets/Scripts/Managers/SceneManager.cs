@@ -118,7 +118,7 @@ public class SceneManager : MonoBehaviour {
 		}
 		else
 		{
-			async = Application.LoadLevelAsync(sceneName[nextScene]);
+			async = Application.LoadLevelAsync(sceneName[scene]);
 		}
 		loadStart = Time.time;
 		loadEnd = loadStart + 9.0f;

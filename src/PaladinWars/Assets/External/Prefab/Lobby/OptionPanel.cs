@@ -38,17 +38,20 @@ public class OptionPanel : MonoBehaviour {
 		
 		UIButtonEventDispatcher buttonBack = backButton.GetComponent<UIButtonEventDispatcher>() as UIButtonEventDispatcher;
 		if(buttonBack != null)
-		{	buttonBack.ClickHandler += HandleBackButtonClick;
+		{	buttonBack.ClickHandler -= HandleBackButtonClick;
+			buttonBack.ClickHandler += HandleBackButtonClick;
 		}
 		
 		UIButtonEventDispatcher buttonTutorial = tutorialButton.GetComponent<UIButtonEventDispatcher>() as UIButtonEventDispatcher;
 		if(buttonTutorial != null)
-		{	buttonTutorial.ClickHandler += HandleTutorialButtonClick;
+		{	buttonTutorial.ClickHandler -= HandleTutorialButtonClick;
+			buttonTutorial.ClickHandler += HandleTutorialButtonClick;
 		}
 		
 		UIButtonEventDispatcher buttonCS = csButton.GetComponent<UIButtonEventDispatcher>() as UIButtonEventDispatcher;
 		if(buttonCS != null)
-		{	buttonCS.ClickHandler += HandleCSButtonClick;
+		{	buttonCS.ClickHandler -= HandleCSButtonClick;
+			buttonCS.ClickHandler += HandleCSButtonClick;
 		}
 		
 		ResetUI();

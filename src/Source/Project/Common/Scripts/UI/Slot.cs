@@ -88,7 +88,7 @@ public class Slot : MonoBehaviour
 
     public void LockSlot(bool isLock)
     {
-        if(!isLock)
+        if(!isLock && clickable)
         {
             return;
         }

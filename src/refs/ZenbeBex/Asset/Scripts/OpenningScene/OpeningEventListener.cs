@@ -68,7 +68,7 @@ public class OpeningEventListener : MonoBehaviour
 				state.speed = 0;
 			}
 
-			this.LoadTutorialScene();
+			this.AnimationEnd();
 		}
 	}
 	

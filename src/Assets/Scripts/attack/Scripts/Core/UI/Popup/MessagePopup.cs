@@ -172,9 +172,12 @@ public class MessagePopup : PopupController
 					image.transform.localPosition = new Vector3(float.Parse(pos[0]),
 					                                              float.Parse(pos[1]),
 					                                              -3);
-					imageBG.transform.localPosition = new Vector3(float.Parse(pos[0]),
-				                                              float.Parse(pos[1]),
-				                                              -2);
+					if(imageBG)
+					{
+						imageBG.transform.localPosition = new Vector3(float.Parse(pos[0]),
+					                                              float.Parse(pos[1]),
+					                                              -2);
+					}
 
 				}
 			}
@@ -235,7 +238,10 @@ public class MessagePopup : PopupController
 			if (pDef.AttributeMap["OKButtonVisible"] != null) {
 				bool visible = bool.Parse(((string)pDef.AttributeMap["OKButtonVisible"]));
 				okButton.gameObject.SetActiveRecursively(visible);
-				okButtonLabel.text = " ";
+				if(!visible)
+				{
+					okButtonLabel.text = " ";
+				}
 			}
 
 			if (pDef.AttributeMap["OKButtonPosition"] != null) {
@@ -261,7 +267,10 @@ public class MessagePopup : PopupController
 			if (pDef.AttributeMap["CancelButtonVisible"] != null) {
 				bool visible = bool.Parse(((string)pDef.AttributeMap["CancelButtonVisible"]));
 				cancelButton.gameObject.SetActiveRecursively(visible);
-				cancelButtonLabel.text = " ";
+				if(!visible)
+				{
+					cancelButtonLabel.text = " ";
+				}
 			}
 		}
 		

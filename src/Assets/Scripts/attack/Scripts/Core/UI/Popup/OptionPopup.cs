@@ -161,8 +161,10 @@ public class OptionPopup : PopupController
 		languagePopupList.selection = Enum.GetName(typeof(GameLanguage),upm.CurrentLanguage);
 		
 		//SFXSlider 버튼이 눌렸을 때
+		UIEventListener.Get(sfxSlider.thumb.gameObject).onPress -= OnPressSFXThumb;
 		UIEventListener.Get(sfxSlider.thumb.gameObject).onPress += OnPressSFXThumb;
 		//BGMSlider 버튼이 눌렸을 때
+		UIEventListener.Get(bgmSlider.thumb.gameObject).onPress -= OnPressBGMThumb;
 		UIEventListener.Get(bgmSlider.thumb.gameObject).onPress += OnPressBGMThumb;
 		
 		Manager.Audio.SoundControl.PlayBGMWithVolume(bgmVolume);
