@@ -125,6 +125,7 @@ namespace UnityEngine {
 		public WWW(string url) { }
 		public bool isDone { get { return true; } }
 		public Texture2D texture { get { return null; } }
+		public string error { get { return "no network"; } }
 		public void Dispose() { }
 	}
 

@@ -166,6 +166,16 @@ public class PvpTests : System.IDisposable
 		Assert.Equal(90f, Manager.UserProfileManager.PvpPoint);
 		Assert.Equal(true, host.CurrentRoom.CustomProperties["AllowJoin"]);
 		Assert.Equal(" ", bar.GetComponentInChildren<UILabel>().text);
+
+		// The time kept under one device language is read under another in the next session
+		System.Globalization.CultureInfo language = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("ko-KR");
+		Engine.Frame();
+		System.Globalization.CultureInfo.CurrentCulture = language;
+		Manager.UserProfileManager.PvpPoint = 10;
+		Engine.Log.Clear();
+		Engine.Frame();
+		Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Error:"));
 	}
 
 	// The game in the Lobby scene, come from the Title as it goes there.

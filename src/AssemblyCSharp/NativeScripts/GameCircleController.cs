@@ -23,6 +23,11 @@ public class GameCircleController : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        GameCircleManager.serviceReadyEvent -= ServiceReadyHandler;
+        GameCircleManager.serviceNotReadyEvent -= ServiceNotReadyHandler;
+    }
 
     private void ServiceReadyHandler()
     {

@@ -88,6 +88,8 @@ public class PhotonNetworkManager : LoadBalancingClient
             Raise(PhotonNetworkEvent.Disconnected, 0);
             return;
         }
+        if (status != StatusCode.Connect)
+            return;
         Raise(PhotonNetworkEvent.Connected, 0);
         Raise(PhotonNetworkEvent.ConnectedToMaster, 0);
         OpJoinLobby();

@@ -378,6 +378,8 @@ public class UserProfileManager : MonoBehaviour {
 			var locale = new AndroidJavaClass(CLASS);
 			AndroidJavaObject currentLocal = locale.CallStatic<AndroidJavaObject>(GETDEFAULT);
 			string Language = currentLocal.Call<string>(GETLANGUAGE);
+			currentLocal.Dispose();
+			locale.Dispose();
 
 			switch (Language)
 			{

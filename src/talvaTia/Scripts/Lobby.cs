@@ -397,7 +397,7 @@ public class Lobby : MonoBehaviour {
                 }
                 break;
             case PhotonNetworkEvent.PlayerDisconnected:
-                if (!showLobby || joiningRoomName != string.Empty)
+                if (!showLobby || !string.IsNullOrEmpty(joiningRoomName))
                 {
                     ShowNetworkErrorPoup(loc.Get("txt_Alert"), loc.Get("txt_OpponentDisconnectLobby"));
                     ShowLobby(true);

@@ -673,15 +673,15 @@ public class NetworkEventManager : MonoBehaviour
             if (!PlayerPrefs.HasKey("LastPvpPointTime"))
             {
                 Debug.Log(System.DateTime.Now.ToString());
-                PlayerPrefs.SetString("LastPvpPointTime", System.DateTime.Now.ToString());
+                PlayerPrefs.SetString("LastPvpPointTime", System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
 
-            return Convert.ToDateTime(PlayerPrefs.GetString("LastPvpPointTime"));
+            return Convert.ToDateTime(PlayerPrefs.GetString("LastPvpPointTime"), System.Globalization.CultureInfo.InvariantCulture);
         }
 
         set
         {
-            PlayerPrefs.SetString("LastPvpPointTime", value.ToString());
+            PlayerPrefs.SetString("LastPvpPointTime", value.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
     }
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using MiniJSON;
 
 public class M2Wrapper : MonoBehaviour
@@ -161,8 +162,11 @@ public class M2Wrapper : MonoBehaviour
 		public bool ShouldShowTakeover ()
 		{
             if (isShowedTackover == false)
+            {
                 isShowedTackover = true;
-            return !isShowedTackover;
+                return true;
+            }
+            return false;
 		}
     }
 
@@ -368,10 +372,10 @@ public class M2Wrapper : MonoBehaviour
         int stageLevel = Manager.DungeonConfig.GetStageLevel(Manager.UserProfileManager.GetSelectedProfile().CurrentDungeon, Manager.UserProfileManager.GetSelectedProfile().CurrentStage);
         Muneris.LogEventParams("[Shop] Buy package", new object[] { "ItemName", itemName, "Stage", stageLevel, "SelectedHero", Manager.UserProfileManager.GetSelectedProfile().HeroKey, "HeroLevel", Manager.UserProfileManager.GetSelectedProfile().HeroLevel });
         string totalPaidMoney = Manager.UserProfileManager.GetKeyPairConfig("PaidMoneyTotal");
-        float totalPaidMoneyFloat = totalPaidMoney == null ? 0 : float.Parse(totalPaidMoney);
+        float totalPaidMoneyFloat = totalPaidMoney == null ? 0 : float.Parse(totalPaidMoney, CultureInfo.InvariantCulture);
         string priceLabel = package.GetAttributeValue("price");
-        totalPaidMoneyFloat += float.Parse(priceLabel.Substring(3));
-        Manager.UserProfileManager.AddKeyPairConfig("PaidMoneyTotal", totalPaidMoneyFloat.ToString());
+        totalPaidMoneyFloat += float.Parse(priceLabel.Substring(3), CultureInfo.InvariantCulture);
+        Manager.UserProfileManager.AddKeyPairConfig("PaidMoneyTotal", totalPaidMoneyFloat.ToString(CultureInfo.InvariantCulture));
 
         Localization loc = Localization.instance;
         Hashtable map = new Hashtable();

@@ -10,6 +10,8 @@ public class LocaleManager {
 		AndroidJavaClass jc = new AndroidJavaClass("java.util.Locale");
 		AndroidJavaObject jo = jc.CallStatic<AndroidJavaObject>("getDefault");
 		string locale = jo.Call<string>("getLanguage");
+		jo.Dispose();
+		jc.Dispose();
 		return locale;
 	}
 }

@@ -43,8 +43,9 @@ public class FriendListItem : MonoBehaviour {
 		WWW www = new WWW(playerPic);
 		yield return www;
 		mTex = www.texture;
-		if (mTex != null)
+		if (mTex != null && www.error == null)
 		{
+			Material oldMat = mMat;
 			if (profilePicture.material == null)
 			{
 				mMat = new Material(Shader.Find("Unlit/Transparent Colored"));
@@ -54,6 +55,10 @@ public class FriendListItem : MonoBehaviour {
 			profilePicture.material = mMat;
 			mMat.mainTexture = mTex;
 			profilePicture.MakePixelPerfect();
+			if (oldMat != null) {
+				Destroy(oldMat.mainTexture);
+				Destroy(oldMat);
+			}
 		}
 		www.Dispose();
 	}

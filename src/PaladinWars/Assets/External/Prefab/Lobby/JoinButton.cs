@@ -35,6 +35,7 @@ public class JoinButton : MonoBehaviour {
             labelText.text = Localization.instance.Get("txt_Join");
             this.roomName = roomName;
             button.tweenTarget.GetComponent<UISprite>().color = new Color(0.133333334f, 0.752941191f, 0.258823544f);
+            EnableButtonEffect(true);
 			Visible = true;
 		} else {
             disable = true;

@@ -69,6 +69,7 @@ public class PVPAlert : MonoBehaviour
 	{
 		Debug.Log ("****** "+name+" : " + e + " "+ Manager.PhotonNetworkManager.State);
 		arrow.enabled = showArrow;
+		iTween.Stop(gameObject, "value");
 		switch ( Manager.PhotonNetworkManager.State )
 		{
 		case ClientState.Joined:
@@ -151,6 +152,10 @@ public class PVPAlert : MonoBehaviour
 			else if(!passedNetworkQualityTest)
 			{
 				attrTable.Add("Message", textTable.Get("txt_NetworkSlowMsg"));
+			}
+			else
+			{
+				attrTable.Add("Message", textTable.Get("txt_NetworkErrorMsg"));
 			}
 
 			attrTable.Add("OKButtonLabel", " ");

@@ -122,8 +122,9 @@ public class PVPInfo  : MonoBehaviour
 		WWW www = new WWW(playerPic);
 		yield return www;
 		mTex = www.texture;
-		if(mTex != null)
+		if(mTex != null && www.error == null)
 		{
+			Material oldMat = mMat;
 			if(profilePicture.material == null)
 				mMat = new Material(Shader.Find("Unlit/Transparent Colored"));
 			else
@@ -132,6 +133,11 @@ public class PVPInfo  : MonoBehaviour
 			profilePicture.material = mMat;
 			mMat.mainTexture = mTex;
 			profilePicture.MakePixelPerfect();
+			if(oldMat != null)
+			{
+				Destroy(oldMat.mainTexture);
+				Destroy(oldMat);
+			}
 		}
 		www.Dispose();
 	}
