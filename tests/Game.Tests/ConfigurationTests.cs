@@ -27,6 +27,16 @@ public class ConfigurationTests
 		Assert.Contains("nothing", e.Message);
 	}
 
+	// A data file may begin with an XML declaration; an object without child objects holds none; child objects verify in turn.
+	[Fact]
+	public void TheParserReadsADeclaredFileCountsNoChildrenAndVerifiesChildObjects()
+	{
+		DefinitionParser parser = new DefinitionParser().ParseObject("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<object name=\"gifts\"><object name=\"1\"><object name=\"ItemGift\"/></object></object>");
+		Assert.Equal(1, parser.GetTotalChildren());
+		parser.VerifyCheck();
+		Assert.Equal(0, new DefinitionParser().ParseObject("<object name=\"gifts\"/>").GetTotalChildren());
+	}
+
 	[Fact]
 	public void ItemConfigurationSplitsItemsByTypeAndMode()
 	{

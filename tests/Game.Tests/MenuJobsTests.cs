@@ -266,14 +266,17 @@ public class MenuJobsTests : IDisposable
 		rewards.ProcessOneOffReward(DailyRewardManager.KEY_PVP_FIRST_WON);
 		Assert.Equal("8", PlayerPrefs.GetString("pReward00"));
 		Assert.False(PlayerPrefs.HasKey("pReward01"));
-		int gems = Profile.Gems;
+		int gems = Profile.Gems, bombs = Profile.InGameItemQty["CI03"];
+		((Definition)Manager.GiftConfig.GetDefinitionByInternalKey("8").ChildObjectMap["ItemGift"]).AttributeMap["CI03"] = "2";
 		rewards.ShowRewardPopup("8");
 		Engine.RunFor(1);
 		Assert.Equal(gems + 3, Profile.Gems);
+		Assert.Equal(bombs + 2, Profile.InGameItemQty["CI03"]);
 		Assert.Equal("8", PlayerPrefs.GetString("rReward00"));
 		Assert.False(PlayerPrefs.HasKey("pReward00"));
 		UILabel[] quantities = Manager.PopupManager.GetPopupByType(PopupType.Reward).GetComponentsInChildren<UILabel>();
 		Assert.Contains(quantities, l => l.text == "x 3");
+		Assert.Contains(quantities, l => l.text == "x 2");
 		Press<PopupConfirm>(PopupType.Reward);
 		Assert.Null(Manager.PopupManager.GetPopupByType(PopupType.Reward));
 		rewards.ProcessOneOffReward("8");

@@ -99,6 +99,12 @@ public class ProfileTests
 		Assert.True(profile.IsGameEnded);
 		Assert.Equal(2, profile.CurrentDungeon);
 		Assert.Equal(20, profile.CurrentStage);
+		// A replayed early stage of a finished dungeon goes on to that dungeon's next stage.
+		profile.CurrentDungeon = 1;
+		profile.CurrentStage = 3;
+		profile.Advance();
+		Assert.Equal(1, profile.CurrentDungeon);
+		Assert.Equal(4, profile.CurrentStage);
 	}
 
 	[Theory]
@@ -128,7 +134,7 @@ public class ProfileTests
 		profile.LoadPresetUserProfile(-10, 1);
 		Assert.Equal(2, profile.HeroLevel);
 		Assert.Equal("2", profile.AllArmyLevel[profile.IngameHeroKey].LevelNum);
-		Assert.Equal(new[] { "G01", "G02", "Lock", "Lock", "Lock", "Lock" }, profile.SelectedSummonArmy.OrderBy(k => k));
+		Assert.Equal(new[] { "Lock", "Lock", "G01", "G02", "Lock", "Lock", "Lock" }, profile.SelectedSummonArmy);
 		Assert.Equal(2, profile.MPLevel);
 	}
 

@@ -182,10 +182,10 @@ public class DailyRewardManager : MonoBehaviour {
 		Definition ItemGift =(Definition)whatGift.ChildObjectMap["ItemGift"];
 		foreach(string giftName in ItemGift.AttributeMap.Keys) {
 			if(Manager.UserProfileManager.GetSelectedProfile().BeforeGameItemQty.ContainsKey(giftName)) {
-				Manager.UserProfileManager.GetSelectedProfile().BeforeGameItemQty[giftName]++;
+				Manager.UserProfileManager.GetSelectedProfile().BeforeGameItemQty[giftName] += int.Parse((string)ItemGift.AttributeMap[giftName]);
 			}
 			else if(Manager.UserProfileManager.GetSelectedProfile().InGameItemQty.ContainsKey(giftName)) {
-				Manager.UserProfileManager.GetSelectedProfile().InGameItemQty[giftName]++;
+				Manager.UserProfileManager.GetSelectedProfile().InGameItemQty[giftName] += int.Parse((string)ItemGift.AttributeMap[giftName]);
 			}
 			Debug.Log(giftName + " " + float.Parse((string)ItemGift.AttributeMap[giftName]));
 		}

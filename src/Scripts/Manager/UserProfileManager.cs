@@ -97,9 +97,10 @@ public class UserProfileManager : MonoBehaviour {
 				!PlayerPrefs.HasKey(firstAwardMonthKey) || 
 				!PlayerPrefs.HasKey(firstAwardDayKey)) 
 			{
-				PlayerPrefs.SetInt(firstAwardYearKey , today.Year - 50);
-				PlayerPrefs.SetInt(firstAwardMonthKey , today.Month);
-				PlayerPrefs.SetInt(firstAwardDayKey , today.Day);
+				System.DateTime longAgo = today.AddYears(-50);
+				PlayerPrefs.SetInt(firstAwardYearKey , longAgo.Year);
+				PlayerPrefs.SetInt(firstAwardMonthKey , longAgo.Month);
+				PlayerPrefs.SetInt(firstAwardDayKey , longAgo.Day);
 			}
 			
 			int year = PlayerPrefs.GetInt(firstAwardYearKey), 
@@ -371,6 +372,7 @@ public class UserProfileManager : MonoBehaviour {
 		const string CLASS = "java.util.Locale";
 		const string GETDEFAULT = "getDefault";
 		const string GETLANGUAGE = "getLanguage";
+		const string GETCOUNTRY = "getCountry";
 
 		if(string.IsNullOrEmpty(PlayerPrefs.GetString(KEY_LANGUAGE)))
 		{
@@ -378,6 +380,8 @@ public class UserProfileManager : MonoBehaviour {
 			var locale = new AndroidJavaClass(CLASS);
 			AndroidJavaObject currentLocal = locale.CallStatic<AndroidJavaObject>(GETDEFAULT);
 			string Language = currentLocal.Call<string>(GETLANGUAGE);
+			if (Language == "zh" && currentLocal.Call<string>(GETCOUNTRY) == "CN")
+				Language = "zh_CN";
 
 			switch (Language)
 			{

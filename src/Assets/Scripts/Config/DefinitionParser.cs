@@ -112,7 +112,7 @@ public class DefinitionParser
         XmlDocument xmlDoc = new XmlDocument();
         xmlDoc.XmlResolver = null;
         xmlDoc.LoadXml(xmlText);
-        XmlNode _loadedNode = xmlDoc.FirstChild;
+        XmlNode _loadedNode = xmlDoc.DocumentElement;
         Assertion.Assert(OBJECT_ELEMENT.Equals(_loadedNode.Name), "The root element must be '" + OBJECT_ELEMENT + "'.");
 
         return new DefinitionParser(_loadedNode);
@@ -236,7 +236,7 @@ public class DefinitionParser
     /// </returns>
     public int GetTotalChildren()
     {
-        return childObjectMap.Count;
+        return childObjectMap == null ? 0 : childObjectMap.Count;
     }
 
     /// <summary>
@@ -370,7 +370,8 @@ public class DefinitionParser
             foreach (string key in childObjectMap.Keys)
             {
                 Debug.Log("childobject key " + key + " verify call");
-                DefinitionParser defParser = (DefinitionParser)childObjectMap[key];
+                Definition childDef = (Definition)childObjectMap[key];
+                DefinitionParser defParser = new DefinitionParser { attributeMap = childDef.AttributeMap, childObjectMap = childDef.ChildObjectMap, levelArray = childDef.LevelArray };
                 defParser.VerifyCheck();
                 Debug.Log("childobject key " + key + " verify end");
             }

@@ -140,7 +140,7 @@ public class UserProfile
 
 			//change Dungeon
 			int totalStage = Manager.DungeonConfig.GetTotalStages(currentLevel[MAP_INDEX]);
-			if (levelProgress[currentLevel[MAP_INDEX]] > totalStage)
+			if (currentLevel[STAGE_INDEX] > totalStage)
 			{
 				currentLevel[MAP_INDEX]++;
 				int totalDungeon = Manager.DungeonConfig.GetTotalDungeons();
@@ -556,7 +556,7 @@ public class UserProfile
 						selectedSummonArmy.Add(autoHeroDef.Key);
 					}
 				}
-				if (selectedSummonArmy.Count < 2)
+				while (selectedSummonArmy.Count < 2)
 					SelectedSummonArmy.Add("Lock");
 				
 				selectedArmy.Clear();
