@@ -176,6 +176,7 @@ public class BattleTests
 		Engine.Tap(g01.gameObject);
 		Character unit = InGame.Unit("Unit/Player/Summon_02_G01");
 		Assert.Equal("G01", unit.SummonKey);
+		Assert.NotNull(GameObject.Find("summonEffect(Clone)(Clone)"));
 		Assert.Equal(mp - 10f, MPGenerator.PlayerMP, 2);
 		Assert.InRange(unit.transform.parent.position.y, 0.31f, 0.41f);
 		Assert.True(g01.FilledButton.filling);
@@ -491,6 +492,23 @@ public class BattleTests
 		Assert.Equal(7, profile.Gems);
 	}
 
+	// A popup still opening when the hero falls leaves no room for the revival: the hero dies once the game goes on.
+	[Fact]
+	public void TheHeroFallingWhileAnotherPopupOpensDiesOnceTheGameGoesOn()
+	{
+		UserProfile profile = InGame.Play(1, 1, "RevivePopup", "PausePopup", "MessagePopup");
+		profile.InGameItemQty["RI01"] = 1;
+		Engine.Frames(3);
+		Engine.Tap(GameObject.Find("InGamePanel/PauseButton"));
+		InGame.Units.SummonedHero.DealDamage(100000f);
+		Engine.RunFor(0.5f);
+		Assert.Null(GameObject.Find("RevivePopup(Clone)"));
+		Engine.Tap(GameObject.Find("PausePopup(Clone)/Window/continueButton"));
+		Engine.RunFor(1.2f);
+		Assert.Equal(PlayerWinLose.Lose, InGame.Level.PlayerWinLose);
+		Assert.Equal(1, profile.InGameItemQty["RI01"]);
+	}
+
 	static PausePopup Pause()
 	{
 		Engine.Tap(GameObject.Find("InGamePanel/PauseButton"));
@@ -511,6 +529,20 @@ public class BattleTests
 		Assert.Equal(1f, Time.timeScale);
 		Engine.RunFor(0.5f);
 		Assert.True(popup == null);
+	}
+
+	[Fact]
+	public void TheStageTimerLeavesOutTheTimeItWasPaused()
+	{
+		InGame.Play();
+		Engine.Frames(3);
+		GameTimer timer = GameObject.Find("Timer").GetComponent<GameTimer>();
+		Engine.RunFor(2f);
+		timer.PauseTimer();
+		float paused = timer.GetTimeBaseOnSecond();
+		Engine.RunFor(5f);
+		timer.PauseTimer();
+		Assert.Equal(paused, timer.GetTimeBaseOnSecond(), 2);
 	}
 
 	[Fact]

@@ -612,6 +612,16 @@ public class PvpTests : System.IDisposable
 		Assert.Equal((int)EventSender.Host, used[(int)ParamKeyBasic.Sender]);
 		Assert.True(clientHero.Hp > 100);
 		Assert.Equal(0, Manager.UserProfileManager.GetSelectedProfile().InGameItemQty["CI01"]);
+
+		// Once the battle has ended and its item state is left, an item request goes unanswered
+		clientHero.DealDamage(100000f);
+		Engine.RunFor(2.5f);
+		Assert.Equal("EndGameResult", InGame.Fsm.ActiveStateName);
+		client.Got.Clear();
+		client.Send(CustomRequest.UseItem, ParamKeyBasic.Sender, EventSender.Client, ParamKeyUseItem.ItemKey, "CI01");
+		Engine.Frame();
+		client.Service();
+		Assert.Null(client.Last(CustomResponse.UseItem));
 	}
 
 	[Fact]

@@ -72,6 +72,8 @@ public class GameTimer : MonoBehaviour {
 	public void PauseTimer() 
 	{
 		this.timerTrigger = !this.timerTrigger;
+		if(this.timerTrigger)
+			this.startTime = Time.time - this.ellapsedTime;
 		this.UpdateTimer();
 	}
 	

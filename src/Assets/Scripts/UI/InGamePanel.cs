@@ -209,6 +209,7 @@ public class InGamePanel : MonoBehaviour
 			Manager.Audio.Play( summonSFX[unit.SummonKey] );
 		}
 		GameObject effect = Instantiate( effectClone, position, Quaternion.identity ) as GameObject;
+		effect.SetActiveRecursively(true);
 	}
 	
 	void PlayStartVO()
@@ -294,7 +295,8 @@ public class InGamePanel : MonoBehaviour
 	{
 		messageLabelStep = 0;
 		this.messageLabel.gameObject.active = true;
-		if( this.messageLabel.gameObject.GetComponent<TweenPosition>() == null ) {
+		msgLabelTweenPos = this.messageLabel.gameObject.GetComponent<TweenPosition>();
+		if( msgLabelTweenPos == null ) {
 			msgLabelTweenPos = this.messageLabel.gameObject.AddComponent<TweenPosition>();
 		}
 		TweenScale msgLabelTweenScale = this.messageLabel.gameObject.GetComponent<TweenScale>();
@@ -304,7 +306,8 @@ public class InGamePanel : MonoBehaviour
 		msgLabelTweenScale.enabled = false;
 		msgLabelTweenScale.from = Vector3.one * MESSAGE_INIT_SCALE;
 		msgLabelTweenScale.to   = Vector3.one * MESSAGE_INIT_SCALE;
-		if( this.messageLabel.gameObject.GetComponent<TweenColor>() == null ) {
+		msgLabelTweenColor = this.messageLabel.gameObject.GetComponent<TweenColor>();
+		if( msgLabelTweenColor == null ) {
 			msgLabelTweenColor = this.messageLabel.gameObject.AddComponent<TweenColor>();
 		}
 		

@@ -140,6 +140,11 @@ public class SkillButton : MonoBehaviour, IComparable
 		{
 			return;
 		}
-		UseSkill(unitManager.SummonedHero);
+		Hero hero = unitManager.SummonedHero;
+		if(hero == null || hero.IsDead)
+		{
+			return;
+		}
+		UseSkill(hero);
 	}
 }

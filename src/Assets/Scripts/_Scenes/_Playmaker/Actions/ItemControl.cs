@@ -88,6 +88,11 @@ namespace HutongGames.PlayMaker.Actions
                 itemButtons[i].FilledButton.AllowPress = false;
                 itemButtons[i].FilledButton.TriggerButton(false);
             }
+
+            if(userProfile.GameMode == GamePlayMode.PVP) {
+                Manager.PhotonNetworkManager.CustomEventHandler -= HandleRequestUseItem;
+                Manager.PhotonNetworkManager.CustomEventHandler -= HandleResponseUseItem;
+            }
         }
 
         public bool ValidToUseItem(string itemKey) {

@@ -82,10 +82,17 @@ public class ReviveManager : MonoBehaviour
 		string flowKey = ((int)PopupType.Revive).ToString();
 		Definition newDef = new Definition(flowKey);
 		newDef.AttributeMap = map;
+		PopupController popup;
 		if(reviveCount > 0)
-			Manager.PopupManager.ShowPopup(ReviveResponse, newDef);
+			popup = Manager.PopupManager.ShowPopup(ReviveResponse, newDef);
 		else
-			Manager.PopupManager.ShowPopup(PurchaseResponse, newDef);
+			popup = Manager.PopupManager.ShowPopup(PurchaseResponse, newDef);
+		if(popup == null)
+		{
+			targetUnit.ProcessRevive(false);
+			isReviving = false;
+			return;
+		}
 		Manager.Audio.SoundControl.PlayCommonSFX(SoundControl.CommonSFX.Warning);
 		if(!levelManager.isGamePaused())
 			levelManager.PauseInGame();
