@@ -64,6 +64,7 @@ public class LoadoutTests : System.IDisposable
 		Transform count = Child(go, "Count");
 		count.gameObject.AddComponent<TweenScale>();
 		Set(hero, "countDownMessage", count.gameObject.AddComponent<UILabel>());
+		Set(hero, "nextButtonDispatcher", menu.Next);
 		go.SetActive(true);
 		Engine.Frames(2);
 		return menu;
@@ -154,8 +155,10 @@ public class LoadoutTests : System.IDisposable
 		Assert.Equal("Upgrade", Application.loadedLevelName);
 	}
 
-	[Fact]
-	public void ABonusStagesPresetArmyIsLockedInItsSlots()
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void ABonusStagesPresetArmyIsLockedInItsSlots(bool nextDuringTheDraw)
 	{
 		Game.Start();
 		UserProfile profile = Manager.UserProfileManager.GetSelectedProfile();
@@ -167,9 +170,15 @@ public class LoadoutTests : System.IDisposable
 		Assert.Equal(new[] { "G01", "G02" }, preset.OrderBy(k => k));
 		Clear(menu, 0);
 		Assert.Equal(preset, Slotted(menu));
-		Engine.RunFor(3.5f);
+		// the hero is drawn at random for 3 s, or at once by next; then its icon stays
+		if (nextDuringTheDraw) Press(menu.Next);
+		UISprite icon = GameObject.Find("Hero/heroIcon").GetComponent<UISprite>();
+		string[] shown = Enumerable.Range(0, 105).Select(i => { Engine.Frame(); return icon.spriteName; }).ToArray();
 		Assert.Equal(new[] { profile.IngameHeroKey }, menu.Heroes.Where(h => h.gameObject.activeSelf).Select(h => h.name));
-		Press(menu.Next);
+		string drawn = "icon_A0" + profile.IngameHeroKey.Substring(4);
+		Assert.Equal(drawn, shown.Last());
+		if (nextDuringTheDraw) Assert.All(shown, s => Assert.Equal(drawn, s));
+		if (!nextDuringTheDraw) Press(menu.Next);
 		Assert.Empty(Manager.UserProfileManager.GetListConfig("Hero1_ArmySummonList"));
 		Press(menu.Back);
 		Press(menu.Back);

@@ -81,7 +81,7 @@ public class UISpriteAnimationAdvanced : MonoBehaviour
 					
 					case AnimationMode.Reverse:
 						// Play the previous frame
-						if (--mIndex <= 0)
+						if (--mIndex < 0)
 						{
 							if(!loop)
 							{
@@ -100,7 +100,7 @@ public class UISpriteAnimationAdvanced : MonoBehaviour
 						{							
 							if (++mIndex >= mSpriteNames.Count)
 							{
-								mIndex = mSpriteNames.Count - 1;
+								mIndex = mSpriteNames.Count - 2;
 								reverse = true;
 							}
 						}

@@ -36,9 +36,9 @@ public class TweenPositionwithBounce : TweenWithBounce
 		cachedTransform.localPosition = from * (1f - fct) + to * fct;
 	}
 
-	static public TweenPosition Begin (GameObject go, float duration, Vector3 pos) 
+	static public TweenPositionwithBounce Begin (GameObject go, float duration, Vector3 pos) 
 	{
-		TweenPosition comp = UITweener.Begin<TweenPosition>(go, duration);
+		TweenPositionwithBounce comp = UITweener.Begin<TweenPositionwithBounce>(go, duration);
 		comp.from = comp.position;
 		comp.to = pos;
 		return comp;

@@ -52,9 +52,9 @@ public class TweenScaleWithBounce : UITweener
 		}
 	}
 
-	static public TweenScale Begin (GameObject go, float duration, Vector3 scale)
+	static public TweenScaleWithBounce Begin (GameObject go, float duration, Vector3 scale)
 	{
-		TweenScale comp = UITweener.Begin<TweenScale>(go, duration);
+		TweenScaleWithBounce comp = UITweener.Begin<TweenScaleWithBounce>(go, duration);
 		comp.from = comp.scale;
 		comp.to = scale;
 		return comp;

@@ -148,7 +148,7 @@ public class UnlockWatcher : MonoBehaviour
 							attMap.Add("Message", loc.Get(((Definition)skillUnitList[0]).GetAttributeValue("Description")));
 						}
 
-					    unlockType = 3;
+					    unlockType = 4;
 					}
 					else
 					{
@@ -182,7 +182,7 @@ public class UnlockWatcher : MonoBehaviour
 								attMap.Add("Message", loc.Get(((Definition)itemUnitList[0]).GetAttributeValue("Description")));
 							}
 
-						    unlockType = 4;
+						    unlockType = 5;
 						}
 						else
 						{

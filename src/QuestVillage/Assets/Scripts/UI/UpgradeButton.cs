@@ -165,6 +165,8 @@ public class UpgradeButton : MonoBehaviour
 		else
 		{
 			unlockMsg.enabled = false;
+			levelLabel.enabled = true;
+			buttonLabel.enabled = true;
 			
 			int notificationLevel = profile.UnlockNotificationLevel;
 			

@@ -39,6 +39,12 @@ public class UpgradeCreatureButton : UpgradeButton
 			
 			return;
 		}
+		
+		healthIcon.enabled = true;
+		healthText.enabled = true;
+		
+		atkIcon.enabled = true;
+		atkText.enabled = true;
 				
 		if(def.AttributeMap["upgradeIcon"] != null)
 		{

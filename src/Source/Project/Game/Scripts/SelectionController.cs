@@ -380,7 +380,7 @@ public class SelectionController : MonoBehaviour
                     {
                         if (def.AttributeMap[Manager.SpConfig.KEY_ATTACK_DAMAGE[i]] != null)
                         {
-                            attrVal += float.Parse(item.Value.GetAttributeValue(Manager.SpConfig.KEY_ATTACK_DAMAGE[i])) * float.Parse(def.GetAttributeValue(Manager.SpConfig.KEY_ATTACK_HIT_COUNT[i]));
+                            attrVal = float.Parse(item.Value.GetAttributeValue(Manager.SpConfig.KEY_ATTACK_DAMAGE[i])) * float.Parse(def.GetAttributeValue(Manager.SpConfig.KEY_ATTACK_HIT_COUNT[i]));
                             if (def.AttributeMap[Manager.SpConfig.KEY_ATTACK_DAMAGE[i]] == null)
                             {
                                 def.AttributeMap.Add(Manager.SpConfig.KEY_ATTACK_DAMAGE[i], attrVal.ToString());

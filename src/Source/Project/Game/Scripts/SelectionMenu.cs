@@ -109,6 +109,7 @@ public class SelectionMenu : MonoBehaviour
 
 	private void HandleNextButtonClick(GameObject sender)
 	{
+		iTween.Stop(gameObject);
 		CompleteRandomCountDown();
 	}
 

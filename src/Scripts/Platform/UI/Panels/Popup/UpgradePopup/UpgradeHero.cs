@@ -103,7 +103,7 @@ public class UpgradeHero : UITabController
 				}
 			}
         }
-		else
+		else if (upgradeButtonList != null)
 		{
 			for (int i = 0; i < upgradeButtonList.Count; i++)
 			{

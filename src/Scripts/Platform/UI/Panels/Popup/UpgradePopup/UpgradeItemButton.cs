@@ -42,7 +42,7 @@ public class UpgradeItemButton : UpgradeButton
 		}
 		else
 		{
-			qty = Manager.UserProfileManager.GetSelectedProfile().BeforeGameItemQty[def.Key];
+			Manager.UserProfileManager.GetSelectedProfile().BeforeGameItemQty.TryGetValue(def.Key, out qty);
 		}
 		
 		qtyText.text = "x " + qty;
