@@ -200,14 +200,14 @@ public class Action : MonoBehaviour {
 
     #region private methods
     protected void HandleSightTriggerEnter(Collider other) {
-        Unit unit = other.attachedRigidbody.GetComponent<Unit>();
+        Unit unit = other.attachedRigidbody != null ? other.attachedRigidbody.GetComponent<Unit>() : null;
         if (unit != null && !targets.Contains(unit)) {
             targets.Add(unit);
         }
     }
 
 	protected void HandleSightTriggerExit(Collider other) {
-		Unit unit = other.attachedRigidbody.GetComponent<Unit>();
+		Unit unit = other.attachedRigidbody != null ? other.attachedRigidbody.GetComponent<Unit>() : null;
 		if (unit != null) {
 			targets.Remove(unit);
 		}

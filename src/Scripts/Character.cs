@@ -212,7 +212,7 @@ public class Character: Unit {
 
 	protected virtual IEnumerator DoKnockback(float distance)
 	{
-        float duration = 1;
+        float duration = 0.5f;
         float time = 0.5f;
         
 		while (time > 0)

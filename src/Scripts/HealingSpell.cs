@@ -94,7 +94,7 @@ public class HealingSpell : Action {
         ResetCooldown();
         
 		foreach (Unit item in targets) {
-            if (item.Hp < item.MaxHp)
+            if (item.Hp > 0 && item.Hp < item.MaxHp)
             {
                 item.HealDamage(power, criticalRate);
                 if (hitEffects.Length > currentCombo) {

@@ -106,7 +106,7 @@ public class Hero : Character {
 		if (fsm != null) {
 			fsm.SendEvent ("START_SPECIAL_ATTACK");
 		}
-        return attack.gameObject;
+        return attack != null ? attack.gameObject : null;
 	}
 
 	public override void DealDamage(float damage, float criticalRate, float knockbackDistance) {
@@ -155,8 +155,8 @@ public class Hero : Character {
 		else
 		{
 			Hashtable evDataArray = evData;
-			evDataArray[ParamKeyBasic.Sender] = EventSender.Host;
-			evDataArray[ParamKeySPAttack.Position] = transform.position;
+			evDataArray[(int)ParamKeyBasic.Sender] = EventSender.Host;
+			evDataArray[(int)ParamKeySPAttack.Position] = transform.position;
 			Manager.ResponseManager.SendResponseSpecialAttack(evDataArray);
 		}
 		DoHeroSPAttack(index, spLevel);

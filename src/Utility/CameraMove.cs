@@ -60,13 +60,13 @@ public class CameraMove :MonoBehaviour
 		if (Manager.UserProfileManager.GetSelectedProfile ().GameMode == GamePlayMode.PVP 
 		    && GUI.Button(new Rect(Screen.width - 100, 60f, 100, 40), "Chase other hero") )
 		{
-			if( targetObject == unitManager.SummonedHero.gameObject )
+			if( targetObject == unitManager.SummonedHero.transform.parent.gameObject )
 			{
 				targetObject = unitManager.SummonedEnemyHero.gameObject;
 			}
 			else 
 			{
-				targetObject = unitManager.SummonedHero.gameObject;
+				targetObject = unitManager.SummonedHero.transform.parent.gameObject;
 			}
 		}
 	}

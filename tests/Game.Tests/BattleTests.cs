@@ -275,7 +275,7 @@ public class BattleTests
 		Character archer = InGame.Unit("Unit/Player/Summon_02_G02");
 		Engine.RunFor(3f);
 		Character enemy = InGame.Unit("Unit/Enemy/Wave01_01_E01");
-		Engine.RunFor(20f);
+		Engine.RunFor(30f);
 		Assert.InRange(archer.transform.position.y - enemy.transform.position.y, 0.2f, 0.5f);
 		Assert.InRange(enemy.Hp, 1f, 99f);
 		Assert.True(enemy.transform.position.x > 10f);
@@ -284,7 +284,7 @@ public class BattleTests
 		Hero hero = Battle(1, 5);
 		GameObject right = HeroTests.Button("Right", Character.Direction.Right);
 		Engine.Press(right, true);
-		Engine.RunFor(10f);
+		Engine.RunFor(17f);
 		Engine.Press(right, false);
 		enemy = InGame.Unit("Unit/Enemy/Wave01_01_E02");
 		Assert.True(GapWhenFirstHurt(hero, enemy) > 1f);

@@ -27,6 +27,14 @@ public class BuffTests
 		Assert.Equal(1f, enemy.MoveSpeed);
 		Assert.Null(enemy.GetComponent<MoveSpeedBuff>());
 		Assert.Null(enemy.transform.parent.Find("Slow(Clone)"));
+
+		Object.Destroy(enemy.animation);	// a unit without an animation recovers alike
+		Engine.Frame();
+		hero.SendMessage("DoSpecialMeleeDamage", 1);
+		Assert.Equal(0.5f, enemy.MoveSpeed);
+		Engine.RunFor(3.1f);
+		Assert.Equal(1f, enemy.MoveSpeed);
+		Assert.Null(enemy.GetComponent<MoveSpeedBuff>());
 	}
 
 	[Fact]
@@ -45,6 +53,16 @@ public class BuffTests
 		BuffManager.AddBuff(never, enemy);
 		Assert.Equal(15, enemy.Defense);
 		Engine.RunFor(2.1f);
+		Assert.Equal(5, enemy.Defense);
+		Engine.RunFor(1f);
+		Assert.Equal(0, enemy.Defense);
+		Assert.Null(enemy.GetComponent<DefenseBuff>());
+
+		BuffManager.AddBuff(Data("A", 10, 1), enemy);
+		enemy.GetComponent<DefenseBuff>().AddStack(Data("A", 5, 2));
+		Engine.Frame();
+		Assert.Equal(15, enemy.Defense);
+		Engine.RunFor(1.1f);
 		Assert.Equal(5, enemy.Defense);
 		Engine.RunFor(1f);
 		Assert.Equal(0, enemy.Defense);

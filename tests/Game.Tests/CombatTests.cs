@@ -66,7 +66,7 @@ public class CombatTests
 		Assert.Equal(80 - 60, enemy.Hp);
 		Assert.Equal("Knockdown", enemy.Fsm.ActiveStateName);
 		Engine.RunFor(1f);
-		Assert.InRange(enemy.transform.parent.position.x - x, 1f, 1.25f);
+		Assert.InRange(enemy.transform.parent.position.x - x, 2.1f, 2.4f);
 	}
 
 	[Fact]
@@ -88,6 +88,10 @@ public class CombatTests
 		Assert.Equal(50, second.Hp);
 		healer.SendMessage("Heal");
 		Assert.Equal(50 + 12, second.Hp);
+		first.Hp = 0;	// dead ahead of a wounded ally
+		healer.SendMessage("Heal");
+		Assert.Equal(0, first.Hp);
+		Assert.Equal(62 + 12, second.Hp);
 	}
 
 	[Fact]
@@ -189,7 +193,7 @@ public class CombatTests
 		Character unit = InGame.Spawn("G01", UnitOwner.Player, 9);
 		Engine.Frames(2);
 		Assert.Equal("Walk", unit.Fsm.ActiveStateName);
-		Engine.RunFor(0.6f);
+		Engine.RunFor(1f);
 		Assert.Equal("Attack", unit.Fsm.ActiveStateName);
 		Assert.Equal(100 - 12, enemy.Hp);
 		Engine.RunFor(0.5f);

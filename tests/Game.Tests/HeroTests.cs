@@ -33,10 +33,16 @@ public class HeroTests
 		Engine.Press(right, true);
 		Engine.RunFor(2f);
 		Assert.Equal("Walk", hero.Fsm.ActiveStateName);
-		Assert.InRange(hero.transform.parent.position.x - x, 1.9f, 2.1f);
+		Assert.InRange(hero.transform.parent.position.x - x, 1.1f, 1.3f);
 		Engine.Press(right, false);
 		Engine.Frame();
 		Assert.Equal("Stand", hero.Fsm.ActiveStateName);
+		x = hero.transform.parent.position.x;	// as far at half the frame rate
+		float frameTime = Engine.FrameTime;
+		Engine.FrameTime = frameTime * 2;
+		try { Engine.Press(right, true); Engine.RunFor(2f); Engine.Press(right, false); Engine.Frame(); }
+		finally { Engine.FrameTime = frameTime; }
+		Assert.InRange(hero.transform.parent.position.x - x, 1.1f, 1.3f);
 		Engine.Press(left, true);
 		Engine.RunFor(10f);
 		Assert.Equal(1f, hero.transform.parent.position.x);

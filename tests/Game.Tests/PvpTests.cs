@@ -512,11 +512,26 @@ public class PvpTests : System.IDisposable
 		Engine.Frames(2);
 		Assert.Equal("Forward", graph.ActiveStateName);
 
-		InGame.Units.UnitSpawn("G01").transform.position = fake.transform.parent.position;
+		Transform unit = InGame.Units.UnitSpawn("G01").transform;
+		unit.position = fake.transform.parent.position;
 		Engine.Frames(2);
 		graph.Event("CHECK");
 		Engine.Frames(2);
 		Assert.Equal("Backward", graph.ActiveStateName);
+
+		// The unit leaves while the vision is off; a collider with no body comes into sight
+		Vision vision = fake.GetComponentInChildren<Vision>();
+		vision.enabled = false;
+		unit.position = new Vector3(0, 0, 1);
+		Engine.Frames(2);
+		vision.enabled = true;
+		GameObject rock = new GameObject("Rock", typeof(BoxCollider));
+		rock.layer = (int)CustomLayer.AllyBody;
+		rock.transform.position = fake.transform.parent.position - new Vector3(4, 0, 0);
+		graph.Event("CHECK");
+		Engine.Frames(2);
+		Assert.Equal("Forward", graph.ActiveStateName);
+		Assert.DoesNotContain(Engine.Log, l => l.Contains("Exception"));
 	}
 
 	[Fact]

@@ -84,12 +84,15 @@ public class Vision : MonoBehaviour
             rightVision.TriggerEnterHandler -= HandleRightVisionTriggerEnter;
             rightVision.TriggerExitHandler -= HandleRightVisionTriggerExit;
         }
+
+        leftTargets.Clear();
+        rightTargets.Clear();
     }
 
     /* EventHandlers */
     private void HandleLeftVisionTriggerEnter(Collider other)
     {
-        Unit unit = other.attachedRigidbody.GetComponent<Unit>();
+        Unit unit = other.attachedRigidbody != null ? other.attachedRigidbody.GetComponent<Unit>() : null;
         if (unit != null && !leftTargets.Contains(unit))
         {
             leftTargets.Add(unit);
@@ -98,7 +101,7 @@ public class Vision : MonoBehaviour
 
     protected void HandleLeftVisionTriggerExit(Collider other)
     {
-        Unit unit = other.attachedRigidbody.GetComponent<Unit>();
+        Unit unit = other.attachedRigidbody != null ? other.attachedRigidbody.GetComponent<Unit>() : null;
         if (unit != null)
         {
             leftTargets.Remove(unit);
@@ -107,7 +110,7 @@ public class Vision : MonoBehaviour
 
     private void HandleRightVisionTriggerEnter(Collider other)
     {
-        Unit unit = other.attachedRigidbody.GetComponent<Unit>();
+        Unit unit = other.attachedRigidbody != null ? other.attachedRigidbody.GetComponent<Unit>() : null;
         if (unit != null && !rightTargets.Contains(unit))
         {
             rightTargets.Add(unit);
@@ -116,7 +119,7 @@ public class Vision : MonoBehaviour
 
     protected void HandleRightVisionTriggerExit(Collider other)
     {
-        Unit unit = other.attachedRigidbody.GetComponent<Unit>();
+        Unit unit = other.attachedRigidbody != null ? other.attachedRigidbody.GetComponent<Unit>() : null;
         if (unit != null)
         {
             rightTargets.Remove(unit);

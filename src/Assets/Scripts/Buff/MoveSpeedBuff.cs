@@ -17,11 +17,11 @@ public class MoveSpeedBuff : Buff {
 
 	protected override void Reset() {
 		character.MoveSpeed = originalMoveSpeed;
-        if (character.animation[RUN_ANIMATION_NAME] != null)
+        if (character.animation != null && character.animation[RUN_ANIMATION_NAME] != null)
         {
             character.animation[RUN_ANIMATION_NAME].speed = 1;
         }
-        if (character.animation[WALK_ANIMATION_NAME] != null)
+        if (character.animation != null && character.animation[WALK_ANIMATION_NAME] != null)
         {
             character.animation[WALK_ANIMATION_NAME].speed = 1;
         }

@@ -26,6 +26,11 @@ public class MPBuff : Buff
 		}
 	}
 
+	void OnDestroy ()
+	{
+		mpGenerator.genMPRateChangeEvent -= HandleOriginalValueChange;
+	}
+
 	public override void AddBuff (BuffData buff)
 	{
 		base.AddBuff (buff);

@@ -99,7 +99,10 @@ public abstract class Buff : MonoBehaviour
 	public virtual void RemoveBuff (string id)
 	{
 		buffs.Remove (id);
-		Destroy (visualEffects [id]);
+		if (visualEffects.ContainsKey (id))
+		{
+			Destroy (visualEffects [id]);
+		}
 		visualEffects.Remove (id);
 	}
 	#endregion

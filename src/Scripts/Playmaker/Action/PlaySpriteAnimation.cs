@@ -94,11 +94,12 @@ namespace HutongGames.PlayMaker.Actions
 			}						
 			
 			if (anim.wrapMode != WrapMode.ClampForever && anim.time > anim.length && 
-			    prevAnimTime < anim.length)
+			    Mathf.Floor(prevAnimTime / anim.length) < Mathf.Floor(anim.time / anim.length))
 			{
-				// looping... send loopEvent if we just looped (because animTime has cycled back to start).
+				// looping... send loopEvent if we just looped (because animTime has passed the end of another loop).
 				Fsm.Event(loopEvent);
 			}
+			prevAnimTime = anim.time;
 		}
 
 		public override void OnExit()

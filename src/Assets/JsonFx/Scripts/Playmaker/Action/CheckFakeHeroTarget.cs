@@ -82,6 +82,7 @@ namespace HutongGames.PlayMaker.Actions
 			meleeAttackEvent = null;
 			rangedAttackEvent = null;
 			goForwardEvent = null;
+			goBackwardEvent = null;
 			stepBackwardEvent = null;
 		}
 

@@ -69,8 +69,9 @@ namespace HutongGames.PlayMaker.Actions
 			gameObject = null;
 			noTargetsEvent = null;
 			cooldownEvent = null;
+			healingEvent = null;
 			meleeAttackEvent = null;
-			mightyAttack = null;
+			mightyAttackEvent = null;
 			powerAttackEvent = null;
 			rangedAttackEvent = null;
 		}

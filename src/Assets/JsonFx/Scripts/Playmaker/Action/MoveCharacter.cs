@@ -74,10 +74,10 @@ namespace HutongGames.PlayMaker.Actions
 			switch(moveDirection)
 			{
 				case Character.Direction.Left:
-					pos.x += -character.MoveSpeed * Time.smoothDeltaTime * 0.006f / Time.fixedDeltaTime;
+					pos.x += -character.MoveSpeed * Time.deltaTime * 0.006f / Time.fixedDeltaTime;
 					break;
 				case Character.Direction.Right:
-					pos.x += character.MoveSpeed * Time.smoothDeltaTime * 0.006f / Time.fixedDeltaTime;
+					pos.x += character.MoveSpeed * Time.deltaTime * 0.006f / Time.fixedDeltaTime;
 					break;
 			}
 			transform.localPosition = pos;
