@@ -94,6 +94,15 @@ public class CombatTests
 		Assert.Equal(62 + 12, second.Hp);
 	}
 
+	// A collider with no body on a layer (the enemies' by default), in the way of what flies or walks
+	static void Rock(float x, CustomLayer layer = CustomLayer.EnemyBody)
+	{
+		GameObject rock = new GameObject("Rock");
+		rock.AddComponent<BoxCollider>().isTrigger = true;
+		rock.layer = (int)layer;
+		rock.transform.position = new Vector3(x, 0.3f, 0);
+	}
+
 	[Fact]
 	public void AShotFliesToTheFirstEnemyAndExplodes()
 	{
@@ -101,6 +110,7 @@ public class CombatTests
 		Engine.Frames(3);
 		Character archer = InGame.Spawn("G02", UnitOwner.Player, 3);
 		Character enemy = InGame.Spawn("E01", UnitOwner.Enemy, 5);
+		Rock(4);
 		archer.SendMessage("FireShot");
 		OffsetBullet arrow = (OffsetBullet)Object.FindObjectOfType(typeof(OffsetBullet));
 		Assert.Equal(Character.Direction.Right, arrow.FlyingDirection);
@@ -109,6 +119,7 @@ public class CombatTests
 		Engine.RunFor(0.2f);
 		Assert.Equal(100 - 12, enemy.Hp);
 		Assert.True(arrow == null);
+		Assert.DoesNotContain(Engine.Log, l => l.Contains("Exception"));
 	}
 
 	[Fact]
@@ -127,11 +138,13 @@ public class CombatTests
 		Assert.Equal(100 - 15, far.Hp);
 		Assert.False(power.NeedToUse);
 
+		Rock(3.5f);
 		hero.SendMessage("FirePowerShot");
 		Engine.RunFor(0.5f);
 		Assert.Equal(85 - 30, near.Hp);
 		Assert.Equal(85, far.Hp);
 		Assert.Null(Object.FindObjectOfType(typeof(Blast)));
+		Assert.DoesNotContain(Engine.Log, l => l.Contains("Exception"));
 	}
 
 	[Fact]
@@ -169,6 +182,7 @@ public class CombatTests
 		Engine.Frames(3);
 		Character first = InGame.Spawn("E01", UnitOwner.Enemy, 6);
 		Character second = InGame.Spawn("E01", UnitOwner.Enemy, 7);
+		Rock(6.5f);
 		Engine.Frame();
 		foreach (string view in new[] { "Tide", "TwinsTide" })
 		{
@@ -181,6 +195,7 @@ public class CombatTests
 		}
 		Assert.Equal(100 - 75 - 25, first.Hp);
 		Assert.Equal(100 - 50, second.Hp);
+		Assert.DoesNotContain(Engine.Log, l => l.Contains("Exception"));
 	}
 
 	[Fact]
@@ -228,6 +243,7 @@ public class CombatTests
 		summoner.Fsm.SendEvent("WALK");
 		void WalkBy(float dx) { walker.position += new Vector3(dx, 0, 0); Engine.Frames(2); }
 		SummoningSpell spell = summoner.GetComponent<SummoningSpell>();
+		Rock(walker.position.x - 4, CustomLayer.AllySight);
 		spell.MarkerId = 1;
 		WalkBy(-4);
 		Assert.Equal("Walk", summoner.Fsm.ActiveStateName);
@@ -245,6 +261,7 @@ public class CombatTests
 		Assert.Equal(3, summoned.Length);
 		Assert.All(summoned, c => Assert.Equal(UnitOwner.Enemy, c.UnitOwner));
 		Assert.Equal(2, System.Array.FindAll(summoned, c => c.SummonKey == "E01").Length);
+		Assert.DoesNotContain(Engine.Log, l => l.Contains("Exception"));
 	}
 }
 

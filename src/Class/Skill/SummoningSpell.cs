@@ -72,7 +72,7 @@ public class SummoningSpell : Action
     /* EventHandlers */
     private void HandleMarkerTrackerEnter(Collider other)
     {
-        Marker marker = other.attachedRigidbody.GetComponent<Marker>();
+        Marker marker = other.attachedRigidbody != null ? other.attachedRigidbody.GetComponent<Marker>() : null;
         if (marker != null && marker.Id == markerId && !markers.Contains(marker))
         {
             markers.Add(marker);

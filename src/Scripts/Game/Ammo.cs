@@ -70,7 +70,7 @@ public abstract class Ammo : MonoBehaviour {
 	
 	protected virtual void OnTriggerEnter (Collider other) {
 		if (IsFlying) {
-			Unit unit = other.attachedRigidbody.GetComponent<Unit> ();
+			Unit unit = other.attachedRigidbody != null ? other.attachedRigidbody.GetComponent<Unit> () : null;
 			if (unit != null) {
 				// 隨機產生撞擊特效
 				if (hitEffects != null && hitEffects.Length > 0) {

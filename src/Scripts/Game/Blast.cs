@@ -37,7 +37,7 @@ public class Blast : Ammo {
 	}
 
 	protected override void OnTriggerEnter(Collider other) {
-		Unit unit = other.attachedRigidbody.GetComponent<Unit>();
+		Unit unit = other.attachedRigidbody != null ? other.attachedRigidbody.GetComponent<Unit>() : null;
 		if (unit != null) {
 			float HpBeforeDamage = unit.Hp;
 			float HpAfterDamage = unit.Hp;

@@ -78,7 +78,7 @@ public class Tide : Ammo
 	{
 		if (IsFlying)
 		{
-			Unit unit = other.attachedRigidbody.GetComponent<Unit>();
+			Unit unit = other.attachedRigidbody != null ? other.attachedRigidbody.GetComponent<Unit>() : null;
 			if (unit != null && !targets.Contains(unit))
 			{
 				targets.Add(unit);

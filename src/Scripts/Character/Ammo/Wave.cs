@@ -131,7 +131,7 @@ public class Wave : Ammo
   {
     Debug.Log ("Wave OnTriggerEnter - " + AttackPower);
     if (IsFlying) {
-      Unit unit = other.attachedRigidbody.GetComponent<Unit> ();
+      Unit unit = other.attachedRigidbody != null ? other.attachedRigidbody.GetComponent<Unit> () : null;
       if (unit != null && !targets.Contains (unit)) {
         targets.Add (unit);
   
