@@ -54,14 +54,14 @@ public class WaveResolver : MonoBehaviour {
 			if (unitManager.UnitCounter.EnemySpawnList.Count <= 2) {
 				criticalWaveHandler (nextWave.CriticalWave);
 				StopCoroutine ("PendingSpwan");
-				StartCoroutine (PendingSpwan ());
+				StartCoroutine ("PendingSpwan");
 			}
 		}
 	}
 
 	void CheckWaveSpawn (){
 		try{
-			if (!isFinishWave) {
+			if (!isFinishWave && nextWave != null) {
 				if (wavetimer.GetTimeBaseOnSecond () - lastWaveTime > nextWave.WaveInterval) {
 				if(!pendingSpwan){
 					if ( nextWave.HasNextArmy() && wavetimer.GetTimeBaseOnSecond() - lastSpawnTime > SPAWN_TIME_UNIT) {

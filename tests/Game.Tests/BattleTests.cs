@@ -187,6 +187,37 @@ public class BattleTests
 		Assert.NotNull(GameObject.Find("Unit/Player/Summon_03_G01"));
 	}
 
+	// A device whose language writes decimals with a comma reads the game's summon interval as the file writes it.
+	[Fact]
+	public void TheSummonIntervalReadsAsWrittenUnderADecimalComma()
+	{
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			Game.Start();
+			Manager.UserProfileManager.isPassedTutorial = true;
+			Manager.UserProfileManager.GetSelectedProfile().SelectedSummonArmy = new List<string> { "B02", "B03", "G01", "Lock", "Lock", "Lock" };
+			Manager.GameConfig.GetDefinitionByInternalKey("game").AttributeMap["summonCoolDownTime"] = "2.5";
+			InGame.Load();
+			Engine.Frames(3);
+			Assert.Equal(2.5f, InGame.Fsm.FsmVariables.GetFsmFloat("summonInterval").Value);
+
+			// the auto hero's button fills again in that time once its hero falls
+			SummonButton b02 = GameObject.Find("AutoHeroControl/Hero0").GetComponent<SummonButton>();
+			MPGenerator.PlayerMP = 45f;
+			Engine.Frame();
+			Engine.Tap(b02.gameObject);
+			Engine.RunFor(1f);
+			InGame.Unit("Unit/Player/Summon_02_B02").DealDamage(100000f);
+			Engine.RunFor(1f);
+			Assert.True(b02.FilledButton.filling);
+			Engine.RunFor(2f);
+			Assert.False(b02.FilledButton.filling);
+		}
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+	}
+
 	[Fact]
 	public void SummonsAreRefusedWithoutMPAndARestrictedHeroComesOnce()
 	{

@@ -410,6 +410,14 @@ public class PvpTests : System.IDisposable
 		Hashtable end = client.Last(CustomRequest.GameEnd);
 		Assert.Equal((int)PlayerWinLose.Lose, end[(byte)ParamKeyGameEnd.PlayerWinLose]);
 		Assert.Equal(InGame.Units.UnitCounter.CalculatePVPAward(UnitOwner.Enemy), end[(byte)ParamKeyGameEnd.PVPAwardPoint]);
+
+		// The result confirmed and the battle's scene gone, the other player leaving reaches no ended battle
+		InGame.ConfirmResult();
+		Engine.Log.Clear();
+		client.Net.LeaveRoom();
+		client.Service();
+		Engine.Frames(2);
+		Assert.DoesNotContain(Engine.Log, l => l.StartsWith("****** GameCore"));
 	}
 
 	[Fact]
@@ -448,6 +456,15 @@ public class PvpTests : System.IDisposable
 		Assert.Equal(PlayerWinLose.Lose, InGame.Level.PlayerWinLose);
 		Assert.Equal(3, InGame.Level.PvpAwardPoint);
 		Assert.Equal(1, Manager.UserProfileManager.PVPRecordLose);
+
+		// The battle over, a late answer to a summon brings no unit
+		Engine.RunFor(2f);
+		Assert.Equal("EndGameResult", InGame.Fsm.ActiveStateName);
+		int units = InGame.Units.UnitCounter.PlayerSpawnList.Count;
+		host.Send(CustomResponse.SummonUnit, ParamKeySummonEvent.AllowSummon, true, ParamKeySummonEvent.SummonIndex, 2, ParamKeySummonEvent.CoolDownTimerIndex, 2,
+			ParamKeySummonEvent.UnitOwner, UnitOwner.Player, ParamKeySummonEvent.SummonPosition, new Vector3(20, 0, 0));
+		Engine.Frame();
+		Assert.Equal(units, InGame.Units.UnitCounter.PlayerSpawnList.Count);
 	}
 
 	[Fact]

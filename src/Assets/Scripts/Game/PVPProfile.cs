@@ -32,7 +32,7 @@ public class PVPProfile
 			return;
 		
 		Definition gameSetting = Manager.GameConfig.GetDefinitionByInternalKey("game");
-		summonInterval = float.Parse((string)gameSetting.AttributeMap["summonCoolDownTime"]);
+		summonInterval = float.Parse((string)gameSetting.AttributeMap["summonCoolDownTime"], System.Globalization.CultureInfo.InvariantCulture);
 		UserProfile userProfile = Manager.UserProfileManager.GetSelectedProfile();
 		if(random)
 		{

@@ -192,7 +192,7 @@ public class LevelManager : MonoBehaviour {
 			}else if(playerWinLose == PlayerWinLose.Lose){
 				unitManager.BroadcastWinLoseEvent(UnitOwner.Enemy,PlayerWinLose.Win);
 			}else{
-				unitManager.BroadcastWinLoseEvent(UnitOwner.Enemy,PlayerWinLose.Win);
+				unitManager.BroadcastWinLoseEvent(UnitOwner.Enemy,PlayerWinLose.Draw);
 			}
 			if(Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVP){
 				int pvpAward = unitManager.UnitCounter.CalculatePVPAward(UnitOwner.Player);
@@ -288,6 +288,9 @@ public class LevelManager : MonoBehaviour {
 	}
 	public void OnDestroy(){
 		Debug.Log("levelManager destroy");
+		if(Manager.PhotonNetworkManager != null){
+			Manager.PhotonNetworkManager.EventHandler -= HandleNetworkEvent;
+		}
 	}
 	public void OnGUI2(){
 		if(currentGameMode == GamePlayMode.PVE){

@@ -48,7 +48,7 @@ namespace HutongGames.PlayMaker.Actions
 			
 			Definition gameConfig = Manager.GameConfig.GetDefinitionByInternalKey("game");
 			summonInterval = Fsm.GetFsmFloat("summonInterval");
-			summonInterval.Value = float.Parse((string)gameConfig.AttributeMap["summonCoolDownTime"]);
+			summonInterval.Value = float.Parse((string)gameConfig.AttributeMap["summonCoolDownTime"], System.Globalization.CultureInfo.InvariantCulture);
 			
 			heroSummonButtons = UnityEngine.GameObject.Find("AutoHeroControl").GetComponentsInChildren<AutoHeroSummonButton>();
 			summonButtons = UnityEngine.GameObject.Find("SummonControl").GetComponentsInChildren<SummonButton>();
@@ -151,6 +151,8 @@ namespace HutongGames.PlayMaker.Actions
 		
 		public override void OnExit()
 		{
+			Manager.PhotonNetworkManager.CustomEventHandler -= HandleResponseSummonUnit;
+			
 			if (heroSummonButtons != null &&
 				summonButtons != null)
 			{

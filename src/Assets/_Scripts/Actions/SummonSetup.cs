@@ -30,7 +30,7 @@ namespace HutongGames.PlayMaker.Actions
 			Definition gameConfig = Manager.GameConfig.GetDefinitionByInternalKey("game");
 			
 			FsmFloat summonInterval = Fsm.GetFsmFloat("summonInterval");;
-			summonInterval.Value = float.Parse((string)gameConfig.AttributeMap["summonCoolDownTime"]);
+			summonInterval.Value = float.Parse((string)gameConfig.AttributeMap["summonCoolDownTime"], System.Globalization.CultureInfo.InvariantCulture);
 	
 			List<string> armyList = userProfile.SelectedSummonArmy;
 			if (armyList[0] == "Lock" && armyList[1] != "Lock")

@@ -21,6 +21,14 @@ namespace HutongGames.PlayMaker.Actions
 			}
 		}
 		
+		public override void OnExit()
+		{
+			foreach (UIButtonEventDispatcher btnEventDispatcher in buttonEventDispatchers)
+			{
+				btnEventDispatcher.ClickHandler -= HandleButtonClick;
+			}
+		}
+		
 		private void HandleButtonClick(GameObject sender)
 		{
 			if (sender == buttonEventDispatchers[(int)Enumeration.EndingButtons.ContinueButton].gameObject)

@@ -241,7 +241,7 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			Character enemy = (Character)sender;
 			enemyPosX = enemy.transform.parent.localPosition.x;
-			enemy.beforeDeadEvent -= EnemyDeadHandler;
+			enemy.unitDeadEvent -= PortaDestroyHandler;
 
 			Fsm.Event(showDialogEvent);
 		}

@@ -420,7 +420,7 @@ public class UnitManager : MonoBehaviour {
 		{
 			currentMP = MPGenerator.PlayerMP;
 
-			return (currentMP > float.Parse((string)unitDef.AttributeMap["requireMP"])) && unitCounter.IsValidSpwan(unitDef.Key);
+			return (currentMP >= float.Parse((string)unitDef.AttributeMap["requireMP"])) && unitCounter.IsValidSpwan(unitDef.Key);
 		}
 		else
 		{
