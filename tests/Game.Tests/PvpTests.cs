@@ -153,7 +153,7 @@ public class PvpTests : System.IDisposable
 		Engine.Frame();
 		Assert.Equal(12f, Manager.UserProfileManager.PvpPoint);
 		Assert.Equal(12f / 90f, bar.GetComponentInChildren<UIFilledSprite>().fillAmount);
-		Assert.NotEqual(" ", bar.GetComponentInChildren<UILabel>().text);
+		Assert.StartsWith("8:5", bar.GetComponentInChildren<UILabel>().text);	// 18 points to the next 30, 5 s of the next point gone
 
 		Peer guest = new Peer();
 		guest.Net.JoinRandomRoom(new Hashtable { { "AllowJoin", true } }, 2);

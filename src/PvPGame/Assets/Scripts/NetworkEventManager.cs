@@ -696,7 +696,7 @@ public class NetworkEventManager : MonoBehaviour
 
             float prePvpPoint = currentLeftPVP;
             currentLeftPVP = currentLeftPVP + (float)Math.Truncate(diff.TotalSeconds / 30d);
-            nextPvpPointTime = (int)(900d - diff.TotalSeconds - (currentLeftPVP % 30f) * 30f);
+            nextPvpPointTime = (int)(900d - diff.TotalSeconds % 30d - (currentLeftPVP % 30f) * 30f);
 
             if (currentLeftPVP > prePvpPoint)
             {
