@@ -319,8 +319,8 @@ public class Unit : MonoBehaviour
                 }
             }
 
-            tk2dSprite[] fs = hpBarTransform.GetComponentsInChildren<tk2dSprite>();
-            foreach (tk2dSprite spr in fs)
+            tk2dSprite[] sprites = hpBarTransform.GetComponentsInChildren<tk2dSprite>();
+            foreach (tk2dSprite spr in sprites)
             {
                 if (spr.name.Equals("HPBar"))
                     hpBGSprite = spr;

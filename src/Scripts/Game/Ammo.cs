@@ -77,8 +77,8 @@ public abstract class Ammo : MonoBehaviour {
 					GameObject hitEffect = hitEffects[Random.Range(0, hitEffects.Length)];
 					
 					BoxCollider collider = unit.BodyCollider;
-					Vector2 euler = new Vector2(collider.size.x / 4, collider.size.y / 4);
-					Vector2 effectOffset = new Vector2 (Random.Range (-euler.x, euler.x), Random.Range (-euler.y, euler.y));
+					Vector2 range = new Vector2(collider.size.x / 4, collider.size.y / 4);
+					Vector2 effectOffset = new Vector2 (Random.Range (-range.x, range.x), Random.Range (-range.y, range.y));
 					
 					Transform unitParent = unit.transform.parent;
 					

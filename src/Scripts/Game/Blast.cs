@@ -40,11 +40,11 @@ public class Blast : Ammo {
 		Unit unit = other.attachedRigidbody != null ? other.attachedRigidbody.GetComponent<Unit>() : null;
 		if (unit != null) {
 			float HpBeforeDamage = unit.Hp;
-			float HpAfterDamage = unit.Hp;
+			float damageDealt = unit.Hp;
 			base.OnTriggerEnter(other);
 			if (damageTideOut) {
-				HpAfterDamage = HpBeforeDamage - Mathf.Max(unit.Hp, 0);
-				AttackPower -= HpAfterDamage;
+				damageDealt = HpBeforeDamage - Mathf.Max(unit.Hp, 0);
+				AttackPower -= damageDealt;
 			}
 		}
 	}

@@ -4,7 +4,7 @@ public class PowerIntervalBuff : ActionIntervalBuff {
 
 	protected override void Awake() {
 		base.Awake();
-		action  = bk.GetComponent<PowerAttack>();
+		action  = ownerUnit.GetComponent<PowerAttack>();
 		originalInterval = action.interval;
 	}
 }

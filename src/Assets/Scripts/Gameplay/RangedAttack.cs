@@ -44,8 +44,8 @@ public class RangedAttack : Action
                 Vector2 colOffset = (Vector2)col.center;
                 colOffset = new Vector2(localOffset.x + colOffset.x, localOffset.y + colOffset.y);
                 Vector2 position2D = parent.TransformPoint(colOffset);
-                Vector3 hitEffect2 = new Vector3 (position2D.x + position.x, position2D.y + position.y, - 8);
-                Instantiate (hitEffect, hitEffect2, Quaternion.identity);
+                Vector3 hitPosition = new Vector3 (position2D.x + position.x, position2D.y + position.y, - 8);
+                Instantiate (hitEffect, hitPosition, Quaternion.identity);
             }
             if (BuffDataList != null && target.UnitType != UnitType.Base)
             {

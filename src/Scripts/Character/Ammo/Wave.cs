@@ -139,7 +139,7 @@ public class Wave : Ammo
           GameObject effect = hitEffects [UnityEngine.Random.Range (0, hitEffects.Length)];
           BoxCollider collider = unit.BodyCollider;
           Vector2 size = new Vector2 (collider.size.x / 4, collider.size.y / 4);
-          Vector2 eulerRotation = new Vector2 (UnityEngine.Random.Range (-size.x, size.x), UnityEngine.Random.Range (-size.y, size.y));
+          Vector2 effectOffset = new Vector2 (UnityEngine.Random.Range (-size.x, size.x), UnityEngine.Random.Range (-size.y, size.y));
   
           Transform parentTransform = unit.transform.parent;
   
@@ -148,7 +148,7 @@ public class Wave : Ammo
           center = new Vector2 (position.x + center.x, position.y + center.y);
           center = parentTransform.TransformPoint (center);
   
-          Vector3 pos = new Vector3 (center.x + eulerRotation.x, center.y + eulerRotation.y, -8f);
+          Vector3 pos = new Vector3 (center.x + effectOffset.x, center.y + effectOffset.y, -8f);
           Instantiate (effect, pos, Quaternion.identity);
         }
   

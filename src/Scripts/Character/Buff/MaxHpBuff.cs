@@ -7,15 +7,15 @@ public class MaxHpBuff : Buff
   protected override void Awake ()
   {
     base.Awake ();
-    originalMaxHp = bk.MaxHp;
+    originalMaxHp = ownerUnit.MaxHp;
   }
 
   protected override void Reset ()
   {
-    bk.MaxHp = originalMaxHp;
-    if (bk.Hp > bk.MaxHp)
+    ownerUnit.MaxHp = originalMaxHp;
+    if (ownerUnit.Hp > ownerUnit.MaxHp)
     {
-      bk.Hp = bk.MaxHp;
+      ownerUnit.Hp = ownerUnit.MaxHp;
     }
   }
 
@@ -25,10 +25,10 @@ public class MaxHpBuff : Buff
   /// <param name="value">Value.</param>
   protected override void UpdateValue (float value)
   {
-    bk.MaxHp = originalMaxHp + value;
-    if (bk.Hp > bk.MaxHp)
+    ownerUnit.MaxHp = originalMaxHp + value;
+    if (ownerUnit.Hp > ownerUnit.MaxHp)
     {
-      bk.Hp = bk.MaxHp;
+      ownerUnit.Hp = ownerUnit.MaxHp;
     }
   }
 }

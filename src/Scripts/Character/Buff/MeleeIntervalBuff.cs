@@ -5,7 +5,7 @@ public class MeleeIntervalBuff : ActionIntervalBuff
 	protected override void Awake ()
 	{
 		base.Awake ();
-		action = bk.GetComponent<MeleeAttack>();
+		action = ownerUnit.GetComponent<MeleeAttack>();
     originalInterval = action.interval;
 	}
 }

@@ -5,7 +5,7 @@ public class MightyIntervalBuff : ActionIntervalBuff
   protected override void Awake ()
   {
     base.Awake ();
-    action = bk.GetComponent<MightyAttack>();
+    action = ownerUnit.GetComponent<MightyAttack>();
     originalInterval = action.interval;
   }
 }

@@ -6,7 +6,7 @@ public abstract class Buff : MonoBehaviour
   private int nextBuffIndex = 1;
   public int NextBuffIndex { get { return nextBuffIndex; } }
 	public Dictionary<string, BuffData> buffs;
-	protected Unit bk;
+	protected Unit ownerUnit;
 	private Dictionary<string, GameObject> visualEffects;
 
 	protected abstract void Reset ();
@@ -15,7 +15,7 @@ public abstract class Buff : MonoBehaviour
 
 	protected virtual void Awake ()
 	{
-		bk = GetComponent<Unit> ();
+		ownerUnit = GetComponent<Unit> ();
 		buffs = new Dictionary<string, BuffData> ();
 		visualEffects = new Dictionary<string, GameObject>();
 	}
@@ -84,12 +84,12 @@ public abstract class Buff : MonoBehaviour
       }
       UpdateValue (value);
 
-      BoxCollider unitCollider = bk.BodyCollider;
+      BoxCollider unitCollider = ownerUnit.BodyCollider;
       Transform effectPosition = unitCollider.transform;
       GameObject effect = Instantiate (BuffManager.GetVisualEffect (buff.visualEffectName)) as GameObject;
-      effect.transform.parent = bk.UnitTransform.parent;
+      effect.transform.parent = ownerUnit.UnitTransform.parent;
       effect.transform.position = new Vector3(effectPosition.position.x + unitCollider.center.x, effectPosition.position.y + unitCollider.center.y, 
-                                              Mathf.Min(bk.UnitTransform.position.z - 1, (int)bk.Lane * 1000 + 1));
+                                              Mathf.Min(ownerUnit.UnitTransform.position.z - 1, (int)ownerUnit.Lane * 1000 + 1));
       visualEffects.Add(buff.id, effect);
     }
 

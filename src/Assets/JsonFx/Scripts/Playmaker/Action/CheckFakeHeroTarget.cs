@@ -116,7 +116,7 @@ namespace HutongGames.PlayMaker.Actions
 		
 		private void DoCheckTarget()
 		{
-			bool flag = true;
+			bool goForward = true;
 			
 			if (vision != null && vision.HasRightTarget)
 			{
@@ -159,7 +159,7 @@ namespace HutongGames.PlayMaker.Actions
 				}
 				else
 				{
-					flag = false;
+					goForward = false;
 				}
 			}
 			else if (rangedAttack != null && rangedAttack.HasTarget)
@@ -185,7 +185,7 @@ namespace HutongGames.PlayMaker.Actions
 				}
 			}
 
-			if (flag)
+			if (goForward)
 			{
 				if (goForwardEvent != null)
 				{

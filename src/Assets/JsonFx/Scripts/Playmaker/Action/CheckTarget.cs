@@ -107,7 +107,7 @@ namespace HutongGames.PlayMaker.Actions
 		
 		private void DoCheckTarget()
 		{
-			bool flag = true;
+			bool noTargets = true;
 			
             if (healingSpell != null)
             {
@@ -125,17 +125,17 @@ namespace HutongGames.PlayMaker.Actions
                         }
                         else
                         {
-                            flag = false;
+                            noTargets = false;
                         }
                     }
                     else if (healingSpell.IsBeingWatched)
                     {
-                        flag = false;
+                        noTargets = false;
                     }
                 }
                 else if ( healingSpell.IsBeingWatched )
                 {
-                    flag = false;
+                    noTargets = false;
                 }
             }
             
@@ -149,7 +149,7 @@ namespace HutongGames.PlayMaker.Actions
 			    }
 			    else
 			    {
-			        flag = false;	
+			        noTargets = false;	
 			    }
 			}
 			
@@ -177,7 +177,7 @@ namespace HutongGames.PlayMaker.Actions
 				}
 				else
 				{
-					flag = false;
+					noTargets = false;
 				}
 			}
 			else if (rangedAttack != null && rangedAttack.HasTarget)
@@ -194,7 +194,7 @@ namespace HutongGames.PlayMaker.Actions
 				}
 				else
 				{
-					flag = false;
+					noTargets = false;
 				}
 			}
 
@@ -202,11 +202,11 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				if ( idleAction.HasTarget )
 				{
-					flag = false;
+					noTargets = false;
 				}
 			}
 
-			if (flag)
+			if (noTargets)
 			{
 				if (noTargetsEvent != null)
 				{
