@@ -98,7 +98,7 @@ public class Hero : Character {
 				spLevel = 1;
 			}
 			ObjectLevelDefinition definitionLevel =  (ObjectLevelDefinition)spDef[buttonIndex].LevelArray[spLevel-1];
-			attack = (SpecialAttack) Manager.SpConfig.SetupConfig((Definition)spDef[buttonIndex], attack, (int) spLevel);
+			attack = (SpecialAttack) Manager.SpConfig.SetupConfig(spDef[buttonIndex], attack, spLevel);
             
 			attack.OwnerCharacter = this;
 		}
@@ -154,10 +154,9 @@ public class Hero : Character {
 		}
 		else
 		{
-			Hashtable evDataArray = evData;
-			evDataArray[(int)ParamKeyBasic.Sender] = EventSender.Host;
-			evDataArray[(int)ParamKeySPAttack.Position] = transform.position;
-			Manager.ResponseManager.SendResponseSpecialAttack(evDataArray);
+			evData[(int)ParamKeyBasic.Sender] = EventSender.Host;
+			evData[(int)ParamKeySPAttack.Position] = transform.position;
+			Manager.ResponseManager.SendResponseSpecialAttack(evData);
 		}
 		DoHeroSPAttack(index, spLevel);
     }

@@ -82,11 +82,11 @@ public abstract class Ammo : MonoBehaviour {
 					
 					Transform unitParent = unit.transform.parent;
 					
-					Vector2 colliderPosition = (Vector2)collider.transform.localPosition;
-					Vector2 colliderCenter = (Vector2)collider.center;
+					Vector2 colliderPosition = collider.transform.localPosition;
+					Vector2 colliderCenter = collider.center;
 					colliderCenter = new Vector2(colliderPosition.x + colliderCenter.x, colliderPosition.y + colliderCenter.y);
 					
-					colliderCenter = (Vector2)unitParent.TransformPoint (colliderCenter);
+					colliderCenter = unitParent.TransformPoint (colliderCenter);
 					
 					Vector3 position = new Vector3(colliderCenter.x + effectOffset.x, colliderCenter.y + effectOffset.y, -8);
 					

@@ -14,8 +14,8 @@ public class MeleeAttack : Action {
                     Vector2 colHalfSize = new Vector2 (col.size.x / 4, col.size.y / 4);
                     Vector2 position = new Vector2(Random.Range (- colHalfSize.x, colHalfSize.x), Random.Range (- colHalfSize.y, colHalfSize.y));		// Little offset for the hit effect
                     Transform parent = target.transform.parent;
-                    Vector2 localOffset = (Vector2)col.transform.localPosition;
-                    Vector2 colOffset = (Vector2)col.center;
+                    Vector2 localOffset = col.transform.localPosition;
+                    Vector2 colOffset = col.center;
                     colOffset = new Vector2(localOffset.x + colOffset.x, localOffset.y + colOffset.y);
                     Vector2 position2D = parent.TransformPoint(colOffset);
                     Vector3 finalPosition = new Vector3 (position2D.x + position.x, position2D.y + position.y, - 8);

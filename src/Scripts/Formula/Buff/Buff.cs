@@ -51,10 +51,9 @@ public abstract class Buff : MonoBehaviour
 	#region Public
 	public virtual void AddStack(BuffData buff)
 	{
-		BuffData tmp = buff;
 		if (buffs.ContainsKey (buff.id))
 		{
-			tmp.id = buff.id + nextBuffIndex.ToString("000");
+			buff.id = buff.id + nextBuffIndex.ToString("000");
 		}
 		buffs.Add (buff.id, buff);
 		nextBuffIndex ++;

@@ -28,8 +28,7 @@ namespace HutongGames.PlayMaker.Actions
 				{
 					anim.Play("Idle");
 				}
-				Transform t = go.transform;
-				Transform cols = t.Find("Colliders");
+				Transform cols = go.transform.Find("Colliders");
 				if (cols != null)
 				{
 					Transform col = cols.Find("Body");
