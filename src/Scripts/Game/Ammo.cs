@@ -77,16 +77,16 @@ public abstract class Ammo : MonoBehaviour {
 					GameObject hitEffect = hitEffects[Random.Range(0, hitEffects.Length)];
 					
 					BoxCollider collider = unit.BodyCollider;
-					Vector2 euler = new Vector2(collider.size.x / 4, collider.size.y / 4);
-					Vector2 effectOffset = new Vector2 (Random.Range (-euler.x, euler.x), Random.Range (-euler.y, euler.y));
+					Vector2 range = new Vector2(collider.size.x / 4, collider.size.y / 4);
+					Vector2 effectOffset = new Vector2 (Random.Range (-range.x, range.x), Random.Range (-range.y, range.y));
 					
 					Transform unitParent = unit.transform.parent;
 					
-					Vector2 colliderPosition = (Vector2)collider.transform.localPosition;
-					Vector2 colliderCenter = (Vector2)collider.center;
+					Vector2 colliderPosition = collider.transform.localPosition;
+					Vector2 colliderCenter = collider.center;
 					colliderCenter = new Vector2(colliderPosition.x + colliderCenter.x, colliderPosition.y + colliderCenter.y);
 					
-					colliderCenter = (Vector2)unitParent.TransformPoint (colliderCenter);
+					colliderCenter = unitParent.TransformPoint (colliderCenter);
 					
 					Vector3 position = new Vector3(colliderCenter.x + effectOffset.x, colliderCenter.y + effectOffset.y, -8);
 					

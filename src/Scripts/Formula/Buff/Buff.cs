@@ -6,7 +6,7 @@ public abstract class Buff : MonoBehaviour
   private int nextBuffIndex = 1;
   public int NextBuffIndex { get { return nextBuffIndex; } }
 	public Dictionary<string, BuffData> buffs;
-	protected Unit bk;
+	protected Unit ownerUnit;
 	private Dictionary<string, GameObject> visualEffects;
 
 	protected abstract void Reset ();
@@ -15,7 +15,7 @@ public abstract class Buff : MonoBehaviour
 
 	protected virtual void Awake ()
 	{
-		bk = GetComponent<Unit> ();
+		ownerUnit = GetComponent<Unit> ();
 		buffs = new Dictionary<string, BuffData> ();
 		visualEffects = new Dictionary<string, GameObject>();
 	}
@@ -51,10 +51,9 @@ public abstract class Buff : MonoBehaviour
 	#region Public
 	public virtual void AddStack(BuffData buff)
 	{
-		BuffData tmp = buff;
 		if (buffs.ContainsKey (buff.id))
 		{
-			tmp.id = buff.id + nextBuffIndex.ToString("000");
+			buff.id = buff.id + nextBuffIndex.ToString("000");
 		}
 		buffs.Add (buff.id, buff);
 		nextBuffIndex ++;
@@ -84,12 +83,12 @@ public abstract class Buff : MonoBehaviour
       }
       UpdateValue (value);
 
-      BoxCollider unitCollider = bk.BodyCollider;
+      BoxCollider unitCollider = ownerUnit.BodyCollider;
       Transform effectPosition = unitCollider.transform;
       GameObject effect = Instantiate (BuffManager.GetVisualEffect (buff.visualEffectName)) as GameObject;
-      effect.transform.parent = bk.UnitTransform.parent;
+      effect.transform.parent = ownerUnit.UnitTransform.parent;
       effect.transform.position = new Vector3(effectPosition.position.x + unitCollider.center.x, effectPosition.position.y + unitCollider.center.y, 
-                                              Mathf.Min(bk.UnitTransform.position.z - 1, (int)bk.Lane * 1000 + 1));
+                                              Mathf.Min(ownerUnit.UnitTransform.position.z - 1, (int)ownerUnit.Lane * 1000 + 1));
       visualEffects.Add(buff.id, effect);
     }
 
