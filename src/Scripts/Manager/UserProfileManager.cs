@@ -267,14 +267,14 @@ public class UserProfileManager : MonoBehaviour {
 			
 			pvpPoint = PlayerPrefs.GetInt(KEY_PVP_POINT);
 			
-			pvpPoint = System.Math.Min(PVP_POINT_MAX, (float)pvpPoint);
-			pvpPoint = System.Math.Max(0, (float)pvpPoint);
+			pvpPoint = System.Math.Min(PVP_POINT_MAX, pvpPoint);
+			pvpPoint = System.Math.Max(0, pvpPoint);
 			
 			return pvpPoint;
 		} 
 		set { 
 			pvpPoint = System.Math.Min(PVP_POINT_MAX, (int)value);
-			pvpPoint = System.Math.Max(0, (float)pvpPoint);
+			pvpPoint = System.Math.Max(0, pvpPoint);
 			
 			PlayerPrefs.SetInt(KEY_PVP_POINT , (int)pvpPoint);
 		}

@@ -115,20 +115,20 @@ public class EnvUnitConfiguration : Configuration, IConfiguration
 
                 if (levelDef.GetAttributeValue("maxLife") != null)
                 {
-                    character.MaxHp = float.Parse((string)levelDef.GetAttributeValue("maxLife", character.MaxHp));//血量改由升级控制
+                    character.MaxHp = float.Parse(levelDef.GetAttributeValue("maxLife", character.MaxHp));//血量改由升级控制
                     character.Hp = character.MaxHp;//原patch nothing next version will change
                 }
 
                 if (ra != null)
                 {
-                    ra.Power = float.Parse((string)levelDef.GetAttributeValue("rangeAtkDamage", ra.Power));
-                    ra.interval = float.Parse((string)levelDef.GetAttributeValue("rangeAtkIntervalTime", ra.interval));
+                    ra.Power = float.Parse(levelDef.GetAttributeValue("rangeAtkDamage", ra.Power));
+                    ra.interval = float.Parse(levelDef.GetAttributeValue("rangeAtkIntervalTime", ra.interval));
                     ra.BuffDataList = RetrieveBuffData(unitDef, levelDef);
                 }
 
                 if (levelDef.GetAttributeValue("resistCritical") != null)
                 {
-                    character.ResistCritical = float.Parse((string)levelDef.GetAttributeValue("resistCritical", character.ResistCritical));
+                    character.ResistCritical = float.Parse(levelDef.GetAttributeValue("resistCritical", character.ResistCritical));
                 }
             }
         }

@@ -665,7 +665,7 @@ public class UserProfile
 		{
 			string key = kv.Key;
 			ObjectLevelDefinition def = kv.Value;
-			userProfileMgr.AddKeyPairConfig(heroKey + "_" + key, def.LevelNum.ToString());
+			userProfileMgr.AddKeyPairConfig(heroKey + "_" + key, def.LevelNum);
 		}
 
 		SaveUsedItem();
@@ -677,7 +677,7 @@ public class UserProfile
 		{
 			string key = kv.Key;
 			ObjectLevelDefinition def = kv.Value;
-			userProfileMgr.AddKeyPairConfig(heroKey + "_" + key, def.LevelNum.ToString());
+			userProfileMgr.AddKeyPairConfig(heroKey + "_" + key, def.LevelNum);
 		}
 
 		SaveLevelProgress();

@@ -94,7 +94,7 @@ public class Manager : MonoBehaviour
             if (panelManager == null)
             {
                 LoadManager();
-                panelManager = (PanelManager)instance.gameObject.GetComponent<PanelManager>();
+                panelManager = instance.gameObject.GetComponent<PanelManager>();
             }
             return panelManager;
 		}
@@ -107,7 +107,7 @@ public class Manager : MonoBehaviour
             if (popupManager == null)
             {
                 LoadManager();
-                popupManager = (PopupManager)instance.gameObject.GetComponent<PopupManager>();
+                popupManager = instance.gameObject.GetComponent<PopupManager>();
             }
             return popupManager;
 		}
@@ -120,7 +120,7 @@ public class Manager : MonoBehaviour
             if (m2Wrapper == null)
             {
                 LoadManager();
-                m2Wrapper = (M2Wrapper)instance.gameObject.GetComponent<M2Wrapper>();
+                m2Wrapper = instance.gameObject.GetComponent<M2Wrapper>();
             }
             return m2Wrapper;
         }
@@ -133,7 +133,7 @@ public class Manager : MonoBehaviour
             if (userProfileMgr == null)
             {
                 LoadManager();
-                userProfileMgr = (UserProfileManager)instance.gameObject.GetComponentInChildren<UserProfileManager>();
+                userProfileMgr = instance.gameObject.GetComponentInChildren<UserProfileManager>();
             }
             return userProfileMgr;
 		}
@@ -146,7 +146,7 @@ public class Manager : MonoBehaviour
             if (dailyRewardManager == null)
             {
                 LoadManager();
-                dailyRewardManager = (DailyRewardManager)instance.gameObject.GetComponentInChildren<DailyRewardManager>();
+                dailyRewardManager = instance.gameObject.GetComponentInChildren<DailyRewardManager>();
             }
 			return dailyRewardManager;
 		}
@@ -159,7 +159,7 @@ public class Manager : MonoBehaviour
             if (achManager == null)
             {
                 LoadManager();
-                achManager = (AchievementManager)instance.gameObject.GetComponentInChildren<AchievementManager>();
+                achManager = instance.gameObject.GetComponentInChildren<AchievementManager>();
             }
 			return achManager;
 		}
@@ -172,7 +172,7 @@ public class Manager : MonoBehaviour
             if (achConfig == null)
             {
                 LoadManager();
-                achConfig = (AchievementConfiguration)instance.gameObject.GetComponentInChildren<AchievementConfiguration>();
+                achConfig = instance.gameObject.GetComponentInChildren<AchievementConfiguration>();
             }
             return achConfig;
         }
@@ -185,7 +185,7 @@ public class Manager : MonoBehaviour
             if (versionControl == null)
             {
                 LoadManager();
-                versionControl = (VersionControl)instance.gameObject.GetComponentInChildren<VersionControl>();
+                versionControl = instance.gameObject.GetComponentInChildren<VersionControl>();
             }
             return versionControl;
         }
@@ -198,7 +198,7 @@ public class Manager : MonoBehaviour
             if (gameConfig == null)
             {
                 LoadManager();
-                gameConfig = (GameConfiguration)instance.gameObject.GetComponentInChildren<GameConfiguration>();
+                gameConfig = instance.gameObject.GetComponentInChildren<GameConfiguration>();
             }
             return gameConfig;
 		}
@@ -211,7 +211,7 @@ public class Manager : MonoBehaviour
             if (levelConfig == null)
             {
                 LoadManager();
-                levelConfig = (LevelConfiguration)instance.gameObject.GetComponentInChildren<LevelConfiguration>();
+                levelConfig = instance.gameObject.GetComponentInChildren<LevelConfiguration>();
             }
             return levelConfig;
 		}
@@ -224,7 +224,7 @@ public class Manager : MonoBehaviour
             if (envUnitConfig == null)
             {
                 LoadManager();
-                envUnitConfig = (EnvUnitConfiguration)instance.gameObject.GetComponentInChildren<EnvUnitConfiguration>();
+                envUnitConfig = instance.gameObject.GetComponentInChildren<EnvUnitConfiguration>();
             }
             return envUnitConfig;
         }
@@ -237,7 +237,7 @@ public class Manager : MonoBehaviour
             if (armyUnitConfig == null)
             {
                 LoadManager();
-                armyUnitConfig = (ArmyUnitConfiguration)instance.gameObject.GetComponentInChildren<ArmyUnitConfiguration>();
+                armyUnitConfig = instance.gameObject.GetComponentInChildren<ArmyUnitConfiguration>();
             }
             return armyUnitConfig;
         }
@@ -250,7 +250,7 @@ public class Manager : MonoBehaviour
             if (spConfig == null)
             {
                 LoadManager();
-                spConfig = (SpecialAttackConfiguration)instance.gameObject.GetComponentInChildren<SpecialAttackConfiguration>();
+                spConfig = instance.gameObject.GetComponentInChildren<SpecialAttackConfiguration>();
             }
             return spConfig;
         }
@@ -263,7 +263,7 @@ public class Manager : MonoBehaviour
             if (itemConfig == null)
             {
                 LoadManager();
-                itemConfig = (ItemConfiguration)instance.gameObject.GetComponentInChildren<ItemConfiguration>();
+                itemConfig = instance.gameObject.GetComponentInChildren<ItemConfiguration>();
             }
             return itemConfig;
         }
@@ -276,7 +276,7 @@ public class Manager : MonoBehaviour
             if (dungeonConfig == null)
             {
                 LoadManager();
-                dungeonConfig = (DungeonConfiguration)instance.gameObject.GetComponentInChildren<DungeonConfiguration>();
+                dungeonConfig = instance.gameObject.GetComponentInChildren<DungeonConfiguration>();
             }
             return dungeonConfig;
         }
@@ -289,7 +289,7 @@ public class Manager : MonoBehaviour
             if (packageConfig == null)
             {
                 LoadManager();
-                packageConfig = (PackageConfiguration)instance.gameObject.GetComponentInChildren<PackageConfiguration>();
+                packageConfig = instance.gameObject.GetComponentInChildren<PackageConfiguration>();
             }
             return packageConfig;
         }
@@ -302,7 +302,7 @@ public class Manager : MonoBehaviour
             if (giftConfig == null)
             {
                 LoadManager();
-                giftConfig = (GiftConfiguration)instance.gameObject.GetComponentInChildren<GiftConfiguration>();
+                giftConfig = instance.gameObject.GetComponentInChildren<GiftConfiguration>();
             }
             return giftConfig;
         }
@@ -315,7 +315,7 @@ public class Manager : MonoBehaviour
             if (tutorialConfig == null)
             {
                 LoadManager();
-                tutorialConfig = (TutorialConfiguration)instance.gameObject.GetComponentInChildren<TutorialConfiguration>();
+                tutorialConfig = instance.gameObject.GetComponentInChildren<TutorialConfiguration>();
             }
             return tutorialConfig;
         }
@@ -352,7 +352,7 @@ public class Manager : MonoBehaviour
             if (networkEventManager == null)
             {
                 LoadManager();
-                networkEventManager = (NetworkEventManager)instance.gameObject.GetComponentInChildren<NetworkEventManager>();
+                networkEventManager = instance.gameObject.GetComponentInChildren<NetworkEventManager>();
             }
             return networkEventManager;
         }
@@ -365,7 +365,7 @@ public class Manager : MonoBehaviour
             if (requestManager == null)
             {
                 LoadManager();
-                requestManager = (RequestManager)instance.gameObject.GetComponentInChildren<RequestManager>();
+                requestManager = instance.gameObject.GetComponentInChildren<RequestManager>();
             }
             return requestManager;
         }
@@ -378,7 +378,7 @@ public class Manager : MonoBehaviour
             if (responseManager == null)
             {
                 LoadManager();
-                responseManager = (ResponseManager)instance.gameObject.GetComponentInChildren<ResponseManager>();
+                responseManager = instance.gameObject.GetComponentInChildren<ResponseManager>();
             }
             return responseManager;
         }
@@ -391,7 +391,7 @@ public class Manager : MonoBehaviour
             if (facebookWrapper == null)
             {
                 LoadManager();
-                facebookWrapper = (FacebookWrapper)instance.gameObject.GetComponentInChildren<FacebookWrapper>();
+                facebookWrapper = instance.gameObject.GetComponentInChildren<FacebookWrapper>();
             }
             return facebookWrapper;
         }
@@ -418,13 +418,13 @@ public class Manager : MonoBehaviour
     void Awake()
     {
         instance = this;
-        gameConfig = (GameConfiguration)instance.gameObject.GetComponentInChildren<GameConfiguration>();
-        levelConfig = (LevelConfiguration)instance.gameObject.GetComponentInChildren<LevelConfiguration>();
-        envUnitConfig = (EnvUnitConfiguration)instance.gameObject.GetComponentInChildren<EnvUnitConfiguration>();
-        armyUnitConfig = (ArmyUnitConfiguration)instance.gameObject.GetComponentInChildren<ArmyUnitConfiguration>();
-        spConfig = (SpecialAttackConfiguration)instance.gameObject.GetComponentInChildren<SpecialAttackConfiguration>();
-        itemConfig = (ItemConfiguration)instance.gameObject.GetComponentInChildren<ItemConfiguration>();
-        dungeonConfig = (DungeonConfiguration)instance.gameObject.GetComponentInChildren<DungeonConfiguration>();
+        gameConfig = instance.gameObject.GetComponentInChildren<GameConfiguration>();
+        levelConfig = instance.gameObject.GetComponentInChildren<LevelConfiguration>();
+        envUnitConfig = instance.gameObject.GetComponentInChildren<EnvUnitConfiguration>();
+        armyUnitConfig = instance.gameObject.GetComponentInChildren<ArmyUnitConfiguration>();
+        spConfig = instance.gameObject.GetComponentInChildren<SpecialAttackConfiguration>();
+        itemConfig = instance.gameObject.GetComponentInChildren<ItemConfiguration>();
+        dungeonConfig = instance.gameObject.GetComponentInChildren<DungeonConfiguration>();
         FacebookWrapper fbWrapper = FacebookWrapper;
         fbWrapper.Init(FB_APP_ID);
 

@@ -217,8 +217,8 @@ public class LevelConfiguration : Configuration
 
             for (int j = 0; j < waveLevelDefinition.UnitKey.Count; j++)
             {
-                string key = (string)waveLevelDefinition.UnitKey[j];
-                int count = int.Parse((string)waveLevelDefinition.UnitCount[j]);
+                string key = waveLevelDefinition.UnitKey[j];
+                int count = int.Parse(waveLevelDefinition.UnitCount[j]);
 
                 if (unitConfiguration.IsUnitKey(key))
                 {
