@@ -101,7 +101,7 @@ public class DungeonConfiguration : Configuration
         if (!DefinitionsLoaded) LoadDefinitions();
         int levelNum = 0;
 
-        if (dungeonId != -10)
+        if (dungeonId != LevelConfiguration.DUNGEON_BOUNS_STAGE)
         {
             Definition levelConfigDef = definitions[dungeonId - 1].ChildObjectMap[KEY_LEVEL_CONFIG] as Definition;
             if (levelConfigDef != null)

@@ -123,7 +123,7 @@ public class UserProfile
 	{
 		
 		Debug.Log("Advance :" + currentLevel[MAP_INDEX] + ", " + currentLevel[STAGE_INDEX]);
-		if (currentLevel[MAP_INDEX] != -10)
+		if (currentLevel[MAP_INDEX] != LevelConfiguration.DUNGEON_BOUNS_STAGE)
 		{
 			currentLevel[STAGE_INDEX]++;
 			if (levelProgress.ContainsKey(currentLevel[MAP_INDEX]))
@@ -576,7 +576,7 @@ public class UserProfile
 					}
 				}
 				
-				for (int i = 0; i < 5 - count; i++)
+				for (int i = 0; i < UserProfileManager.MAX_SELECT_ARMY - count; i++)
 				{
 					selectedSummonArmy.Add("Lock");
 				}
@@ -757,7 +757,7 @@ public class UserProfile
 			}
 		}
 
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < UserProfileManager.MAX_SELECT_ARMY; i++)
 		{
 
 			if (i < selectedArmy.Count)
