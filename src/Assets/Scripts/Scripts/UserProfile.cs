@@ -367,11 +367,11 @@ public class UserProfile
 		selectedArmy = userProfileMgr.GetListConfig(heroKey + "_ArmySummonList");
 		selectedSummonArmy = userProfileMgr.GetListConfig(heroKey + "_SummonList");
 		allArmyLevel = new Dictionary<string, ObjectLevelDefinition>();
-		List<Definition> unitKeyList2 = Extensions.ArrayToList<Definition>(Manager.ArmyUnitConfig.GetSummonableUnitList());
-		allArmyLevel = LoadUnitLevel(Manager.ArmyUnitConfig, unitKeyList2);
+		List<Definition> summonUnitKeyList = Extensions.ArrayToList<Definition>(Manager.ArmyUnitConfig.GetSummonableUnitList());
+		allArmyLevel = LoadUnitLevel(Manager.ArmyUnitConfig, summonUnitKeyList);
 
-		List<Definition> unitKeyList3 = Extensions.ArrayToList<Definition>(Manager.EnvUnitConfig.EnvUnitList);
-		Dictionary<string, ObjectLevelDefinition> allEnvLevel = LoadUnitLevel(Manager.EnvUnitConfig, unitKeyList3);
+		List<Definition> envUnitKeyList = Extensions.ArrayToList<Definition>(Manager.EnvUnitConfig.EnvUnitList);
+		Dictionary<string, ObjectLevelDefinition> allEnvLevel = LoadUnitLevel(Manager.EnvUnitConfig, envUnitKeyList);
 		foreach (KeyValuePair<string, ObjectLevelDefinition> kv in allEnvLevel)
 		{
 			allArmyLevel.Add(kv.Key, kv.Value);
@@ -612,12 +612,12 @@ public class UserProfile
 		activatedItem = userProfileMgr.GetListConfig(heroKey + "_UsedItem");
 		
 		//preset MP level
-		string MPLevel;
-		if (levelDefinition.PresetSetting.TryGetValue("mpLevel", out MPLevel))
+		string presetMpLevel;
+		if (levelDefinition.PresetSetting.TryGetValue("mpLevel", out presetMpLevel))
 		{
 			Definition mpGeneratorLevelDef = Manager.GameConfig.GetDefinitionByInternalKey("mpGeneratorLevel");
-			mpLevel = int.Parse(MPLevel);
-			allSupportLevel["mpGeneratorLevel"] = (ObjectLevelDefinition)mpGeneratorLevelDef.LevelArray[int.Parse(MPLevel)-1];
+			mpLevel = int.Parse(presetMpLevel);
+			allSupportLevel["mpGeneratorLevel"] = (ObjectLevelDefinition)mpGeneratorLevelDef.LevelArray[int.Parse(presetMpLevel)-1];
 			Debug.Log("Preset Mp level " + mpLevel);
 		}
 
@@ -628,9 +628,8 @@ public class UserProfile
 	{
 		string levelString;
 		levelString = userProfileMgr.GetKeyPairConfig(heroKey + "_" + key);
-		int Level = levelString == null ? -1 : int.Parse(levelString);
-		ObjectLevelDefinition Def = config.GetSpecificLevel(key, Level);
-		return Def;
+		int level = levelString == null ? -1 : int.Parse(levelString);
+		return config.GetSpecificLevel(key, level);
 	}
 
 	public void SaveUserProfile()
