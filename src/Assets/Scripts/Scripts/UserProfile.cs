@@ -123,7 +123,7 @@ public class UserProfile
 	{
 		
 		Debug.Log("Advance :" + currentLevel[MAP_INDEX] + ", " + currentLevel[STAGE_INDEX]);
-		if (currentLevel[MAP_INDEX] != -10)
+		if (currentLevel[MAP_INDEX] != LevelConfiguration.DUNGEON_BOUNS_STAGE)
 		{
 			currentLevel[STAGE_INDEX]++;
 			if (levelProgress.ContainsKey(currentLevel[MAP_INDEX]))
@@ -367,11 +367,11 @@ public class UserProfile
 		selectedArmy = userProfileMgr.GetListConfig(heroKey + "_ArmySummonList");
 		selectedSummonArmy = userProfileMgr.GetListConfig(heroKey + "_SummonList");
 		allArmyLevel = new Dictionary<string, ObjectLevelDefinition>();
-		List<Definition> unitKeyList2 = Extensions.ArrayToList<Definition>(Manager.ArmyUnitConfig.GetSummonableUnitList());
-		allArmyLevel = LoadUnitLevel(Manager.ArmyUnitConfig, unitKeyList2);
+		List<Definition> summonUnitKeyList = Extensions.ArrayToList<Definition>(Manager.ArmyUnitConfig.GetSummonableUnitList());
+		allArmyLevel = LoadUnitLevel(Manager.ArmyUnitConfig, summonUnitKeyList);
 
-		List<Definition> unitKeyList3 = Extensions.ArrayToList<Definition>(Manager.EnvUnitConfig.EnvUnitList);
-		Dictionary<string, ObjectLevelDefinition> allEnvLevel = LoadUnitLevel(Manager.EnvUnitConfig, unitKeyList3);
+		List<Definition> envUnitKeyList = Extensions.ArrayToList<Definition>(Manager.EnvUnitConfig.EnvUnitList);
+		Dictionary<string, ObjectLevelDefinition> allEnvLevel = LoadUnitLevel(Manager.EnvUnitConfig, envUnitKeyList);
 		foreach (KeyValuePair<string, ObjectLevelDefinition> kv in allEnvLevel)
 		{
 			allArmyLevel.Add(kv.Key, kv.Value);
@@ -576,7 +576,7 @@ public class UserProfile
 					}
 				}
 				
-				for (int i = 0; i < 5 - count; i++)
+				for (int i = 0; i < UserProfileManager.MAX_SELECT_ARMY - count; i++)
 				{
 					selectedSummonArmy.Add("Lock");
 				}
@@ -612,12 +612,12 @@ public class UserProfile
 		activatedItem = userProfileMgr.GetListConfig(heroKey + "_UsedItem");
 		
 		//preset MP level
-		string MPLevel;
-		if (levelDefinition.PresetSetting.TryGetValue("mpLevel", out MPLevel))
+		string presetMpLevel;
+		if (levelDefinition.PresetSetting.TryGetValue("mpLevel", out presetMpLevel))
 		{
 			Definition mpGeneratorLevelDef = Manager.GameConfig.GetDefinitionByInternalKey("mpGeneratorLevel");
-			mpLevel = int.Parse(MPLevel);
-			allSupportLevel["mpGeneratorLevel"] = (ObjectLevelDefinition)mpGeneratorLevelDef.LevelArray[int.Parse(MPLevel)-1];
+			mpLevel = int.Parse(presetMpLevel);
+			allSupportLevel["mpGeneratorLevel"] = (ObjectLevelDefinition)mpGeneratorLevelDef.LevelArray[int.Parse(presetMpLevel)-1];
 			Debug.Log("Preset Mp level " + mpLevel);
 		}
 
@@ -628,9 +628,8 @@ public class UserProfile
 	{
 		string levelString;
 		levelString = userProfileMgr.GetKeyPairConfig(heroKey + "_" + key);
-		int Level = levelString == null ? -1 : int.Parse(levelString);
-		ObjectLevelDefinition Def = config.GetSpecificLevel(key, Level);
-		return Def;
+		int level = levelString == null ? -1 : int.Parse(levelString);
+		return config.GetSpecificLevel(key, level);
 	}
 
 	public void SaveUserProfile()
@@ -665,7 +664,7 @@ public class UserProfile
 		{
 			string key = kv.Key;
 			ObjectLevelDefinition def = kv.Value;
-			userProfileMgr.AddKeyPairConfig(heroKey + "_" + key, def.LevelNum.ToString());
+			userProfileMgr.AddKeyPairConfig(heroKey + "_" + key, def.LevelNum);
 		}
 
 		SaveUsedItem();
@@ -677,7 +676,7 @@ public class UserProfile
 		{
 			string key = kv.Key;
 			ObjectLevelDefinition def = kv.Value;
-			userProfileMgr.AddKeyPairConfig(heroKey + "_" + key, def.LevelNum.ToString());
+			userProfileMgr.AddKeyPairConfig(heroKey + "_" + key, def.LevelNum);
 		}
 
 		SaveLevelProgress();
@@ -757,7 +756,7 @@ public class UserProfile
 			}
 		}
 
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < UserProfileManager.MAX_SELECT_ARMY; i++)
 		{
 
 			if (i < selectedArmy.Count)
