@@ -330,13 +330,13 @@ public class MPGenerator : MonoBehaviour
             return;
         }
 
-        if (!evData.Contains(0))
+        if (!evData.Contains((int)ParamKeyUpgradeMP.IsHostUpgrade))
         {
             Debug.Log("Require ParamKeyDataSync not found");
             return;
         }
 
-        if ((bool)evData[0])
+        if ((bool)evData[(int)ParamKeyUpgradeMP.IsHostUpgrade])
         {
             PlayUpLevelEffect(UnitOwner.Enemy);
         }

@@ -102,7 +102,7 @@ public class UnitManager : MonoBehaviour {
 			string heroKey = userProfile.IngameHeroKey;
 
 			summonedHero = HeroSpawn(heroKey, new Vector3(ARMY_SPAWN_X_POINT, 0.3f, 0));
-			if (userProfile.CurrentDungeon != -10) {	
+			if (userProfile.CurrentDungeon != LevelConfiguration.DUNGEON_BOUNS_STAGE) {	
 
 				homePortal.beforeDeadEvent += reviveManager.StartReviveProcess;
 
@@ -329,7 +329,7 @@ public class UnitManager : MonoBehaviour {
 						//temp force change portal B config
 						if(spawnName == KEY_PORTALB)
 						{
-							if (userProfile.CurrentDungeon != -10) {
+							if (userProfile.CurrentDungeon != LevelConfiguration.DUNGEON_BOUNS_STAGE) {
 								character = config.SetupConfig(unitDef, character, userProfile.CurrentDungeon);
 							}
 							else {
@@ -363,20 +363,20 @@ public class UnitManager : MonoBehaviour {
 
 							Collider[] cols = character.GetComponentsInChildren<Collider>();
 							foreach(Collider col in cols) {
-								col.gameObject.layer = 15;
+								col.gameObject.layer = (int)CustomLayer.EnemyPortalSight;
 							}
 
-							character.BodyCollider.gameObject.layer = 14;
+							character.BodyCollider.gameObject.layer = (int)CustomLayer.EnemyPortal;
 						}
 						else {
 
 							Collider[] cols = character.GetComponentsInChildren<Collider>();
 							foreach(Collider col in cols) {
-								col.gameObject.layer = 11;
+								col.gameObject.layer = (int)CustomLayer.EnemySight;
 							}
 
 							if(character.BodyCollider != null) {
-								character.BodyCollider.gameObject.layer = 10;
+								character.BodyCollider.gameObject.layer = (int)CustomLayer.EnemyBody;
 							}
 
 							envManager.BoundInMap(character.transform.parent.gameObject);
@@ -759,13 +759,13 @@ public class UnitManager : MonoBehaviour {
 			return;
 
 		Hashtable responseParameter = evData;
-		if(!evData.Contains(0) || !evData.Contains(4) || !evData.Contains(2) || !evData.Contains(3))
+		if(!evData.Contains((int)ParamKeySummonEvent.AllowSummon) || !evData.Contains((int)ParamKeySummonEvent.SummonPosition) || !evData.Contains((int)ParamKeySummonEvent.SummonIndex) || !evData.Contains((int)ParamKeySummonEvent.CoolDownTimerIndex))
 		{
 			Debug.Log("request missing parameter");
-			Debug.Log(!evData.Contains(0));
-			Debug.Log(!evData.Contains(4));
-			Debug.Log(!evData.Contains(2));
-			Debug.Log(!evData.Contains(3));
+			Debug.Log(!evData.Contains((int)ParamKeySummonEvent.AllowSummon));
+			Debug.Log(!evData.Contains((int)ParamKeySummonEvent.SummonPosition));
+			Debug.Log(!evData.Contains((int)ParamKeySummonEvent.SummonIndex));
+			Debug.Log(!evData.Contains((int)ParamKeySummonEvent.CoolDownTimerIndex));
 			responseParameter[ParamKeySummonEvent.AllowSummon] = false;
 			Manager.ResponseManager.SendResponseSummon(responseParameter);
 			Debug.Log("fail");
@@ -773,8 +773,8 @@ public class UnitManager : MonoBehaviour {
 		}
 
 
-		int summonIndex = (int)evData[2];
-		int cooldownIndex = (int)evData[3];
+		int summonIndex = (int)evData[(int)ParamKeySummonEvent.SummonIndex];
+		int cooldownIndex = (int)evData[(int)ParamKeySummonEvent.CoolDownTimerIndex];
 
 		PVPProfile pvpProfile = Manager.UserProfileManager.EnemyProfile;
 

@@ -83,7 +83,7 @@ public class InGamePanel : MonoBehaviour
 		currentDungeon = userProfile.CurrentDungeon;
 		currentStage = userProfile.CurrentStage;
 		
-		if( currentDungeon != -10 ) {
+		if( currentDungeon != LevelConfiguration.DUNGEON_BOUNS_STAGE ) {
 			int stageSize = Manager.DungeonConfig.GetTotalStages(currentDungeon);
 			bossStage = (currentStage >= stageSize);
 		} else {
@@ -273,7 +273,7 @@ public class InGamePanel : MonoBehaviour
 					if( bossStage ) {
 						messageTextSequence.Add( KEY_MESSAGE_LABEL + ( lines ).ToString("00"), loc.Get( "txt_BossStage" ) );
 						messageLabel.color = Color.red;
-					} else if( currentDungeon != -10 ) {
+					} else if( currentDungeon != LevelConfiguration.DUNGEON_BOUNS_STAGE ) {
 						int level = Manager.DungeonConfig.GetStageLevel( currentDungeon, currentStage );
 						messageTextSequence.Add(KEY_MESSAGE_LABEL + (lines).ToString("00"), loc.Get("txt_Stage") +" "+ (level));
 					} else {

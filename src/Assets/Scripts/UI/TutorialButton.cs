@@ -39,7 +39,7 @@ public class TutorialButton : MonoBehaviour {
 		
 		evData.Add("PopupIcon", "icon_caution");
 
-		string key = 1.ToString();
+		string key = ((int)PopupType.Massage).ToString();
 		Definition definition = new Definition(key);
 		
 		definition.AttributeMap = evData;

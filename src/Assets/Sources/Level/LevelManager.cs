@@ -422,7 +422,7 @@ public class LevelManager : MonoBehaviour {
 		extraInfo.Add ("CloseButtonVisible", "False");
 		extraInfo.Add ("CancelButtonVisible", "False");
 		extraInfo.Add ("PopupIcon", "icon_caution");
-		string ticket = 1.ToString();
+		string ticket = ((int)PopupType.Massage).ToString();
 		Definition definition = new Definition (ticket.ToString());
 		definition.AttributeMap = extraInfo;
 		Manager.PopupManager.ShowPopup(PressQuitMessage, definition);

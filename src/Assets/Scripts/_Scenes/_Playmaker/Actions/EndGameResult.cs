@@ -121,7 +121,7 @@ namespace HutongGames.PlayMaker.Actions
                 paramMap.Add("AwardCoinNum", awardCoins.ToString());	
             }
 		
-            string popupKey = 7.ToString();
+            string popupKey = ((int)PopupType.Result).ToString();
             Definition popupDefinition = new Definition(popupKey);			
             popupDefinition.AttributeMap = paramMap;
             Manager.PopupManager.ShowPopup(ResultPopupHandler, popupDefinition);	
@@ -170,7 +170,7 @@ namespace HutongGames.PlayMaker.Actions
                             flurryMapData.Add(userProfile.ActivatedItem[0]);
                         }
 				
-                        if(currentDungeon != -10) {		
+                        if(currentDungeon != LevelConfiguration.DUNGEON_BOUNS_STAGE) {		
                             Debug.Log("log to flurry before advance progress : " + "[PVE] " + currentDungeon + "-" + currentStage + " End of stage ");	
                             Muneris.LogEventParams("[PVE] " + currentDungeon + "-" + currentStage + " End of stage ", flurryMapData.ToArray());	
                         }
@@ -206,7 +206,7 @@ namespace HutongGames.PlayMaker.Actions
                 }
 	
 	
-                if(Manager.UserProfileManager.GetSelectedProfile().CurrentDungeon != -10) {	
+                if(Manager.UserProfileManager.GetSelectedProfile().CurrentDungeon != LevelConfiguration.DUNGEON_BOUNS_STAGE) {	
                     Manager.UserProfileManager.GetSelectedProfile().SaveUserProfile();
                 }
                 else {

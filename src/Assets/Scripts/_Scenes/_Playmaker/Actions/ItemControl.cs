@@ -151,13 +151,13 @@ namespace HutongGames.PlayMaker.Actions
                 return;
             }
 
-            if(!evData.Contains(-19)
-                || !evData.Contains(1)) {
+            if(!evData.Contains((int)ParamKeyBasic.Sender)
+                || !evData.Contains((int)ParamKeyUseItem.ItemKey)) {
                 Debug.Log("Require ParamKeyUseItem not found");
                 return;
             }
 
-            string itemKey = evData[1] as string;
+            string itemKey = evData[(int)ParamKeyUseItem.ItemKey] as string;
             if(itemKey == null || !Manager.UserProfileManager.GetSelectedProfile().InGameItemQty.ContainsKey(itemKey)) {
                 Debug.Log("Unknown item key in use item request");
                 return;
@@ -166,7 +166,7 @@ namespace HutongGames.PlayMaker.Actions
             bool valid = false;
             Manager.UserProfileManager.GetSelectedProfile().InGameItemQty[itemKey]++;
 
-            if((int)evData[-19] == 0) {
+            if((int)evData[(int)ParamKeyBasic.Sender] == (int)EventSender.Host) {
                 valid = itemManager.UseSlotItem(itemKey, Utils.Hash(ItemArgsKey.EventSender, EventSender.Host));
             }
             else {
@@ -187,20 +187,20 @@ namespace HutongGames.PlayMaker.Actions
                 return;
             }
 
-            if(!evData.Contains(-19)
-                || !evData.Contains(0)
-                || !evData.Contains(1)) {
+            if(!evData.Contains((int)ParamKeyBasic.Sender)
+                || !evData.Contains((int)ParamKeyUseItem.ValidToUse)
+                || !evData.Contains((int)ParamKeyUseItem.ItemKey)) {
                 Debug.Log("Require ParamKeyUseItem not found");
                 return;
             }
 
             waitingResponse = false;
-            string itemKey = evData[1] as string;
+            string itemKey = evData[(int)ParamKeyUseItem.ItemKey] as string;
             if(itemKey == null || !userProfile.InGameItemQty.ContainsKey(itemKey)) {
                 Debug.Log("Unknown item key in use item response");
                 return;
             }
-            bool valid = (bool)evData[0];
+            bool valid = (bool)evData[(int)ParamKeyUseItem.ValidToUse];
 
             if(valid) {
                 itemManager.UseSlotItem(itemKey, Utils.Hash(ItemArgsKey.EventSender, EventSender.Client));

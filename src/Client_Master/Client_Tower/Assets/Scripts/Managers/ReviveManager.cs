@@ -197,7 +197,7 @@ public class ReviveManager : MonoBehaviour
 		float value = float.Parse(Manager.ItemConfig.GetDefinitionByInternalKey("CI03").GetAttributeValue("affectedDuration"));
 		BuffData buffData = new BuffData();
 		buffData.id = "Armor";
-		buffData.value = 100000;
+		buffData.value = InvincibleBuff.INVINCIBLE_ARMOR;
 		buffData.visualEffectName = "Invulnerable";
 		buffData.length = value;
 

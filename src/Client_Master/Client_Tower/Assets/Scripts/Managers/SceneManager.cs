@@ -199,7 +199,7 @@ public class SceneManager : MonoBehaviour {
 		else if(CurrentScene == Scene.MapSelection)
 		{
 			Manager.UserProfileManager.GetSelectedProfile().GameMode = GamePlayMode.PVE;
-			if(Manager.UserProfileManager.GetSelectedProfile().CurrentDungeon != -10)
+			if(Manager.UserProfileManager.GetSelectedProfile().CurrentDungeon != LevelConfiguration.DUNGEON_BOUNS_STAGE)
 			{
 				LoadSceneWithLoadingScreen(Scene.UpgradeMenu);		
 			}
@@ -257,7 +257,7 @@ public class SceneManager : MonoBehaviour {
 		
 		else if(CurrentScene == Scene.SelectionMenu) {
 			if(Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVE) {
-				if(Manager.UserProfileManager.GetSelectedProfile().CurrentDungeon != -10)
+				if(Manager.UserProfileManager.GetSelectedProfile().CurrentDungeon != LevelConfiguration.DUNGEON_BOUNS_STAGE)
 				{
 					LoadSceneWithLoadingScreen(Scene.UpgradeMenu);		
 				}
