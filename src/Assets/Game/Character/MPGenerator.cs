@@ -93,9 +93,7 @@ public class MPGenerator : MonoBehaviour
                 mpDef = gameConfig.GetDefinitionByInternalKey("mpGeneratorLevel");
 
                 playerMP = float.Parse(levelDefinition.LevelSetting["defaultMP"]);
-				ObjectLevelDefinition savedLevelD = selectedProfile.AllSupportLevel["mpGeneratorLevel"];
-
-				ObjectLevelDefinition definition = savedLevelD;
+				ObjectLevelDefinition definition = selectedProfile.AllSupportLevel["mpGeneratorLevel"];
 				currentMPLevel = int.Parse(definition.LevelNum) - 1;
                 genMPRate = double.Parse(definition.GetAttributeValue("genRateInSecond"));
                 requireMP = double.Parse(definition.GetAttributeValue("requireMP"));
@@ -344,9 +342,8 @@ public class MPGenerator : MonoBehaviour
         {
             bool isSuccess = UpgradeEnemyMp();
 
-            Hashtable newEvData = evData;
-            newEvData.Add(ParamKeyUpgradeMP.UpgradeSuccess, isSuccess);
-            newEvData.Add(ParamKeyUpgradeMP.MPData, enemyData);
+            evData.Add(ParamKeyUpgradeMP.UpgradeSuccess, isSuccess);
+            evData.Add(ParamKeyUpgradeMP.MPData, enemyData);
             Manager.ResponseManager.SendResponseUpgradeMP(evData);
         }
     }

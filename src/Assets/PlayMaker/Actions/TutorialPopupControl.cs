@@ -65,7 +65,6 @@ namespace HutongGames.PlayMaker.Actions
 				return;
 			}
 			if (tutorialDef.AttributeMap["pointerPosition"] != null) {
-				string value = tutorialDef.GetAttributeValue("pointerPosition");
 				collector.tutorialManager.showPointer (true);
 			}
 			if (tutorialDef.AttributeMap["tutorialAction"] != null) {

@@ -186,7 +186,6 @@ public class UnitManager : MonoBehaviour {
 	{
 		Definition portal = Manager.EnvUnitConfig.GetDefinitionByInternalKey(KEY_PORTALA);
 
-		portal = Manager.EnvUnitConfig.GetDefinitionByInternalKey(KEY_PORTALA);
 		UnitSpawn(KEY_PORTALA, portal, envManager.ConvertPositionToOtherSide(UnitOwner.Player, new Vector3(1.75f,0,2500)), UnitOwner.Enemy, false);
 
 		waveResolver.enabled = false;
@@ -201,7 +200,7 @@ public class UnitManager : MonoBehaviour {
 		if (Manager.PhotonNetworkManager.IsHost()) {
 
 			summonedEnemyHero.TargetPos = summonedEnemyHero.transform.position;
-			dataSyncManager = this.GetComponent<DataSyncManager>() as DataSyncManager;
+			dataSyncManager = this.GetComponent<DataSyncManager>();
 			dataSyncManager.enabled = true;
 		}
 		else {
@@ -485,7 +484,7 @@ public class UnitManager : MonoBehaviour {
 		string internalKey = unitDef.Key;
 
 		if(unitDef.AttributeMap["resourceName"] != null) {
-			internalKey = (string)unitDef.GetAttributeValue("resourceName");
+			internalKey = unitDef.GetAttributeValue("resourceName");
 			Debug.Log("GetResourcePath summonKey = "+internalKey);
 		}
 		resourcePath = RESOURCE_ARMY_DIR + internalKey;
@@ -526,7 +525,7 @@ public class UnitManager : MonoBehaviour {
 		}
 		else if(unitType == UnitType.SummonUnit || unitType == UnitType.EnvUnit)
 		{
-			resourcePath = resourcePath = RESOURCE_ARMY_DIR + style + "/" + internalKey;
+			resourcePath = RESOURCE_ARMY_DIR + style + "/" + internalKey;
 		}
 		else	//Error handling
 		{

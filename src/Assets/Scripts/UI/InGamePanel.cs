@@ -219,8 +219,7 @@ public class InGamePanel : MonoBehaviour
 		try {
 			if( heroDef != null && heroDef.AttributeMap.ContainsKey("StartVOCount")) {
 				int maxVO = int.Parse((string)(heroDef.AttributeMap["StartVOCount"]));
-				string resourcePath = null;
-				resourcePath = "Sound/VO/StartStage/" + heroDef.Key + "/StartVO" + UnityEngine.Random.Range( 0, maxVO ).ToString( "00" );
+				string resourcePath = "Sound/VO/StartStage/" + heroDef.Key + "/StartVO" + UnityEngine.Random.Range( 0, maxVO ).ToString( "00" );
 				AudioClip audioClip = Resources.Load(resourcePath) as AudioClip;
 				Manager.Audio.Play(audioClip);
 			}
@@ -245,8 +244,7 @@ public class InGamePanel : MonoBehaviour
 			if ( armyDef.AttributeMap.ContainsKey("SummonSFX") ) {
 				battleHeroKEy = (string)armyDef.AttributeMap[ "SummonSFX" ];
 			}
-			string resourcePath = null;
-			resourcePath =  "Sound/VO/SummonSfx/" + battleHeroKEy;
+			string resourcePath = "Sound/VO/SummonSfx/" + battleHeroKEy;
 			AudioClip audioClip = Resources.Load(resourcePath) as AudioClip;
 			this.summonSFX.Add( key, audioClip );
 		}

@@ -423,7 +423,7 @@ public class LevelManager : MonoBehaviour {
 		extraInfo.Add ("CancelButtonVisible", "False");
 		extraInfo.Add ("PopupIcon", "icon_caution");
 		string ticket = ((int)PopupType.Massage).ToString();
-		Definition definition = new Definition (ticket.ToString());
+		Definition definition = new Definition (ticket);
 		definition.AttributeMap = extraInfo;
 		Manager.PopupManager.ShowPopup(PressQuitMessage, definition);
 		Muneris.LogEvent("[PVP] Disconnect in Game");

@@ -77,8 +77,7 @@ namespace HutongGames.PlayMaker.Actions
                         gemsAwardFactor = float.Parse((string)definition.AttributeMap["gemsAwardReplayFactor"]);
                     }
 
-                    Definition levelDefinition = null;
-                    levelDefinition = Manager.LevelConfig.GetLevelSetting(userProfile.CurrentDungeon, userProfile.CurrentStage);		
+                    Definition levelDefinition = Manager.LevelConfig.GetLevelSetting(userProfile.CurrentDungeon, userProfile.CurrentStage);		
                     if(levelDefinition.AttributeMap["award"] != null) {
                         awardCoins = (int)(int.Parse((string)levelDefinition.AttributeMap["award"]) * coinsAwardFactor);
                         paramMap.Add("AwardCoinNum", awardCoins.ToString());

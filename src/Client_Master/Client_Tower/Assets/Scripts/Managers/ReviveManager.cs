@@ -60,7 +60,7 @@ public class ReviveManager : MonoBehaviour
 		
 		Hashtable map = new Hashtable();
 		Localization localize = Localization.instance;
-		if((Character)targetUnit == unitManager.SummonedHero) {
+		if(targetUnit == unitManager.SummonedHero) {
 			Definition hero = Manager.ArmyUnitConfig.GetDefinitionByInternalKey(unitManager.SummonedHero.HeroKey);
 			map.Add("Title", string.Format(localize.Get("txt_ReviveHero"),  localize.Get(hero.GetAttributeValue("name"))));
 		}
