@@ -432,7 +432,7 @@ public class UnitManager : MonoBehaviour {
 	public Vector3 GetNextSpawnPosition(Definition unitDef, UnitOwner unitOwner)
 	{
 		float posX, posY, posZ = 0;
-		string raneStr = unitDef.GetAttributeValue("lanes").ToUpper();
+		string laneStr = unitDef.GetAttributeValue("lanes").ToUpper();
 
 		posX = ARMY_SPAWN_X_POINT;
 		if(unitOwner == UnitOwner.Enemy)
@@ -440,7 +440,7 @@ public class UnitManager : MonoBehaviour {
 			posX = ENEMY_SPAWN_X_POINT;
 		}
 
-		Lanes lane = (Lanes)Enum.Parse(typeof(Lanes), raneStr);
+		Lanes lane = (Lanes)Enum.Parse(typeof(Lanes), laneStr);
 
 		posY = LANES_Position[(int)lane] + UnityEngine.Random.Range(0, LANES_DIFF);
 

@@ -6,7 +6,7 @@ namespace HutongGames.PlayMaker.Actions {
 	[ActionCategory("Game Logic - Level Selection")]
 	[Tooltip("Select level from UI")]
 	public class LoadGameLevel : FsmStateAction {
-		private UserProfileManager userProfile;
+		private UserProfileManager userProfileMgr;
 
 		[RequiredField]
 		[CheckForComponent(typeof(global::UserProfileManager))]
@@ -19,7 +19,7 @@ namespace HutongGames.PlayMaker.Actions {
 
 		public override void OnEnter() {
 			GameObject go = Fsm.GetOwnerDefaultTarget(userProfileMgrObject);
-			userProfile = go.GetComponent<global::UserProfileManager>();
+			userProfileMgr = go.GetComponent<global::UserProfileManager>();
 		}
 	}
 }

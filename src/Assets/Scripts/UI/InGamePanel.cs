@@ -240,11 +240,11 @@ public class InGamePanel : MonoBehaviour
 				continue;
 			
 			Definition armyDef = Manager.ArmyUnitConfig.GetDefinitionByInternalKey( key );
-			string battleHeroKEy = key;
+			string summonSFXKey = key;
 			if ( armyDef.AttributeMap.ContainsKey("SummonSFX") ) {
-				battleHeroKEy = (string)armyDef.AttributeMap[ "SummonSFX" ];
+				summonSFXKey = (string)armyDef.AttributeMap[ "SummonSFX" ];
 			}
-			string resourcePath = "Sound/VO/SummonSfx/" + battleHeroKEy;
+			string resourcePath = "Sound/VO/SummonSfx/" + summonSFXKey;
 			AudioClip audioClip = Resources.Load(resourcePath) as AudioClip;
 			this.summonSFX.Add( key, audioClip );
 		}

@@ -147,8 +147,8 @@ public class ItemManager : MonoBehaviour
 		Debug.Log("TriggerItemEffect:" + key);
 		Definition itemDef = itemConfig.GetDefinitionByInternalKey (key);
 		Item item = null;
-		string[] tmp = key.Split('_');
-		string itemClass = tmp[1];
+		string[] keyParts = key.Split('_');
+		string itemClass = keyParts[1];
 		if(itemDef.AttributeMap.ContainsKey("itemClass")){
 			
 			itemClass = (string)itemDef.AttributeMap["itemClass"];

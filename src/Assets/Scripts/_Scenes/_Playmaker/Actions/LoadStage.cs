@@ -27,10 +27,10 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnEnter()
 		{
-			GameObject mpObject = Fsm.GetOwnerDefaultTarget(gameCoreObject);
-			unitManager = mpObject.GetComponent<UnitManager>();
-            envManager = mpObject.GetComponent<EnvManager>();
-            levelManager = mpObject.GetComponent<LevelManager>();
+			GameObject gameCore = Fsm.GetOwnerDefaultTarget(gameCoreObject);
+			unitManager = gameCore.GetComponent<UnitManager>();
+            envManager = gameCore.GetComponent<EnvManager>();
+            levelManager = gameCore.GetComponent<LevelManager>();
 			
 			if(Fsm.ActiveState.Name == "GameEnd") {	
 				 
