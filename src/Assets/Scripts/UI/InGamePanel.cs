@@ -83,7 +83,7 @@ public class InGamePanel : MonoBehaviour
 		currentDungeon = userProfile.CurrentDungeon;
 		currentStage = userProfile.CurrentStage;
 		
-		if( currentDungeon != -10 ) {
+		if( currentDungeon != LevelConfiguration.DUNGEON_BOUNS_STAGE ) {
 			int stageSize = Manager.DungeonConfig.GetTotalStages(currentDungeon);
 			bossStage = (currentStage >= stageSize);
 		} else {
@@ -219,8 +219,7 @@ public class InGamePanel : MonoBehaviour
 		try {
 			if( heroDef != null && heroDef.AttributeMap.ContainsKey("StartVOCount")) {
 				int maxVO = int.Parse((string)(heroDef.AttributeMap["StartVOCount"]));
-				string resourcePath = null;
-				resourcePath = "Sound/VO/StartStage/" + heroDef.Key + "/StartVO" + UnityEngine.Random.Range( 0, maxVO ).ToString( "00" );
+				string resourcePath = "Sound/VO/StartStage/" + heroDef.Key + "/StartVO" + UnityEngine.Random.Range( 0, maxVO ).ToString( "00" );
 				AudioClip audioClip = Resources.Load(resourcePath) as AudioClip;
 				Manager.Audio.Play(audioClip);
 			}
@@ -241,12 +240,11 @@ public class InGamePanel : MonoBehaviour
 				continue;
 			
 			Definition armyDef = Manager.ArmyUnitConfig.GetDefinitionByInternalKey( key );
-			string battleHeroKEy = key;
+			string summonSFXKey = key;
 			if ( armyDef.AttributeMap.ContainsKey("SummonSFX") ) {
-				battleHeroKEy = (string)armyDef.AttributeMap[ "SummonSFX" ];
+				summonSFXKey = (string)armyDef.AttributeMap[ "SummonSFX" ];
 			}
-			string resourcePath = null;
-			resourcePath =  "Sound/VO/SummonSfx/" + battleHeroKEy;
+			string resourcePath = "Sound/VO/SummonSfx/" + summonSFXKey;
 			AudioClip audioClip = Resources.Load(resourcePath) as AudioClip;
 			this.summonSFX.Add( key, audioClip );
 		}
@@ -273,7 +271,7 @@ public class InGamePanel : MonoBehaviour
 					if( bossStage ) {
 						messageTextSequence.Add( KEY_MESSAGE_LABEL + ( lines ).ToString("00"), loc.Get( "txt_BossStage" ) );
 						messageLabel.color = Color.red;
-					} else if( currentDungeon != -10 ) {
+					} else if( currentDungeon != LevelConfiguration.DUNGEON_BOUNS_STAGE ) {
 						int level = Manager.DungeonConfig.GetStageLevel( currentDungeon, currentStage );
 						messageTextSequence.Add(KEY_MESSAGE_LABEL + (lines).ToString("00"), loc.Get("txt_Stage") +" "+ (level));
 					} else {

@@ -422,8 +422,8 @@ public class LevelManager : MonoBehaviour {
 		extraInfo.Add ("CloseButtonVisible", "False");
 		extraInfo.Add ("CancelButtonVisible", "False");
 		extraInfo.Add ("PopupIcon", "icon_caution");
-		string ticket = 1.ToString();
-		Definition definition = new Definition (ticket.ToString());
+		string ticket = ((int)PopupType.Massage).ToString();
+		Definition definition = new Definition (ticket);
 		definition.AttributeMap = extraInfo;
 		Manager.PopupManager.ShowPopup(PressQuitMessage, definition);
 		Muneris.LogEvent("[PVP] Disconnect in Game");

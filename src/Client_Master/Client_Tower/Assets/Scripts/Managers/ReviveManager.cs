@@ -60,7 +60,7 @@ public class ReviveManager : MonoBehaviour
 		
 		Hashtable map = new Hashtable();
 		Localization localize = Localization.instance;
-		if((Character)targetUnit == unitManager.SummonedHero) {
+		if(targetUnit == unitManager.SummonedHero) {
 			Definition hero = Manager.ArmyUnitConfig.GetDefinitionByInternalKey(unitManager.SummonedHero.HeroKey);
 			map.Add("Title", string.Format(localize.Get("txt_ReviveHero"),  localize.Get(hero.GetAttributeValue("name"))));
 		}
@@ -197,7 +197,7 @@ public class ReviveManager : MonoBehaviour
 		float value = float.Parse(Manager.ItemConfig.GetDefinitionByInternalKey("CI03").GetAttributeValue("affectedDuration"));
 		BuffData buffData = new BuffData();
 		buffData.id = "Armor";
-		buffData.value = 100000;
+		buffData.value = InvincibleBuff.INVINCIBLE_ARMOR;
 		buffData.visualEffectName = "Invulnerable";
 		buffData.length = value;
 

@@ -102,7 +102,7 @@ public class UnitManager : MonoBehaviour {
 			string heroKey = userProfile.IngameHeroKey;
 
 			summonedHero = HeroSpawn(heroKey, new Vector3(ARMY_SPAWN_X_POINT, 0.3f, 0));
-			if (userProfile.CurrentDungeon != -10) {	
+			if (userProfile.CurrentDungeon != LevelConfiguration.DUNGEON_BOUNS_STAGE) {	
 
 				homePortal.beforeDeadEvent += reviveManager.StartReviveProcess;
 
@@ -186,7 +186,6 @@ public class UnitManager : MonoBehaviour {
 	{
 		Definition portal = Manager.EnvUnitConfig.GetDefinitionByInternalKey(KEY_PORTALA);
 
-		portal = Manager.EnvUnitConfig.GetDefinitionByInternalKey(KEY_PORTALA);
 		UnitSpawn(KEY_PORTALA, portal, envManager.ConvertPositionToOtherSide(UnitOwner.Player, new Vector3(1.75f,0,2500)), UnitOwner.Enemy, false);
 
 		waveResolver.enabled = false;
@@ -201,7 +200,7 @@ public class UnitManager : MonoBehaviour {
 		if (Manager.PhotonNetworkManager.IsHost()) {
 
 			summonedEnemyHero.TargetPos = summonedEnemyHero.transform.position;
-			dataSyncManager = this.GetComponent<DataSyncManager>() as DataSyncManager;
+			dataSyncManager = this.GetComponent<DataSyncManager>();
 			dataSyncManager.enabled = true;
 		}
 		else {
@@ -329,7 +328,7 @@ public class UnitManager : MonoBehaviour {
 						//temp force change portal B config
 						if(spawnName == KEY_PORTALB)
 						{
-							if (userProfile.CurrentDungeon != -10) {
+							if (userProfile.CurrentDungeon != LevelConfiguration.DUNGEON_BOUNS_STAGE) {
 								character = config.SetupConfig(unitDef, character, userProfile.CurrentDungeon);
 							}
 							else {
@@ -363,20 +362,20 @@ public class UnitManager : MonoBehaviour {
 
 							Collider[] cols = character.GetComponentsInChildren<Collider>();
 							foreach(Collider col in cols) {
-								col.gameObject.layer = 15;
+								col.gameObject.layer = (int)CustomLayer.EnemyPortalSight;
 							}
 
-							character.BodyCollider.gameObject.layer = 14;
+							character.BodyCollider.gameObject.layer = (int)CustomLayer.EnemyPortal;
 						}
 						else {
 
 							Collider[] cols = character.GetComponentsInChildren<Collider>();
 							foreach(Collider col in cols) {
-								col.gameObject.layer = 11;
+								col.gameObject.layer = (int)CustomLayer.EnemySight;
 							}
 
 							if(character.BodyCollider != null) {
-								character.BodyCollider.gameObject.layer = 10;
+								character.BodyCollider.gameObject.layer = (int)CustomLayer.EnemyBody;
 							}
 
 							envManager.BoundInMap(character.transform.parent.gameObject);
@@ -433,7 +432,7 @@ public class UnitManager : MonoBehaviour {
 	public Vector3 GetNextSpawnPosition(Definition unitDef, UnitOwner unitOwner)
 	{
 		float posX, posY, posZ = 0;
-		string raneStr = unitDef.GetAttributeValue("lanes").ToUpper();
+		string laneStr = unitDef.GetAttributeValue("lanes").ToUpper();
 
 		posX = ARMY_SPAWN_X_POINT;
 		if(unitOwner == UnitOwner.Enemy)
@@ -441,7 +440,7 @@ public class UnitManager : MonoBehaviour {
 			posX = ENEMY_SPAWN_X_POINT;
 		}
 
-		Lanes lane = (Lanes)Enum.Parse(typeof(Lanes), raneStr);
+		Lanes lane = (Lanes)Enum.Parse(typeof(Lanes), laneStr);
 
 		posY = LANES_Position[(int)lane] + UnityEngine.Random.Range(0, LANES_DIFF);
 
@@ -485,7 +484,7 @@ public class UnitManager : MonoBehaviour {
 		string internalKey = unitDef.Key;
 
 		if(unitDef.AttributeMap["resourceName"] != null) {
-			internalKey = (string)unitDef.GetAttributeValue("resourceName");
+			internalKey = unitDef.GetAttributeValue("resourceName");
 			Debug.Log("GetResourcePath summonKey = "+internalKey);
 		}
 		resourcePath = RESOURCE_ARMY_DIR + internalKey;
@@ -526,7 +525,7 @@ public class UnitManager : MonoBehaviour {
 		}
 		else if(unitType == UnitType.SummonUnit || unitType == UnitType.EnvUnit)
 		{
-			resourcePath = resourcePath = RESOURCE_ARMY_DIR + style + "/" + internalKey;
+			resourcePath = RESOURCE_ARMY_DIR + style + "/" + internalKey;
 		}
 		else	//Error handling
 		{
@@ -759,13 +758,13 @@ public class UnitManager : MonoBehaviour {
 			return;
 
 		Hashtable responseParameter = evData;
-		if(!evData.Contains(0) || !evData.Contains(4) || !evData.Contains(2) || !evData.Contains(3))
+		if(!evData.Contains((int)ParamKeySummonEvent.AllowSummon) || !evData.Contains((int)ParamKeySummonEvent.SummonPosition) || !evData.Contains((int)ParamKeySummonEvent.SummonIndex) || !evData.Contains((int)ParamKeySummonEvent.CoolDownTimerIndex))
 		{
 			Debug.Log("request missing parameter");
-			Debug.Log(!evData.Contains(0));
-			Debug.Log(!evData.Contains(4));
-			Debug.Log(!evData.Contains(2));
-			Debug.Log(!evData.Contains(3));
+			Debug.Log(!evData.Contains((int)ParamKeySummonEvent.AllowSummon));
+			Debug.Log(!evData.Contains((int)ParamKeySummonEvent.SummonPosition));
+			Debug.Log(!evData.Contains((int)ParamKeySummonEvent.SummonIndex));
+			Debug.Log(!evData.Contains((int)ParamKeySummonEvent.CoolDownTimerIndex));
 			responseParameter[ParamKeySummonEvent.AllowSummon] = false;
 			Manager.ResponseManager.SendResponseSummon(responseParameter);
 			Debug.Log("fail");
@@ -773,8 +772,8 @@ public class UnitManager : MonoBehaviour {
 		}
 
 
-		int summonIndex = (int)evData[2];
-		int cooldownIndex = (int)evData[3];
+		int summonIndex = (int)evData[(int)ParamKeySummonEvent.SummonIndex];
+		int cooldownIndex = (int)evData[(int)ParamKeySummonEvent.CoolDownTimerIndex];
 
 		PVPProfile pvpProfile = Manager.UserProfileManager.EnemyProfile;
 
