@@ -75,7 +75,7 @@ public class SelectSkill : SelectPanel
 			hash.Add("CloseButtonVisible", "False");
 			hash.Add("CancelButtonVisible", "False");
 			hash.Add("PopupIcon", 		"icon_caution"); 
-			string id = 1.ToString();
+			string id = ((int)PopupType.Massage).ToString();
 			var def = new Definition(id);
 			def.AttributeMap = hash;
 			

@@ -140,7 +140,7 @@ public class SelectTableCell : MonoBehaviour
 			itemQty = -1;
 		}
 		
-		if(Manager.UserProfileManager.GetSelectedProfile().CurrentDungeon == -10)
+		if(Manager.UserProfileManager.GetSelectedProfile().CurrentDungeon == LevelConfiguration.DUNGEON_BOUNS_STAGE)
 		{
 			infoPanel.gameObject.SetActiveRecursively(false);
 		}

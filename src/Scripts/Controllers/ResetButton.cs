@@ -34,7 +34,7 @@ public class ResetButton : MonoBehaviour
 		hash.Add("CancelButtonLabel", Localization.instance.Get("txt_No"));
 		hash.Add("PopupIcon", "icon_caution");
 
-		string id = 1.ToString();
+		string id = ((int)PopupType.Massage).ToString();
 		Definition def = new Definition(id);
 		def.AttributeMap = hash;
 

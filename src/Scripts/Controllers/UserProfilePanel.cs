@@ -109,7 +109,7 @@ public class UserProfilePanel : MonoBehaviour
 			hash.Add ("CancelButtonVisible", "False");
 			hash.Add ("CloseButtonVisible", "False");
 
-			string id = 1.ToString();
+			string id = ((int)PopupType.Massage).ToString();
 			
 			Definition def = new Definition(id);
 			def.AttributeMap = hash;
@@ -296,7 +296,7 @@ public class UserProfilePanel : MonoBehaviour
 		hash.Add ("CloseButtonVisible", "False");
 		hash.Add ("PopupIcon", "icon_caution");
 
-		string id = 1.ToString();
+		string id = ((int)PopupType.Massage).ToString();
 		
 		Definition def = new Definition(id);
 		def.AttributeMap = hash;

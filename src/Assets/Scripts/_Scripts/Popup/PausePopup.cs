@@ -161,7 +161,7 @@ public class PausePopup : PopupController
             alertAttributes.Add("CloseButtonVisible", "false");
             alertAttributes.Add("PopupIcon", "icon_caution");
 
-            int defKey = 1;
+            int defKey = (int)PopupType.Massage;
             Definition def = new Definition(defKey.ToString());
             def.AttributeMap = alertAttributes;
 
@@ -201,7 +201,7 @@ public class PausePopup : PopupController
                 alertAttributes.Add("CloseButtonVisible", "false");
                 alertAttributes.Add("PopupIcon", "icon_caution");
 
-                int defKey = 1;
+                int defKey = (int)PopupType.Massage;
                 Definition def = new Definition(defKey.ToString());
                 def.AttributeMap = alertAttributes;
 

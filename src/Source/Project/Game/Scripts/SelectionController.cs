@@ -63,7 +63,7 @@ public class SelectionController : MonoBehaviour
 
         if (Manager.UserProfileManager.GetSelectedProfile().GameMode == GamePlayMode.PVE)
         {
-            if (currentProfile.CurrentDungeon == -10)
+            if (currentProfile.CurrentDungeon == LevelConfiguration.DUNGEON_BOUNS_STAGE)
             {
                 tableController = slideTableController;
                 slideTableController.CalculateTableWidth();

@@ -153,7 +153,7 @@ public class MapPanel : MonoBehaviour {
 		this.lastDungeon = this.userProfile.GetLastDungeon();
 		this.lastStage = this.userProfile.GetLastStage(this.lastDungeon);
 		
-		if( this.userProfile.CurrentDungeon == -10 )
+		if( this.userProfile.CurrentDungeon == LevelConfiguration.DUNGEON_BOUNS_STAGE )
 		{
 			Manager.UserProfileManager.ReloadUserProfile();
 		}
@@ -213,7 +213,7 @@ public class MapPanel : MonoBehaviour {
 			attribute.Add("ImgTitle", Localization.instance.Get("txt_ExAnnounceTitle"));
 			attribute.Add("Message", Localization.instance.Get("txt_ExAnnounceContent"));
 			attribute.Add("CloseButtonVisible","True");
-			string childIndex = 15.ToString();
+			string childIndex = ((int)PopupType.Banner).ToString();
 			Definition popupOBJ = new Definition(childIndex);
 			popupOBJ.AttributeMap = attribute;
 			Manager.PopupManager.ShowPopup(OnClickBannerPopup, popupOBJ);
@@ -397,7 +397,7 @@ public class MapPanel : MonoBehaviour {
 			string key = level.Value.Key.Key;
 			if( GUI.Button( new Rect( offset.x + 45 * (n % 10), offset.y + 45 * (n / 10), 40, 40), "Lv " + key ) )
 			{
-				userProfile.CurrentDungeon = -10;
+				userProfile.CurrentDungeon = LevelConfiguration.DUNGEON_BOUNS_STAGE;
 				userProfile.CurrentStage = int.Parse(key.Substring(6));
 				
 				userProfile.LoadPresetUserProfile(userProfile.CurrentDungeon , userProfile.CurrentStage);
@@ -443,7 +443,7 @@ public class MapPanel : MonoBehaviour {
 				attribute.Add("CancelButtonLabel", " ");
 				attribute.Add("CloseButtonVisible", "false");
 				attribute.Add("PopupIcon", "icon_caution");
-				string childIndex = 1.ToString();
+				string childIndex = ((int)PopupType.Massage).ToString();
 				Definition popupOBJ = new Definition(childIndex);
 				popupOBJ.AttributeMap = attribute;
 				Manager.PopupManager.ShowPopup(this.PressRatingPopup, popupOBJ);
@@ -692,7 +692,7 @@ public class MapPanel : MonoBehaviour {
 		MapPoint mapPoint = sender.GetComponent<MapPoint>();
 		if (mapPoint != null && Manager.LevelConfig.IsBounsStage(mapPoint.PointKey))
 		{
-			userProfile.CurrentDungeon = -10;
+			userProfile.CurrentDungeon = LevelConfiguration.DUNGEON_BOUNS_STAGE;
 			userProfile.CurrentStage = int.Parse(mapPoint.PointKey.Substring(6));
 			
 			userProfile.LoadPresetUserProfile(userProfile.CurrentDungeon , userProfile.CurrentStage);

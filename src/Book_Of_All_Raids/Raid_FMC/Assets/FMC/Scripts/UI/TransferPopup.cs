@@ -212,7 +212,7 @@ public class TransferPopup : PopupController
                                                      { KEY_OK_BTN_LABEL,            " " }, 
                                                      { "CancelButtonLabel",         " " },
                                                      { "CloseButtonVisible",        "false" } };
-            string popupId = 1.ToString();
+            string popupId = ((int)PopupType.Massage).ToString();
             Definition def = new Definition(popupId);
             def.AttributeMap = attributeMap;
 

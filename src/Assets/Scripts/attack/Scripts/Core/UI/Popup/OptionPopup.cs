@@ -220,7 +220,7 @@ public class OptionPopup : PopupController
 		ht.Add("PopupIcon", "icon_caution");
 
 		
-		int templateId = 1;
+		int templateId = (int)PopupType.Massage;
 		Definition pDef = new Definition(templateId.ToString());
 		pDef.AttributeMap = ht;
 		Manager.PopupManager.ShowPopup(new PopupController.PopupHandler(ResetDateResponse),pDef);
