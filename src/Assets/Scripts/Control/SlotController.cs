@@ -21,7 +21,7 @@ public class SlotController : MonoBehaviour {
 		RemoveAllSlots();
 		
 		this.emptySlotCount = defList.Count;
-		float slotCount = (float) defList.Count;
+		float slotCount = defList.Count;
 		float paddingX = 30 + (4 - slotCount) * 30;
 		float panelWidth = (PANEL_WIDTH - paddingX*2) / slotCount;
 		

@@ -95,7 +95,7 @@ public class SlotGroupControl:MonoBehaviour{
 	
 		
 		float paddingX = (4 - this.currentSlotLimit) * 80;
-		float slotWidth = ( PANEL_WIDTH - paddingX * 2) / (float)currentSlotLimit;
+		float slotWidth = ( PANEL_WIDTH - paddingX * 2) / currentSlotLimit;
 		for(int i=0; i<slotButtons.Count; i++){
 			if(i<this.currentSlotLimit){
 				slotButtons[i].transform.parent.localPosition = new Vector3( slotWidth * ( i + 0.5f ) - ( PANEL_WIDTH - paddingX * 2 ) / 2, 0, 0);

@@ -58,7 +58,7 @@ public class DailyRewardPopup : PopupController {
 			newPosition.y = -2;
 			newTransform.localPosition = newPosition;
 			
-			bool isToday = Manager.DailyRewardManager.AwardGift == i ? true : false;
+			bool isToday = Manager.DailyRewardManager.AwardGift == i;
 			Definition item = Manager.GiftConfig.GetDefinitionByInternalKey( i.ToString() );
 			
 			newDailyRewardContent.SetupContent(item, isToday);

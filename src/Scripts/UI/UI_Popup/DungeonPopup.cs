@@ -50,7 +50,7 @@ public class DungeonPopup : PopupController {
 			comingSoon = bool.Parse(def.GetAttributeValue("ComingSoon"));
 		}
 		
-		buyUnit = (BuyUnit)(int)System.Enum.Parse(typeof(BuyUnit), def.GetAttributeValue(KEY_BUY_UNIT));
+		buyUnit = (BuyUnit)System.Enum.Parse(typeof(BuyUnit), def.GetAttributeValue(KEY_BUY_UNIT));
 		unitIcon.spriteName = (buyUnit == BuyUnit.Coins) ? "icon_gold" : "icon_gem";
 		
 		nameLabel.text = Localization.instance.Get(def.GetAttributeValue("DisplayName"));

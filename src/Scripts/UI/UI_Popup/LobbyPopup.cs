@@ -74,7 +74,7 @@ public class LobbyPopup : PopupController {
 		}
 		
 		if(pDef.AttributeMap["MessagePivot"] != null){
-			UIWidget.Pivot pivot = (UIWidget.Pivot)(int)System.Enum.Parse(typeof(UIWidget.Pivot), pDef.GetAttributeValue("MessagePivot"), true);
+			UIWidget.Pivot pivot = (UIWidget.Pivot)System.Enum.Parse(typeof(UIWidget.Pivot), pDef.GetAttributeValue("MessagePivot"), true);
 			message.pivot = pivot;
 		}
 		

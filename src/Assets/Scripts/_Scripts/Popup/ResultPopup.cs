@@ -121,11 +121,11 @@ public class ResultPopup : PopupController
         int totalCoinNum = 0;
         if (pDef.AttributeMap[KEY_AWARD_COIN_NUM] != null)
         {
-            totalCoinNum += int.Parse(pDef.GetAttributeValue(KEY_AWARD_COIN_NUM).ToString());				
+            totalCoinNum += int.Parse(pDef.GetAttributeValue(KEY_AWARD_COIN_NUM));				
         }
         if (pDef.AttributeMap[KEY_PICKED_COIN_NUM] != null)
         {
-            totalCoinNum += int.Parse(pDef.GetAttributeValue(KEY_PICKED_COIN_NUM).ToString());	
+            totalCoinNum += int.Parse(pDef.GetAttributeValue(KEY_PICKED_COIN_NUM));	
             
         }
         coinLabels[2].text = totalCoinNum.ToString();
@@ -133,11 +133,11 @@ public class ResultPopup : PopupController
         int totalGemNum = 0;
         if (pDef.AttributeMap[KEY_AWARD_GEM_NUM] != null)
         {
-            totalGemNum += int.Parse(pDef.GetAttributeValue(KEY_AWARD_GEM_NUM).ToString());
+            totalGemNum += int.Parse(pDef.GetAttributeValue(KEY_AWARD_GEM_NUM));
         }
         if (pDef.AttributeMap[KEY_PICKED_GEM_NUM] != null)
         {
-            totalGemNum += int.Parse(pDef.GetAttributeValue(KEY_PICKED_GEM_NUM).ToString());
+            totalGemNum += int.Parse(pDef.GetAttributeValue(KEY_PICKED_GEM_NUM));
 
         }
         coinLabels[5].text = totalGemNum.ToString();

@@ -104,8 +104,7 @@ public class UpgradeCreatureButton : UpgradeButton
 			// template unit
 			if(def.AttributeMap["maxLife"] != null)
 			{
-				string retVal = def.GetAttributeValue("maxLife");
-				healthText.text = retVal;							
+				healthText.text = def.GetAttributeValue("maxLife");							
 			}
 			else
 			{

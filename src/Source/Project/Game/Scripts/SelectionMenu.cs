@@ -37,7 +37,7 @@ public class SelectionMenu : MonoBehaviour
 
 		currentProfile = Manager.UserProfileManager.GetSelectedProfile();
 		LevelDefinition levelDef = Manager.LevelConfig.GetLevel(currentProfile.CurrentDungeon,currentProfile.CurrentStage);
-        if((currentProfile.CurrentDungeon == LevelConfiguration.DUNGEON_BOUNS_STAGE) && (bool)stageIntro) {
+        if((currentProfile.CurrentDungeon == LevelConfiguration.DUNGEON_BOUNS_STAGE) && stageIntro) {
             stageIntro.text = Localization.instance.Get(levelDef.LevelSetting["desc"]);
         }
 		Preset type;

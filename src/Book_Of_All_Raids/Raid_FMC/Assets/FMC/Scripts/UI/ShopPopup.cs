@@ -52,7 +52,7 @@ public class ShopPopup : PopupController {
         ShopPackage tmpShopPackage;
         List<string> packageIDList = new List<string>(new string[] { "package1", "package2", "package3", "package4", "package5", "package6" });
         float distanceFromCenter = 200;
-        float angleOffset = (float)Mathf.PI / (float)3;
+        float angleOffset = Mathf.PI / 3;
         Vector2 renderCenter = Vector2.zero;
         int pivotCount = 0;
 

@@ -57,7 +57,7 @@ public class TransferPopup : PopupController
         TransferPackage tmpTransferPackage;
         ArrayList coinPackageList = Manager.PackageConfig.GetCoinPackageList();
         float distanceFromCenter = 200;
-        float angleOffset = (float)Mathf.PI / (float)3;
+        float angleOffset = Mathf.PI / 3;
         Vector2 renderCenter = Vector2.zero;
         int pivotCount = 0;
 

@@ -26,7 +26,7 @@ public class UpgradeHero : UITabController
 		
 		Definition def = Manager.ArmyUnitConfig.GetDefinitionByInternalKey(profileManager.GetSelectedHero());
 		
-		UpgradeButton button = itemObject.GetComponentInChildren<UpgradeHeroButton>() as UpgradeHeroButton;
+		UpgradeButton button = itemObject.GetComponentInChildren<UpgradeHeroButton>();
 		button.SetupButton(panel, PurchaseType.Hero, Manager.ArmyUnitConfig, def, profileManager.GetSelectedProfile().HeroLevel);
 		button.OnNotEnoughCash 	= 	new UpgradeButton.PurchaseHandler(OnNotEnoughCash);
 		
@@ -47,7 +47,7 @@ public class UpgradeHero : UITabController
 			itemObject.transform.localScale = Vector3.one;
 			itemObject.transform.localPosition = Vector3.zero;
 			
-			button = itemObject.GetComponentInChildren<UpgradeHeroButton>() as UpgradeHeroButton;
+			button = itemObject.GetComponentInChildren<UpgradeHeroButton>();
 			button.SetupButton(panel, PurchaseType.AutoHero, config, def, int.Parse(item.Value.LevelNum));
 			button.OnNotEnoughCash 	= 	new UpgradeButton.PurchaseHandler(OnNotEnoughCash);
 			upgradeButtonList.Add(button);
@@ -68,7 +68,7 @@ public class UpgradeHero : UITabController
 			itemObject.transform.localScale = Vector3.one;
 			itemObject.transform.localPosition = Vector3.zero;
 			
-			button = itemObject.GetComponentInChildren<UpgradeSPButton>() as UpgradeSPButton;
+			button = itemObject.GetComponentInChildren<UpgradeSPButton>();
 			button.SetupButton(panel, PurchaseType.SpecialSkill, config, def, int.Parse(item.Value.LevelNum));
 			button.OnNotEnoughCash 	= 	new UpgradeButton.PurchaseHandler(OnNotEnoughCash);
 			upgradeButtonList.Add(button);

@@ -55,7 +55,7 @@ public class UpgradeItem : UITabController
 				itemObject.transform.localScale = Vector3.one;
 				itemObject.transform.localPosition = Vector3.zero;
 				
-				UpgradeButton button = itemObject.GetComponentInChildren<UpgradeItemButton>() as UpgradeItemButton;
+				UpgradeButton button = itemObject.GetComponentInChildren<UpgradeItemButton>();
 				button.SetupButton(panel, PurchaseType.Item, config, itemList[i], itemQtyMap[itemList[i].Key]);
 				button.OnNotEnoughCash 	= 	new UpgradeButton.PurchaseHandler(OnNotEnoughCash);
 				

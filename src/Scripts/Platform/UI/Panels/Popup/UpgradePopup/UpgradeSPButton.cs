@@ -87,13 +87,10 @@ public class UpgradeSPButton : UpgradeButton
 			atkText.text = damage.ToString();
 		}
 		
-		UISprite icon = atkIcon;
-		UILabel text = atkText;
-		
-		if (icon != null && text != null)
+		if (atkIcon != null && atkText != null)
 		{
-			icon.transform.localPosition = new Vector3(-40.0f, icon.transform.localPosition.y, icon.transform.localPosition.z);
-			text.transform.localPosition = new Vector3(20.0f, text.transform.localPosition.y, text.transform.localPosition.z);
+			atkIcon.transform.localPosition = new Vector3(-40.0f, atkIcon.transform.localPosition.y, atkIcon.transform.localPosition.z);
+			atkText.transform.localPosition = new Vector3(20.0f, atkText.transform.localPosition.y, atkText.transform.localPosition.z);
 		}
 	}
 }
