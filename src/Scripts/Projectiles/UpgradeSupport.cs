@@ -55,12 +55,12 @@ public class UpgradeSupport : UITabController
 		 upgradeButtonList.Add(upgradeButton);
 
 		 // setup Creature
-		 Dictionary<string, ObjectLevelDefinition> tmp_AutoHeroLevel = new Dictionary<string, ObjectLevelDefinition>(userProfileMgr.GetSelectedProfile().AllArmyLevel);
+		 Dictionary<string, ObjectLevelDefinition> tmp_ArmyLevel = new Dictionary<string, ObjectLevelDefinition>(userProfileMgr.GetSelectedProfile().AllArmyLevel);
 
 		 List<Definition> list = Manager.EnvUnitConfig.EnvUnitList.ArrayToList();
 		 for (int i=0; i<list.Count; i++)
 		 {
-			int cur_level = int.Parse(tmp_AutoHeroLevel[list[i].Key].LevelNum);
+			int cur_level = int.Parse(tmp_ArmyLevel[list[i].Key].LevelNum);
 			buttonControl = (GameObject) Instantiate(upgradeCreatureItem);
 			buttonControl.transform.parent = addTarget.transform;
 			buttonControl.transform.localScale = Vector3.one;

@@ -28,10 +28,10 @@ public class SlotGroupControl:MonoBehaviour{
 	public void Start(){
 		slotButtons = new List<SlotButton>();
 		for(int i=0; i<4; i++){
-			GameObject obj = (GameObject)Instantiate(selectButtonObject);
-			obj.transform.parent = transform;
-			obj.transform.localScale = Vector3.one;
-			SlotButton slotButton = obj.GetComponentInChildren<SlotButton>();
+			GameObject buttonObject = (GameObject)Instantiate(selectButtonObject);
+			buttonObject.transform.parent = transform;
+			buttonObject.transform.localScale = Vector3.one;
+			SlotButton slotButton = buttonObject.GetComponentInChildren<SlotButton>();
 			slotButton.pressHandler = this.SlotButtonPress;
 			slotButtons.Add(slotButton);
 		}

@@ -137,8 +137,8 @@ public class TitleEventListener : MonoBehaviour,AlertListener {
 		}
 	}
 	
-	IEnumerator WaitAndPlay(float num){
-		yield return new WaitForSeconds(num);
+	IEnumerator WaitAndPlay(float seconds){
+		yield return new WaitForSeconds(seconds);
 		Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.UserProfile);
 	}
 	

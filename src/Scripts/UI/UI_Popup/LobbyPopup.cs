@@ -69,8 +69,8 @@ public class LobbyPopup : PopupController {
 		
 		//32byte 기준 Message LineWidth
 		if(pDef.AttributeMap["MessageLineWidth"] != null){
-			int num = int.Parse(pDef.GetAttributeValue("MessageLineWidth"));
-			message.lineWidth = num;
+			int lineWidth = int.Parse(pDef.GetAttributeValue("MessageLineWidth"));
+			message.lineWidth = lineWidth;
 		}
 		
 		if(pDef.AttributeMap["MessagePivot"] != null){

@@ -6,7 +6,7 @@ public class UnlockWatcher : MonoBehaviour
 	private UserProfile userProfile;
 
 	private int currentLevel;
-	private int unlockNoteLever;
+	private int unlockNoteLevel;
 	
 	[SerializeField]
 	private UILabel[] newLabels; // 0 spwanUnit 1 spawnEnv 2 hero 3 SP 4 Item
@@ -20,9 +20,9 @@ public class UnlockWatcher : MonoBehaviour
 		int selectedStage = userProfile.GetLastStage(selectedDungeon);
   	    currentLevel = Manager.DungeonConfig.GetStageLevel(selectedDungeon , selectedStage);
 		
-		unlockNoteLever = userProfile.UnlockNotificationLevel;
+		unlockNoteLevel = userProfile.UnlockNotificationLevel;
 		
-		if(unlockNoteLever < currentLevel)
+		if(unlockNoteLevel < currentLevel)
 		{
 			if(currentLevel != 1)
 			{

@@ -21,17 +21,17 @@ public class UpgradeCreature : UITabController
 		upgradeButtonList = new List<UpgradeButton>();
 
 		Dictionary<string, ObjectLevelDefinition> tmpList = new Dictionary<string, ObjectLevelDefinition>(profileMgr.GetSelectedProfile().AllArmyLevel);
-		foreach(KeyValuePair<string, ObjectLevelDefinition> def in tmpList)
+		foreach(KeyValuePair<string, ObjectLevelDefinition> kvp in tmpList)
 		{
 			Configuration config = Manager.ArmyUnitConfig;
 			
-			if(!Manager.ArmyUnitConfig.IsUnitKey(def.Key) )
+			if(!Manager.ArmyUnitConfig.IsUnitKey(kvp.Key) )
 			{
 				config = Manager.EnvUnitConfig;
 			}
 			else
 			{
-				Definition unitDef =  config.GetDefinitionByInternalKey(def.Key);
+				Definition unitDef =  config.GetDefinitionByInternalKey(kvp.Key);
 
 				GameObject go = (GameObject)GameObject.Instantiate(upgradeCreatureItem);
 				
@@ -41,7 +41,7 @@ public class UpgradeCreature : UITabController
 				
 				UpgradeCreatureButton ubtn = go.GetComponentInChildren<UpgradeCreatureButton>();
 				
-				ubtn.SetupButton(ownerPanel, PurchaseType.Unit, config, unitDef, int.Parse(def.Value.LevelNum));
+				ubtn.SetupButton(ownerPanel, PurchaseType.Unit, config, unitDef, int.Parse(kvp.Value.LevelNum));
 				ubtn.OnNotEnoughCash = new UpgradeButton.PurchaseHandler(OnNotEnoughCash);
 				
 				upgradeButtonList.Add(ubtn);

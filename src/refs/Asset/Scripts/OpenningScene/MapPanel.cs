@@ -298,7 +298,7 @@ public class MapPanel : MonoBehaviour {
 	#region UnlockDungeon
 	private void ShowNewDungeonMessage()
 	{
-		Localization lization = Localization.instance;
+		Localization localization = Localization.instance;
 		if (this.comingSoon == false) {
 			userProfile.UnlockNotificationDungeon = lastDungeon;	
             userProfile.SaveUserProfile ( );
@@ -424,7 +424,7 @@ public class MapPanel : MonoBehaviour {
 		UserProfile userProfile = userProfileManager.GetSelectedProfile();
 		int level = Manager.DungeonConfig.GetStageLevel(userProfile.CurrentDungeon , userProfile.CurrentStage);
 		
-		Localization lizationManager = Localization.instance;
+		Localization localization = Localization.instance;
 		Debug.Log("DisplayRatingPopup - "+userProfileManager.RatingPopupPercentage);
 		Debug.Log("DisplayRatingPopup - "+level);
 		switch(level)
@@ -438,7 +438,7 @@ public class MapPanel : MonoBehaviour {
 				Debug.Log("DisplayRatingPopup - Popup");
 				System.Collections.Hashtable attribute = new System.Collections.Hashtable();
 				attribute.Add("Title", " ");
-				attribute.Add("Message", lizationManager.Get("txt_askRatingMsg"));
+				attribute.Add("Message", localization.Get("txt_askRatingMsg"));
 				attribute.Add("OKButtonLabel", " ");
 				attribute.Add("CancelButtonLabel", " ");
 				attribute.Add("CloseButtonVisible", "false");

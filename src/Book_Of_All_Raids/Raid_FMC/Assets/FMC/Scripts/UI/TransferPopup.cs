@@ -179,9 +179,9 @@ public class TransferPopup : PopupController
         tweenTransferGemColor.enabled = true;
     }
 
-    private void TransferPressed(int gemNum, int coinNmu)
+    private void TransferPressed(int gemNum, int coinNum)
     {
-        transferCoinsNum = coinNmu;
+        transferCoinsNum = coinNum;
         transferGemNum = gemNum;
 
         if (Manager.UserProfileManager.GetSelectedProfile().Gems >= transferGemNum && transferGemNum != 0)

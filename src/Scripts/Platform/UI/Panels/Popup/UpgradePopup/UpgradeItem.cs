@@ -39,9 +39,9 @@ public class UpgradeItem : UITabController
 			if ((string)def.AttributeMap[Enum.GetName(typeof(GamePlayMode), profile.GameMode)] == "1")
 			{
 				itemList.Add(def);
-				int level = 0;
-				Manager.UserProfileManager.GetSelectedProfile().BeforeGameItemQty.TryGetValue(def.Key, out level);
-				itemQtyMap.Add(def.Key, level);
+				int qty = 0;
+				Manager.UserProfileManager.GetSelectedProfile().BeforeGameItemQty.TryGetValue(def.Key, out qty);
+				itemQtyMap.Add(def.Key, qty);
 			}
 		}
 		
