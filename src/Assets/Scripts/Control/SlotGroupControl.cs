@@ -28,10 +28,10 @@ public class SlotGroupControl:MonoBehaviour{
 	public void Start(){
 		slotButtons = new List<SlotButton>();
 		for(int i=0; i<4; i++){
-			GameObject obj = (GameObject)Instantiate(selectButtonObject);
-			obj.transform.parent = transform;
-			obj.transform.localScale = Vector3.one;
-			SlotButton slotButton = obj.GetComponentInChildren<SlotButton>();
+			GameObject buttonObject = (GameObject)Instantiate(selectButtonObject);
+			buttonObject.transform.parent = transform;
+			buttonObject.transform.localScale = Vector3.one;
+			SlotButton slotButton = buttonObject.GetComponentInChildren<SlotButton>();
 			slotButton.pressHandler = this.SlotButtonPress;
 			slotButtons.Add(slotButton);
 		}
@@ -95,7 +95,7 @@ public class SlotGroupControl:MonoBehaviour{
 	
 		
 		float paddingX = (4 - this.currentSlotLimit) * 80;
-		float slotWidth = ( PANEL_WIDTH - paddingX * 2) / (float)currentSlotLimit;
+		float slotWidth = ( PANEL_WIDTH - paddingX * 2) / currentSlotLimit;
 		for(int i=0; i<slotButtons.Count; i++){
 			if(i<this.currentSlotLimit){
 				slotButtons[i].transform.parent.localPosition = new Vector3( slotWidth * ( i + 0.5f ) - ( PANEL_WIDTH - paddingX * 2 ) / 2, 0, 0);

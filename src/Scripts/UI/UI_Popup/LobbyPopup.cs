@@ -69,12 +69,12 @@ public class LobbyPopup : PopupController {
 		
 		//32byte 기준 Message LineWidth
 		if(pDef.AttributeMap["MessageLineWidth"] != null){
-			int num = int.Parse(pDef.GetAttributeValue("MessageLineWidth"));
-			message.lineWidth = num;
+			int lineWidth = int.Parse(pDef.GetAttributeValue("MessageLineWidth"));
+			message.lineWidth = lineWidth;
 		}
 		
 		if(pDef.AttributeMap["MessagePivot"] != null){
-			UIWidget.Pivot pivot = (UIWidget.Pivot)(int)System.Enum.Parse(typeof(UIWidget.Pivot), pDef.GetAttributeValue("MessagePivot"), true);
+			UIWidget.Pivot pivot = (UIWidget.Pivot)System.Enum.Parse(typeof(UIWidget.Pivot), pDef.GetAttributeValue("MessagePivot"), true);
 			message.pivot = pivot;
 		}
 		

@@ -39,9 +39,9 @@ public class UpgradeItem : UITabController
 			if ((string)def.AttributeMap[Enum.GetName(typeof(GamePlayMode), profile.GameMode)] == "1")
 			{
 				itemList.Add(def);
-				int level = 0;
-				Manager.UserProfileManager.GetSelectedProfile().BeforeGameItemQty.TryGetValue(def.Key, out level);
-				itemQtyMap.Add(def.Key, level);
+				int qty = 0;
+				Manager.UserProfileManager.GetSelectedProfile().BeforeGameItemQty.TryGetValue(def.Key, out qty);
+				itemQtyMap.Add(def.Key, qty);
 			}
 		}
 		
@@ -55,7 +55,7 @@ public class UpgradeItem : UITabController
 				itemObject.transform.localScale = Vector3.one;
 				itemObject.transform.localPosition = Vector3.zero;
 				
-				UpgradeButton button = itemObject.GetComponentInChildren<UpgradeItemButton>() as UpgradeItemButton;
+				UpgradeButton button = itemObject.GetComponentInChildren<UpgradeItemButton>();
 				button.SetupButton(panel, PurchaseType.Item, config, itemList[i], itemQtyMap[itemList[i].Key]);
 				button.OnNotEnoughCash 	= 	new UpgradeButton.PurchaseHandler(OnNotEnoughCash);
 				

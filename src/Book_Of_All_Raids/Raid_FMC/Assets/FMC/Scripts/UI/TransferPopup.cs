@@ -57,7 +57,7 @@ public class TransferPopup : PopupController
         TransferPackage tmpTransferPackage;
         ArrayList coinPackageList = Manager.PackageConfig.GetCoinPackageList();
         float distanceFromCenter = 200;
-        float angleOffset = (float)Mathf.PI / (float)3;
+        float angleOffset = Mathf.PI / 3;
         Vector2 renderCenter = Vector2.zero;
         int pivotCount = 0;
 
@@ -179,9 +179,9 @@ public class TransferPopup : PopupController
         tweenTransferGemColor.enabled = true;
     }
 
-    private void TransferPressed(int gemNum, int coinNmu)
+    private void TransferPressed(int gemNum, int coinNum)
     {
-        transferCoinsNum = coinNmu;
+        transferCoinsNum = coinNum;
         transferGemNum = gemNum;
 
         if (Manager.UserProfileManager.GetSelectedProfile().Gems >= transferGemNum && transferGemNum != 0)
@@ -212,7 +212,7 @@ public class TransferPopup : PopupController
                                                      { KEY_OK_BTN_LABEL,            " " }, 
                                                      { "CancelButtonLabel",         " " },
                                                      { "CloseButtonVisible",        "false" } };
-            string popupId = 1.ToString();
+            string popupId = ((int)PopupType.Massage).ToString();
             Definition def = new Definition(popupId);
             def.AttributeMap = attributeMap;
 
