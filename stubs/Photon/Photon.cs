@@ -29,8 +29,8 @@ namespace ExitGames.Client.Photon.LoadBalancing {
 	}
 
 	// Codes of the events the server sends itself; a game's own events use lower codes.
-	public static class ServerEventCode {
-		public const byte Join = 255, Leave = 254, GameList = 253, GameListUpdate = 252;
+	public static class EventCode {
+		public const byte Join = 255, Leave = 254, GameList = 230, GameListUpdate = 229;
 	}
 
 	public class Player {
@@ -123,7 +123,7 @@ namespace ExitGames.Client.Photon.LoadBalancing {
 			lobby.Add(this);
 			Dictionary<string, Room> list = Listing();
 			Reply(OperationCode.JoinLobby, ErrorCode.Ok, () => State = ClientState.JoinedLobby);
-			Tell(this, ServerEventCode.GameList, 0, null, list);
+			Tell(this, EventCode.GameList, 0, null, list);
 			return true;
 		}
 
@@ -187,7 +187,7 @@ namespace ExitGames.Client.Photon.LoadBalancing {
 		bool Enter(Room room, OperationCode operation) {
 			lobby.Remove(this);
 			Player player = new Player { ID = ++room.lastActor, Name = PlayerName, client = this };
-			foreach (Player p in room.Players.Values) Tell(p.client, ServerEventCode.Join, player.ID, null, null);
+			foreach (Player p in room.Players.Values) Tell(p.client, EventCode.Join, player.ID, null, null);
 			room.Players[player.ID] = player;
 			joined = room;
 			me = player;
@@ -200,7 +200,7 @@ namespace ExitGames.Client.Photon.LoadBalancing {
 			lobby.Remove(this);
 			if (joined == null) return;
 			joined.Players.Remove(me.ID);
-			foreach (Player p in joined.Players.Values) Tell(p.client, ServerEventCode.Leave, me.ID, null, null);
+			foreach (Player p in joined.Players.Values) Tell(p.client, EventCode.Leave, me.ID, null, null);
 			if (joined.Players.Count == 0) rooms.Remove(joined.Name);
 			joined = null;
 			ListChanged();
@@ -231,7 +231,7 @@ namespace ExitGames.Client.Photon.LoadBalancing {
 		}
 
 		internal static void ListChanged() {
-			foreach (LoadBalancingClient client in lobby) Tell(client, ServerEventCode.GameListUpdate, 0, null, Listing());
+			foreach (LoadBalancingClient client in lobby) Tell(client, EventCode.GameListUpdate, 0, null, Listing());
 		}
 	}
 }

@@ -125,16 +125,16 @@ public class PhotonNetworkManager : LoadBalancingClient
     {
         switch (data.Code)
         {
-            case ServerEventCode.GameList:
+            case ExitGames.Client.Photon.LoadBalancing.EventCode.GameList:
                 Raise(PhotonNetworkEvent.RoomList, Rooms.Count);
                 break;
-            case ServerEventCode.GameListUpdate:
+            case ExitGames.Client.Photon.LoadBalancing.EventCode.GameListUpdate:
                 Raise(PhotonNetworkEvent.RoomListUpdate, Rooms.Count);
                 break;
-            case ServerEventCode.Join:
+            case ExitGames.Client.Photon.LoadBalancing.EventCode.Join:
                 Raise(PhotonNetworkEvent.PlayerConnected, data.Sender);
                 break;
-            case ServerEventCode.Leave:
+            case ExitGames.Client.Photon.LoadBalancing.EventCode.Leave:
                 Raise(PhotonNetworkEvent.PlayerDisconnected, data.Sender);
                 break;
             default:
