@@ -175,9 +175,9 @@ public class Lobby : MonoBehaviour {
             Manager.PhotonNetworkManager.ConnectToMaster("YOUR_PHOTON_APP_ID", "1.0", Manager.NetworkEventManager.PlayerName);
         }
 
-        if (showLobby && Manager.UserProfileManager.PendRewardList.Contains("8"))
+        if (showLobby && Manager.UserProfileManager.PendRewardList.Contains(DailyRewardManager.KEY_PVP_FIRST_WON))
         {
-            Manager.DailyRewardManager.ShowRewardPopup("8");
+            Manager.DailyRewardManager.ShowRewardPopup(DailyRewardManager.KEY_PVP_FIRST_WON);
         }
 
         Debug.Log("end init lobby");
@@ -527,7 +527,7 @@ public class Lobby : MonoBehaviour {
             Debug.Log("tagtag");
 
             response[ParamKeyLobby.ReturnBool] = true;
-            Manager.UserProfileManager.PvpPoint -= 30f;
+            Manager.UserProfileManager.PvpPoint -= UserProfileManager.PVP_POINT_CONSUME;
 			Manager.NetworkEventManager.StartGameState = StartGameState.Normal;
             Manager.NetworkEventManager.ClientStartState = StartGameState.Normal;
             Manager.ResponseManager.SendResponseStartGame(response);
@@ -548,7 +548,7 @@ public class Lobby : MonoBehaviour {
             Debug.Log("tagtag");
 			Manager.NetworkEventManager.StartGameState = StartGameState.Normal;
             Manager.NetworkEventManager.ClientStartState = StartGameState.Normal;
-            Manager.UserProfileManager.PvpPoint -= 30f;
+            Manager.UserProfileManager.PvpPoint -= UserProfileManager.PVP_POINT_CONSUME;
             Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.PlayGame);
 		}
 	}
@@ -610,7 +610,7 @@ public class Lobby : MonoBehaviour {
         payload.Add("OKButtonLabel", Localization.instance.Get("txt_Back"));
         payload.Add("CloseButtonVisible", "false");
 
-        string key = "5";
+        string key = ((int)PopupType.Lobby).ToString();
 
         Definition def = new Definition(key);
         def.AttributeMap = payload;
@@ -628,7 +628,7 @@ public class Lobby : MonoBehaviour {
         payload.Add("CloseButtonVisible", "False");
         payload.Add("CancelButtonVisible","False");
 
-        string key = "1";
+        string key = ((int)PopupType.Massage).ToString();
 
         Definition def = new Definition(key);
         def.AttributeMap = payload;
@@ -670,7 +670,7 @@ public class Lobby : MonoBehaviour {
         payload.Add("OKButtonLabel", loc.Get("txt_Back"));
         payload.Add("CloseButtonVisible", "false");
 
-        string key = "5";
+        string key = ((int)PopupType.Lobby).ToString();
 
         Definition def = new Definition(key);
         def.AttributeMap = payload;
@@ -687,7 +687,7 @@ public class Lobby : MonoBehaviour {
         payload.Add("OKButtonLabel", loc.Get("txt_Back"));
         payload.Add("CloseButtonVisible", "false");
 
-        string key = "5";
+        string key = ((int)PopupType.Lobby).ToString();
 
         Definition def = new Definition(key);
         def.AttributeMap = payload;
@@ -848,7 +848,7 @@ public class Lobby : MonoBehaviour {
             {
                 Manager.NetworkEventManager.StartGameState = StartGameState.Normal;
                 Manager.NetworkEventManager.ClientStartState = StartGameState.Normal;
-                Manager.UserProfileManager.PvpPoint -= 30f;
+                Manager.UserProfileManager.PvpPoint -= UserProfileManager.PVP_POINT_CONSUME;
                 Manager.SceneManager.LoadSceneWithLoadingScreen(Scene.PlayGame);
             }
             else

@@ -360,7 +360,7 @@ public class NetworkEventManager : MonoBehaviour
                     attributeMap.Add("CancelButtonVisible", "False");
                     attributeMap.Add("PopupIcon", "icon_caution");
 
-                    string Id = "1";
+                    string Id = ((int)PopupType.Massage).ToString();
                     Definition definition = new Definition(Id);
                     definition.AttributeMap = attributeMap;
                     Manager.PopupManager.ShowPopup((PopupController.PopupHandler)null, definition);
@@ -442,7 +442,7 @@ public class NetworkEventManager : MonoBehaviour
                     attributeMap.Add("OKButtonLabel", localization.Get("txt_Yes"));
                     attributeMap.Add("CancelButtonLabel", localization.Get("txt_No"));
 
-                    string Id = "1";
+                    string Id = ((int)PopupType.Massage).ToString();
                     Definition definition = new Definition(Id);
                     definition.AttributeMap = attributeMap;
                     Manager.PopupManager.ShowPopup(PressPVPAlertPopup, definition);
@@ -689,7 +689,7 @@ public class NetworkEventManager : MonoBehaviour
     {
         float currentLeftPVP = Manager.UserProfileManager.PvpPoint;
 
-        if (currentLeftPVP < 90f)
+        if (currentLeftPVP < UserProfileManager.PVP_POINT_MAX)
         {
             DateTime now = System.DateTime.Now;
             TimeSpan diff = now - LastGetPVPDateTIME;

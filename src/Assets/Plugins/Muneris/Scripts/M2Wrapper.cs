@@ -66,7 +66,7 @@ public class M2Wrapper : MonoBehaviour
                     map.Add("OKButtonLabel", " ");
                     map.Add("CloseButtonVisible", "false");
                     map.Add("CancelButtonVisible", "false");
-                    Definition popupDefinition = new Definition(1.ToString());
+                    Definition popupDefinition = new Definition(((int)PopupType.Massage).ToString());
                     popupDefinition.AttributeMap = map;
                     Manager.PopupManager.ShowPopup(null, popupDefinition);
 				}
@@ -109,7 +109,7 @@ public class M2Wrapper : MonoBehaviour
                     map.Add("OKButtonLabel", " ");
                     map.Add("CancelButtonVisible", "False");
                     map.Add("CloseButtonVisible", "false");
-                    Definition popupDefinition = new Definition(1.ToString());
+                    Definition popupDefinition = new Definition(((int)PopupType.Massage).ToString());
                     popupDefinition.AttributeMap = map;
                     Manager.PopupManager.ShowPopup(null, popupDefinition);
 				}

@@ -58,7 +58,7 @@ public class ChallengeButton : MonoBehaviour {
 				messageTable.Add("CancelButtonVisible", "False");
 				messageTable.Add("CountDownSecond", UnityEngine.Random.Range(30, 59).ToString(string.Empty));
 				
-		        string messageType = 1.ToString();
+		        string messageType = ((int)PopupType.Massage).ToString();
 		        Definition definition = new Definition(messageType);
 		        definition.AttributeMap = messageTable;
 				popupTicket = Manager.PopupManager.ShowPopup(PopupType.Lobby,
@@ -84,7 +84,7 @@ public class ChallengeButton : MonoBehaviour {
         	messageTable.Add("OKButtonLabel", localization.Get("txt_Back"));
 			messageTable.Add("CloseButtonVisible", "false");
 
-            string messageType = 1.ToString();
+            string messageType = ((int)PopupType.Massage).ToString();
             Definition definition = new Definition(messageType);
             definition.AttributeMap = messageTable;
             isWarning = true;

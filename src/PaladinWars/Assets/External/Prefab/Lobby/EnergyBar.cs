@@ -10,7 +10,7 @@ public class EnergyBar : MonoBehaviour {
 	
 	// Update is called once per frame
 	public void Update () {
-		if ((int)Manager.UserProfileManager.PvpPoint != 90)
+		if ((int)Manager.UserProfileManager.PvpPoint != UserProfileManager.PVP_POINT_MAX)
         {
             timeText.text = FormatTime(Manager.NetworkEventManager.GetNextPvpRemainTime());
 		}
@@ -19,7 +19,7 @@ public class EnergyBar : MonoBehaviour {
 			timeText.text = " ";
 		}
 		
-		energySprite.fillAmount = Manager.UserProfileManager.PvpPoint / 90f;
+		energySprite.fillAmount = Manager.UserProfileManager.PvpPoint / UserProfileManager.PVP_POINT_MAX;
 	}
 	
 	private string FormatTime(int second)

@@ -94,7 +94,7 @@ public class InviteFriendButton : MonoBehaviour {
 			popupMessageTable.Add("OKButtonLabel", localization.Get("txt_Login"));
 			popupMessageTable.Add("PopupIcon", "icon_caution");
 
-            string messageType = 1.ToString();
+            string messageType = ((int)PopupType.Massage).ToString();
             Definition definition = new Definition(messageType);
             definition.AttributeMap = popupMessageTable;
 			Manager.PopupManager.ShowPopup(PressFacebookLoginPopup, definition);

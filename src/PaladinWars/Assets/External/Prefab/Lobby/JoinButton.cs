@@ -74,7 +74,7 @@ public class JoinButton : MonoBehaviour {
 			messageTable.Add("CloseButtonVisible", "True");
 			messageTable.Add("CancelButtonVisible", "False");
 			
-	        string messageType = 5.ToString();
+	        string messageType = ((int)PopupType.Lobby).ToString();
 	        Definition definition = new Definition(messageType);
 	        definition.AttributeMap = messageTable;
 			popupTicket = Manager.PopupManager.ShowPopup(PopupType.Lobby,

@@ -58,7 +58,7 @@ public class PVPAlert : MonoBehaviour
 			attrTable.Add("Message", textTable.Get("txt_ReadyForChallenge"));
 			attrTable.Add("OKButtonLabel", textTable.Get("txt_Yes"));
 			attrTable.Add("CancelButtonLabel", textTable.Get("txt_No"));
-			string cmlIndex = 1.ToString();
+			string cmlIndex = ((int)PopupType.Massage).ToString();
 			Definition curPopupDef = new Definition(cmlIndex);
 			curPopupDef.AttributeMap = attrTable;
 			Manager.PopupManager.ShowPopup(Manager.NetworkEventManager.PressPVPAlertPopup, curPopupDef);
@@ -161,7 +161,7 @@ public class PVPAlert : MonoBehaviour
 			attrTable.Add("OKButtonLabel", " ");
 			attrTable.Add("CloseButtonVisible", "False");
 			attrTable.Add("CancelButtonVisible", "False");
-			string cmlIndex = 1.ToString();
+			string cmlIndex = ((int)PopupType.Massage).ToString();
 			Definition curPopupDef = new Definition(cmlIndex);
 			curPopupDef.AttributeMap = attrTable;
 			Manager.PopupManager.ShowPopup(null, curPopupDef);

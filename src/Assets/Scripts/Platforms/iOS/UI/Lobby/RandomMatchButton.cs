@@ -59,7 +59,7 @@ public class RandomMatchButton : MonoBehaviour
 			attrTable.Add("CloseButtonVisible", "True");
 			attrTable.Add("CancelButtonVisible", "False");
 			attrTable.Add("CountDownSecond", Random.Range(30, 59).ToString(string.Empty));
-			string cmlIndex = 1.ToString();
+			string cmlIndex = ((int)PopupType.Massage).ToString();
 			Definition curPopupDef = new Definition(cmlIndex);
 			curPopupDef.AttributeMap = attrTable;
 			popupTicket = Manager.PopupManager.ShowPopup(PopupType.Lobby, PressMatchPopup, null, curPopupDef).showTicket;
