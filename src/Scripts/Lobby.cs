@@ -576,7 +576,7 @@ public class Lobby : MonoBehaviour {
 		}
 		
 		GUI.color = Color.black;
-		GUI.Label(new Rect(10, 10, 120, 20), ((ServerRegion)Manager.PhotonNetworkManager.perferServerRegion).ToString());
+		GUI.Label(new Rect(10, 10, 120, 20), Manager.PhotonNetworkManager.perferServerRegion.ToString());
 	}
 	
 	public void ReceiveClientFinishSetup()

@@ -153,15 +153,14 @@ public class DailyRewardManager : MonoBehaviour {
 	{
 		Debug.Log ("Delivery Award " + giftDef.Key + " to "+ Manager.UserProfileManager.GetSelectedProfile().HeroKey );
 		
-		Definition whatGift = giftDef;
-		if(whatGift.AttributeMap.ContainsKey("Cookies")) {
-		Debug.Log(Manager.UserProfileManager.GetSelectedProfile().Coins + "("+whatGift.AttributeMap ["Cookies"]+") cookies");
-		Manager.UserProfileManager.GetSelectedProfile().Coins += int.Parse((string)whatGift.AttributeMap ["Cookies"]);
+		if(giftDef.AttributeMap.ContainsKey("Cookies")) {
+		Debug.Log(Manager.UserProfileManager.GetSelectedProfile().Coins + "("+giftDef.AttributeMap ["Cookies"]+") cookies");
+		Manager.UserProfileManager.GetSelectedProfile().Coins += int.Parse((string)giftDef.AttributeMap ["Cookies"]);
 		}
 		
-		if(whatGift.AttributeMap.ContainsKey("Gems")) {
-		Debug.Log(Manager.UserProfileManager.GetSelectedProfile().Gems + "("+ whatGift.AttributeMap ["Gems"]+") gems");
-		Manager.UserProfileManager.GetSelectedProfile().Gems += int.Parse((string)whatGift.AttributeMap ["Gems"]);
+		if(giftDef.AttributeMap.ContainsKey("Gems")) {
+		Debug.Log(Manager.UserProfileManager.GetSelectedProfile().Gems + "("+ giftDef.AttributeMap ["Gems"]+") gems");
+		Manager.UserProfileManager.GetSelectedProfile().Gems += int.Parse((string)giftDef.AttributeMap ["Gems"]);
 		}
 		
 		if	(Manager.UserProfileManager.PendRewardList.Contains(giftDef.Key))
@@ -179,7 +178,7 @@ public class DailyRewardManager : MonoBehaviour {
 		}
 		
 		
-		Definition ItemGift =(Definition)whatGift.ChildObjectMap["ItemGift"];
+		Definition ItemGift =(Definition)giftDef.ChildObjectMap["ItemGift"];
 		foreach(string giftName in ItemGift.AttributeMap.Keys) {
 			if(Manager.UserProfileManager.GetSelectedProfile().BeforeGameItemQty.ContainsKey(giftName)) {
 				Manager.UserProfileManager.GetSelectedProfile().BeforeGameItemQty[giftName] += int.Parse((string)ItemGift.AttributeMap[giftName]);

@@ -157,7 +157,7 @@ public class DataSyncManager : MonoBehaviour {
 			return;
 		}
 		
-		Hashtable backup = (Hashtable) evData;
+		Hashtable backup = evData;
 		
 		if(!(evData.Contains ((byte)ParamKeyHeroMove.Position) && evData.Contains((byte)ParamKeyHeroMove.Direction) )) {
 			Debug.Log("Require ParamKeyHeroMove not found");

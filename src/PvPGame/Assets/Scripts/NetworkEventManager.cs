@@ -363,7 +363,7 @@ public class NetworkEventManager : MonoBehaviour
                     string Id = ((int)PopupType.Massage).ToString();
                     Definition definition = new Definition(Id);
                     definition.AttributeMap = attributeMap;
-                    Manager.PopupManager.ShowPopup((PopupController.PopupHandler)null, definition);
+                    Manager.PopupManager.ShowPopup(null, definition);
                 }
                 break;
             case PopupResponse.Cancel:
@@ -726,8 +726,7 @@ public class NetworkEventManager : MonoBehaviour
         }
         else
         {
-            DateTime now = System.DateTime.Now;
-            LastGetPVPDateTIME = now;
+            LastGetPVPDateTIME = System.DateTime.Now;
         }
     }
 

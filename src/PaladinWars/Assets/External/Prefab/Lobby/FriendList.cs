@@ -71,7 +71,7 @@ public class FriendList : MonoBehaviour {
 									item.transform.parent = transform;
 									item.transform.localScale = Vector3.one;
 								}								
-								targetPlayerList.Add(Room.Key + (string)hostInfo.Key, item);
+								targetPlayerList.Add(Room.Key + hostInfo.Key, item);
 							}
 						}
 					}
@@ -92,7 +92,7 @@ public class FriendList : MonoBehaviour {
 								item.SetupItem(lobby, Room.Value, (string)hostInfo.Value, playerPic);
 								item.transform.parent = transform;
 								item.transform.localScale = Vector3.one;
-                                targetPlayerList.Add(Room.Key + (string)hostInfo.Key, item);
+                                targetPlayerList.Add(Room.Key + hostInfo.Key, item);
 							}
 						}
 					}
@@ -133,8 +133,7 @@ public class FriendList : MonoBehaviour {
 		
 		foreach(DictionaryEntry element in hash){	
 			if ((string)element.Key == "uid") {
-				double temp = (double)element.Value;
-				uid = temp.ToString();
+				uid = ((double)element.Value).ToString();
 				
 			}else if ((string)element.Key == "name") {
 				name = (string)element.Value;

@@ -30,9 +30,8 @@ public class FriendListItem : MonoBehaviour {
 			button.SetupButton(lobby, room.Name);
 		}
 
-		string url = picURL;
-		if (url != null && url != string.Empty) {
-			StartCoroutine(LoadTexture(url));
+		if (picURL != null && picURL != string.Empty) {
+			StartCoroutine(LoadTexture(picURL));
 		}else{
 			profilePicture.enabled = false;
 		}

@@ -36,19 +36,19 @@ public class OptionPanel : MonoBehaviour {
 	void OnEnable () {
 		versionLabel.text = Manager.Version;
 		
-		UIButtonEventDispatcher buttonBack = backButton.GetComponent<UIButtonEventDispatcher>() as UIButtonEventDispatcher;
+		UIButtonEventDispatcher buttonBack = backButton.GetComponent<UIButtonEventDispatcher>();
 		if(buttonBack != null)
 		{	buttonBack.ClickHandler -= HandleBackButtonClick;
 			buttonBack.ClickHandler += HandleBackButtonClick;
 		}
 		
-		UIButtonEventDispatcher buttonTutorial = tutorialButton.GetComponent<UIButtonEventDispatcher>() as UIButtonEventDispatcher;
+		UIButtonEventDispatcher buttonTutorial = tutorialButton.GetComponent<UIButtonEventDispatcher>();
 		if(buttonTutorial != null)
 		{	buttonTutorial.ClickHandler -= HandleTutorialButtonClick;
 			buttonTutorial.ClickHandler += HandleTutorialButtonClick;
 		}
 		
-		UIButtonEventDispatcher buttonCS = csButton.GetComponent<UIButtonEventDispatcher>() as UIButtonEventDispatcher;
+		UIButtonEventDispatcher buttonCS = csButton.GetComponent<UIButtonEventDispatcher>();
 		if(buttonCS != null)
 		{	buttonCS.ClickHandler -= HandleCSButtonClick;
 			buttonCS.ClickHandler += HandleCSButtonClick;
