@@ -49,10 +49,10 @@ public class PVPProfile
 			
 			foreach(string key in selectedSummonArmy)
 			{
-				string temp = Manager.UserProfileManager.GetKeyPairConfig(yourSelectHero+"_"+key);
-				if(temp!=null)
+				string levelString = Manager.UserProfileManager.GetKeyPairConfig(yourSelectHero+"_"+key);
+				if(levelString!=null)
 				{
-					tempLv.Add(int.Parse(temp));
+					tempLv.Add(int.Parse(levelString));
 				}
 			}
 			int avgLv = 0;
@@ -104,27 +104,27 @@ public class PVPProfile
 			selectedSummonArmy = userProfile.SelectedSummonArmy;
 
 			selectedSummonArmyLevel = new Dictionary<string, int>();
-			string temp = Manager.UserProfileManager.GetKeyPairConfig(heroKey+"_"+heroKey);
-			selectedSummonArmyLevel.Add(heroKey, int.Parse(temp));
+			string levelString = Manager.UserProfileManager.GetKeyPairConfig(heroKey+"_"+heroKey);
+			selectedSummonArmyLevel.Add(heroKey, int.Parse(levelString));
 
 			List<Definition> envList = Manager.EnvUnitConfig.EnvUnitList.ArrayToList<Definition>();
 			for(int i=0;i<envList.Count;i++)
 			{
-				temp = Manager.UserProfileManager.GetKeyPairConfig(heroKey+"_"+envList[i].Key);
-				if(!string.IsNullOrEmpty(temp))
+				levelString = Manager.UserProfileManager.GetKeyPairConfig(heroKey+"_"+envList[i].Key);
+				if(!string.IsNullOrEmpty(levelString))
 				{
-					UnityEngine.Debug.Log("envList[i].Key - "+envList[i].Key+" levelString -"+temp);
-					selectedSummonArmyLevel.Add(envList[i].Key, int.Parse(temp));
+					UnityEngine.Debug.Log("envList[i].Key - "+envList[i].Key+" levelString -"+levelString);
+					selectedSummonArmyLevel.Add(envList[i].Key, int.Parse(levelString));
 				}
 			}
-			temp = Manager.UserProfileManager.GetKeyPairConfig(heroKey+"_PortalA");
-			selectedSummonArmyLevel.Add("PortalA", int.Parse(temp));
+			levelString = Manager.UserProfileManager.GetKeyPairConfig(heroKey+"_PortalA");
+			selectedSummonArmyLevel.Add("PortalA", int.Parse(levelString));
 			foreach(string key in selectedSummonArmy)
 			{
-				temp = Manager.UserProfileManager.GetKeyPairConfig(heroKey+"_"+key);
-				if(temp!=null)
+				levelString = Manager.UserProfileManager.GetKeyPairConfig(heroKey+"_"+key);
+				if(levelString!=null)
 				{
-					selectedSummonArmyLevel.Add(key, int.Parse(temp));
+					selectedSummonArmyLevel.Add(key, int.Parse(levelString));
 				}else if(!selectedSummonArmyLevel.ContainsKey(key))
 					selectedSummonArmyLevel.Add(key, -1);
 			}
