@@ -30,7 +30,7 @@ namespace ExitGames.Client.Photon.LoadBalancing {
 
 	// Codes of the events the server sends itself; a game's own events use lower codes.
 	public static class EventCode {
-		public const byte Join = 255, Leave = 254, GameList = 230, GameListUpdate = 229;
+		public const byte Join = 255, Leave = 254, GameList = 253, GameListUpdate = 252;
 	}
 
 	public class Player {

@@ -303,7 +303,7 @@ public class MenuJobsTests : IDisposable
 		Assert.Contains(quantities, l => l.text == "x 2");
 		Press<PopupConfirm>(PopupType.Reward);
 		Assert.Null(Manager.PopupManager.GetPopupByType(PopupType.Reward));
-		rewards.ProcessOneOffReward("8");
+		rewards.ProcessOneOffReward(DailyRewardManager.KEY_PVP_FIRST_WON);
 		Assert.Empty(Manager.UserProfileManager.PendRewardList);
 	}
 

@@ -33,7 +33,7 @@ public class PvpTests : System.IDisposable
 		{
 			Hashtable evData = new Hashtable { { ParamKeyBasic.EventCode, code } };
 			for (int i = 0; i < pairs.Length; i += 2) evData.Add(pairs[i], pairs[i + 1]);
-			Net.RaiseEvent(100, evData);
+			Net.RaiseEvent((byte)EventCode.CustomEvent, evData);
 		}
 	}
 

@@ -200,7 +200,7 @@ namespace HutongGames.PlayMaker.Actions
                     Manager.UserProfileManager.GetSelectedProfile().Gems += awardGems;
 
                     if(levelManager.playerWinLose == PlayerWinLose.Win) {
-                        Manager.DailyRewardManager.ProcessOneOffReward("8");
+                        Manager.DailyRewardManager.ProcessOneOffReward(DailyRewardManager.KEY_PVP_FIRST_WON);
                     }
                 }
 	
